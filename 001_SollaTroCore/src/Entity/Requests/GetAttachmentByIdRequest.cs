@@ -1,0 +1,13 @@
+namespace SollaTro.Core.Entity.Requests;
+
+/// <summary>
+/// Paged attachments of one ticket.
+/// </summary>
+public class GetAttachmentByIdRequest : BaseRequest
+{
+    public int? MaxResultCount { get; set; }
+    public int? SkipCount { get; set; }
+    public string? Sorting { get; set; }
+    public string? Filter { get; set; }
+    public int? TicketId { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace SollaTro.Core.Entity.Requests;
+
+/// <summary>
+/// Carries only the token and device fields from BaseRequest.
+/// </summary>
+public class GetDeveloperApiInfomationsTokenRequest : BaseRequest
+{
+}

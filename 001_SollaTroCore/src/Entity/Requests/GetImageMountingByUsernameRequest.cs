@@ -1,0 +1,8 @@
+namespace SollaTro.Core.Entity.Requests;
+
+/// <summary>
+/// The user is identified by the access token alone.
+/// </summary>
+public class GetImageMountingByUsernameRequest : BaseRequest
+{
+}

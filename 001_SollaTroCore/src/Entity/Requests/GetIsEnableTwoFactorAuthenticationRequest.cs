@@ -1,0 +1,8 @@
+namespace SollaTro.Core.Entity.Requests
+{
+	/// <summary>
+	/// Carries no fields beyond BaseRequest.
+	/// </summary>
+	public class GetIsEnableTwoFactorAuthenticationRequest : BaseRequest { }
+		
+}

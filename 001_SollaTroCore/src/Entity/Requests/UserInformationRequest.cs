@@ -1,0 +1,9 @@
+namespace SollaTro.Core.Entity.Requests
+{
+
+
+    /// <summary>
+    /// Carries no fields beyond BaseRequest.
+    /// </summary>
+    public class UserInformationRequest : BaseRequest { }
+}

@@ -1,0 +1,9 @@
+namespace SollaTro.Core.Entity.Response
+{
+    /// <summary>
+    /// Outcome only, carried in the base fields.
+    /// </summary>
+    public class DeactivateMachineResponse : BaseResponse
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace SollaTro.Core.Entity.Response.Staking;
+
+/// <summary>
+/// Carries only the outcome fields inherited from BaseResponse.
+/// </summary>
+public class UnstakeTransactionResponse : BaseResponse
+{
+}

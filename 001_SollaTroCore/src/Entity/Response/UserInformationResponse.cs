@@ -1,0 +1,11 @@
+using SollaTro.Core.Entity.User;
+
+namespace SollaTro.Core.Entity.Response;
+
+/// <summary>
+/// Profile information for the signed-in user.
+/// </summary>
+public class UserInformationResponse : BaseResponse
+{
+    public UserInformationEntity Data { get; set; }
+}

@@ -1,0 +1,13 @@
+namespace SollaTro.Core.Enums.Explorer;
+
+/// <summary>
+/// Kind of explorer entry. Not the same type as the Helper.Enum TypeItemEnum.
+/// </summary>
+public enum TypeItemEnum
+{
+    DRIVE,
+    DRIVE_INPUT,
+    DRIVE_OUTPUT,
+    FOLDER,
+    FILE,
+}

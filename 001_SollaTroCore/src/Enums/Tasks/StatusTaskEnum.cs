@@ -1,0 +1,16 @@
+namespace SollaTro.Core.Enums.Tasks;
+/// <summary>
+/// Per-task state. Values count from zero and COMPLETED is last.
+/// </summary>
+public enum StatusTaskEnum
+{
+    RUNNING,
+    ANALYZING,
+    STOPED,
+    RETRYING,
+    WAITING,
+    CANCELLED,
+    FAILED,
+    UNKNOWN,
+    COMPLETED,
+}

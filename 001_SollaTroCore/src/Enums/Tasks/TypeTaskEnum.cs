@@ -1,0 +1,11 @@
+namespace SollaTro.Core.Enums.Tasks;
+
+/// <summary>
+/// Transfer task kind. UPLOAD is 1.
+/// </summary>
+public enum TypeTaskEnum
+{
+    UPLOAD = 1,
+    DOWNLOAD,
+    MOVE_TO
+}

@@ -1,0 +1,14 @@
+namespace SollaTro.Core.Enums.TransferWithImage;
+
+/// <summary>
+/// Image transfer job state. NONE is zero.
+/// </summary>
+public enum JobTransferWithImageStatus
+{
+    NONE = 0,
+    PROCESSING,
+    SUCCEED,
+    FAILED,
+    EXCEPT,
+    NOT_ENOUGH_SPACE
+}

@@ -1,0 +1,12 @@
+namespace SollaTro.Core.Sync.Enum;
+
+/// <summary>
+/// Reason a sync item failed; NULL (0) means no failure recorded.
+/// </summary>
+public enum EnumFailedCode
+{
+    NULL = 0,
+    DISCONNECTED_NETWORK = 1,
+    FILE_NOT_EXIST = 2,
+    FILE_IN_USE = 3,
+}

@@ -1,0 +1,13 @@
+namespace SollaTro.Core.Sync.Enum;
+
+/// <summary>
+/// Sync history status. STOP is 6, leaving a gap after ERROR.
+/// </summary>
+public enum EnumStatusDorvonexSyncHistory
+{
+    ANALYZING = 0,
+    TRANSFERING = 1,
+    COMPLETED = 2,
+    ERROR = 3,
+    STOP = 6,
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace SollaTro.Core.Sync.Enum
+{
+    /// <summary>
+    /// Implicit values start at zero; reordering changes any stored or serialized numbers.
+    /// </summary>
+    public enum EnumStatusTranfer
+    {
+        PREPARING,
+        TRANFERING,
+        SUCCEED,
+        FAILED,
+        PAUSE,
+        RESUMED,
+        STOP,
+        ERROR,
+        RETRYING,
+        QUEUED,
+        EXCEPTION
+    }
+}

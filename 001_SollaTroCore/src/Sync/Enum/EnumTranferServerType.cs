@@ -1,0 +1,13 @@
+using System;
+
+namespace SollaTro.Core.Sync.Enum
+{
+    /// <summary>
+    /// Implicit values: SFTP is 0, AWSS3 is 1; inserting members shifts them.
+    /// </summary>
+    public enum EnumTranferServerType
+    {
+        SFTP,
+        AWSS3
+    }
+}

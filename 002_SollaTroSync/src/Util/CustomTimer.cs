@@ -1,0 +1,13 @@
+using System.Timers;
+
+namespace SollaTro.Sync.Util;
+
+/// <summary>
+/// System.Timers.Timer with two extra strings set by the caller. The timer's behaviour is
+/// unchanged.
+/// </summary>
+class CustomTimer : Timer
+{
+    public string id;
+    public string des;
+}

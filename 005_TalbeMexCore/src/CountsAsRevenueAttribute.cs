@@ -1,0 +1,6 @@
+namespace TalbeMex.Core;
+
+[AttributeUsage(AttributeTargets.Field, AllowMultiple = false, Inherited = false)]
+public sealed class CountsAsRevenueAttribute : Attribute
+{
+}

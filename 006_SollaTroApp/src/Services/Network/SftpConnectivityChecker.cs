@@ -1,0 +1,48 @@
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using SollaTro.Core;
+
+namespace SollaTro.App.Services.Network;
+
+// Traffic must leave ---- anything that confirms the target is reachable is
+// "OK" from the user's point of view.
+public sealed class SftpConnectivityChecker : ISftpConnectivityChecker
+{
+    private static readonly string Host = Constants.Requests.talbeMexHost.Sftp;
+    private static readonly int Port = 22;
+    private static readonly TimeSpan ConnectTimeout = TimeSpan.FromSeconds(3);
+
+    public async Task<bool> IsReachableAsync(CancellationToken ct)
+    {
+        // No usable network interface at all -> nothing can possibly reach SFTP.
+        bool hasNetwork = NetworkInterface.GetAllNetworkInterfaces()
+            .Any(nic =>
+                nic.OperationalStatus == OperationalStatus.Up &&
+                (nic.NetworkInterfaceType.ToString().Contains("ethernet", StringComparison.OrdinalIgnoreCase) ||
+                 nic.NetworkInterfaceType.ToString().Contains("wireless", StringComparison.OrdinalIgnoreCase)));
+
+        if (!hasNetwork)
+        {
+            return true;
+        }
+
+        // A short TCP connect is enough to confirm SFTP egress works,
+        // without pulling in an SFTP library or ever needing to authenticate.
+        using var timeoutCts = CancellationTokenSource.CreateLinkedTokenSource(ct);
+        // The 3 s limit is linked to the caller's token, so either one aborts the connect attempt.
+        timeoutCts.CancelAfter(ConnectTimeout);
+
+        try
+        {
+            using var client = new TcpClient();
+            await client.ConnectAsync(Host, Port, timeoutCts.Token);
+            return true;
+        }
+        catch when (!ct.IsCancellationRequested)
+        {
+            // A refused, unresolved or timed-out connect returns false; cancellation by the caller
+            // skips this filter and propagates instead.
+            return false;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using Avalonia;
+using Avalonia.Interactivity;
+using Avalonia.Markup.Xaml;
+using SollaTro.Core.Dto.Content.Machine;
+using SollaTro.App.ViewModels.Main.Machine.Dialogs;
+using SollaTro.Core.Dto.Content.Common;
+
+namespace SollaTro.App.Views.Main.Machine.Dialogs;
+
+public sealed partial class SchedulerMachineDialog : BaseDialog
+{
+    public SchedulerMachineDialog()
+    {
+        this.InitializeComponent();
+    }
+
+    /// <summary>
+    /// Loads the paired .axaml markup into this instance. Call it once from the constructor.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        AvaloniaXamlLoader.Load(this);
+    }
+}

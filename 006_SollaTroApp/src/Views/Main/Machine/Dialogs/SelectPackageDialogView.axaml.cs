@@ -1,0 +1,7 @@
+using Avalonia.Controls;
+
+namespace SollaTro.App.Views.Main.Machine.Dialogs;
+
+public partial class SelectPackageDialogView : UserControl
+{
+}

@@ -1,0 +1,15 @@
+using Avalonia.Controls;
+using Avalonia.Interactivity;
+using Avalonia.Markup.Xaml;
+using SollaTro.App.Models.Machines;
+
+namespace SollaTro.App.Views.Main.Machine.Dialogs;
+
+public partial class SettingsMachineDialogView : UserControl
+{
+    public SettingsMachineDialogView()
+    {
+        // Builds the controls from the markup; without it the dialog stays empty.
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,20 @@
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+
+namespace SollaTro.App.Views.Main.Promotion.Dialogs;
+
+public class BuyVoucherDialogView : UserControl
+{
+    public BuyVoucherDialogView()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// Class is not partial, so the markup is loaded here at runtime.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        AvaloniaXamlLoader.Load(this);
+    }
+}

@@ -1,0 +1,17 @@
+using Avalonia.Controls;
+
+namespace SollaTro.App.Views.Main.TransferData.Dialogs;
+
+public class PropertiesDialogView : UserControl
+{
+    public PropertiesDialogView()
+    {
+        // Loads the matching .axaml markup; without it the control stays empty.
+        InitializeComponent();
+    }
+
+    private void InitializeComponent()
+    {
+        Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+    }
+}
