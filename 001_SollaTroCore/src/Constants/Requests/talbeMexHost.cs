@@ -48,8 +48,14 @@ public class talbeMexHost
     {
         get
         {
-            // Sftp has no override variable, so only API_MODE selects the host. Unknown modes fall
-            // back to production.
+            // An explicit SFTP_HOST value overrides API_MODE. Unknown modes fall back to
+            // production.
+            string envVar = Environment.GetEnvironmentVariable("SFTP_HOST");
+            if (!string.IsNullOrWhiteSpace(envVar))
+            {
+                return envVar.Trim();
+            }
+
             string host = Environment.GetEnvironmentVariable("API_MODE");
 
             string domain = host switch
@@ -62,7 +68,11 @@ public class talbeMexHost
             return domain;
         }
     }
-    public const int Sftp_port = 22;
+    /// <summary>
+    /// 22 unless SFTP_PORT holds a valid port number.
+    /// </summary>
+    public static int Sftp_port
+        => int.TryParse(Environment.GetEnvironmentVariable("SFTP_PORT"), out var port) && port is > 0 and < 65536 ? port : 22;
 
     public static string NatsUrl
     {
