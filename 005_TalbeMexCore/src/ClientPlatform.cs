@@ -1,0 +1,12 @@
+namespace TalbeMex.Core;
+
+/// <summary>
+/// Client platform.
+/// </summary>
+public enum ClientPlatform
+{
+    Ios = 1,
+    Android,
+    WebApp,
+    DesktopApp,
+}

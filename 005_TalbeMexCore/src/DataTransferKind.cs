@@ -1,0 +1,15 @@
+namespace TalbeMex.Core;
+
+/// <summary>
+/// Direction of a data transfer job.
+/// </summary>
+public enum DataTransferKind
+{
+    ZToImage = 3,
+    ImageToZ,
+    Delete,
+    YToImage,
+    ImageToY,
+    ZToY,
+    YToZ,
+}

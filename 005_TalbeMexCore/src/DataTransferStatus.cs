@@ -1,0 +1,13 @@
+namespace TalbeMex.Core;
+
+/// <summary>
+/// State of a data transfer job.
+/// </summary>
+public enum DataTransferStatus
+{
+    Queued = 0,
+    Running,
+    Succeeded,
+    Failed,
+    Cancelled,
+}

@@ -1,0 +1,6 @@
+namespace TalbeMex.Core;
+
+/// <summary>
+/// One mapped column and the entity property it holds.
+/// </summary>
+public sealed record DbColumn(string Column, string Property);

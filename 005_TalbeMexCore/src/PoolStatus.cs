@@ -1,0 +1,11 @@
+namespace TalbeMex.Core;
+
+/// <summary>
+/// State of a machine pool slot.
+/// </summary>
+public enum PoolStatus
+{
+    Idle = 0,
+    Reserved,
+    InUse,
+}

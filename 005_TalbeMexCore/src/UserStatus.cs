@@ -1,0 +1,11 @@
+namespace TalbeMex.Core;
+
+/// <summary>
+/// Account status.
+/// </summary>
+public enum UserStatus
+{
+    Active = 1,
+    Block,
+    Deactive,
+}
