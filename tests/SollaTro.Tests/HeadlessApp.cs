@@ -1,0 +1,28 @@
+using Avalonia;
+using Avalonia.Headless;
+using Avalonia.Markup.Xaml.Styling;
+
+[assembly: AvaloniaTestApplication(typeof(SollaTro.Tests.HeadlessApp))]
+
+namespace SollaTro.Tests;
+
+/// <summary>
+/// The one Avalonia application of the test run (Avalonia starts once per process); tests reach it
+/// through <see cref="HeadlessUnitTestSession.GetOrStartForAssembly"/>.
+/// </summary>
+public sealed class HeadlessApp : Application
+{
+    public static AppBuilder BuildAvaloniaApp() =>
+        AppBuilder.Configure<HeadlessApp>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
+
+    public override void Initialize()
+    {
+        Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://LoadingIndicators.Avalonia/"))
+        {
+            Source = new Uri("avares://LoadingIndicators.Avalonia/Themes/LoadingIndicators.axaml")
+        });
+    }
+
+    public static Task Run(Action action) =>
+        HeadlessUnitTestSession.GetOrStartForAssembly(typeof(HeadlessApp).Assembly).Dispatch(action, CancellationToken.None);
+}
