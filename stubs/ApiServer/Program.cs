@@ -1,0 +1,302 @@
+// Plain stand-in for the SollaTro backend, a sign-in, billing and machine-commanding server that is not
+// rebuilt here. It is an ASP.NET Core minimal API on 127.0.0.1 that keeps its state in memory and answers
+// only the routes the desktop client's jobs call. Every reply is the v2 envelope that 001's
+// EncryptionHelper reads: {"success":bool,"data":...,"error":{"code","message"}|null,"apiVersion":"2"}.
+// Balances start at 0 (unpaid). Only a test's own call to a /_test/ route changes a balance, creates a
+// notification, turns two-factor on or adds a login banner.
+// Start: dotnet run --project stubs/ApiServer -- --urls http://127.0.0.1:5080
+// Settings (environment or --NAME=value): ASPNETCORE_URLS or --urls (default http://127.0.0.1:5080),
+// NATS_URL (default nats://127.0.0.1:4222), ACCESS_TOKEN_SECONDS (default 900).
+using System.Security.Cryptography;
+using System.Text.Json.Nodes;
+using ApiServer;
+
+var builder = WebApplication.CreateBuilder(args);
+var config = builder.Configuration;
+if (string.IsNullOrWhiteSpace(config["urls"]))
+    builder.WebHost.UseUrls("http://127.0.0.1:5080");
+var accessSeconds = int.TryParse(config["ACCESS_TOKEN_SECONDS"], out var seconds) && seconds > 0 ? seconds : 900;
+var store = new Store();
+var tokens = new Tokens(TimeSpan.FromSeconds(accessSeconds));
+builder.Services.AddSingleton(sp => new Events(config["NATS_URL"] ?? "nats://127.0.0.1:4222", sp.GetRequiredService<ILogger<Events>>()));
+
+var app = builder.Build();
+var events = app.Services.GetRequiredService<Events>();
+var api = app.MapGroup("/api/v1/app");
+string[] getOrPost = ["GET", "POST"];
+
+// ---- Issue 6: start, sign-in with two-factor, register, forgot password ----
+
+api.MapPost("/auth/register", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var name = input.Str("username")?.Trim();
+    var email = input.Str("email")?.Trim();
+    var password = input.Str("password");
+    if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(email) || string.IsNullOrEmpty(password))
+        return Fail("auth.invalid_request", "User name, e-mail and password are required.");
+    lock (store.Gate)
+    {
+        if (store.Users.Any(u => Same(u.UserName, name) || Same(u.Email, name)))
+            return Fail("auth.account_exists", "The user name is taken.");
+        if (store.Users.Any(u => Same(u.Email, email) || Same(u.UserName, email)))
+            return Fail("auth.email_exists", "The e-mail is taken.");
+        store.Users.Add(new User
+        {
+            Id = store.NextId(), UserName = name, Email = email, Password = password,
+            Phone = input.Str("phone"), CountryCode = input.Str("countryCode"), AffiliateId = input.Str("affiliateId"),
+        });
+    }
+    return Ok(new { result = 1 });
+});
+
+api.MapPost("/auth/login", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var code = input.Str("twoFactorCode");
+    User? user;
+    lock (store.Gate) user = store.FindUser(input.Str("username"));
+    if (user is null)
+        return Fail("auth.account_not_exist", "The account does not exist.");
+    if (user.Password != input.Str("password"))
+        return Fail("auth.wrong_password", "Wrong password.");
+    if (user.TwoFactorCode is not null)
+    {
+        if (string.IsNullOrEmpty(code))
+            return Fail("auth.need_two_factor", "A two-factor code is needed.");
+        if (code != user.TwoFactorCode)
+            return Fail("auth.invalid_two_factor", "Wrong two-factor code.");
+    }
+    return Ok(Session(user));
+});
+
+api.MapPost("/auth/forgot-password", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    User? user;
+    lock (store.Gate) user = store.FindUser(input.Str("email") ?? input.Str("username"));
+    // A real server would send a reset e-mail here; the stand-in only checks that the account exists.
+    return user is null ? Fail("auth.email_not_exist", "No account has this e-mail.") : Ok(new { result = 1 });
+});
+
+api.MapPost("/auth/refresh", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var refresh = input.Str("refreshToken") ?? "";
+    User? user = null;
+    lock (store.Gate)
+    {
+        // A refresh token is good once: it is replaced by the one in the new session.
+        if (store.RefreshTokens.Remove(refresh, out var entry) && entry.ExpiresAt > DateTime.UtcNow)
+            user = store.Users.FirstOrDefault(u => u.Id == entry.UserId);
+    }
+    return user is null ? Fail("auth.invalid_refresh", "The refresh token is not valid.", 401) : Ok(Session(user));
+});
+
+api.MapMethods("/auth/me", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    return user is null ? Unauthorized() : Ok(UserJson(user));
+});
+
+// The client's adapter sends this as a GET and drops the body, so a user name in the query or body is
+// used when present, else the signed-in user.
+api.MapMethods("/auth/two-factor/precheck", getOrPost, async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    User? user;
+    lock (store.Gate) user = store.FindUser(input.Str("username") ?? input.Str("email"));
+    user ??= await Bearer(req, input);
+    return Ok(new { enabled = user?.TwoFactorCode is not null });
+});
+
+api.MapMethods("/promotion/active-login-banners/{platformId}", getOrPost, (string platformId) =>
+{
+    var now = DateTime.UtcNow;
+    lock (store.Gate)
+        return Ok(store.Banners.Where(b => b.StartAt <= now && now < b.EndAt).Select(b => new
+        {
+            id = b.Id, title = b.Title, body = b.Body, imageUrl = b.ImageUrl, link = b.Link, type = "LINK",
+            startAt = b.StartAt, endAt = b.EndAt, platformId,
+        }).ToList());
+});
+
+// ---- Issue 7: main shell (notifications, NATS session) ----
+
+api.MapMethods("/auth/nats", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    return user is null ? Unauthorized() : Ok(NatsSession(user));
+});
+
+api.MapMethods("/notifications", getOrPost, async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var pageIndex = Math.Max(0, input.Int("pageIndex") ?? 0);
+    var pageSize = input.Int("pageSize") is > 0 and var size ? size : int.MaxValue;
+    var ascending = string.Equals(input.Str("directionSort"), "ASC", StringComparison.OrdinalIgnoreCase);
+    lock (store.Gate)
+    {
+        var mine = store.Notifications.Where(n => n.UserId == user.Id).ToList();
+        var sorted = ascending ? mine.OrderBy(n => n.Id) : mine.OrderByDescending(n => n.Id);
+        return Ok(new
+        {
+            items = sorted.Skip((int)Math.Min(int.MaxValue, (long)pageIndex * pageSize)).Take(pageSize).Select(NotificationJson).ToList(),
+            total = mine.Count,
+            unseenCount = mine.Count(n => !n.Read),
+        });
+    }
+});
+
+api.MapPost("/notifications/read", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var id = input.Int("id");
+    int unseen;
+    lock (store.Gate)
+    {
+        var note = store.Notifications.FirstOrDefault(n => n.UserId == user.Id && n.Id == id);
+        if (note is null) return Fail("notification.not_found", "The notification does not exist.");
+        note.Read = true;
+        unseen = Unseen(user);
+    }
+    await events.NotificationChanged(user, unseen, id);
+    return Ok(null);
+});
+
+api.MapPost("/notifications/read-all", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+        foreach (var note in store.Notifications.Where(n => n.UserId == user.Id))
+            note.Read = true;
+    await events.NotificationChanged(user, 0, null);
+    return Ok(null);
+});
+
+// ---- Test-only routes: the only way to change state that the client cannot change itself ----
+
+var test = app.MapGroup("/_test");
+
+test.MapPost("/notifications", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = TestUser(input);
+    if (user is null) return Fail("test.user_not_found", "No such user.", 404);
+    Notification note;
+    int unseen;
+    lock (store.Gate)
+    {
+        note = new Notification
+        {
+            Id = store.NextId(), UserId = user.Id, Category = input.Int("category") ?? 4,
+            Title = input.Str("title") ?? "", Body = input.Str("body") ?? "", MachineId = input.Int("machineId"),
+        };
+        store.Notifications.Add(note);
+        unseen = Unseen(user);
+    }
+    await events.NotificationChanged(user, unseen, note.Id);
+    return Ok(NotificationJson(note));
+});
+
+test.MapPost("/balance", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = TestUser(input);
+    if (user is null) return Fail("test.user_not_found", "No such user.", 404);
+    lock (store.Gate)
+    {
+        user.Balance = input.Decimal("balance") ?? user.Balance;
+        user.ExtraBalance = input.Decimal("extraBalance") ?? user.ExtraBalance;
+    }
+    await events.BalanceChanged(user);
+    return Ok(UserJson(user));
+});
+
+test.MapPost("/two-factor", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = TestUser(input);
+    if (user is null) return Fail("test.user_not_found", "No such user.", 404);
+    var code = input.Str("code");
+    lock (store.Gate) user.TwoFactorCode = string.IsNullOrEmpty(code) ? null : code;
+    return Ok(new { userName = user.UserName, twoFactorEnabled = user.TwoFactorCode is not null });
+});
+
+test.MapPost("/login-banners", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var now = DateTime.UtcNow;
+    var banner = new Banner(store.NextId(), input.Str("title") ?? "", input.Str("body"), input.Str("imageUrl"),
+        input.Str("link"), now.AddMinutes(-1), now.AddDays(1));
+    lock (store.Gate) store.Banners.Add(banner);
+    return Ok(banner);
+});
+
+app.Run();
+
+// ---- Helpers ----
+
+IResult Ok(object? data) => Results.Json(new { success = true, data, error = (object?)null, apiVersion = "2" });
+
+IResult Fail(string code, string message, int status = 200) =>
+    Results.Json(new { success = false, data = (object?)null, error = new { code, message }, apiVersion = "2" }, statusCode: status);
+
+IResult Unauthorized() => Fail("auth.unauthorized", "The access token is missing, invalid or expired.", 401);
+
+static bool Same(string? a, string? b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+
+// The Authorization header wins; the client's default bodies also carry AccessToken, which is read when
+// the header holds none.
+async Task<User?> Bearer(HttpRequest req, Input? input = null)
+{
+    var header = req.Headers.Authorization.ToString();
+    var token = header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? header[7..].Trim() : "";
+    if (token.Length == 0)
+        token = (input ?? await Input.Read(req)).Str("accessToken") ?? "";
+    var id = tokens.Validate(token);
+    lock (store.Gate) return id is null ? null : store.Users.FirstOrDefault(u => u.Id == id);
+}
+
+User? TestUser(Input input)
+{
+    var id = input.Int("userId");
+    lock (store.Gate)
+        return id is not null ? store.Users.FirstOrDefault(u => u.Id == id) : store.FindUser(input.Str("userName"));
+}
+
+int Unseen(User user) => store.Notifications.Count(n => n.UserId == user.Id && !n.Read);
+
+object Session(User user)
+{
+    var (access, expiresAt) = tokens.Issue(user, tokens.AccessLifetime, "access");
+    var refresh = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
+    lock (store.Gate) store.RefreshTokens[refresh] = (user.Id, DateTime.UtcNow.AddDays(30));
+    return new { result = 1, accessToken = access, refreshToken = refresh, expiresAt, nats = NatsSession(user), user = UserJson(user) };
+}
+
+object NatsSession(User user)
+{
+    // One hour: the client renews five minutes before expiresAt, so a shorter session would spin.
+    var (jwt, expiresAt) = tokens.Issue(user, TimeSpan.FromHours(1), "nats");
+    return new { url = events.Url, jwt, subscribe = $"desktop.user.{user.Id}.>", expiresAt };
+}
+
+static object UserJson(User u) => new
+{
+    id = u.Id, userName = u.UserName, email = u.Email, phone = u.Phone, countryCode = u.CountryCode,
+    affiliateId = u.AffiliateId, status = 1, isPrime = false, balance = u.Balance, extraBalance = u.ExtraBalance,
+    createdAt = u.CreatedAt,
+};
+
+static object NotificationJson(Notification n) => new
+{
+    id = n.Id, notificationId = n.Category, title = n.Title, body = n.Body, read = n.Read, seen = n.Read,
+    createdAt = n.CreatedAt, machineId = n.MachineId,
+};
