@@ -4,6 +4,7 @@ using SollaTro.Core.Entity.Response;
 using SollaTro.Core.Helper.Request;
 using Newtonsoft.Json;
 using System;
+using ExecutionResultType = SollaTro.Core.Common.ExecutionResult.Status;
 
 namespace SollaTro.Core.Auth
 {

@@ -1,4 +1,3 @@
-using TalbeMex.Core.Native.Request;
 using SollaTro.Core.Business.Interface;
 using SollaTro.Core.Common;
 using SollaTro.Core.Entity.Requests;

@@ -1,10 +1,8 @@
-using TalbeMex.Core.Native.Request;
 using SollaTro.Core.Business.Interface;
 using SollaTro.Core.Common;
 using SollaTro.Core.Dto.Starter;
 using SollaTro.Core.Entity.Requests;
 using SollaTro.Core.Extensions;
-using SollaTro.Core.Helper.Language;
 using SollaTro.Core.Services;
 using SollaTro.Core.Services.Interface;
 using System.Collections.Generic;

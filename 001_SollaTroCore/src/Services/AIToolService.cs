@@ -15,7 +15,7 @@ namespace SollaTro.Core.Services;
 /// </summary>
 public class AIToolService : BaseService, IAIToolService
 {
-    private string url = $"{Requests.talbeMexHost.AppDesktopApi}/api/v1/app/ai/";
+    private string url = $"{Constants.Requests.talbeMexHost.AppDesktopApi}/api/v1/app/ai/";
 
     /// <summary>
     /// Uses a 300 second timeout instead of 30 because image generation replies take much longer. A
@@ -113,7 +113,7 @@ public class AIToolService : BaseService, IAIToolService
         try
         {
             // The cast only turns Url into a string so that the Flurl string extensions apply.
-            var response = (String)request.Url
+            var response = ((String)request.Url)
                 .WithHeader("Content-Type", "application/json")
                 .WithHeader("Authorization", "Token " + request.Token)
                 .WithTimeout(TimeSpan.FromSeconds(30))
@@ -151,7 +151,7 @@ public class AIToolService : BaseService, IAIToolService
         excResult.Result = ExecutionResult.Status.Failed;
         try
         {
-            var response = (String)request.Url
+            var response = ((String)request.Url)
                 .WithHeader("Content-Type", "application/json")
                 .WithHeader("Authorization", "Token " + request.Token)
                 .WithTimeout(TimeSpan.FromSeconds(30))

@@ -19,7 +19,7 @@ public class AdminService : BaseService, IAdminService
     /// Each method appends its own route to this base, so it must keep its trailing slash;
     /// "find-document" joins to ".../api/admin/find-document".
     /// </summary>
-    private string url = $"{Requests.talbeMexHost.AppDesktopApi}/api/admin/";
+    private string url = $"{Constants.Requests.talbeMexHost.AppDesktopApi}/api/admin/";
 
     /// <summary>
     /// Posts the encrypted request to find-document and returns the decrypted reply. Blocks the

@@ -13,7 +13,7 @@ namespace SollaTro.Core.Services;
 /// </summary>
 public class BillingService : BaseService, IBillingService
 {
-    private string url = $"{Requests.talbeMexHost.AppDesktopApi}/api/v1/app/billing/";
+    private string url = $"{Constants.Requests.talbeMexHost.AppDesktopApi}/api/v1/app/billing/";
 
     /// <summary>
     /// Posts to export. The whole reply is buffered and decrypted in memory before it is returned.

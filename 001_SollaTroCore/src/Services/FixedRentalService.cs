@@ -1,14 +1,9 @@
-using SollaTro.Core.Entity.Responses;
-using SollaTro.Core.Entity.Responses.APIResponse;
-using SollaTro.Core.Entity.Responses.talbeMexAPIs;
 using SollaTro.Core.Helper.Request;
 using SollaTro.Core.Services.Interface;
 using SollaTro.Core.Constants;
 using SollaTro.Core.Entity.Requests;
-using SollaTro.Core.Helper.Caching;
 using Flurl.Http;
 using SollaTro.Core.Common;
-using SollaTro.Core.IO;
 using log4net;
 using Newtonsoft.Json;
 namespace SollaTro.Core.Services

@@ -1,11 +1,8 @@
 using SollaTro.Core.Common;
 using SollaTro.Core.Entity.Requests;
-using SollaTro.Core.Entity.Responses.talbeMexAPIs;
-using SollaTro.Core.Entity.Responses.Livechat;
 using SollaTro.Core.Helper.Request;
 using SollaTro.Core.Services.Interface;
 using Flurl.Http;
-using SollaTro.Core.IO;
 using log4net;
 using Newtonsoft.Json;
 

@@ -29,7 +29,7 @@ namespace SollaTro.Core.Services
         /// when each instance is created, so a later change to that host does not reach an existing
         /// service.
         /// </summary>
-        private string urlAppDesktop = Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/rental/";
+        private string urlAppDesktop = Constants.Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/rental/";
         public RentalService() { }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace SollaTro.Core.Services
         /// Base path ends in a slash, so each method appends only a segment, for example "update"
         /// gives ".../machine-snapshot/update".
         /// </summary>
-        string urlAppDesktop = Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/machine-snapshot/";
+        string urlAppDesktop = Constants.Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/machine-snapshot/";
 
         /// <summary>
         /// Lists snapshots of request.MachineId. The id is appended directly, so a null id posts to

@@ -22,7 +22,7 @@ namespace SollaTro.Core.Services
         /// Trailing slash is required; each method appends a bare segment such as "stake" to give
         /// ".../staking/stake".
         /// </summary>
-        string url = Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/staking/";
+        string url = Constants.Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/staking/";
 
         /// <summary>
         /// Danh sách các campaign đang tồn tại

@@ -18,7 +18,7 @@ namespace SollaTro.Core.Services
         /// Every endpoint is this prefix plus a name with no leading slash, so the trailing "/"
         /// must stay; removing it would join the names onto "sync" and change every route.
         /// </summary>
-        private string url = Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/sync/";
+        private string url = Constants.Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/sync/";
 
         public ExecutionResult GetJobSync(GetJobSyncRequest request)
         {

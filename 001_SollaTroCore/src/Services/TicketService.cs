@@ -73,7 +73,7 @@ namespace SollaTro.Core.Services
                                 uid = request.GroupId,
                                 tenid = request.GroupTenantId,
                                 maxResultCount = request.MaxResultCount
-                            }, NullValueHandling.Remove)
+                            }, Flurl.NullValueHandling.Remove)
                             .WithTimeout(30)
                             .GetStringAsync().GetAwaiter().GetResult();
                 }
@@ -86,7 +86,7 @@ namespace SollaTro.Core.Services
                                  targetTenantId = request.TargetTenantId,
                                  targetUserId = request.TargetUserId,
                                  maxResultCount = request.MaxResultCount
-                             }, NullValueHandling.Remove)
+                             }, Flurl.NullValueHandling.Remove)
                              .WithTimeout(30)
                              .GetStringAsync().GetAwaiter().GetResult();
                 }
@@ -147,7 +147,7 @@ namespace SollaTro.Core.Services
                 // response text.
                 var response = $"{url}TokenAuth/RefreshToken"
                                .WithHeader("Content-Type", "application/json")
-                               .SetQueryParams(request, NullValueHandling.Remove)
+                               .SetQueryParams(request, Flurl.NullValueHandling.Remove)
                                .WithTimeout(30)
                                .PostAsync(null).ReceiveString()
                                .GetAwaiter().GetResult();
@@ -243,7 +243,7 @@ namespace SollaTro.Core.Services
                 // Every non-null property of the request becomes a query parameter, so adding a
                 // property to the request type changes the URL this method sends.
                 var response = urlFull.WithOAuthBearerToken(request.AccessToken)
-                               .SetQueryParams(request, NullValueHandling.Remove)
+                               .SetQueryParams(request, Flurl.NullValueHandling.Remove)
                                .WithTimeout(30)
                                .GetStringAsync(cancellationToken: request.CancellationToken.Token).GetAwaiter().GetResult();
 
@@ -272,7 +272,7 @@ namespace SollaTro.Core.Services
             {
                 var urlFull = $"{url}services/app/TicketsAppSSOService/GetTicketForView";
                 var response = urlFull.WithOAuthBearerToken(request.AccessToken)
-                               .SetQueryParams(request, NullValueHandling.Remove)
+                               .SetQueryParams(request, Flurl.NullValueHandling.Remove)
                                .WithTimeout(30)
                                .GetStringAsync(cancellationToken: request.CancellationToken.Token).GetAwaiter().GetResult();
 
@@ -301,7 +301,7 @@ namespace SollaTro.Core.Services
             {
                 var urlFull = $"{url}services/app/TicketCommentsAppSSOService/GetAll";
                 var response = urlFull.WithOAuthBearerToken(request.AccessToken)
-                               .SetQueryParams(request, NullValueHandling.Remove)
+                               .SetQueryParams(request, Flurl.NullValueHandling.Remove)
                                .WithTimeout(30)
                                .GetStringAsync(cancellationToken: request.CancellationToken.Token).GetAwaiter().GetResult();
 
@@ -330,7 +330,7 @@ namespace SollaTro.Core.Services
             {
                 var urlFull = $"{url}services/app/AttachmentsAppSSOService/GetAll";
                 var response = urlFull.WithOAuthBearerToken(request.AccessToken)
-                               .SetQueryParams(request, NullValueHandling.Remove)
+                               .SetQueryParams(request, Flurl.NullValueHandling.Remove)
                                .WithTimeout(30)
                                .GetStringAsync(cancellationToken: request.CancellationToken.Token).GetAwaiter().GetResult();
 
@@ -363,7 +363,7 @@ namespace SollaTro.Core.Services
             {
                 var urlFull = $"{url}services/app/AttachmentsAppSSOService/GetImageById";
                 var response = urlFull.WithOAuthBearerToken(request.AccessToken)
-                               .SetQueryParams(new { Id = request.Id }, NullValueHandling.Remove)
+                               .SetQueryParams(new { Id = request.Id }, Flurl.NullValueHandling.Remove)
                                .WithTimeout(300)
                                .GetStringAsync(cancellationToken: request.CancellationToken.Token).GetAwaiter().GetResult();
 
@@ -392,7 +392,7 @@ namespace SollaTro.Core.Services
             {
                 var urlFull = $"{url}services/app/TicketTimelinesAppSSOService/GetAll";
                 var response = urlFull.WithOAuthBearerToken(request.AccessToken)
-                               .SetQueryParams(request, NullValueHandling.Remove)
+                               .SetQueryParams(request, Flurl.NullValueHandling.Remove)
                                .WithTimeout(30)
                                .GetStringAsync(cancellationToken: request.CancellationToken.Token).GetAwaiter().GetResult();
 
@@ -428,7 +428,7 @@ namespace SollaTro.Core.Services
                 var response = $"{url}services/app/TicketsAppSSOService/Accept"
                           .WithHeader("Content-Type", "application/json")
                           .WithOAuthBearerToken(request.AccessToken)
-                          .SetQueryParams(request, NullValueHandling.Remove)
+                          .SetQueryParams(request, Flurl.NullValueHandling.Remove)
                           .WithTimeout(30)
                           .PostAsync(null).GetAwaiter().GetResult();
 
@@ -490,7 +490,7 @@ namespace SollaTro.Core.Services
             {
                 var urlFull = $"{url}services/app/TicketsAppSSOService/GetAll";
                 var response = urlFull.WithOAuthBearerToken(request.AccessToken)
-                               .SetQueryParams(request, NullValueHandling.Remove)
+                               .SetQueryParams(request, Flurl.NullValueHandling.Remove)
                                .WithTimeout(30)
                                .GetStringAsync(cancellationToken: request.CancellationToken.Token).GetAwaiter().GetResult();
 

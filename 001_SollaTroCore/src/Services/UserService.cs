@@ -29,7 +29,7 @@ namespace SollaTro.Core.Services
         /// This path is fixed when the instance is built, from the host value at that moment. Later
         /// changes to the host value do not reach an existing instance.
         /// </summary>
-        private string urlAppDesktop = Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/auth/";
+        private string urlAppDesktop = Constants.Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/auth/";
         /// <summary>
         /// This is a bare path with no host. The login call that uses it relies on Flurl resolving
         /// a relative URL.

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using SollaTro.Core.Entity.Model;
 using System;
 
 using SollaTro.Core.Enums.AppSupport;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using SollaTro.Core.Entity.Model;
 
 namespace SollaTro.Core.Dto.Content;
 

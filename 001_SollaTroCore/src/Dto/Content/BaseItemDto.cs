@@ -36,7 +36,7 @@ namespace SollaTro.Core.Dto.Content
                 OnPropertyChanged(nameof(ShowResultSearch));
             }
         }
-        public Sync.Enum.EnumTranferServerType TranferType { get; set; }
+        public SollaTro.Core.Sync.Enum.EnumTranferServerType TranferType { get; set; }
         public string ParentId { get; set; }
         public DriveEnum DriveType { get; set; }
         public bool CanDelete
@@ -198,7 +198,7 @@ namespace SollaTro.Core.Dto.Content
                 case DriveEnum.STORAGE:
                 case DriveEnum.OUTPUT:
                     //Context Menu
-                    if (TranferType == Sync.Enum.EnumTranferServerType.AWSS3)
+                    if (TranferType == SollaTro.Core.Sync.Enum.EnumTranferServerType.AWSS3)
                     {
                         // With S3, storage items get no download entry and output items get a
                         // download or request-download entry at index 1. Indexes 0 and 3 (open and
@@ -266,7 +266,7 @@ namespace SollaTro.Core.Dto.Content
                             // With LOCAL transfer all middle entries (1 to 3) are enabled and no
                             // sync icon or text is set. In the five-entry menu this leaves
                             // DOWNLOAD, DELETE and RENAME on while PROPERTIES stays on from above.
-                            if (this.TranferType == Sync.Enum.EnumTranferServerType.LOCAL)
+                            if (this.TranferType == SollaTro.Core.Sync.Enum.EnumTranferServerType.LOCAL)
                             {
                                 newIndex.AddRange(new List<int>() { 1, 2, 3 });
                             }

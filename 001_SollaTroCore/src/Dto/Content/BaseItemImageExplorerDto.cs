@@ -39,7 +39,7 @@ namespace SollaTro.Core.Dto.Content
                 OnPropertyChanged(nameof(ShowResultSearch));
             }
         }
-        public Sync.Enum.EnumTranferServerType TranferType { get; set; }
+        public SollaTro.Core.Sync.Enum.EnumTranferServerType TranferType { get; set; }
         public string ParentId { get; set; }
         public DriveEnum DriveType { get; set; }
         public bool CanDelete

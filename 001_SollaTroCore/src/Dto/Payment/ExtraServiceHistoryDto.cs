@@ -1,7 +1,5 @@
-using SollaTro.Core.Entity.Model;
 using System;
 using CommunityToolkit.Mvvm.ComponentModel;
-using SollaTro.Core.Enums.ExtraService;
 using SollaTro.Core.Extensions;
 
 namespace SollaTro.Core.Dto.Payment;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using SollaTro.Core.Entity.Model;
 using SollaTro.Core.Enums.User;
 using System.Collections.Generic;
 

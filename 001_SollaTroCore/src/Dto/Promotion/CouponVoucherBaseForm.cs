@@ -1,4 +1,3 @@
-using SollaTro.Core.Dto.Particles;
 
 namespace SollaTro.Core.Dto.Promotion
 {

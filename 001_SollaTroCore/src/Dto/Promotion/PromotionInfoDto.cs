@@ -1,4 +1,3 @@
-using SollaTro.Core.Dto.Particles;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

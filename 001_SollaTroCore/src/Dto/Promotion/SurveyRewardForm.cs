@@ -2,8 +2,6 @@ using System.ComponentModel.DataAnnotations;
 using SollaTro.Core.Attributes;
 using SollaTro.Core.Dto.Rental;
 using SollaTro.Core.Entity.Rental;
-using SollaTro.Core.Entity.Rental.Booking;
-using SollaTro.Core.Enums.Rental.Package;
 using SollaTro.Core.Extensions;
 
 namespace SollaTro.Core.Dto.Promotion

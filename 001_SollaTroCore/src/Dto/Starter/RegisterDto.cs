@@ -1,4 +1,3 @@
-using SollaTro.Core.Dto.Particles;
 using System.Collections.Generic;
 
 namespace SollaTro.Core.Dto.Starter

@@ -1,6 +1,4 @@
 using SollaTro.Core.Entity.Machine;
-using SollaTro.Core.Entity.MLTool;
-using SollaTro.Core.Enums.Parsec;
 using SollaTro.Core.Enums.Rental;
 using System;
 using System.Linq;

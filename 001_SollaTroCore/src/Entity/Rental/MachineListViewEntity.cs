@@ -1,4 +1,3 @@
-using SollaTro.Core.Enums.Parsec;
 using SollaTro.Core.Enums.Rental;
 using System;
 using OperatingSystem = SollaTro.Core.Enums.Rental.OperatingSystem;

@@ -179,7 +179,7 @@ namespace SollaTro.Core.Entity.Rental
                 // For Variable rental without hourly billing, this shows the per-hour rate derived
                 // from the week price, not the week total. The fixed branches below return whole
                 // block totals.
-                if (RentalType == RentalType.Variable) return RentByHour ? PriceHour ?? 0 : GetPriceWeekPromotion ?? 0;
+                if (RentalType == RentalType.FLEXIBLE_RENTAL) return RentByHour ? PriceHour ?? 0 : GetPriceWeekPromotion ?? 0;
 
                 switch (FixedRentalBlockType)
                 {

@@ -1,4 +1,5 @@
 using SollaTro.Core.Enums.Rental;
+using OperatingSystem = SollaTro.Core.Enums.Rental.OperatingSystem;
 
 
 namespace SollaTro.Core.Entity.Requests

@@ -9,5 +9,6 @@ public enum SnapshotStatus
     CREATING,
     SUCCEED,
     ERROR,
-    RESTORING
+    RESTORING,
+    REQUEST
 }

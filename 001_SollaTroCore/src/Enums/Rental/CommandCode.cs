@@ -12,4 +12,5 @@ public enum CommandCode
     RESTART,
     RESET = 6,
     CLONE = 8,
+    NONE,
 }

@@ -10,5 +10,7 @@ public enum JobTransferWithImageStatus
     SUCCEED,
     FAILED,
     EXCEPT,
-    NOT_ENOUGH_SPACE
+    NOT_ENOUGH_SPACE,
+    // Not yet finished: everything after it is a final state.
+    PENDING = PROCESSING
 }

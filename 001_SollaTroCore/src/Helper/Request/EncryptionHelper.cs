@@ -1,4 +1,4 @@
-using SollaTro.Core.Common.ExecutionResult;
+using static SollaTro.Core.Common.ExecutionResult;
 using SollaTro.Core.Entity.Requests;
 using SollaTro.Core.Enums.User;
 using SollaTro.Core.Http;
@@ -201,7 +201,7 @@ namespace SollaTro.Core.Helper.Request
                 case InvoiceBillingSettingsModifyRequest invoice:
                     return JsonConvert.SerializeObject(new
                     {
-                        customerType = invoice.CustomerType is CustomerType.Personal or CustomerType.Business ? (int)invoice.CustomerType : 1,
+                        customerType = invoice.CustomerType is CustomerType.PERSONAL or CustomerType.BUSINESS ? (int)invoice.CustomerType : 1,
                         personal = new
                         {
                             name = invoice.PersonalName,
@@ -231,7 +231,7 @@ namespace SollaTro.Core.Helper.Request
             if (data == null)
             {
                 // A missing reply is reported as a failure with eventCode 0.
-                return JsonConvert.SerializeObject(new { status = Status.Failed, eventCode = 0, errorCode = "Empty API response." });
+                return JsonConvert.SerializeObject(new { Result = Status.Failed, ErrorCode = 0, Message = "Empty API response." });
             }
 
             // Any v2 marker (data, error, apiVersion or a true success flag) sends the reply
@@ -306,10 +306,10 @@ namespace SollaTro.Core.Helper.Request
                     var value = payload.Value<int?>("bootResult") ?? default;
                     return JsonConvert.SerializeObject(new
                     {
-                        status = value == 1 ? Status.Success : Status.Failed,
-                        eventCode = value,
-                        errorCode = value == 4 ? "BALANCE_NOT_ENOUGH" : string.Empty,
-                        data = (object)null,
+                        Result = value == 1 ? Status.Success : Status.Failed,
+                        ErrorCode = value,
+                        Message = value == 4 ? "BALANCE_NOT_ENOUGH" : string.Empty,
+                        Data = (object)null,
                     });
                 }
                 if (payload["cloneImageResult"] != null)
@@ -318,10 +318,10 @@ namespace SollaTro.Core.Helper.Request
                     // Only 1 counts as success. The value 4 adds the LIMIT_IMAGE string.
                     return JsonConvert.SerializeObject(new
                     {
-                        status = value == 1 ? Status.Success : Status.Failed,
-                        eventCode = value,
-                        errorCode = value == 4 ? "LIMIT_IMAGE" : string.Empty,
-                        data = (object)null,
+                        Result = value == 1 ? Status.Success : Status.Failed,
+                        ErrorCode = value,
+                        Message = value == 4 ? "LIMIT_IMAGE" : string.Empty,
+                        Data = (object)null,
                     });
                 }
                 // The order of these checks matters. A payload carrying createImageResult,
@@ -339,10 +339,10 @@ namespace SollaTro.Core.Helper.Request
                 {
                     return JsonConvert.SerializeObject(new
                     {
-                        status = data.Success ? Status.Success : Status.Failed,
-                        eventCode = data.Success ? 1 : errorCode,
-                        errorCode = data.Success ? "SUCCESS" : message,
-                        data = V2DesktopPayloadMapper.Map(payload),
+                        Result = data.Success ? Status.Success : Status.Failed,
+                        ErrorCode = data.Success ? 1 : errorCode,
+                        Message = data.Success ? "SUCCESS" : message,
+                        Data = V2DesktopPayloadMapper.Map(payload),
                     });
                 }
                 if (payload["userName"] != null && payload["id"] != null)
@@ -355,10 +355,10 @@ namespace SollaTro.Core.Helper.Request
             // and errorCode is SUCCESS.
             return JsonConvert.SerializeObject(new
             {
-                status = data.Success ? Status.Success : Status.Failed,
-                eventCode = errorCode,
-                errorCode = message,
-                data = V2DesktopPayloadMapper.Map(token),
+                Result = data.Success ? Status.Success : Status.Failed,
+                ErrorCode = errorCode,
+                Message = message,
+                Data = V2DesktopPayloadMapper.Map(token),
             });
         }
 
@@ -368,10 +368,10 @@ namespace SollaTro.Core.Helper.Request
             var machine = payload["machine"] as JObject;
             return new
             {
-                status = success ? Status.Success : Status.Failed,
-                eventCode = value,
-                errorCode = value switch { 1 => "SUCCESS", 2 => "LIMIT_IMAGE", _ => string.Empty },
-                data = machine == null ? null : V2DesktopPayloadMapper.Map(machine),
+                Result = success ? Status.Success : Status.Failed,
+                ErrorCode = value,
+                Message = value switch { 1 => "SUCCESS", 2 => "LIMIT_IMAGE", _ => string.Empty },
+                Data = machine == null ? null : V2DesktopPayloadMapper.Map(machine),
             };
         }
 
@@ -385,10 +385,10 @@ namespace SollaTro.Core.Helper.Request
             {
                 return new
                 {
-                    status = Status.Failed,
-                    eventCode = 7,
-                    errorCode = message,
-                    data = (object)null
+                    Result = Status.Failed,
+                    ErrorCode = 7,
+                    Message = message,
+                    Data = (object)null
                 };
             }
 
@@ -396,10 +396,10 @@ namespace SollaTro.Core.Helper.Request
             {
                 return new
                 {
-                    status = Status.Failed,
-                    eventCode = errorCode != 0 ? errorCode : MapLoginResult(value),
-                    errorCode = message,
-                    data = (object)null
+                    Result = Status.Failed,
+                    ErrorCode = errorCode != 0 ? errorCode : MapLoginResult(value),
+                    Message = message,
+                    Data = (object)null
                 };
             }
 
@@ -408,17 +408,17 @@ namespace SollaTro.Core.Helper.Request
             var user = payload["user"] as JObject;
             return new
             {
-                status = Status.Success,
-                eventCode = 1,
-                errorCode = message,
-                data = new
+                Result = Status.Success,
+                ErrorCode = 1,
+                Message = message,
+                Data = new
                 {
                     accessToken = payload.Value<string>("accessToken"),
                     refreshToken = payload.Value<string>("refreshToken"),
                     refreshTokenExpiration = payload.Value<DateTime?>("expiresAt"),
                     nats = payload["nats"],
                     userId = user?.Value<string>("id"),
-                    userData = user == null ? null : MapUserProfile(user)
+                    userInfo = user == null ? null : MapUserProfile(user)
                 }
             };
         }
@@ -427,10 +427,10 @@ namespace SollaTro.Core.Helper.Request
         {
             return new
             {
-                status = success ? Status.Success : Status.Failed,
-                eventCode = errorCode,
-                errorCode = message,
-                data = MapUserProfile(user)
+                Result = success ? Status.Success : Status.Failed,
+                ErrorCode = errorCode,
+                Message = message,
+                Data = MapUserProfile(user)
             };
         }
 

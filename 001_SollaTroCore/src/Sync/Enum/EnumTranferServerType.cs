@@ -8,6 +8,9 @@ namespace SollaTro.Core.Sync.Enum
     public enum EnumTranferServerType
     {
         SFTP,
-        AWSS3
+        AWSS3,
+        LOCAL,
+        Agent,
+        GCS
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using SollaTro.Core.Enums.Explorer;
-using SollaTro.Core.Internal.Enum;
 using SollaTro.Core.Sync.Enum;
 using SollaTro.Core.Sync.Model;
 

@@ -1,0 +1,7 @@
+namespace SollaTro.Core.Entity.Requests
+{
+    /// <summary>
+    /// Carries no fields beyond BaseRequest.
+    /// </summary>
+    public class SyncNowJobSyncRequest : BaseRequest { }
+}
