@@ -6,7 +6,8 @@
 // notification, turns two-factor on or adds a login banner.
 // Start: dotnet run --project stubs/ApiServer -- --urls http://127.0.0.1:5080
 // Settings (environment or --NAME=value): ASPNETCORE_URLS or --urls (default http://127.0.0.1:5080),
-// NATS_URL (default nats://127.0.0.1:4222), ACCESS_TOKEN_SECONDS (default 900).
+// NATS_URL (default nats://127.0.0.1:4222), ACCESS_TOKEN_SECONDS (default 900; the client refreshes two minutes
+// before exp, so 130 makes it refresh after 10 seconds).
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 using ApiServer;
