@@ -17,7 +17,7 @@ public sealed record LocaleOption(string Code, string DisplayName, string FlagCo
 /// in step with the chosen language. Raises PropertyChanged only from SetCulture and
 /// ApplyRegionDefault.
 /// </summary>
-public sealed class LocalizationService : ILocalizationService, System.ComponentModel.INotifyPropertyChanged
+public sealed partial class LocalizationService : ILocalizationService, System.ComponentModel.INotifyPropertyChanged
 {
     /// <summary>
     /// Registration order is also the order the picker shows.
@@ -82,7 +82,7 @@ public sealed class LocalizationService : ILocalizationService, System.Component
     public IReadOnlyList<LocaleOption> AvailableCultures => SupportedCultures;
 
     // Last constructed instance, for code that has no constructor injection.
-    public static ILocalizationService? Instance { get; private set; }
+    public static LocalizationService? Instance { get; private set; }
 
     public string this[string key]
     {
