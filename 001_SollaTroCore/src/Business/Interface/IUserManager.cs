@@ -1,4 +1,5 @@
 using SollaTro.Core.Common;
+using SollaTro.Core.Dto.Starter;
 using SollaTro.Core.Entity.Requests;
 
 namespace SollaTro.Core.Business.Interface;
@@ -36,4 +37,8 @@ public interface IUserManager
     /// Token refresh goes through the same manager as user settings.
     /// </summary>
     ExecutionResult HandleRefreshToken(RefreshTokenRequest request);
+    ExecutionResult HandleLogin(LoginDto dto, string twoFactorCode, string deviceId, string ip, string deviceInformation);
+    ExecutionResult HandleRegister(RegisterDto dto, string deviceInformation);
+    ExecutionResult HandleForgotPassword(ForgotPasswordDto dto, string deviceInformation);
+    ExecutionResult PrecheckTwoFactorEnabled(PrecheckTwoFactorEnabledRequest request);
 }
