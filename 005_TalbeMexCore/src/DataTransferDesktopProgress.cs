@@ -7,11 +7,11 @@ namespace TalbeMex.Core;
 /// </summary>
 public static class DataTransferDesktopProgress
 {
-    public const int StatusNone = 0;
-    public const int StatusProcessing = 1;
-    public const int StatusSucceed = 2;
-    public const int StatusFailed = 3;
-    public const int StatusExcept = 4;
+    private const int StatusNone = 0;
+    private const int StatusProcessing = 1;
+    private const int StatusSucceed = 2;
+    private const int StatusFailed = 3;
+    private const int StatusExcept = 4;
 
     public static DataTransferDesktopEnvelope ToEnvelope(DataTransferProgressMessage message, int machineId, int stage)
     {

@@ -1,11 +1,8 @@
 namespace TalbeMex.Core;
 
 /// <summary>
-/// State of a machine pool slot.
+/// State of a machine pool slot. The numbers are the server's; no member is named in this code.
 /// </summary>
 public enum PoolStatus
 {
-    Idle = 0,
-    Reserved,
-    InUse,
 }

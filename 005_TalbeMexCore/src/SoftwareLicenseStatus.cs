@@ -1,12 +1,8 @@
 namespace TalbeMex.Core;
 
 /// <summary>
-/// State of a software licence seat.
+/// State of a software licence seat. The numbers are the server's; no member is named in this code.
 /// </summary>
 public enum SoftwareLicenseStatus
 {
-    Inactive = 0,
-    Active,
-    Blocked,
-    Expired,
 }

@@ -2,7 +2,8 @@ namespace TalbeMex.Core;
 
 /// <summary>
 /// The advertised ("poster") storage tiers, by minimum total recharge. <see cref="StoragePolicyRules.Quota"/>
-/// falls back to the poster row of the same minimum when a policy row leaves a value unset.
+/// falls back to the poster row of the same minimum when a policy row leaves a value unset. The
+/// figures are this build's own defaults: the server's poster table is not part of this code.
 /// </summary>
 public static class StoragePolicyTiers
 {

@@ -1,12 +1,8 @@
 namespace TalbeMex.Core;
 
 /// <summary>
-/// State of a wallet transaction.
+/// State of a wallet transaction. The numbers are the server's; no member is named in this code.
 /// </summary>
 public enum TransactionStatus
 {
-    Pending = 0,
-    Success,
-    Failed,
-    Cancelled,
 }

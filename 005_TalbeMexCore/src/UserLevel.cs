@@ -1,11 +1,9 @@
 namespace TalbeMex.Core;
 
 /// <summary>
-/// Membership level of an account (StoragePolicy.UserLevel holds the same number).
+/// Membership level of an account (StoragePolicy.UserLevel holds the same number). The numbers are
+/// the server's; no member is named in this code.
 /// </summary>
 public enum UserLevel
 {
-    Free = 0,
-    Paid = 1,
-    Prime = 2,
 }
