@@ -1,6 +1,5 @@
 using SollaTro.Core.Dto.Content;
 using SollaTro.Core.Sync.Enum;
-using SollaTro.Core.Sync.Event;
 using SollaTro.Core.Sync.Model;
 
 namespace SollaTro.Sync

@@ -79,13 +79,13 @@ namespace SollaTro.Sync.Event
                 totalSum += d.TotalBytes;
                 switch (d.Status)
                 {
-                    case StatusTaskEnum.DaHoanThanh: CountCompleted++; break;
-                    case StatusTaskEnum.ThatBai: CountFailed++; break;
-                    case StatusTaskEnum.DangChay: CountRunning++; break;
-                    case StatusTaskEnum.DatLich: CountWaiting++; break;
-                    case StatusTaskEnum.PhanTich: CountAnalyzing++; break;
-                    case StatusTaskEnum.CoLoi: CountRetrying++; break;
-                    case StatusTaskEnum.DaDung: CountStopped++; break;
+                    case StatusTaskEnum.COMPLETED: CountCompleted++; break;
+                    case StatusTaskEnum.FAILED: CountFailed++; break;
+                    case StatusTaskEnum.RUNNING: CountRunning++; break;
+                    case StatusTaskEnum.WAITING: CountWaiting++; break;
+                    case StatusTaskEnum.ANALYZING: CountAnalyzing++; break;
+                    case StatusTaskEnum.RETRYING: CountRetrying++; break;
+                    case StatusTaskEnum.STOPED: CountStopped++; break;
                 }
             }
             AggregatedTransferred = transferredSum;

@@ -107,11 +107,11 @@ namespace SollaTro.Sync.Provider
                 Content = JsonConvert.SerializeObject(null),
                 Extension = JsonConvert.SerializeObject(null),
                 CurrentPath = currentPath,
-                Action = (int)EnumDorvonexSyncHistory.InputDataUpload,
+                Action = (int)EnumDorvonexSyncHistory.SYNC_INPUT_TO_Z,
                 CreateAt = DateTimeOffset.Now.ToUnixTimeMilliseconds(),
                 IsFolder = false,
                 Size = 0,
-                Status = (int)EnumStatusDorvonexSyncHistory.Processing
+                Status = (int)EnumStatusDorvonexSyncHistory.ANALYZING
             };
 
             // Unlike the other methods, nothing here catches exceptions, so a transport failure

@@ -23,9 +23,9 @@ internal static class FolderUploadSource
         {
             // Final states are kept, so completed files and existing failure codes are not
             // overwritten.
-            if (file.Status is StatusTaskEnum.Failed or StatusTaskEnum.Completed) continue;
+            if (file.Status is StatusTaskEnum.Failed or StatusTaskEnum.COMPLETED) continue;
             file.Status = StatusTaskEnum.Failed;
-            file.FailedCode = EnumFailedCode.LocalFileMissing;
+            file.FailedCode = EnumFailedCode.FILE_NOT_EXIST;
         }
     }
 }

@@ -4,22 +4,12 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SollaTro.Core.AWS.Model;
-using SollaTro.Core.AWS.Entity.Managerment;
-using SollaTro.Core.AWS.Entity.Sync;
 using SollaTro.Core.Sync.Enum;
 using SollaTro.Core.Entity;
-using SollaTro.Core.Sync.EventArgs;
 using SollaTro.Core.Sync.Model;
-using SollaTro.Core.Sync.Param;
-using SollaTro.Core.Sync.Param.Response;
 using SollaTro.Sync.Util;
-using Amazon.S3;
-using Amazon;
-using Amazon.S3.Model;
 using SollaTro.Core.Common;
 using Newtonsoft.Json;
-using SollaTro.Core.Web.Enum;
 using SollaTro.Core.Entity.Sync;
 using SollaTro.Core.Enums.Sync;
 using System.Linq.Expressions;
@@ -174,9 +164,8 @@ namespace SollaTro.Sync.Provider
                     fileObject.Name = nameFolder;
                     fileObject.Path = currentPathTrim + "/" + nameFolder;
                     fileObject.IsFolder = true;
-                    // Dates are only set for Input, or for Remote when isInput; otherwise they
-                    // keep FileObject's defaults.
-                    if (enumTranferServerType == EnumTranferServerType.Input || (enumTranferServerType == EnumTranferServerType.Remote && isInput))
+                    // Dates are only set for INPUT folders; OUTPUT ones keep FileObject's defaults.
+                    if (isInput)
                     {
                         fileObject.LastModified = DateTime.UtcNow;
                         fileObject.CreatedAt = DateTime.UtcNow;
@@ -569,7 +558,7 @@ namespace SollaTro.Sync.Provider
                     {
                         // Download-side statuses clear for items that are neither a download job
                         // root nor under one; see checkObjInListSync for how loosely that matches.
-                        if (!checkObjInListSync(jobSyncItemObjects.Where(x => x.Type == SyncJobType.Download).ToList(), item.Path))
+                        if (!checkObjInListSync(jobSyncItemObjects.Where(x => x.Type == SyncJobType.DOWLOAD_FROM_S3).ToList(), item.Path))
                         {
                             if (item.Status == EnumStatusFileObject.DataSyncing
                                 || item.Status == EnumStatusFileObject.DownloadWaitting)

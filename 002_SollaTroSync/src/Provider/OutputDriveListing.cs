@@ -40,7 +40,7 @@ namespace SollaTro.Sync.Provider
                 // A local entry with no name is always NotSendable, even when a nameless remote
                 // entry exists.
                 l.Status = !string.IsNullOrEmpty(l.Name) && remoteNames.Contains(l.Name)
-                    ? EnumStatusFileObject.Sendable : EnumStatusFileObject.NotSendable;
+                    ? EnumStatusFileObject.Y_DRIVE_BOTH : EnumStatusFileObject.Y_DRIVE_LOCAL_ONLY;
                 result.Add(l);
             }
             foreach (var r in remote)
@@ -49,7 +49,7 @@ namespace SollaTro.Sync.Provider
                 // entry with a given name is kept.
                 if (!string.IsNullOrEmpty(r.Name) && seen.Add(r.Name))
                 {
-                    r.Status = EnumStatusFileObject.NotData;
+                    r.Status = EnumStatusFileObject.Y_DRIVE_S3_ONLY;
                     result.Add(r);
                 }
             }

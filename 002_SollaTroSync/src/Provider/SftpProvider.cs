@@ -433,8 +433,8 @@ namespace SollaTro.Sync.Provider
             }
             return enumTypeObject switch
             {
-                EnumTypeObject.Files => listFilesAndFolders.Where(x => !x.IsFolder).ToList(),
-                EnumTypeObject.Folders => listFilesAndFolders.Where(x => x.IsFolder).ToList(),
+                EnumTypeObject.FILE => listFilesAndFolders.Where(x => !x.IsFolder).ToList(),
+                EnumTypeObject.FOLDER => listFilesAndFolders.Where(x => x.IsFolder).ToList(),
                 _ => listFilesAndFolders
             };
         }

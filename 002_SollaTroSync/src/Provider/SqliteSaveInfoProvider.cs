@@ -151,18 +151,15 @@ namespace SollaTro.Sync.Provider
                 return (stored, false);
             }
 
-            if (!LooksLikeCiphertext(stored))
-            {
-                return (stored, true);
-            }
-
+            // A value that decrypts under this key is ciphertext, however short its secret. One that
+            // does not is legacy plain text, unless its length marks it as ciphertext under a lost key.
             try
             {
                 return (AES_Encryption.Instance.DecryptData(stored, _encryptionKey.Value), false);
             }
             catch (Exception)
             {
-                return (null, false);
+                return LooksLikeCiphertext(stored) ? (null, false) : (stored, true);
             }
         }
 
@@ -455,7 +452,7 @@ WHERE Id = 1;";
                                     Username = reader.IsDBNull(1) ? null : reader.GetString(1),
                                     Password = passwordPlain,
                                     Token = reader.IsDBNull(3) ? null : reader.GetString(3),
-                                    TranferType = reader.IsDBNull(4) ? EnumTranferServerType.Normal : (EnumTranferServerType)reader.GetInt32(4),
+                                    TranferType = reader.IsDBNull(4) ? EnumTranferServerType.SFTP : (EnumTranferServerType)reader.GetInt32(4),
                                     Json = reader.IsDBNull(5) ? null : reader.GetString(5),
                                     RefreshToken = refreshTokenPlain,
                                     AccessExpiresAt = accessExpiresAt,

@@ -3,11 +3,8 @@ using SollaTro.Core.Dto.Content.Tasks;
 using SollaTro.Core.Entity.Sync;
 using SollaTro.Core.Enums.Explorer;
 using SollaTro.Core.Enums.Tasks;
-using SollaTro.Core.Interface.Sync;
-using SollaTro.Core.Sync.Provider;
 using SollaTro.Core.Common;
 using SollaTro.Core.Enums.Sync;
-using SollaTro.Core.Sync.Interface;
 using SollaTro.Sync.Event;
 using SollaTro.Sync.Interface;
 using SollaTro.Sync.Model;
@@ -493,7 +490,7 @@ namespace SollaTro.Sync.Provider
                         if (string.IsNullOrEmpty(job.Param1))
                             job.Param1 = "/";
 
-                        if (job.Type == SyncJobType.InputDetectChanges || job.Type == SyncJobType.InputDetectChangesAuto)
+                        if (job.Type == SyncJobType.SYNC_INPUT_TO_Z || job.Type == SyncJobType.SYNC_TO_Z)
                         {
                             // Matches the job folder itself and its descendants; the separator
                             // appended by formatPathEndWithSe keeps "/ab" from matching job "/a".
@@ -513,7 +510,7 @@ namespace SollaTro.Sync.Provider
                                 }
                             }
                         }
-                        else if (job.Type == SyncJobType.OutputSyncFolder || job.Type == SyncJobType.OutputSyncFolderAuto)
+                        else if (job.Type == SyncJobType.SYNC_OUTPUT_TO_S3 || job.Type == SyncJobType.SYNC_TO_S3)
                         {
                             await localDbProviderOutput.UpdateStatusByPathRecursiveOutput(job.Param1, EnumStatusFileObject.PendingSyncingOutput);
                         }
@@ -544,7 +541,7 @@ namespace SollaTro.Sync.Provider
 
                 // The history log expects the path with backslash separators.
                 var s3Path = path.Replace("/", "\\");
-                _ = Task.Run(() => apiProvider.UpdateHistoryLog(null, null, s3Path, EnumDorvonexSyncHistory.OutputSyncFolder, version, null, false, 0L, EnumStatusDorvonexSyncHistory.InQueue));
+                _ = Task.Run(() => apiProvider.UpdateHistoryLog(null, null, s3Path, EnumDorvonexSyncHistory.SYNC_OUTPUT_TO_S3, version, null, false, 0L, EnumStatusDorvonexSyncHistory.InQueue));
             }
         }
 
@@ -1486,7 +1483,7 @@ namespace SollaTro.Sync.Provider
         }
 
         private static bool IsTerminalStatus(EnumStatusTranfer status) =>
-            status == EnumStatusTranfer.Error || status == EnumStatusTranfer.Cancel || status == EnumStatusTranfer.Finish;
+            status == EnumStatusTranfer.ERROR || status == EnumStatusTranfer.Cancel || status == EnumStatusTranfer.Finish;
 
         /// <summary>
         /// Inserts a numeric version suffix before the first dot of a file name ("a.png" -> "a (1).png").
@@ -1522,6 +1519,26 @@ namespace SollaTro.Sync.Provider
                 else
                     sftpDictionary.TryRemove(args.EventId, out _);
             }
+        }
+
+        /// <summary>
+        /// Closes the history entry of a finished transfer with its final status; a completed
+        /// upload also reports what it produced and hands the uploaded path to the sync job.
+        /// </summary>
+        private async Task UpdateStatusHistoryLogTransfer(EnumTypeTranfer type, EnumStatusTranfer status, string eventId, string source, string destination, string destinationRaw, bool isFolder, List<TaskDetailDto> taskDetailDtos, int numberVersionExist)
+        {
+            if (!IsTerminalStatus(status))
+                return;
+            var historyStatus = status == EnumStatusTranfer.Finish ? EnumStatusDorvonexSyncHistory.Finish
+                : status == EnumStatusTranfer.Cancel ? EnumStatusDorvonexSyncHistory.STOP : EnumStatusDorvonexSyncHistory.ERROR;
+            await UpdateStatusJob(eventId, historyStatus);
+            if (type != EnumTypeTranfer.Upload || status != EnumStatusTranfer.Finish)
+                return;
+            await ReportDetectChanges(source, destinationRaw, isFolder, taskDetailDtos, numberVersionExist);
+            var uploaded = isFolder
+                ? destinationRaw + (destinationRaw == "/" ? "" : "/") + Path.GetFileName(source) + (numberVersionExist > 0 ? $" ({numberVersionExist})" : "")
+                : destinationRaw;
+            UpdateLogSmart(uploaded, eventId);
         }
 
         /// <summary>
@@ -1586,7 +1603,7 @@ namespace SollaTro.Sync.Provider
             }
             else
             {
-                _ = Task.Run(() => apiProvider.UpdateHistoryLog(null, null, des, EnumDorvonexSyncHistory.InputDetectChangesAuto, version, id, false, 0L, EnumStatusDorvonexSyncHistory.InQueue));
+                _ = Task.Run(() => apiProvider.UpdateHistoryLog(null, null, des, EnumDorvonexSyncHistory.SYNC_INPUT_TO_Z, version, id, false, 0L, EnumStatusDorvonexSyncHistory.InQueue));
             }
         }
 
@@ -1798,7 +1815,7 @@ namespace SollaTro.Sync.Provider
                 // Assumes a non-empty Detail; the first file's folder stands for the batch.
                 parentPath = Utils.GetPathParentFolder(transferObject.Detail[0].Path);
             }
-            await apiProvider.UpdateHistoryLog(lsDetailFileSyncItems, null, parentPath, EnumDorvonexSyncHistory.DownloadFolder, version, transferObject.Id, transferObject.IsFolder, size, EnumStatusDorvonexSyncHistory.ReadyToJob);
+            await apiProvider.UpdateHistoryLog(lsDetailFileSyncItems, null, parentPath, EnumDorvonexSyncHistory.DOWNLOAD, version, transferObject.Id, transferObject.IsFolder, size, EnumStatusDorvonexSyncHistory.ReadyToJob);
 
             //update size folder because backend query very long time
             if (transferObject.IsFolder)
@@ -1837,7 +1854,7 @@ namespace SollaTro.Sync.Provider
                 Created = fileObject.DateCreated.HasValue ? new DateTimeOffset(fileObject.DateCreated.Value).ToUnixTimeMilliseconds() : 0,
                 Size = fileObject.Size
             }).ToList();
-            var typeLogHistory = isInput ? EnumDorvonexSyncHistory.InputDeleteFolder : EnumDorvonexSyncHistory.OutputDeleteFolder;
+            var typeLogHistory = isInput ? EnumDorvonexSyncHistory.DELETE : EnumDorvonexSyncHistory.DELETE_S3_OUTPUT;
             await apiProvider.UpdateHistoryLog(lsDetailFileSyncItems, null, currentPath, typeLogHistory, version, null, false, 0L, EnumStatusDorvonexSyncHistory.Finish);
         }
 
@@ -1858,7 +1875,7 @@ namespace SollaTro.Sync.Provider
                     Size = 0
                 }
             };
-            await apiProvider.UpdateHistoryLog(lsDetailFileSyncItems, null, currentPath, EnumDorvonexSyncHistory.CreateFolder, version, null, false, 0L, EnumStatusDorvonexSyncHistory.Finish);
+            await apiProvider.UpdateHistoryLog(lsDetailFileSyncItems, null, currentPath, EnumDorvonexSyncHistory.NEWFOLDER, version, null, false, 0L, EnumStatusDorvonexSyncHistory.Finish);
         }
     }
 }

@@ -9,4 +9,8 @@ public enum DriveEnum
     OUTPUT,
     SOFTWARE,
     IMAGES,
+
+    // Aliases: spellings the sync engine (002) uses, same values.
+    Input = STORAGE,
+    Output = OUTPUT,
 }

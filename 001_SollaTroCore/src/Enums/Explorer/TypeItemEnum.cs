@@ -10,4 +10,7 @@ public enum TypeItemEnum
     DRIVE_OUTPUT,
     FOLDER,
     FILE,
+
+    // Aliases: spellings the sync engine (002) uses, same values.
+    Folder = FOLDER,
 }

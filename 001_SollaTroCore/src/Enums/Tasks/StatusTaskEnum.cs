@@ -13,4 +13,10 @@ public enum StatusTaskEnum
     FAILED,
     UNKNOWN,
     COMPLETED,
+
+    // Aliases: spellings the sync engine (002) uses, same values.
+    IN_PROGESS = RUNNING,
+    ERROR = FAILED,
+    Failed = FAILED,
+    Finish = COMPLETED,
 }

@@ -7,5 +7,9 @@ public enum TypeTaskEnum
 {
     UPLOAD = 1,
     DOWNLOAD,
-    MOVE_TO
+    MOVE_TO,
+
+    // Aliases: spellings the sync engine (002) uses, same values.
+    Upload = UPLOAD,
+    Download = DOWNLOAD,
 }

@@ -14,4 +14,7 @@ public enum EnumDorvonexSyncHistory
     SYNC_INPUT_TO_Z = 20,
     SYNC_OUTPUT_TO_S3 = 21,
     DELETE_S3_OUTPUT = 22,
+
+    // Aliases: spellings the sync engine (002) uses, same values.
+    InputUploadFolder = UPLOAD,
 }

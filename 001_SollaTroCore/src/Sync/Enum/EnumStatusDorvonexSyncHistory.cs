@@ -10,4 +10,9 @@ public enum EnumStatusDorvonexSyncHistory
     COMPLETED = 2,
     ERROR = 3,
     STOP = 6,
+
+    // Aliases: spellings the sync engine (002) uses, same values.
+    InQueue = ANALYZING,
+    ReadyToJob = TRANSFERING,
+    Finish = COMPLETED,
 }

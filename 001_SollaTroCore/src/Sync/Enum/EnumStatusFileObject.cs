@@ -32,4 +32,24 @@ public enum EnumStatusFileObject
     Y_DRIVE_LOCAL_ONLY = 50,
     Y_DRIVE_S3_ONLY = 51,
     Y_DRIVE_BOTH = 52,
+
+    // Aliases: spellings the sync engine (002) uses, same values.
+    Normal = NORMAL,
+    Uploading = UPLOADING,
+    DownloadFromStorage = DOWNLOADING,
+    InProgressChildSyncing = SYNC_CHILD_SYNCING,
+    PendingSyncing = SYNC_S3_TO_Z_IN_QUEUE,
+    Syncing = SYNC_S3_TO_Z_NOT_IN_QUEUE,
+    PendingSyncingOutput = SYNC_Z_TO_S3_IN_QUEUE,
+
+    /// <summary>
+    /// Engine-only badge states (30 and up), which StatusItemEnum does not define.
+    /// </summary>
+    NotSync = 30,
+    UploadWaitting = 31,
+    DownloadWaitting = 32,
+    DataSyncWaitting = 33,
+    DataSyncing = 34,
+    ParentPathSyncing = 35,
+    Synced = 36,
 }

@@ -17,6 +17,14 @@ namespace SollaTro.Core.Sync.Enum
         ERROR,
         RETRYING,
         QUEUED,
-        EXCEPTION
+        EXCEPTION,
+
+        // Aliases: spellings the sync engine (002) uses, same values.
+        STARTED = PREPARING,
+        IN_PROGESS = TRANFERING,
+        COMPLETED = SUCCEED,
+        Finish = SUCCEED,
+        Cancel = STOP,
+        PAUSED = PAUSE,
     }
 }

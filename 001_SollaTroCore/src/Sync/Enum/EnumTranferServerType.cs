@@ -11,6 +11,10 @@ namespace SollaTro.Core.Sync.Enum
         AWSS3,
         LOCAL,
         Agent,
-        GCS
+        GCS,
+
+        // Aliases: spellings the sync engine (002) uses, same values.
+        Sftp = SFTP,
+        S3 = AWSS3,
     }
 }

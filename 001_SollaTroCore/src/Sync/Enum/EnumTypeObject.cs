@@ -9,6 +9,10 @@ namespace SollaTro.Core.Sync.Enum
     {
         ALL,
         FILE,
-        FOLDER
+        FOLDER,
+
+        // Aliases: spellings the sync engine (002) uses, same values.
+        FileOnly = FILE,
+        FolderOnly = FOLDER,
     }
 }

@@ -8,6 +8,10 @@ namespace SollaTro.Core.Sync.Enum
     public enum EnumTypeTranfer
     {
         UPLOAD,
-        DOWNLOAD
+        DOWNLOAD,
+
+        // Aliases: spellings the sync engine (002) uses, same values.
+        Upload = UPLOAD,
+        Download = DOWNLOAD,
     }
 }
