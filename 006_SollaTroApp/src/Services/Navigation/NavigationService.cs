@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using SollaTro.App.Services.Folders;
 using SollaTro.App.ViewModels;
 using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Starter;

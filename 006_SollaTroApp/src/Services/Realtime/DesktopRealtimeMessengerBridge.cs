@@ -20,7 +20,7 @@ internal static class DesktopRealtimeMessengerBridge
             case DesktopMachineStatusChangedEvent machine:
                 messenger.Send(new MachineImageProgressMessage(
                     machine.MachineId,
-                    machine.Status,
+                    (SollaTro.Core.Enums.Rental.MachineStatus)machine.Status,
                     machine.Online,
                     machine.LoadingProgress,
                     machine.VhdxTransferring,

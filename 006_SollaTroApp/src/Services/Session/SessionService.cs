@@ -31,7 +31,7 @@ public sealed partial class SessionService : ObservableObject, ISessionService
     private string? _accessToken;
 
     [ObservableProperty] private string? _password;
-    [ObservableProperty] private EnumTranferServerType _transferType = EnumTranferServerType.Local;
+    [ObservableProperty] private EnumTranferServerType _transferType = EnumTranferServerType.LOCAL;
 
     [ObservableProperty] private string? _refreshToken;
     [ObservableProperty] private DateTimeOffset? _accessTokenExpiresAt;
@@ -70,7 +70,7 @@ public sealed partial class SessionService : ObservableObject, ISessionService
 
         // Запоминаем username для prefill; пароль никогда не пишется в БД.
         _saveInfoProvider.SaveInfo(userId, username, string.Empty, accessToken,
-            transferType, expiresAtUtc: accessTokenExpiresAt);
+            transferType, accessExpiresAt: accessTokenExpiresAt);
         _saveInfoProvider.ForgetAccountSecrets();
     }
 
@@ -84,7 +84,7 @@ public sealed partial class SessionService : ObservableObject, ISessionService
             return; // нет полной сессии (например, гость) — нечего персистить
 
         _saveInfoProvider.SaveInfo(UserId, Username, string.Empty, AccessToken,
-            transferType, expiresAtUtc: AccessTokenExpiresAt);
+            transferType, accessExpiresAt: AccessTokenExpiresAt);
         _saveInfoProvider.ForgetAccountSecrets();
     }
 
@@ -99,7 +99,7 @@ public sealed partial class SessionService : ObservableObject, ISessionService
 
         BaseService.AuthAccessToken = accessToken;
         RememberRefresh(RefreshToken);
-        _saveInfoProvider.UpdateTokens(accessToken, expiresAtUtc: accessTokenExpiresAt);
+        _saveInfoProvider.UpdateTokens(accessToken, null, accessTokenExpiresAt);
         _saveInfoProvider.ForgetAccountSecrets();
     }
 

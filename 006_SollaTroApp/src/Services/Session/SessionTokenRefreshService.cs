@@ -89,9 +89,9 @@ public sealed class SessionTokenRefreshService : IDisposable
 
         return action switch
         {
-            SessionTokenRefreshAction.Idle => SessionKeepResult.KeepOpen,
+            SessionTokenRefreshAction.Wait => SessionKeepResult.Ready,
             SessionTokenRefreshAction.RefreshNow => EvaluateRefresh(),
-            _ => SessionKeepResult.RequireSignIn,
+            _ => SessionKeepResult.Invalid,
         };
     }
 
@@ -134,7 +134,7 @@ public sealed class SessionTokenRefreshService : IDisposable
 
             switch (action)
             {
-                case SessionTokenRefreshAction.Idle:
+                case SessionTokenRefreshAction.Wait:
                 {
                     var delay = SessionTokenRefreshDecision.DelayUntilNext(
                         now,
@@ -160,7 +160,7 @@ public sealed class SessionTokenRefreshService : IDisposable
                 case SessionTokenRefreshAction.RefreshNow:
                 {
                     var keep = EvaluateRefresh();
-                    if (keep == SessionKeepResult.RequireSignIn)
+                    if (keep == SessionKeepResult.Invalid)
                     {
                         RequestSignOut();
                         return;

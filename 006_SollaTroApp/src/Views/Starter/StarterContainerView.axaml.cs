@@ -9,7 +9,7 @@ using SollaTro.App.ViewModels;
 
 namespace SollaTro.App.Views.Starter
 {
-    public class StarterContainerView : UserControl
+    public partial class StarterContainerView : UserControl
     {
 
         public StarterContainerView()

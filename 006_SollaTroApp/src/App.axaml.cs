@@ -1,0 +1,169 @@
+using Avalonia;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Markup.Xaml;
+using Avalonia.Threading;
+using CommunityToolkit.Mvvm.Messaging;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using SollaTro.App.Services.AppUpdate;
+using SollaTro.App.Services.Dialog;
+using SollaTro.App.Services.LoadingOverlay;
+using SollaTro.App.Services.Localization;
+using SollaTro.App.Services.Navigation;
+using SollaTro.App.Services.Realtime;
+using SollaTro.App.Services.Session;
+using SollaTro.App.Services.Settings;
+using SollaTro.App.Services.Sync;
+using SollaTro.App.Services.WindowChrome;
+using SollaTro.App.ViewModels;
+using SollaTro.App.ViewModels.DialogsCommon;
+using SollaTro.App.ViewModels.Main;
+using SollaTro.App.ViewModels.Starter;
+using SollaTro.App.Views;
+using SollaTro.Core.Auth;
+using SollaTro.Core.Realtime;
+using SollaTro.Core.Services;
+using SollaTro.Core.Services.Interface;
+using SollaTro.Sync;
+
+namespace SollaTro.App;
+
+public partial class App : Application
+{
+    /// <summary>The program's services, for code that has no constructor injection.</summary>
+    public static IServiceProvider Services { get; private set; } = null!;
+
+    public override void Initialize() => AvaloniaXamlLoader.Load(this);
+
+    /// <summary>
+    /// The program's composition: every service and view model the start and the screens resolve.
+    /// Tests build the same provider.
+    /// </summary>
+    public static IServiceProvider BuildServices(IWindowChromeService? chrome = null)
+    {
+        var services = new ServiceCollection();
+        services.AddLogging();
+
+        // Core managers (parameterless): every I*Manager of SollaTro.Core.Business with its class.
+        var core = typeof(SollaTro.Core.Business.UserManager).Assembly;
+        foreach (var contract in core.GetTypes().Where(t => t.IsInterface && t.Namespace == "SollaTro.Core.Business.Interface"))
+        {
+            if (core.GetTypes().FirstOrDefault(t => t is { IsClass: true, IsAbstract: false } && contract.IsAssignableFrom(t)) is { } implementation)
+                services.AddSingleton(contract, implementation);
+        }
+        services.AddSingleton<IPromotionService, PromotionService>();
+
+        // App services
+        services.AddSingleton<ISettingsService, SettingsService>();
+        services.AddSingleton<LocalizationService>();
+        services.AddSingleton<ILocalizationService>(sp => sp.GetRequiredService<LocalizationService>());
+        services.AddSingleton<ISecretStore, OsSecretStore>();
+        services.AddSingleton<ISessionService, SessionService>();
+        services.AddSingleton<DialogService>();
+        services.AddSingleton<IDialogService>(sp => sp.GetRequiredService<DialogService>());
+        services.AddSingleton<LoadingOverlayService>();
+        services.AddSingleton<ILoadingOverlayService>(sp => sp.GetRequiredService<LoadingOverlayService>());
+        services.AddSingleton<INavigationService, NavigationService>();
+        services.AddSingleton(chrome ?? new WindowChromeService());
+        services.AddSingleton<IAppUpdateService, AppUpdateService>();
+
+        // Session: token refresh, realtime, and the sync queue the refresh flushes
+        services.AddSingleton<SessionTokenRefreshService>();
+        services.AddSingleton<IDesktopNatsConnection, NatsDesktopConnection>();
+        services.AddSingleton<IDesktopNatsCredentialSource, ApiNatsCredentialSource>();
+        services.AddSingleton<IRealtimeService>(sp => new NatsRealtimeService(
+            sp.GetRequiredService<IDesktopNatsConnection>(), sp.GetRequiredService<IDesktopNatsCredentialSource>(),
+            ev => DesktopRealtimeMessengerBridge.Dispatch(ev, WeakReferenceMessenger.Default),
+            sp.GetRequiredService<ILogger<NatsRealtimeService>>()));
+        services.AddSingleton<ISyncJobTokenSource, SessionSyncJobTokenSource>();
+        services.AddSingleton<ISyncInputJobPoster>(sp =>
+        {
+            var session = sp.GetRequiredService<ISessionService>();
+            return new ApiSyncInputJobPoster(() => session.UserId, () => session.Username);
+        });
+        services.AddSingleton<PendingSyncJobStore>();
+        services.AddSingleton<SyncInputJobCoordinator>();
+        services.AddSingleton<ISyncEngineProvider, SyncEngineProvider>();
+
+        // Window, starter and dialogs
+        services.AddSingleton<ShellViewModel>();
+        services.AddSingleton<StarterContainerViewModel>();
+        services.AddSingleton<StarterViewModel>(sp => sp.GetRequiredService<StarterContainerViewModel>());
+        services.AddSingleton<IStarterNavigator>(sp => sp.GetRequiredService<StarterContainerViewModel>());
+        services.AddSingleton<LoginViewModel>();
+        services.AddTransient<RegisterViewModel>();
+        services.AddTransient<ForgotPasswordViewModel>();
+        services.AddTransient<TwoFactorViewModel>();
+        services.AddTransient<AlertDialogViewModel>();
+        services.AddTransient<ConfirmDialogViewModel>();
+        services.AddSingleton<MainShellViewModel>();
+
+        var provider = services.BuildServiceProvider();
+        Services = provider;
+        return provider;
+    }
+
+    /// <summary>
+    /// Restores the saved session, refreshes its token when due, and decides where the program
+    /// opens: the starter, or the main shell (online or offline). A restored session that is not
+    /// kept is cleared.
+    /// </summary>
+    public static SessionStartupAction RestoreSession(IServiceProvider services)
+    {
+        var session = services.GetRequiredService<ISessionService>();
+        var restored = session.TryRestoreSession();
+        var keep = services.GetRequiredService<SessionTokenRefreshService>().EnsureValidSession();
+        keep = SessionStartupPolicy.AdjustForNetwork(keep, NetworkConnectivity.IsAvailable());
+        var action = SessionStartupPolicy.Decide(services.GetRequiredService<ISettingsService>().Current.RememberUser, restored, keep);
+        if (action == SessionStartupAction.Login && restored)
+            session.ClearSession();
+        return action;
+    }
+
+    public override void OnFrameworkInitializationCompleted()
+    {
+        if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
+        {
+            var services = BuildServices(Program.Chrome);
+            ShellViewModel.ApplyTheme(services.GetRequiredService<ISettingsService>().Current.IsLightMode);
+            // Before any view: its constructor sets LocalizationService.Instance, which the views read.
+            var loc = services.GetRequiredService<LocalizationService>();
+            SollaTro.Core.Localization.Resolve = key => loc[key] is var text && text != key ? text : null;
+
+            var splash = new SplashWindow();
+            splash.Show();
+            desktop.Exit += (_, _) => OnExit(services);
+            Dispatcher.UIThread.Post(() => StartAsync(desktop, splash, services), DispatcherPriority.Background);
+        }
+
+        base.OnFrameworkInitializationCompleted();
+    }
+
+    private static async void StartAsync(IClassicDesktopStyleApplicationLifetime desktop, SplashWindow splash, IServiceProvider services)
+    {
+        var action = await Task.Run(() => RestoreSession(services));
+
+        var chrome = services.GetRequiredService<IWindowChromeService>();
+        var window = new MainWindow { DataContext = services.GetRequiredService<ShellViewModel>() };
+        chrome.AttachWindow(window);
+        desktop.MainWindow = window;
+        window.Show();
+        splash.Close();
+
+        var navigation = services.GetRequiredService<INavigationService>();
+        if (action == SessionStartupAction.Login)
+            navigation.NavigateToStarter();
+        else
+            navigation.NavigateToMain();
+
+        // A second launch asks this instance to show its window.
+        new SingleInstanceActivation().Start(() => Dispatcher.UIThread.Post(chrome.ShowWindow));
+    }
+
+    private static void OnExit(IServiceProvider services)
+    {
+        services.GetRequiredService<SessionTokenRefreshService>().Stop();
+        services.GetRequiredService<IRealtimeService>().DisposeAsync().AsTask().Wait(TimeSpan.FromSeconds(2));
+        services.GetRequiredService<ISettingsService>().Save();
+    }
+}
