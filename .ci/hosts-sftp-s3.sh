@@ -68,11 +68,16 @@ CFG
 /usr/sbin/sshd -t -f "$ETC/sshd_config"
 
 # (Re)start only the processes this script started, found by their pid files.
-stop_pid() { [ -f "$1" ] && kill "$(cat "$1")" 2>/dev/null && sleep 0.5; rm -f "$1"; }
-stop_pid /run/sollatro-sftp.pid
+# A pid file left by an ended run may name another process by now: check its command line.
+stop_pid() {
+  local pid; pid="$(cat "$1" 2>/dev/null || true)"
+  if [ -n "$pid" ] && grep -qa "$2" "/proc/$pid/cmdline" 2>/dev/null; then kill "$pid"; sleep 0.5; fi
+  rm -f "$1"
+}
+stop_pid /run/sollatro-sftp.pid "$ETC/sshd_config"
 /usr/sbin/sshd -f "$ETC/sshd_config"
 
-stop_pid /run/sollatro-s3rver.pid
+stop_pid /run/sollatro-s3rver.pid s3rver
 mkdir -p "$S3_DATA"
 nohup "$S3_HOME/node_modules/.bin/s3rver" -d "$S3_DATA" -a 127.0.0.1 -p "$S3_PORT" \
   --configure-bucket "$S3_BUCKET" --silent >/var/log/sollatro-s3rver.log 2>&1 &

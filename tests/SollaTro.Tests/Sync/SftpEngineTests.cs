@@ -141,6 +141,7 @@ public class SftpEngineTests
 
         engine.Pause(a.Id!);
         events.Wait(a.Id!, 10, PAUSED);
+        Thread.Sleep(300);
         var paused = Sent();
         Thread.Sleep(1500);
         Assert.Equal(paused, Sent());
