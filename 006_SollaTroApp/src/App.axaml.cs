@@ -97,6 +97,9 @@ public partial class App : Application
         services.AddTransient<AlertDialogViewModel>();
         services.AddTransient<ConfirmDialogViewModel>();
         services.AddSingleton<MainShellViewModel>();
+        services.AddSingleton<IMainNavigator>(sp => sp.GetRequiredService<MainShellViewModel>());
+        services.AddSingleton<MainHeaderViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Notification.NotificationsPopoverViewModel>();
 
         var provider = services.BuildServiceProvider();
         Services = provider;

@@ -25,10 +25,9 @@ public sealed class NotificationIdToIconConverter : IMultiValueConverter
             var key = raw is NotificationId id
                 ? id switch
                 {
-                    NotificationId.PaymentSuccess       => "IconNotificationTransaction",
-                    NotificationId.BillingShutdown      => "IconNotificationBillingShutdown",
-                    NotificationId.MachineRunning       => "IconNotificationMachineRunning",
-                    NotificationId.WithdrawalProcessed  => "IconNotificationTransaction",
+                    NotificationId.TRANSACTION          => "IconNotificationTransaction",
+                    NotificationId.BILLING_SHUTDOWN     => "IconNotificationBillingShutdown",
+                    NotificationId.MACHINE_IS_RUNNING   => "IconNotificationMachineRunning",
                     _                                   => "IconNotificationPromotion"
                 }
                 : "IconNotificationPromotion";

@@ -13,7 +13,7 @@ namespace SollaTro.App.Services.Realtime;
 /// </summary>
 public sealed class ApiNatsCredentialSource : IDesktopNatsCredentialSource
 {
-    private readonly string _url = Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/auth/nats";
+    private readonly string _url = SollaTro.Core.Constants.Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/auth/nats";
 
     public async Task<DesktopNatsSession> GetAsync(string accessToken, CancellationToken cancellationToken = default)
     {
