@@ -112,19 +112,24 @@ public sealed partial class LoginViewModel : ViewModelBase
             return true;
         }
 
-        switch ((LoginResult?)reply?.ErrorCode)
+        var code = (LoginResult?)reply?.ErrorCode;
+        if (code == LoginResult.NEED_TWO_FACTOR_CODE)
         {
-            case LoginResult.NEED_TWO_FACTOR_CODE:
-                navigator.ShowTwoFactor();
-                break;
-            case null:
-                await NotifyDialog(_loc["Starter.Login.ServerUnreachable"], DialogIcon.Error);
-                break;
-            default:
-                await NotifyDialog(_loc[$"Starter.Login.{(LoginResult)reply.ErrorCode}"], DialogIcon.Error);
-                break;
+            navigator.ShowTwoFactor();
+            return false;
         }
 
+        await NotifyDialog(_loc[code switch
+        {
+            null => "Starter.Login.ServerUnreachable",
+            LoginResult.WRONG_PASSWORD => "Starter.Login.WrongPassword",
+            LoginResult.ACCOUNT_NOT_EXIST => "Starter.Login.AccountNotExist",
+            LoginResult.EMAIL_NOT_VERIFY => "Starter.Login.EmailNotVerified",
+            LoginResult.BLOCKED => "Starter.Login.Blocked",
+            LoginResult.DISABLED => "Starter.Login.Disabled",
+            LoginResult.TWO_FACTOR_CODE_FAILED => "Starter.Login.TwoFactorCodeFailed",
+            _ => "Starter.Login.Failed",
+        }], DialogIcon.Error);
         return false;
     }
 

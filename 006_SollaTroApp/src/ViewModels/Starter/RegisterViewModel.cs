@@ -174,8 +174,13 @@ public sealed partial class RegisterViewModel : ViewModelBase
 
         var code = (RegisterResult?)reply?.ErrorCode;
         CancelVisible = code is RegisterResult.USERNAME_EXIST or RegisterResult.EMAIL_EXIST;
-        await NotifyDialog(_loc[reply is null ? "Starter.Login.ServerUnreachable"
-            : Enum.IsDefined(code!.Value) ? $"Starter.Register.{code}" : "Starter.Register.Failed"], DialogIcon.Error);
+        await NotifyDialog(_loc[reply is null ? "Starter.Login.ServerUnreachable" : code switch
+        {
+            RegisterResult.USERNAME_EXIST => "Starter.Register.UsernameExists",
+            RegisterResult.EMAIL_EXIST => "Starter.Register.EmailExists",
+            RegisterResult.WEAK_PASSWORD => "Starter.Register.WeakPassword",
+            _ => "Starter.Register.Failed",
+        }], DialogIcon.Error);
     }
 
     [RelayCommand]
