@@ -1,0 +1,89 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Http.Json;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+
+namespace SollaTro.Tests.Shell;
+
+[CollectionDefinition(Name)]
+public sealed class StandInCollection : ICollectionFixture<StandIn>
+{
+    public const string Name = "Backend stand-in";
+}
+
+/// <summary>
+/// The backend stand-in (stubs/ApiServer) run in this process on a loopback port, publishing to a
+/// nats-server this fixture starts on another loopback port. APPDESKTOP_API points the client at it.
+/// Access tokens live 125 s, so the client's refresh (2 min lead) renews them within seconds.
+/// </summary>
+public sealed class StandIn : IDisposable
+{
+    public const int AccessTokenSeconds = 125;
+    private readonly Process _nats;
+
+    public StandIn()
+    {
+        var natsPort = FreePort();
+        _nats = Process.Start(new ProcessStartInfo("nats-server", $"-a 127.0.0.1 -p {natsPort}") { RedirectStandardError = true, RedirectStandardOutput = true })!;
+        WaitForPort(natsPort);
+        var apiPort = FreePort();
+        Url = $"http://127.0.0.1:{apiPort}";
+        string[] args = [$"--urls={Url}", $"--NATS_URL=nats://127.0.0.1:{natsPort}", $"--ACCESS_TOKEN_SECONDS={AccessTokenSeconds}", "--Logging:LogLevel:Default=Warning"];
+        new Thread(() => typeof(ApiServer.Store).Assembly.EntryPoint!.Invoke(null, [args])) { IsBackground = true }.Start();
+        WaitForPort(apiPort);
+        Environment.SetEnvironmentVariable("APPDESKTOP_API", Url);
+    }
+
+    public string Url { get; }
+
+    public HttpClient Http { get; } = new();
+
+    /// <summary>Registers a fresh user and returns its name (password "secret-1").</summary>
+    public async Task<string> NewUserAsync()
+    {
+        var name = "u" + Guid.NewGuid().ToString("N")[..10];
+        var reply = await Http.PostAsJsonAsync($"{Url}/api/v1/app/auth/register", new { username = name, email = name + "@example.test", password = "secret-1" });
+        reply.EnsureSuccessStatusCode();
+        return name;
+    }
+
+    /// <summary>A test-only call: the stand-in creates a notification for the user and publishes the change.</summary>
+    public async Task<int> AddNotificationAsync(string userName, string body, int category = 4)
+    {
+        var reply = await Http.PostAsJsonAsync($"{Url}/_test/notifications", new { userName, title = "Test", body, category });
+        var json = JsonNode.Parse(await reply.Content.ReadAsStringAsync())!;
+        return json["data"]!["id"]!.GetValue<int>();
+    }
+
+    public void Dispose()
+    {
+        _nats.Kill();
+        _nats.Dispose();
+    }
+
+    private static int FreePort()
+    {
+        using var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        return ((IPEndPoint)listener.LocalEndpoint).Port;
+    }
+
+    private static void WaitForPort(int port)
+    {
+        for (var i = 0; i < 150; i++)
+        {
+            try
+            {
+                using var client = new TcpClient();
+                client.Connect(IPAddress.Loopback, port);
+                return;
+            }
+            catch (SocketException)
+            {
+                Thread.Sleep(100);
+            }
+        }
+        throw new TimeoutException($"Nothing listens on 127.0.0.1:{port}.");
+    }
+}
