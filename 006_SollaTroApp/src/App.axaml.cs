@@ -66,6 +66,10 @@ public partial class App : Application
         services.AddSingleton<INavigationService, NavigationService>();
         services.AddSingleton(chrome ?? new WindowChromeService());
         services.AddSingleton<IAppUpdateService, AppUpdateService>();
+        services.AddSingleton<SollaTro.App.Services.Notifications.IDesktopNotificationService>(_ =>
+            OperatingSystem.IsLinux() ? new SollaTro.App.Services.Notifications.FreeDesktopNotificationService()
+            : OperatingSystem.IsMacOS() ? new SollaTro.App.Services.Notifications.MacNotificationService()
+            : new SollaTro.App.Services.Notifications.NullDesktopNotificationService());
 
         // Session: token refresh, realtime, and the sync queue the refresh flushes
         services.AddSingleton<SessionTokenRefreshService>();

@@ -9,6 +9,7 @@ using SollaTro.App.Messaging;
 using SollaTro.App.Services.Dialog;
 using SollaTro.App.Services.LoadingOverlay;
 using SollaTro.App.Services.Navigation;
+using SollaTro.App.Services.Notifications;
 using SollaTro.App.Services.Settings;
 using SollaTro.App.Services.Theming;
 using SollaTro.App.Services.WindowChrome;
@@ -25,6 +26,7 @@ public sealed partial class ShellViewModel : ViewModelBase
 
     private readonly ISettingsService _settings;
     private readonly IWindowChromeService _chrome;
+    private readonly IDesktopNotificationService _desktopNotifications;
 
     [ObservableProperty]
     private bool _isLightTheme;
@@ -33,13 +35,14 @@ public sealed partial class ShellViewModel : ViewModelBase
     private bool _isMaximized;
 
     public ShellViewModel(INavigationService navigation, DialogService dialogs, LoadingOverlayService loadingOverlay,
-        ISettingsService settings, IWindowChromeService chrome)
+        ISettingsService settings, IWindowChromeService chrome, IDesktopNotificationService desktopNotifications)
     {
         Navigation = navigation;
         Dialogs = dialogs;
         LoadingOverlay = loadingOverlay;
         _settings = settings;
         _chrome = chrome;
+        _desktopNotifications = desktopNotifications;
         _isLightTheme = settings.Current.IsLightMode;
         navigation.PropertyChanged += (_, _) => OnPropertyChanged(nameof(IsOnStarter));
         WeakReferenceMessenger.Default.Register<ShellViewModel, NotificationMessage>(this, (r, m) => Dispatcher.UIThread.Post(() => r.ShowToast(m)));
@@ -64,6 +67,10 @@ public sealed partial class ShellViewModel : ViewModelBase
 
     private async void ShowToast(NotificationMessage message)
     {
+        // A hidden window (closed to the tray) cannot show a toast: the desktop's notification does, where it has one.
+        if (Application.Current?.ApplicationLifetime is Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime { MainWindow.IsVisible: false }
+            && await _desktopNotifications.TryShowAsync(message.Message, message.Level))
+            return;
         var item = new NotificationItem(Guid.NewGuid(), message.Message, message.Level);
         Notifications.Add(item);
         await Task.Delay(ToastLifetime);
