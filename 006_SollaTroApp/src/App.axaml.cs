@@ -87,6 +87,9 @@ public partial class App : Application
         });
         services.AddSingleton<PendingSyncJobStore>();
         services.AddSingleton<SyncInputJobCoordinator>();
+        services.AddSingleton<ITransferTypeService, TransferTypeService>();
+        services.AddSingleton<StorageCredentialCache>();
+        services.AddSingleton<SftpDeviceKeyService>();
         services.AddSingleton<ISyncEngineProvider, SyncEngineProvider>();
 
         // Window, starter and dialogs

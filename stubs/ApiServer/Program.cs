@@ -7,7 +7,8 @@
 // Start: dotnet run --project stubs/ApiServer -- --urls http://127.0.0.1:5080
 // Settings (environment or --NAME=value): ASPNETCORE_URLS or --urls (default http://127.0.0.1:5080),
 // NATS_URL (default nats://127.0.0.1:4222), ACCESS_TOKEN_SECONDS (default 900; the client refreshes two minutes
-// before exp, so 130 makes it refresh after 10 seconds).
+// before exp, so 130 makes it refresh after 10 seconds), S3_ENDPOINT, S3_BUCKET, S3_ACCESS_KEY, S3_SECRET_KEY (the
+// loopback s3rver that the storage session hands out; .ci/hosts-sftp-s3.sh starts it).
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 using ApiServer;
@@ -181,6 +182,14 @@ api.MapPost("/notifications/read-all", async (HttpRequest req) =>
     return Ok(null);
 });
 
+// ---- Issue 5: the sync engine's object-storage session ----
+
+api.MapMethods("/auth/storage", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    return user is null ? Unauthorized() : Ok(StorageSession(user));
+});
+
 // ---- Test-only routes: the only way to change state that the client cannot change itself ----
 
 var test = app.MapGroup("/_test");
@@ -288,6 +297,14 @@ object NatsSession(User user)
     var (jwt, expiresAt) = tokens.Issue(user, TimeSpan.FromHours(1), "nats");
     return new { url = events.Url, jwt, subscribe = $"desktop.user.{user.Id}.>", expiresAt };
 }
+
+// s3rver takes one fixed key pair, so the session hands it on as is; each user gets its own repository.
+object StorageSession(User user) => new
+{
+    accessKeyId = config["S3_ACCESS_KEY"] ?? "", secretAccessKey = config["S3_SECRET_KEY"] ?? "", sessionToken = "",
+    bucket = config["S3_BUCKET"] ?? "", repository = user.UserName, endpoint = config["S3_ENDPOINT"] ?? "",
+    cloudflare = false, expiresAt = DateTimeOffset.UtcNow.AddHours(1),
+};
 
 static object UserJson(User u) => new
 {

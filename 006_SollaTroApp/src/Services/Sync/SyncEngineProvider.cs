@@ -1,7 +1,7 @@
 using Amazon.Runtime;
 using TalbeMex.Core;
 using SollaTro.App.Services.Session;
-using SollaTro.App.Services.Storage;
+using SollaTro.App.Services.Settings;
 using SollaTro.Core.Constants.Requests;
 using SollaTro.Core.Entity.Settings;
 using SollaTro.Core.Sync.Enum;
@@ -25,6 +25,7 @@ public sealed class SyncEngineProvider : ISyncEngineProvider
     private readonly StorageCredentialCache _storage;
     private readonly SftpDeviceKeyService _deviceKey;
     private readonly ITransferTypeService _transferType;
+    private readonly ISettingsService _settings;
     private readonly string _saveInfoDbPath;
     private readonly string _xStorageDbPath;
 
@@ -40,7 +41,7 @@ public sealed class SyncEngineProvider : ISyncEngineProvider
     // only guards the cheap, synchronous singleton assignment/read.
     private readonly object _createLock = new();
 
-    public SyncEngineProvider(ISessionService session, ITransferTypeService transferType, StorageCredentialCache storage, SftpDeviceKeyService deviceKey, SyncInputJobCoordinator syncJobs,
+    public SyncEngineProvider(ISessionService session, ITransferTypeService transferType, StorageCredentialCache storage, SftpDeviceKeyService deviceKey, SyncInputJobCoordinator syncJobs, ISettingsService settings,
         string? saveInfoDbPath = null, string? xStorageDbPath = null)
     {
         _session = session;
@@ -48,6 +49,7 @@ public sealed class SyncEngineProvider : ISyncEngineProvider
         _storage = storage;
         _deviceKey = deviceKey;
         _syncJobs = syncJobs;
+        _settings = settings;
         _saveInfoDbPath = saveInfoDbPath!;
         _xStorageDbPath = xStorageDbPath!;
         // Token rotation goes through the shared coordinator.
@@ -106,7 +108,7 @@ public sealed class SyncEngineProvider : ISyncEngineProvider
     /// </summary>
     private ITalbemexSyncAppProvider Create()
     {
-        var settings = new SettingsEntity();
+        var settings = _settings.Current;
         var storage = _storage.Current();
         // Ensure the local device keypair exists before handing its private half to the SDK.
         _deviceKey.EnsureLocal();
@@ -119,7 +121,7 @@ public sealed class SyncEngineProvider : ISyncEngineProvider
             _session.AccessToken ?? string.Empty,
             Assembly.GetExecutingAssembly().GetName().Version?.ToString() ?? "1.0.0",
             talbeMexHost.Sftp,
-            22,
+            talbeMexHost.Sftp_port,
             storage.Bucket,
             storage.Repository,
             string.Empty,

@@ -7,7 +7,7 @@ namespace SollaTro.App.Services.Sync;
 /// <summary>Where render outputs upload to, for one session. Never persisted.</summary>
 public interface ITransferTypeService
 {
-    /// <summary>User choice this session; <see cref="EnumTransferTypeMode.Server"/> means
+    /// <summary>User choice this session; <see cref="EnumTransferTypeMode.Auto"/> means
     /// "defer to the server's assignment".</summary>
     EnumTransferTypeMode Mode { get; set; }
 
@@ -17,7 +17,7 @@ public interface ITransferTypeService
 
 public sealed partial class TransferTypeService : ObservableObject, ITransferTypeService
 {
-    public const EnumTransferTypeMode DefaultMode = EnumTransferTypeMode.Server;
+    public const EnumTransferTypeMode DefaultMode = EnumTransferTypeMode.Auto;
 
     private readonly ISessionService _session;
 
@@ -30,13 +30,13 @@ public sealed partial class TransferTypeService : ObservableObject, ITransferTyp
     public TransferTypeService(ISessionService session) => _session = session;
 
     /// <summary>
-    /// S3 and WebDav force that target; Server, or any other value, defers to the session's
+    /// S3 and Sftp force that target; Auto, or any other value, defers to the session's
     /// assigned type, read on each access.
     /// </summary>
     public EnumTranferServerType Effective => Mode switch
     {
         EnumTransferTypeMode.S3 => EnumTranferServerType.S3,
-        EnumTransferTypeMode.WebDav => EnumTranferServerType.WebDav,
+        EnumTransferTypeMode.Sftp => EnumTranferServerType.Sftp,
         _ => _session.TransferType,
     };
 }
