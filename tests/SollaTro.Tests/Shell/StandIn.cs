@@ -25,7 +25,7 @@ public sealed class StandIn : IDisposable
     public StandIn()
     {
         var natsPort = FreePort();
-        _nats = Process.Start(new ProcessStartInfo("nats-server", $"-a 127.0.0.1 -p {natsPort}") { RedirectStandardError = true, RedirectStandardOutput = true })!;
+        _nats = Process.Start(new ProcessStartInfo(File.Exists("/usr/sbin/nats-server") ? "/usr/sbin/nats-server" : "nats-server", $"-a 127.0.0.1 -p {natsPort}") { RedirectStandardError = true, RedirectStandardOutput = true })!;
         WaitForPort(natsPort);
         var apiPort = FreePort();
         Url = $"http://127.0.0.1:{apiPort}";
