@@ -1,0 +1,61 @@
+using Avalonia.Headless;
+using CommunityToolkit.Mvvm.Messaging;
+using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Services.Navigation;
+using SollaTro.App.Services.Session;
+using SollaTro.App.Services.Sync;
+using SollaTro.App.Services.WindowChrome;
+using SollaTro.App.ViewModels;
+using SollaTro.App.ViewModels.Main;
+using SollaTro.App.ViewModels.Starter;
+using SollaTro.Core.Realtime;
+using SollaTro.Core.Sync.Enum;
+using SollaTro.Sync.Provider;
+using SollaTro.Tests.Shell;
+using AppRoot = SollaTro.App.App;
+
+namespace SollaTro.Tests.App;
+
+/// <summary>
+/// The sync engine as the program's composition (App.BuildServices) hands it out, for a user signed
+/// in through the starter's login against the backend stand-in (which also vends the storage session).
+/// </summary>
+[Collection(StandInCollection.Name)]
+public sealed class SyncEngineProviderTests(StandIn standIn)
+{
+    [Fact]
+    public Task A_token_refresh_reaches_the_live_engine() => OnUi(async () =>
+    {
+        // The engine opens its SFTP sessions on creation: keep them on loopback (a refusal is fine here).
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SFTP_HOST")))
+            Environment.SetEnvironmentVariable("SFTP_HOST", "127.0.0.1");
+        var services = AppRoot.BuildServices(new WindowChromeService());
+        services.GetRequiredService<INavigationService>().NavigateToStarter();
+        var login = services.GetRequiredService<LoginViewModel>();
+        login.Form.Username = await standIn.NewUserAsync();
+        login.Form.Password = "secret-1";
+        Assert.True(await login.LoginAsync(string.Empty));
+        var session = services.GetRequiredService<ISessionService>();
+        var provider = services.GetRequiredService<ISyncEngineProvider>();
+        // SFTP mode: the stand-in's storage session then needs no S3 host.
+        services.GetRequiredService<ITransferTypeService>().Mode = EnumTransferTypeMode.Sftp;
+
+        var engine = Assert.IsType<TalbemexSyncAppProvider>(await Task.Run(provider.GetOrCreate));
+        Assert.Equal(session.AccessToken, engine.xStorageDbProvider.UserToken);
+        var first = session.AccessToken;
+        Assert.NotNull(services.GetRequiredService<SessionTokenRefreshService>().EnsureForSyncJob(force: true));
+        Assert.NotEqual(first, session.AccessToken);
+        Assert.Equal(session.AccessToken, engine.xStorageDbProvider.UserToken);
+        Assert.Equal(session.AccessToken, engine.localDbProvider.userToken);
+
+        provider.Reset();
+        services.GetRequiredService<SessionTokenRefreshService>().Stop();
+        await services.GetRequiredService<IRealtimeService>().DisconnectAsync();
+        foreach (var recipient in new object[] { services.GetRequiredService<MainShellViewModel>(), services.GetRequiredService<ShellViewModel>() })
+            WeakReferenceMessenger.Default.UnregisterAll(recipient);
+    });
+
+    private static Task OnUi(Func<Task> body) =>
+        HeadlessUnitTestSession.GetOrStartForAssembly(typeof(HeadlessApp).Assembly)
+            .Dispatch(async () => { await body(); return true; }, CancellationToken.None);
+}
