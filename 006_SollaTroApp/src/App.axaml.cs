@@ -108,6 +108,16 @@ public partial class App : Application
         services.AddSingleton<MainHeaderViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Notification.NotificationsPopoverViewModel>();
 
+        // Settings dialog and its tabs
+        services.AddSingleton<SollaTro.App.Services.Clipboard.IClipboardService, SollaTro.App.Services.Clipboard.ClipboardService>();
+        services.AddSingleton<SollaTro.App.Services.FilePicker.IFilePickerService, SollaTro.App.Services.FilePicker.FilePickerService>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.AccountSettingsViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.GeneralSettingsViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.SecuritySettingsViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.AboutSettingsViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.SettingsContainerViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Settings.Dialogs.Enter2FactorCodeDialogViewModel>();
+
         var provider = services.BuildServiceProvider();
         Services = provider;
         return provider;

@@ -10,7 +10,7 @@ namespace SollaTro.App.Messaging;
 /// data giữ ở UI cục bộ subscribe để reset state cũ ngay lập tức — nếu không, UC
 /// đang Visible vẫn hiển thị data stale của user cũ.
 /// </summary>
-public sealed record SignOutRequestedMessage(bool SkipConfirm = false);
+public sealed record SignOutRequestedMessage(bool SkipConfirm = false, bool CloseApplication = false, bool skipItemSaveFailureDialog = false);
 
 /// <summary>
 /// Toast nhẹ ở bottom-right, tự đóng sau vài giây. Dùng cho info / success —

@@ -242,6 +242,13 @@ public static partial class Win32NativeFileDialog
         void GetSelectedItems(out IShellItemArray ppsai);
     }
 
+    // The shell's FileOpenDialog coclass (CLSID_FileOpenDialog).
+    [System.Runtime.InteropServices.ComImport]
+    [System.Runtime.InteropServices.Guid("DC1C5A9C-E88A-4DDE-A5A1-60F82A20AEF7")]
+    private class FileOpenDialogClass
+    {
+    }
+
     [System.Runtime.InteropServices.ComImport]
     [System.Runtime.InteropServices.Guid("43826D1E-E718-42EE-BC55-A1E261C37BFE")]
     [System.Runtime.InteropServices.InterfaceType(

@@ -7,7 +7,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using SollaTro.App.Messaging;
-using SollaTro.App.Navigation;
 using SollaTro.App.Services;
 using SollaTro.App.Services.FilePicker;
 using SollaTro.App.Services.Localization;
@@ -38,6 +37,11 @@ namespace SollaTro.App.ViewModels.Main.Settings
         [ObservableProperty] private UserGender _gender = UserGender.Male;
         [ObservableProperty] private Bitmap? _avatarPreview;
         [ObservableProperty] private DateTimeOffset? _birthday;
+
+        /// <summary>The signed-in account's id, refreshed with each loaded profile.</summary>
+        public string? AccountId => _session.UserId;
+
+        partial void OnProfileChanged(UserInformationDto? value) => OnPropertyChanged(nameof(AccountId));
 
         public bool IsMale
         {

@@ -61,6 +61,7 @@ public sealed partial class SecuritySettingsViewModel : ViewModelBase, ITabLifec
 
     [ObservableProperty]
     [NotifyCanExecuteChangedFor(nameof(ChangePasswordCommand))]
+    [NotifyPropertyChangedFor(nameof(IsPasswordStrong))]
     private double _passwordStrengthValue;
 
     /// <summary>
@@ -263,6 +264,8 @@ public sealed partial class SecuritySettingsViewModel : ViewModelBase, ITabLifec
     {
         IsUnmaskConfirmPassword = !IsUnmaskConfirmPassword;
     }
+
+    partial void OnNewPasswordChanged(string value) => UpdatePasswordStrength(value);
 
     private void UpdatePasswordStrength(string password)
     {

@@ -3,7 +3,7 @@ using Avalonia.Markup.Xaml;
 
 namespace SollaTro.App.Views.Main.Settings;
 
-public class AboutSettingsView : UserControl
+public partial class AboutSettingsView : UserControl
 {
     public AboutSettingsView()
     {

@@ -7,7 +7,7 @@ namespace SollaTro.App.Views.Main.Settings;
 /// <summary>
 /// Compiled bindings expect a GeneralSettingsViewModel DataContext.
 /// </summary>
-public class GeneralSettingsView : UserControl
+public partial class GeneralSettingsView : UserControl
 {
   public GeneralSettingsView() => this.InitializeComponent();
 
