@@ -1,6 +1,7 @@
 using Avalonia.Headless;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Messaging;
 using SollaTro.App.Services.Navigation;
 using SollaTro.App.Services.Session;
 using SollaTro.App.Services.Sync;
@@ -8,7 +9,6 @@ using SollaTro.App.Services.WindowChrome;
 using SollaTro.App.ViewModels;
 using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Starter;
-using SollaTro.Core.Realtime;
 using SollaTro.Core.Sync.Enum;
 using SollaTro.Sync.Provider;
 using SollaTro.Tests.Shell;
@@ -24,7 +24,7 @@ namespace SollaTro.Tests.App;
 public sealed class SyncEngineProviderTests(StandIn standIn)
 {
     [Fact]
-    public Task A_token_refresh_reaches_the_live_engine() => OnUi(async () =>
+    public Task A_token_refresh_reaches_the_live_engine_and_sign_out_drops_it() => OnUi(async () =>
     {
         // The engine opens its SFTP sessions on creation: keep them on loopback (a refusal is fine here).
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SFTP_HOST")))
@@ -48,9 +48,12 @@ public sealed class SyncEngineProviderTests(StandIn standIn)
         Assert.Equal(session.AccessToken, engine.xStorageDbProvider.UserToken);
         Assert.Equal(session.AccessToken, engine.localDbProvider.userToken);
 
-        provider.Reset();
-        services.GetRequiredService<SessionTokenRefreshService>().Stop();
-        await services.GetRequiredService<IRealtimeService>().DisconnectAsync();
+        WeakReferenceMessenger.Default.Send(new SignOutRequestedMessage(true));
+        var navigation = services.GetRequiredService<INavigationService>();
+        for (var i = 0; i < 100 && navigation.CurrentViewModel is not StarterViewModel; i++)
+            await Task.Delay(50);
+        Assert.Null(provider.Current);
+
         foreach (var recipient in new object[] { services.GetRequiredService<MainShellViewModel>(), services.GetRequiredService<ShellViewModel>() })
             WeakReferenceMessenger.Default.UnregisterAll(recipient);
     });

@@ -8,6 +8,7 @@ using SollaTro.App.Services.Dialog;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.Services.Navigation;
 using SollaTro.App.Services.Session;
+using SollaTro.App.Services.Sync;
 using SollaTro.App.ViewModels.DialogsCommon;
 using SollaTro.Core.Realtime;
 
@@ -181,6 +182,7 @@ public sealed partial class MainShellViewModel : ViewModelBase, IMainNavigator, 
         _services.GetRequiredService<SessionTokenRefreshService>().Stop();
         await _services.GetRequiredService<IRealtimeService>().DisconnectAsync();
         _session.ClearSession();
+        _services.GetRequiredService<ISyncEngineProvider>().Reset();
         ClearForSignOut();
         (CurrentView as ITabLifecycle)?.OnTabDeactivated();
         CurrentView = null;
