@@ -62,11 +62,11 @@ api.MapPost("/auth/login", async (HttpRequest req) =>
         return Fail("auth.account_not_exist", "The account does not exist.");
     if (user.Password != input.Str("password"))
         return Fail("auth.wrong_password", "Wrong password.");
-    if (user.TwoFactorCode is not null)
+    if (user.TwoFactorOn)
     {
         if (string.IsNullOrEmpty(code))
             return Fail("auth.need_two_factor", "A two-factor code is needed.");
-        if (code != user.TwoFactorCode)
+        if (!TwoFactorCodeOk(user, code))
             return Fail("auth.invalid_two_factor", "Wrong two-factor code.");
     }
     return Ok(Session(user));
@@ -109,7 +109,7 @@ api.MapMethods("/auth/two-factor/precheck", getOrPost, async (HttpRequest req) =
     User? user;
     lock (store.Gate) user = store.FindUser(input.Str("username") ?? input.Str("email"));
     user ??= await Bearer(req, input);
-    return Ok(new { enabled = user?.TwoFactorCode is not null });
+    return Ok(new { enabled = user?.TwoFactorOn == true });
 });
 
 api.MapMethods("/promotion/active-login-banners/{platformId}", getOrPost, (string platformId) =>
@@ -188,6 +188,73 @@ api.MapMethods("/auth/storage", getOrPost, async (HttpRequest req) =>
 {
     var user = await Bearer(req);
     return user is null ? Unauthorized() : Ok(StorageSession(user));
+});
+
+// ---- Issue 7: settings dialog (profile, password, two-factor) ----
+
+// A GET reads the profile; a POST carrying profile fields (the adapter keeps those as POST) changes it.
+api.MapMethods("/auth/profile-settings", getOrPost, async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        user.FullName = input.Str("fullName") ?? user.FullName;
+        user.Phone = input.Str("phone") ?? user.Phone;
+        user.Gender = input.Int("gender") ?? user.Gender;
+        user.Birthday = long.TryParse(input.Str("birthday"), out var birthday) ? birthday : user.Birthday;
+        user.ProfilePhoto = input.Str("profilePhoto") ?? input.Str("avatar") ?? user.ProfilePhoto;
+    }
+    return Ok(UserJson(user));
+});
+
+api.MapPost("/auth/change-password", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var next = input.Str("newPassword");
+    if (user.Password != input.Str("currentPassword"))
+        return Fail("auth.wrong_password", "The current password is wrong.");
+    if (string.IsNullOrEmpty(next) || next != input.Str("confirmPassword"))
+        return Fail("auth.invalid_request", "The new passwords differ.");
+    lock (store.Gate) user.Password = next;
+    return Ok(null);
+});
+
+// The state and the authenticator setup in one reply: a secret per user and its otpauth URI as a PNG QR code.
+api.MapMethods("/auth/two-factor", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    string secret;
+    lock (store.Gate) secret = user.TwoFactorSecret ??= OtpNet.Base32Encoding.ToString(OtpNet.KeyGeneration.GenerateRandomKey(20));
+    var uri = $"otpauth://totp/SollaTro:{Uri.EscapeDataString(user.UserName)}?secret={secret}&issuer=SollaTro";
+    var png = QRCoder.PngByteQRCodeHelper.GetQRCode(uri, QRCoder.QRCodeGenerator.ECCLevel.M, 5);
+    return Ok(new { enabled = user.TwoFactorOn, secret, qrUri = "data:image/png;base64," + Convert.ToBase64String(png) });
+});
+
+api.MapPost("/auth/two-factor/enable", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    if (!TwoFactorCodeOk(user, input.Str("twoFactorAuthentionCode")))
+        return Fail("auth.invalid_two_factor", "Wrong two-factor code.");
+    lock (store.Gate) user.TotpOn = true;
+    return Ok(new { TwoFactorEnabled = true, ValidateTwoFactorPIN = true });
+});
+
+api.MapPost("/auth/two-factor/disable", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    if (!user.TwoFactorOn || !TwoFactorCodeOk(user, input.Str("twoFactorAuthentionCode")))
+        return Fail("auth.invalid_two_factor", "Wrong two-factor code.");
+    lock (store.Gate) (user.TotpOn, user.TwoFactorCode) = (false, null);
+    return Ok(new { TwoFactorEnabled = false, ValidateTwoFactorPIN = true });
 });
 
 // ---- Test-only routes: the only way to change state that the client cannot change itself ----
@@ -281,6 +348,11 @@ User? TestUser(Input input)
         return id is not null ? store.Users.FirstOrDefault(u => u.Id == id) : store.FindUser(input.Str("userName"));
 }
 
+// A test's fixed code, or the current authenticator code of the secret the settings handed out.
+static bool TwoFactorCodeOk(User user, string? code) =>
+    !string.IsNullOrEmpty(code) && (code == user.TwoFactorCode || user.TwoFactorSecret is { } secret
+        && new OtpNet.Totp(OtpNet.Base32Encoding.ToBytes(secret)).VerifyTotp(code, out _, OtpNet.VerificationWindow.RfcSpecifiedNetworkDelay));
+
 int Unseen(User user) => store.Notifications.Count(n => n.UserId == user.Id && !n.Read);
 
 object Session(User user)
@@ -309,6 +381,7 @@ object StorageSession(User user) => new
 static object UserJson(User u) => new
 {
     id = u.Id, userName = u.UserName, email = u.Email, phone = u.Phone, countryCode = u.CountryCode,
+    fullName = u.FullName, gender = u.Gender, birthday = u.Birthday, profilePhoto = u.ProfilePhoto,
     affiliateId = u.AffiliateId, status = 1, isPrime = false, balance = u.Balance, extraBalance = u.ExtraBalance,
     createdAt = u.CreatedAt,
 };

@@ -7,12 +7,21 @@ public sealed class User
     public string UserName { get; init; } = "";
     public string Email { get; init; } = "";
     public string Password { get; set; } = "";
-    public string? Phone { get; init; }
+    public string? Phone { get; set; }
+    public string? FullName { get; set; }
+    public int? Gender { get; set; }
+    /// <summary>Unix milliseconds, as the client's profile form sends it.</summary>
+    public long? Birthday { get; set; }
+    public string? ProfilePhoto { get; set; }
     public string? CountryCode { get; init; }
     public string? AffiliateId { get; init; }
     public DateTime CreatedAt { get; init; } = DateTime.UtcNow;
     /// <summary>Set only by a test's call; null means two-factor is off.</summary>
     public string? TwoFactorCode { get; set; }
+    /// <summary>The authenticator secret (Base32) the security settings hand out; TotpOn once a code from it was confirmed.</summary>
+    public string? TwoFactorSecret { get; set; }
+    public bool TotpOn { get; set; }
+    public bool TwoFactorOn => TwoFactorCode is not null || TotpOn;
     /// <summary>Starts at 0 (unpaid); only a test's call changes it.</summary>
     public decimal Balance { get; set; }
     public decimal ExtraBalance { get; set; }

@@ -1,0 +1,76 @@
+using Avalonia.Headless;
+using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Services.Dialog;
+using SollaTro.App.Services.Localization;
+using SollaTro.App.Services.Navigation;
+using SollaTro.App.Services.Settings;
+using SollaTro.App.Services.WindowChrome;
+using SollaTro.App.ViewModels.Main;
+using SollaTro.App.ViewModels.Main.Settings;
+using SollaTro.App.ViewModels.Starter;
+
+namespace SollaTro.Tests.Shell;
+
+/// <summary>
+/// The settings dialog through the program's own composition, opened from the header of a session
+/// signed in against the backend stand-in.
+/// </summary>
+[Collection(StandInCollection.Name)]
+public sealed class SettingsTests(StandIn standIn)
+{
+    [Fact]
+    public Task The_header_opens_settings_on_the_account_profile_and_General_sets_and_saves_the_language() =>
+        HeadlessUnitTestSession.GetOrStartForAssembly(typeof(HeadlessApp).Assembly).Dispatch(async () =>
+        {
+            var user = await standIn.NewUserAsync();
+            var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
+            services.GetRequiredService<INavigationService>().NavigateToStarter();
+            var login = services.GetRequiredService<LoginViewModel>();
+            login.Form.Username = user;
+            login.Form.Password = "secret-1";
+            Assert.True(await login.LoginAsync(string.Empty));
+            var settings = services.GetRequiredService<ISettingsService>();
+            var loc = services.GetRequiredService<LocalizationService>();
+            var (language, chosen) = (settings.Current.Language, settings.Current.LanguageChosenByUser);
+            try
+            {
+                services.GetRequiredService<MainHeaderViewModel>().OpenSettingsCommand.Execute(null);
+                var dialogs = services.GetRequiredService<DialogService>();
+                for (var i = 0; i < 200 && dialogs.CurrentDialog is not SettingsContainerViewModel; i++)
+                    await Task.Delay(50);
+                var container = Assert.IsType<SettingsContainerViewModel>(dialogs.CurrentDialog);
+                // PrepareAsync shows the dialog only once the account tab holds the profile from auth/me.
+                Assert.True(container.IsAccountTab);
+                Assert.Equal(user, container.Account.Profile?.Username);
+
+                container.SelectTabCommand.Execute("General");
+                var target = language == "de" ? "fr" : "de";
+                container.General.SelectedLanguageCode = target;
+
+                Assert.Equal(target, loc.CurrentCulture);
+                Assert.Equal(target, container.General.SelectedLanguageCode);
+                var saved = new SettingsService().Current;
+                Assert.Equal(target, saved.Language);
+                Assert.True(saved.LanguageChosenByUser);
+                container.CancelCommand.Execute(null);
+                Assert.Null(dialogs.CurrentDialog);
+            }
+            finally
+            {
+                loc.SetCulture(language);
+                settings.Current.Language = language;
+                settings.Current.LanguageChosenByUser = chosen;
+                settings.Save();
+                services.GetRequiredService<SollaTro.App.Services.Session.SessionTokenRefreshService>().Stop();
+                await services.GetRequiredService<SollaTro.Core.Realtime.IRealtimeService>().DisconnectAsync();
+                foreach (var recipient in new object[]
+                         {
+                             services.GetRequiredService<MainShellViewModel>(), services.GetRequiredService<MainHeaderViewModel>(),
+                             services.GetRequiredService<SollaTro.App.ViewModels.Main.Notification.NotificationsPopoverViewModel>(),
+                             services.GetRequiredService<SollaTro.App.ViewModels.ShellViewModel>(),
+                         })
+                    CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.UnregisterAll(recipient);
+            }
+            return true;
+        }, CancellationToken.None);
+}
