@@ -179,6 +179,7 @@ public sealed partial class MainShellViewModel : ViewModelBase, IMainNavigator, 
                 return;
         }
         _signingOut = true;
+        _services.GetRequiredService<IDialogService>().CloseCurrent();
         _services.GetRequiredService<SessionTokenRefreshService>().Stop();
         await _services.GetRequiredService<IRealtimeService>().DisconnectAsync();
         _session.ClearSession();
