@@ -25,4 +25,20 @@ public sealed class HeadlessApp : Application
 
     public static Task Run(Action action) =>
         HeadlessUnitTestSession.GetOrStartForAssembly(typeof(HeadlessApp).Assembly).Dispatch(action, CancellationToken.None);
+
+    /// <summary>Runs an async test body on the headless UI thread.</summary>
+    public static Task OnUi(Func<Task> body) =>
+        HeadlessUnitTestSession.GetOrStartForAssembly(typeof(HeadlessApp).Assembly)
+            .Dispatch(async () => { await body(); return true; }, CancellationToken.None);
+
+    public static async Task WaitUntil(Func<bool> condition, TimeSpan? timeout = null)
+    {
+        var end = DateTime.UtcNow + (timeout ?? TimeSpan.FromSeconds(10));
+        while (!condition())
+        {
+            if (DateTime.UtcNow > end)
+                throw new TimeoutException("The condition did not hold in time.");
+            await Task.Delay(50);
+        }
+    }
 }

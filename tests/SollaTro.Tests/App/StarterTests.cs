@@ -15,6 +15,8 @@ using SollaTro.Core.Realtime;
 using SollaTro.Tests.Shell;
 using AppRoot = SollaTro.App.App;
 
+using static SollaTro.Tests.HeadlessApp;
+
 namespace SollaTro.Tests.App;
 
 /// <summary>
@@ -174,19 +176,4 @@ public sealed class StarterTests(StandIn standIn)
         await services.GetRequiredService<IRealtimeService>().DisconnectAsync();
         WeakReferenceMessenger.Default.UnregisterAll(services.GetRequiredService<MainShellViewModel>());
     }
-
-    private static async Task WaitUntil(Func<bool> condition)
-    {
-        var end = DateTime.UtcNow.AddSeconds(10);
-        while (!condition())
-        {
-            if (DateTime.UtcNow > end)
-                throw new TimeoutException("The condition did not hold in time.");
-            await Task.Delay(50);
-        }
-    }
-
-    private static Task OnUi(Func<Task> body) =>
-        HeadlessUnitTestSession.GetOrStartForAssembly(typeof(HeadlessApp).Assembly)
-            .Dispatch(async () => { await body(); return true; }, CancellationToken.None);
 }

@@ -14,6 +14,8 @@ using SollaTro.Sync.Provider;
 using SollaTro.Tests.Shell;
 using AppRoot = SollaTro.App.App;
 
+using static SollaTro.Tests.HeadlessApp;
+
 namespace SollaTro.Tests.App;
 
 /// <summary>
@@ -29,12 +31,7 @@ public sealed class SyncEngineProviderTests(StandIn standIn)
         // The engine opens its SFTP sessions on creation: keep them on loopback (a refusal is fine here).
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SFTP_HOST")))
             Environment.SetEnvironmentVariable("SFTP_HOST", "127.0.0.1");
-        var services = AppRoot.BuildServices(new WindowChromeService());
-        services.GetRequiredService<INavigationService>().NavigateToStarter();
-        var login = services.GetRequiredService<LoginViewModel>();
-        login.Form.Username = await standIn.NewUserAsync();
-        login.Form.Password = "secret-1";
-        Assert.True(await login.LoginAsync(string.Empty));
+        var (services, _) = await standIn.SignInAsync();
         var session = services.GetRequiredService<ISessionService>();
         var provider = services.GetRequiredService<ISyncEngineProvider>();
         // SFTP mode: the stand-in's storage session then needs no S3 host.
@@ -49,16 +46,10 @@ public sealed class SyncEngineProviderTests(StandIn standIn)
         Assert.Equal(session.AccessToken, engine.localDbProvider.userToken);
 
         WeakReferenceMessenger.Default.Send(new SignOutRequestedMessage(true));
-        var navigation = services.GetRequiredService<INavigationService>();
-        for (var i = 0; i < 100 && navigation.CurrentViewModel is not StarterViewModel; i++)
-            await Task.Delay(50);
+        await WaitUntil(() => services.GetRequiredService<INavigationService>().CurrentViewModel is StarterViewModel);
         Assert.Null(provider.Current);
 
         foreach (var recipient in new object[] { services.GetRequiredService<MainShellViewModel>(), services.GetRequiredService<ShellViewModel>() })
             WeakReferenceMessenger.Default.UnregisterAll(recipient);
     });
-
-    private static Task OnUi(Func<Task> body) =>
-        HeadlessUnitTestSession.GetOrStartForAssembly(typeof(HeadlessApp).Assembly)
-            .Dispatch(async () => { await body(); return true; }, CancellationToken.None);
 }

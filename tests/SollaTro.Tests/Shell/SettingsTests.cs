@@ -20,15 +20,9 @@ public sealed class SettingsTests(StandIn standIn)
 {
     [Fact]
     public Task The_header_opens_settings_on_the_account_profile_and_General_sets_and_saves_the_language() =>
-        HeadlessUnitTestSession.GetOrStartForAssembly(typeof(HeadlessApp).Assembly).Dispatch(async () =>
+        HeadlessApp.OnUi(async () =>
         {
-            var user = await standIn.NewUserAsync();
-            var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
-            services.GetRequiredService<INavigationService>().NavigateToStarter();
-            var login = services.GetRequiredService<LoginViewModel>();
-            login.Form.Username = user;
-            login.Form.Password = "secret-1";
-            Assert.True(await login.LoginAsync(string.Empty));
+            var (services, user) = await standIn.SignInAsync();
             var settings = services.GetRequiredService<ISettingsService>();
             var loc = services.GetRequiredService<LocalizationService>();
             var (language, chosen) = (settings.Current.Language, settings.Current.LanguageChosenByUser);
@@ -61,16 +55,7 @@ public sealed class SettingsTests(StandIn standIn)
                 settings.Current.Language = language;
                 settings.Current.LanguageChosenByUser = chosen;
                 settings.Save();
-                services.GetRequiredService<SollaTro.App.Services.Session.SessionTokenRefreshService>().Stop();
-                await services.GetRequiredService<SollaTro.Core.Realtime.IRealtimeService>().DisconnectAsync();
-                foreach (var recipient in new object[]
-                         {
-                             services.GetRequiredService<MainShellViewModel>(), services.GetRequiredService<MainHeaderViewModel>(),
-                             services.GetRequiredService<SollaTro.App.ViewModels.Main.Notification.NotificationsPopoverViewModel>(),
-                             services.GetRequiredService<SollaTro.App.ViewModels.ShellViewModel>(),
-                         })
-                    CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.UnregisterAll(recipient);
+                await StandIn.CloseAsync(services);
             }
-            return true;
-        }, CancellationToken.None);
+        });
 }

@@ -14,6 +14,8 @@ using SollaTro.App.ViewModels.Starter;
 using SollaTro.Core.Auth;
 using SollaTro.Core.Realtime;
 
+using static SollaTro.Tests.HeadlessApp;
+
 namespace SollaTro.Tests.Shell;
 
 /// <summary>
@@ -35,13 +37,13 @@ public sealed class ShellTests(StandIn standIn)
             Assert.Contains(key, keys);
             Assert.Equal(key, shell.ActiveMenuKey);
         }
-        await CloseAsync(services);
+        await StandIn.CloseAsync(services);
     });
 
     [Fact]
     public Task Sign_out_stops_the_session_and_returns_to_the_starter() => OnUi(async () =>
     {
-        var (services, _) = await SignInAsync();
+        var (services, _) = await standIn.SignInAsync();
         var navigation = services.GetRequiredService<INavigationService>();
         var realtime = services.GetRequiredService<IRealtimeService>();
         Assert.IsType<MainShellViewModel>(navigation.CurrentViewModel);
@@ -52,13 +54,13 @@ public sealed class ShellTests(StandIn standIn)
         await WaitUntil(() => navigation.CurrentViewModel is StarterViewModel);
         Assert.False(services.GetRequiredService<ISessionService>().IsLoggedIn);
         Assert.False(realtime.IsConnected);
-        await CloseAsync(services);
+        await StandIn.CloseAsync(services);
     });
 
     [Fact]
     public Task Sign_out_asks_first_and_a_cancel_keeps_the_session() => OnUi(async () =>
     {
-        var (services, _) = await SignInAsync();
+        var (services, _) = await standIn.SignInAsync();
         var dialogs = services.GetRequiredService<DialogService>();
 
         WeakReferenceMessenger.Default.Send(new SignOutRequestedMessage());
@@ -68,13 +70,13 @@ public sealed class ShellTests(StandIn standIn)
 
         Assert.True(services.GetRequiredService<ISessionService>().IsLoggedIn);
         Assert.IsType<MainShellViewModel>(services.GetRequiredService<INavigationService>().CurrentViewModel);
-        await CloseAsync(services);
+        await StandIn.CloseAsync(services);
     });
 
     [Fact]
     public Task Refresh_loop_renews_an_access_token_near_its_expiry() => OnUi(async () =>
     {
-        var (services, _) = await SignInAsync();
+        var (services, _) = await standIn.SignInAsync();
         var session = services.GetRequiredService<ISessionService>();
         var first = session.AccessToken;
         var firstExpiry = session.AccessTokenExpiresAt;
@@ -83,13 +85,13 @@ public sealed class ShellTests(StandIn standIn)
         Assert.True(session.IsLoggedIn);
         // The expiry the loop goes by: the stored one, else the token's own.
         Assert.True(SessionTokenRefreshDecision.ResolveExpiry(session.AccessToken, session.AccessTokenExpiresAt) > firstExpiry);
-        await CloseAsync(services);
+        await StandIn.CloseAsync(services);
     });
 
     [Fact]
     public Task A_notification_created_on_the_server_arrives_through_NATS_and_shows() => OnUi(async () =>
     {
-        var (services, user) = await SignInAsync();
+        var (services, user) = await standIn.SignInAsync();
         var realtime = services.GetRequiredService<IRealtimeService>();
         var popover = services.GetRequiredService<NotificationsPopoverViewModel>();
         var arrived = new TaskCompletionSource();
@@ -107,13 +109,13 @@ public sealed class ShellTests(StandIn standIn)
         Assert.True(arrived.Task.IsCompleted);
         await WaitUntil(() => popover.Notifications.Any(n => n.Message.StartsWith("Arrived")));
         WeakReferenceMessenger.Default.UnregisterAll(recipient);
-        await CloseAsync(services);
+        await StandIn.CloseAsync(services);
     });
 
     [Fact]
     public Task Notifications_list_newest_first_and_reading_one_or_all_lowers_the_count() => OnUi(async () =>
     {
-        var (services, user) = await SignInAsync();
+        var (services, user) = await standIn.SignInAsync();
         await standIn.AddNotificationAsync(user, "Older");
         await standIn.AddNotificationAsync(user, "Newer");
         var popover = services.GetRequiredService<NotificationsPopoverViewModel>();
@@ -133,47 +135,7 @@ public sealed class ShellTests(StandIn standIn)
         await popover.MarkAllReadCommand.ExecuteAsync(null);
         await WaitUntil(() => popover.UnreadCount == 0);
         Assert.All(popover.Notifications, n => Assert.True(n.IsRead));
-        await CloseAsync(services);
+        await StandIn.CloseAsync(services);
     });
 
-    /// <summary>Signs a fresh user in through the starter's login, which opens the main shell.</summary>
-    private async Task<(IServiceProvider Services, string User)> SignInAsync()
-    {
-        var user = await standIn.NewUserAsync();
-        var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
-        services.GetRequiredService<INavigationService>().NavigateToStarter();
-        var login = services.GetRequiredService<LoginViewModel>();
-        login.Form.Username = user;
-        login.Form.Password = "secret-1";
-        Assert.True(await login.LoginAsync(string.Empty));
-        return (services, user);
-    }
-
-    /// <summary>Ends the test's session services and takes its view models off the shared messenger.</summary>
-    private static async Task CloseAsync(IServiceProvider services)
-    {
-        services.GetRequiredService<SessionTokenRefreshService>().Stop();
-        await services.GetRequiredService<IRealtimeService>().DisconnectAsync();
-        foreach (var recipient in new object[]
-                 {
-                     services.GetRequiredService<MainShellViewModel>(), services.GetRequiredService<MainHeaderViewModel>(),
-                     services.GetRequiredService<NotificationsPopoverViewModel>(), services.GetRequiredService<ShellViewModel>(),
-                 })
-            WeakReferenceMessenger.Default.UnregisterAll(recipient);
-    }
-
-    private static async Task WaitUntil(Func<bool> condition, TimeSpan? timeout = null)
-    {
-        var end = DateTime.UtcNow + (timeout ?? TimeSpan.FromSeconds(10));
-        while (!condition())
-        {
-            if (DateTime.UtcNow > end)
-                throw new TimeoutException("The condition did not hold in time.");
-            await Task.Delay(50);
-        }
-    }
-
-    private static Task OnUi(Func<Task> body) =>
-        HeadlessUnitTestSession.GetOrStartForAssembly(typeof(HeadlessApp).Assembly)
-            .Dispatch(async () => { await body(); return true; }, CancellationToken.None);
 }

@@ -3,6 +3,16 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
+using CommunityToolkit.Mvvm.Messaging;
+using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Services.Session;
+using SollaTro.App.ViewModels;
+using SollaTro.App.ViewModels.Main;
+using SollaTro.App.ViewModels.Main.Notification;
+using SollaTro.Core.Realtime;
+using SollaTro.App.Services.Navigation;
+using SollaTro.App.Services.WindowChrome;
+using SollaTro.App.ViewModels.Starter;
 
 namespace SollaTro.Tests.Shell;
 
@@ -33,6 +43,32 @@ public sealed class StandIn : IDisposable
         new Thread(() => typeof(ApiServer.Store).Assembly.EntryPoint!.Invoke(null, [args])) { IsBackground = true }.Start();
         WaitForPort(apiPort);
         Environment.SetEnvironmentVariable("APPDESKTOP_API", Url);
+    }
+
+    /// <summary>Signs a fresh user in through the starter's login, which opens the main shell.</summary>
+    public async Task<(IServiceProvider Services, string User)> SignInAsync()
+    {
+        var user = await NewUserAsync();
+        var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
+        services.GetRequiredService<INavigationService>().NavigateToStarter();
+        var login = services.GetRequiredService<LoginViewModel>();
+        login.Form.Username = user;
+        login.Form.Password = "secret-1";
+        Assert.True(await login.LoginAsync(string.Empty));
+        return (services, user);
+    }
+
+    /// <summary>Ends the test's session services and takes its view models off the shared messenger.</summary>
+    public static async Task CloseAsync(IServiceProvider services)
+    {
+        services.GetRequiredService<SessionTokenRefreshService>().Stop();
+        await services.GetRequiredService<IRealtimeService>().DisconnectAsync();
+        foreach (var recipient in new object[]
+                 {
+                     services.GetRequiredService<MainShellViewModel>(), services.GetRequiredService<MainHeaderViewModel>(),
+                     services.GetRequiredService<NotificationsPopoverViewModel>(), services.GetRequiredService<ShellViewModel>(),
+                 })
+            WeakReferenceMessenger.Default.UnregisterAll(recipient);
     }
 
     public string Url { get; }
