@@ -118,6 +118,14 @@ public partial class App : Application
         services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.SettingsContainerViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.Settings.Dialogs.Enter2FactorCodeDialogViewModel>();
 
+        // Dashboard
+
+        // Machines
+
+        // Transfer
+
+        // Money
+
         var provider = services.BuildServiceProvider();
         Services = provider;
         return provider;

@@ -257,6 +257,14 @@ api.MapPost("/auth/two-factor/disable", async (HttpRequest req) =>
     return Ok(new { TwoFactorEnabled = false, ValidateTwoFactorPIN = true });
 });
 
+// ---- Dashboard routes ----
+
+// ---- Machine routes ----
+
+// ---- Transfer routes ----
+
+// ---- Money routes ----
+
 // ---- Test-only routes: the only way to change state that the client cannot change itself ----
 
 var test = app.MapGroup("/_test");
