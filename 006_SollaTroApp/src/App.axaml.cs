@@ -123,6 +123,8 @@ public partial class App : Application
         // Machines
 
         // Transfer
+        services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TasksViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.TaskDetailDialogViewModel>();
 
         // Money
 

@@ -753,21 +753,24 @@ namespace SollaTro.Core.Dto.Content
 
             foreach (var disableIndex in listDisableIndex)
             {
-                ContextMenu[disableIndex].IsEnabled = false;
+                MenuEntry(disableIndex).IsEnabled = false;
             }
 
             foreach (var enableIndex in listIndexDefault)
             {
-                ContextMenu[enableIndex].IsEnabled = true;
+                MenuEntry(enableIndex).IsEnabled = true;
             }
         }
 
         /// <summary>
         /// Any state set here is overwritten on the next status change by ProcessMenuContext.
         /// </summary>
+        // The collection has no START entry, so its positions are one off the enum values: look up by type.
+        private TaskItemContextMenuDto MenuEntry(int type) => ContextMenu.First(m => (int)m.TypeContextMenu == type);
+
         public void SetEnableContextMenu(int index, bool isEnable)
         {
-            ContextMenu[index].IsEnabled = isEnable;
+            MenuEntry(index).IsEnabled = isEnable;
         }
 
         /// <summary>
