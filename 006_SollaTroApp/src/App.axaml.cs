@@ -127,6 +127,9 @@ public partial class App : Application
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.TaskDetailDialogViewModel>();
 
         // Money
+        Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.IBillingManager, SollaTro.Core.Business.BillingManager>(services);
+        services.AddSingleton<SollaTro.App.Services.InvoiceExport.IInvoiceExportService, SollaTro.App.Services.InvoiceExport.InvoiceExportService>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Billing.MenuBillingListViewModel>();
 
         var provider = services.BuildServiceProvider();
         Services = provider;

@@ -19,6 +19,7 @@ if (string.IsNullOrWhiteSpace(config["urls"]))
     builder.WebHost.UseUrls("http://127.0.0.1:5080");
 var accessSeconds = int.TryParse(config["ACCESS_TOKEN_SECONDS"], out var seconds) && seconds > 0 ? seconds : 900;
 var store = new Store();
+var money = new MoneyState();
 var tokens = new Tokens(TimeSpan.FromSeconds(accessSeconds));
 builder.Services.AddSingleton(sp => new Events(config["NATS_URL"] ?? "nats://127.0.0.1:4222", sp.GetRequiredService<ILogger<Events>>()));
 
@@ -265,6 +266,58 @@ api.MapPost("/auth/two-factor/disable", async (HttpRequest req) =>
 
 // ---- Money routes ----
 
+api.MapMethods("/billing/history", getOrPost, async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var pageIndex = Math.Max(0, input.Int("pageIndex") ?? 0);
+    var pageSize = input.Int("pageSize") is > 0 and var size ? size : int.MaxValue;
+    var ascending = Same(input.Str("directionSort"), "ASC");
+    lock (store.Gate)
+    {
+        var mine = money.Charges.Where(c => c.UserId == user.Id).ToList();
+        var sorted = ascending ? mine.OrderBy(c => c.EndedAt).ThenBy(c => c.Id) : mine.OrderByDescending(c => c.EndedAt).ThenByDescending(c => c.Id);
+        return Ok(new
+        {
+            items = sorted.Skip((int)Math.Min(int.MaxValue, (long)pageIndex * pageSize)).Take(pageSize).Select(ChargeJson).ToList(),
+            total = mine.Count,
+        });
+    }
+});
+
+api.MapMethods("/billing/summary", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        var mine = money.Charges.Where(c => c.UserId == user.Id).ToList();
+        var hours = mine.Sum(c => (c.EndedAt - c.StartedAt).TotalHours);
+        return Ok(new
+        {
+            billingAmount = mine.Sum(c => c.Amount), bonusAmount = mine.Sum(c => c.Bonus),
+            machineCount = mine.Select(c => c.MachineId).Distinct().Count(), runningCount = 0, totalDuration = $"{hours:0.##}h",
+        });
+    }
+});
+
+api.MapMethods("/billing/invoice/{id}", getOrPost, async (HttpRequest req, string id) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    Charge? charge;
+    lock (store.Gate) charge = money.Charges.FirstOrDefault(c => c.UserId == user.Id && (c.Id.ToString() == id || c.Code == id));
+    if (charge is null) return Fail("billing.not_found", "The charge does not exist.");
+    Func<string?, string?> e = System.Net.WebUtility.HtmlEncode;
+    var html = $"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>Invoice {e(charge.Code)}</title></head><body>"
+        + $"<h1>Invoice {e(charge.Code)}</h1><p>{e(user.UserName)}</p><table>"
+        + $"<tr><td>Machine</td><td>{e(charge.MachineName)}</td></tr><tr><td>Package</td><td>{e(charge.PackageName ?? "")}</td></tr>"
+        + $"<tr><td>From</td><td>{charge.StartedAt:u}</td></tr><tr><td>To</td><td>{charge.EndedAt:u}</td></tr>"
+        + $"<tr><td>Charged</td><td>{charge.Amount:0.00}</td></tr><tr><td>Bonus charged</td><td>{charge.Bonus:0.00}</td></tr></table></body></html>";
+    return Ok(new { payload = html, fileName = $"invoice-{charge.Code}.pdf" });
+});
+
 // ---- Test-only routes: the only way to change state that the client cannot change itself ----
 
 var test = app.MapGroup("/_test");
@@ -322,6 +375,29 @@ test.MapPost("/login-banners", async (HttpRequest req) =>
         input.Str("link"), now.AddMinutes(-1), now.AddDays(1));
     lock (store.Gate) store.Banners.Add(banner);
     return Ok(banner);
+});
+
+test.MapPost("/billing", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = TestUser(input);
+    if (user is null) return Fail("test.user_not_found", "No such user.", 404);
+    var ended = DateTime.UtcNow;
+    var hours = input.Decimal("hours") ?? 1;
+    Charge charge;
+    lock (store.Gate)
+    {
+        var id = store.NextId();
+        charge = new Charge
+        {
+            Id = id, UserId = user.Id, Code = input.Str("code") ?? $"B{id:D6}", MachineId = input.Int("machineId"),
+            MachineName = input.Str("machineName") ?? "", PackageName = input.Str("packageName"),
+            Amount = input.Decimal("amount") ?? 0, Bonus = input.Decimal("bonus") ?? 0, PriceHour = input.Decimal("priceHour") ?? 0,
+            StartedAt = ended.AddHours(-(double)hours), EndedAt = ended,
+        };
+        money.Charges.Add(charge);
+    }
+    return Ok(ChargeJson(charge));
 });
 
 app.Run();
@@ -392,6 +468,13 @@ static object UserJson(User u) => new
     fullName = u.FullName, gender = u.Gender, birthday = u.Birthday, profilePhoto = u.ProfilePhoto,
     affiliateId = u.AffiliateId, status = 1, isPrime = false, balance = u.Balance, extraBalance = u.ExtraBalance,
     createdAt = u.CreatedAt,
+};
+
+static object ChargeJson(Charge c) => new
+{
+    id = c.Id, code = c.Code, machineId = c.MachineId, machineName = c.MachineName, amountCharged = c.Amount,
+    bonusPointCharged = c.Bonus, priceHour = c.PriceHour, fixedRental = false, period = 0, packageName = c.PackageName,
+    serviceType = 0, startedAt = c.StartedAt, endedAt = c.EndedAt,
 };
 
 static object NotificationJson(Notification n) => new

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using SollaTro.Core.Common;
-using SollaTro.Core.Interfaces;
 using NReco.PdfGenerator;
 
 namespace SollaTro.App.Services.InvoiceExport;

@@ -15,8 +15,6 @@ using LoadingIndicators.Avalonia;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.Views.Common;
 using SollaTro.Core.Dto.Billing;
-using SollaTro.Core.Enums.Billing;
-using SollaTro.App.Infrastructure;
 using SollaTro.App.ViewModels.Main.Billing;
 using SollaTro.App.ViewModels.Main;
 using CommunityToolkit.Mvvm.Input;
@@ -24,8 +22,6 @@ using CommunityToolkit.Mvvm.Input;
 namespace SollaTro.App.Views.Main.Billing;
 public partial class MenuBillingListView : UserControl
 {
-    public MenuBillingListView() { InitializeComponent();}
-
     private void InitializeComponent()
     {
         var nameScope = new NameScope();
@@ -604,7 +600,7 @@ public partial class MenuBillingListView : UserControl
     /// Bound to the localization service instance, so the text updates when that service raises
     /// change notice for the key.
     /// </summary>
-    private static Binding Localized(string key) => new Binding(key) { Source = LocalizationService.Instance };
+    private static Binding Localized(string key) => new Binding($"[{key}]") { Source = LocalizationService.Instance };
 
     /// <summary>
     /// A dynamic resource is used so brushes and icons follow theme changes at runtime.
