@@ -121,6 +121,24 @@ public partial class App : Application
         // Dashboard
 
         // Machines
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Machine.MachineViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Machine.RemoteDesktopSessionViewModel>();
+        services.AddSingleton<SollaTro.App.Services.Dialog.SettingsDialogWarmup>();
+        services.AddSingleton<SollaTro.App.Services.Terminal.ITerminalLauncher, SollaTro.App.Services.Terminal.TerminalLauncher>();
+        services.AddSingleton<SollaTro.App.Services.FileSave.IFileSaveService, SollaTro.App.Services.FileSave.FileSaveService>();
+        services.AddSingleton<SollaTro.App.Services.RemoteGatewayCatalog>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.SettingsMachineDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.SelectPackageDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.CreateMachineDetailsDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.ShutdownMachineDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.RestartMachineDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.ResetMachineDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.RemoveMachineDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.RenewMachineDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.FixedRentalCostCalculatorViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.DeactivateMachineDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.ConnectMachineDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.ConnectSshDialogViewModel>();
 
         // Transfer
         services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TasksViewModel>();

@@ -262,6 +262,155 @@ api.MapPost("/auth/two-factor/disable", async (HttpRequest req) =>
 
 // ---- Machine routes ----
 
+var machines = new MachineState();
+string Setting(string name, string fallback) => string.IsNullOrWhiteSpace(config[name]) ? fallback : config[name]!;
+
+object MachineJson(RentedMachine m) => new
+{
+    id = m.Id, name = m.Name, computerName = m.Name, status = m.Status, bootReady = m.BootReady, canBoot = m.Status == RentedMachine.Off,
+    operatingSystem = m.OperatingSystem, osVersion = m.OsVersion, packageId = m.Package.Id, packageName = m.Package.Name,
+    gpuCount = m.Package.GpuCount, gpuCode = m.Package.GpuCode, priceHour = m.Package.PriceHour, minimumBoot = m.Package.MinimumBoot,
+    masterName = m.Package.MasterName, createdAt = m.CreatedAt, startTime = m.StartTime,
+    remoteAddress = Setting("MACHINE_RDP_HOST", "127.0.0.1"), remotePort = int.Parse(Setting("MACHINE_RDP_PORT", "3389")),
+    ipAddress = Setting("MACHINE_RDP_HOST", "127.0.0.1"), sshPort = Setting("MACHINE_SSH_PORT", "22"),
+    remoteUser = Setting("MACHINE_USER", ""), remotePassword = Setting("MACHINE_PASSWORD", ""),
+};
+
+// The caller's machine of the request's machineId, or null.
+async Task<(User? User, RentedMachine? Machine)> OwnMachine(HttpRequest req, string? id = null)
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    var machineId = id is not null ? int.TryParse(id, out var v) ? v : (int?)null : input.Int("machineId");
+    lock (store.Gate)
+        return (user, user is null ? null : machines.Machines.FirstOrDefault(m => m.Id == machineId && m.UserId == user.Id));
+}
+
+api.MapMethods("/rental/machines", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(machines.Machines.Where(m => m.UserId == user.Id).OrderByDescending(m => m.CreatedAt).Select(MachineJson).ToList());
+});
+
+api.MapMethods("/rental/packages", getOrPost, async (HttpRequest req) =>
+{
+    if (await Bearer(req) is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(machines.Packages.Select(p => new
+        {
+            id = p.Id, name = p.Name, gpuCount = p.GpuCount, gpuCode = p.GpuCode, priceHour = p.PriceHour, minimumBoot = p.MinimumBoot,
+        }).ToList());
+});
+
+api.MapPost("/rental/operating-systems", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    if (await Bearer(req, input) is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(machines.Packages.Where(p => p.Id == input.Str("packageId"))
+            .Select(p => new { osId = p.OsId, osName = p.OsName, osVersion = p.OsVersion, osBuild = p.OsBuild }).ToList());
+});
+
+api.MapPost("/rental/masters", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    if (await Bearer(req, input) is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(machines.Packages.Where(p => p.Id == input.Str("packageId"))
+            .Select(p => new { id = p.MasterId, name = p.MasterName, description = p.MasterName, softwareDetails = "", isBlank = false }).ToList());
+});
+
+api.MapPost("/rental/create-image", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        var package = machines.Packages.FirstOrDefault(p => p.Id == input.Str("packageId"));
+        if (package is null || input.Int("masterId") != package.MasterId)
+            return Fail("rental.invalid_request", "Unknown package or master.");
+        var machine = new RentedMachine
+        {
+            Id = store.NextId(), UserId = user.Id, Name = input.Str("imageName") ?? "", Package = package,
+            OperatingSystem = input.Int("os") ?? package.OsId, OsVersion = input.Str("osVersion") ?? package.OsVersion,
+        };
+        machines.Machines.Add(machine);
+        return Ok(new { createImageResult = 1, machine = MachineJson(machine) });
+    }
+});
+
+api.MapPost("/rental/boot", async (HttpRequest req) =>
+{
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+    {
+        if (machine.Status != RentedMachine.Off) return Fail("rental.invalid_state", "The machine is not off.");
+        if (user.Balance < machine.Package.MinimumBoot) return Ok(new { bootResult = 4 });
+        machine.Status = RentedMachine.Running;
+        machine.BootReady = true;
+        machine.StartTime = DateTime.UtcNow;
+        return Ok(new { bootResult = 1 });
+    }
+});
+
+api.MapPost("/rental/shutdown", async (HttpRequest req) =>
+{
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+    {
+        if (machine.Status != RentedMachine.Running) return Fail("rental.invalid_state", "The machine is not running.");
+        var started = machine.StartTime ?? DateTime.UtcNow;
+        machine.Status = RentedMachine.Off;
+        machine.BootReady = false;
+        machine.StartTime = null;
+        return Ok(new { MachineId = machine.Id, BillingStartTime = started, BillingEndTime = DateTime.UtcNow });
+    }
+});
+
+foreach (var action in new[] { "restart", "reset", "remove" })
+{
+    api.MapPost("/rental/" + action, async (HttpRequest req) =>
+    {
+        var (user, machine) = await OwnMachine(req);
+        if (user is null) return Unauthorized();
+        if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+        lock (store.Gate)
+        {
+            if (action == "remove") machines.Machines.Remove(machine);
+            else if (machine.Status != RentedMachine.Running) return Fail("rental.invalid_state", "The machine is not running.");
+        }
+        return Ok(null);
+    });
+}
+
+api.MapPost("/rental/settings", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+        machine.Name = input.Str("renameMachine") is { Length: > 0 } name ? name : machine.Name;
+    return Ok(null);
+});
+
+// The Vietnam gateway's .rdp file for the machine, pointing at this machine's RDP host.
+api.MapGet("/rental/remote-desktop/{id}/{gateway}", async (HttpRequest req, string id) =>
+{
+    var (user, machine) = await OwnMachine(req, id);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    var rdp = $"full address:s:{Setting("MACHINE_RDP_HOST", "127.0.0.1")}:{Setting("MACHINE_RDP_PORT", "3389")}\r\nusername:s:{Setting("MACHINE_USER", "")}\r\n";
+    return Results.Bytes(System.Text.Encoding.UTF8.GetBytes(rdp), "application/x-rdp");
+});
+
 // ---- Transfer routes ----
 
 // ---- Money routes ----
@@ -341,6 +490,20 @@ test.MapPost("/notifications", async (HttpRequest req) =>
     }
     await events.NotificationChanged(user, unseen, note.Id);
     return Ok(NotificationJson(note));
+});
+
+test.MapPost("/packages", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var package = new Package
+    {
+        Id = input.Str("id") ?? "", Name = input.Str("name") ?? "", GpuCount = input.Int("gpuCount") ?? 1, GpuCode = input.Str("gpuCode") ?? "",
+        PriceHour = input.Decimal("priceHour") ?? 0, MinimumBoot = input.Decimal("minimumBoot") ?? 0,
+        OsId = input.Int("osId") ?? 1, OsName = input.Str("osName") ?? "", OsVersion = input.Str("osVersion") ?? "", OsBuild = input.Str("osBuild") ?? "",
+        MasterId = input.Int("masterId") ?? 1, MasterName = input.Str("masterName") ?? "",
+    };
+    lock (store.Gate) machines.Packages.Add(package);
+    return Ok(new { id = package.Id });
 });
 
 test.MapPost("/balance", async (HttpRequest req) =>

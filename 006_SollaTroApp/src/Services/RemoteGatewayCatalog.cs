@@ -201,7 +201,7 @@ namespace SollaTro.App.Services;
             }
 
             // Fallback when no country is known: outland sessions get null, all others "VN".
-            return _session.TransferType == Core.Sync.Enum.EnumTranferServerType.OUTLAND ? null : "VN";
+            return _session.TransferType == Core.Sync.Enum.EnumTranferServerType.AWSS3 ? null : "VN";
         }
 
         /// <summary>

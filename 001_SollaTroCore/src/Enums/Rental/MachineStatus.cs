@@ -17,5 +17,19 @@ public enum MachineStatus
     PROCESSING = 13,
     CREATING = 32773,
     SHUTTING_DOWN = 99999,
-    NO_SUPPORT = 100000
+    NO_SUPPORT = 100000,
+
+    // The app's spellings of the same states.
+    Error = ERROR,
+    Running = RUNNING,
+    Off = OFF,
+    Saved = SAVED,
+    OffForClone = OFF_FOR_CLONE,
+    Starting = STARTING,
+    Resetting = RESET,
+    Restarting = RESTARTING,
+    Processing = PROCESSING,
+    Creating = CREATING,
+    ShuttingDown = SHUTTING_DOWN,
+    NoSupport = NO_SUPPORT
 }

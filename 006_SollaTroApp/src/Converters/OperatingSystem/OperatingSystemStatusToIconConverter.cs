@@ -36,7 +36,7 @@ namespace SollaTro.App.Converters.OperatingSystem
                             : "IconWindowsOS";
 
             var application = Avalonia.Application.Current;
-            if (application is null || !application.TryGetResource(resourceKey, out var resource))
+            if (application is null || !application.TryGetResource(resourceKey, application.ActualThemeVariant, out var resource))
             {
                 return null;
             }

@@ -25,7 +25,7 @@ namespace SollaTro.App.Converters.OperatingSystem
 
             var application = Avalonia.Application.Current;
             // Unlike the brush converter, this lookup does not pass the theme variant.
-            if (application is null || !application.TryGetResource(resourceKey, out var resource))
+            if (application is null || !application.TryGetResource(resourceKey, application.ActualThemeVariant, out var resource))
             {
                 return null;
             }

@@ -31,7 +31,7 @@ public sealed partial class MainShellViewModel : ViewModelBase, IMainNavigator, 
     private static readonly Dictionary<string, string> SectionViewModels = new()
     {
         ["dashboard"] = "Dashboard.MenuDashboardViewModel",
-        ["machines"] = "Machine.MachineListViewModel",
+        ["machines"] = "Machine.MachineViewModel",
         ["transferData"] = "TransferData.TransferDataViewModel",
         ["billing"] = "Billing.MenuBillingListViewModel",
         ["recharge"] = "Recharge.MenuRechargeViewModel",

@@ -1,4 +1,3 @@
-using SollaTro.App.Models;
 
 namespace SollaTro.App.ViewModels.Main.Machine;
 

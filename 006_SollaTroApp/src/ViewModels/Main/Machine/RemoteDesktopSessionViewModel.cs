@@ -148,11 +148,10 @@ public sealed partial class RemoteDesktopSessionViewModel : ViewModelBase
     /// True when the rental session has ended.
     /// </summary>
     public static bool IsSessionClosed(MachineStatus status) =>
-        status is MachineStatus.None
-            or MachineStatus.Offline
-            or MachineStatus.Ended
-            or MachineStatus.Expired
-            or MachineStatus.Deleted;
+        status is 0
+            or MachineStatus.OFF
+            or MachineStatus.SAVED
+            or MachineStatus.OFF_FOR_CLONE;
 
     /// <summary>
     /// A machine that is shutting down, or has a shutdown command, is treated as closed even while

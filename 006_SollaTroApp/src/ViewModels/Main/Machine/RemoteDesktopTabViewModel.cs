@@ -221,7 +221,7 @@ public sealed partial class RemoteDesktopTabViewModel : ViewModelBase
     private async Task DownloadRdp()
     {
         var dialog = _services.GetRequiredService<ConnectMachineDialogViewModel>();
-        dialog.Initialize(Machine, viaDownload: true);
+        dialog.Initialize(Machine, startInDownloadMode: true);
         var downloadResult = await _dialogs.ShowAsync<ConnectMachineDialogResult>(dialog);
         // A null result leaves the connection and session untouched.
         if (downloadResult is null)

@@ -3,23 +3,37 @@ using Avalonia.Controls.Presenters;
 using Avalonia.Controls.Primitives;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
+using Avalonia.Interactivity;
 using Avalonia.Media.Immutable;
-using SollaTro.App.ViewModels.Main;
-using PasswordList = SollaTro.Core.Projects.PasswordList;
+using SollaTro.App.Services.Localization;
+using SollaTro.App.ViewModels.Main.Machine;
+using SollaTro.Core.Dto.Content.Machine;
 
 namespace SollaTro.App.Views.Main.Machine;
 
 public partial class MachineListView : UserControl
 {
-    /// <summary>
-    /// Static, so every view instance shares one password list; GetPasswordsList returns this same
-    /// list, not a copy.
-    /// </summary>
-    public static List<PasswordList> Passwords { get; set; }  = new();
+    public MachineListView()
+    {
+        InitializeComponent();
+    }
 
-    public static VncData VncData { get; set; } = new();
-    
-    public static string PwdDbPath { get; set; }
+    /// <summary>Opens a machine's context menu (settings, renew, reset, remove) under its "⋯" button.</summary>
+    private void OnMenuClick(object? sender, RoutedEventArgs e)
+    {
+        if (sender is not Button { DataContext: MachineDto machine } button || DataContext is not MachineViewModel vm)
+            return;
+        var menu = new ContextMenu();
+        foreach (var item in vm.MenuItems(machine))
+            menu.Items.Add(new MenuItem
+            {
+                Header = LocalizationService.Instance[item.NameKey],
+                Command = vm.MenuActionCommand,
+                CommandParameter = item,
+                IsEnabled = item.IsEnabled,
+            });
+        menu.Open(button);
+    }
 
     private static readonly FuncControlTemplate MachineItemTemplate = new((parent, scope) =>
     {
@@ -43,9 +57,4 @@ public partial class MachineListView : UserControl
         grid.SetValue(UniformGrid.ColumnsProperty, 3, BindingPriority.Template);
         return grid;
     });
-
-    public static List<PasswordList> GetPasswordsList()
-    {
-        return Passwords;
-    }
 }

@@ -410,10 +410,36 @@ public sealed partial class ConnectMachineDialogViewModel : DialogViewModelBase<
             host,
             port,
             Machine?.RemoteUser ?? string.Empty,
-            useGateway: false,
+            isGateway: false,
             gatewayHostname: string.Empty,
             domain: string.Empty,
             gatewayCode: gateway.NameCode);
+    }
+
+    /// <summary>A machine that is off gets "start and connect" in place of "connect".</summary>
+    public bool IsMachineRunning => Machine?.IsRunning ?? false;
+
+    partial void OnMachineChanged(MachineDto? value) => OnPropertyChanged(nameof(IsMachineRunning));
+
+    /// <summary>Boots the machine (rental/boot), then connects as Connect does.</summary>
+    [RelayCommand]
+    private async Task StartAndConnect()
+    {
+        if (Machine is null)
+            return;
+        var request = new BootMachineRequest
+        {
+            AccessToken = _session.AccessToken ?? string.Empty,
+            DeviceInformation = DeviceInformationBuilder.Build(),
+            MachineId = Machine.Id,
+        };
+        var boot = TryDeserialize<BootMachineResponse>(ExtractApiJson(await Task.Run(() => _rentalManager.BootMachine(request))));
+        if (boot?.Result != ExecutionResult.Status.Success)
+        {
+            Notify(_loc["Machine.Boot.Failed"], Messaging.NotificationLevel.Error);
+            return;
+        }
+        await Connect();
     }
 
     [RelayCommand]
@@ -755,7 +781,7 @@ public sealed partial class ConnectMachineDialogViewModel : DialogViewModelBase<
             host,
             port,
             Machine.RemoteUser,
-            useGateway: false,
+            isGateway: false,
             gatewayHostname: string.Empty,
             domain: string.Empty,
             gatewayCode: null);

@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.Messaging;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -274,7 +275,7 @@ public sealed partial class CreateMachineDetailsDialogViewModel
                 return;
             }
             var response = JsonConvert.DeserializeObject<Core.Entity.Response.BaseResponse>(json);
-            if (response?.Result != Core.Entity.Response.ResultStatus.SUCCESS)
+            if (response?.Result != Core.Common.ExecutionResult.Status.Success)
             {
                 await NotifyDialog(_loc["Machine.CreateDetails.CreateFailed"], DialogsCommon.DialogIcon.Error);
                 return;
@@ -302,7 +303,7 @@ public sealed partial class CreateMachineDetailsDialogViewModel
     }
 
     [RelayCommand]
-    private void Back() => Close(new CreateMachineDetailsDialogResult(false, WentBack: true));
+    private void Back() => Close(new CreateMachineDetailsDialogResult(false, Back: true));
 
     /// <summary>
     /// A null result means cancelled. Back returns a result with WentBack set instead.

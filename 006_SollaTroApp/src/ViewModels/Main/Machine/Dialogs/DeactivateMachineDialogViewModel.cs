@@ -6,7 +6,6 @@ using SollaTro.App.Messaging;
 using SollaTro.App.Services.LoadingOverlay;
 using SollaTro.App.Services.Session;
 using SollaTro.Core.Business.Interface;
-using SollaTro.Core.Character;
 using SollaTro.Core.Common;
 using SollaTro.Core.Dto.Content.Machine;
 using SollaTro.Core.Entity.Requests;

@@ -9,7 +9,6 @@ using SollaTro.Core.Helper;
 using Newtonsoft.Json;
 using System.Net.Http;
 using SollaTro.Core.Dto.Content.Machine;
-using SollaTro.Core.Dto.Content.Sync.Profile;
 using SollaTro.App.Services.Localization;
 
 namespace SollaTro.App.ViewModels.Main.Machine.Dialogs;

@@ -107,22 +107,22 @@ public sealed partial class RenewMachineDialogViewModel : DialogViewModelBase<Re
 
             switch (status)
             {
-                case FixedRentalStatus.Success:
+                case FixedRentalStatus.SUCCESS:
                     await NotifyDialog(string.Format(_loc["Machine.Renew.SavedFormat"], Machine.Name), DialogIcon.Success);
                     // Only a successful save refreshes the machine list and the balance.
                     WeakReferenceMessenger.Default.Send(new MachineListChangedMessage());
                     WeakReferenceMessenger.Default.Send(new UserBalanceChangedMessage());
                     break;
-                case FixedRentalStatus.NotEnoughMoney:
+                case FixedRentalStatus.BALANCE_NOT_ENOUGH:
                     await NotifyDialog(_loc["Machine.Common.RentalBalanceNotEnough"], DialogIcon.Error);
                     break;
-                case FixedRentalStatus.Locked:
+                case FixedRentalStatus.MACHINE_NOT_AVAILABLE:
                     await NotifyDialog(_loc["Machine.Common.NotAvailable"], DialogIcon.Error);
                     break;
-                case FixedRentalStatus.Closing:
+                case FixedRentalStatus.MACHINE_SHUDOWN_INPROGRESS:
                     await NotifyDialog(_loc["Machine.Common.ShutdownInProgress"], DialogIcon.Warning);
                     break;
-                case FixedRentalStatus.WaitUntilReady:
+                case FixedRentalStatus.MACHINE_NOT_READY:
                     await NotifyDialog(_loc["Machine.Common.NotReadyYet"], DialogIcon.Warning);
                     break;
                 default:
@@ -131,7 +131,7 @@ public sealed partial class RenewMachineDialogViewModel : DialogViewModelBase<Re
             }
 
             // Every server outcome closes the dialog, and only Success reports true.
-            Close(new RenewMachineDialogResult(status == FixedRentalStatus.Success));
+            Close(new RenewMachineDialogResult(status == FixedRentalStatus.SUCCESS));
         }
         finally
         {

@@ -18,7 +18,12 @@ public sealed partial class RestartMachineDialogViewModel : DialogViewModelBase<
     private readonly ISessionService _session;
     private readonly ILocalizationService _loc;
 
-    [ObservableProperty] private MachineDto? _machine;
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(MachineInfo))]
+    private MachineDto? _machine;
+
+    /// <summary>The machine card shown in the dialog.</summary>
+    public MachineDetailViewModel? MachineInfo => Machine is null ? null : new MachineDetailViewModel(Machine);
 
     public RestartMachineDialogViewModel(IRentalManager rentalManager, ISessionService session, ILocalizationService loc)
     {

@@ -5,7 +5,7 @@ using Avalonia.Markup.Xaml;
 
 namespace SollaTro.App.Views.Main.Machine.Dialogs;
 
-public class ConnectMachineDialogView : UserControl
+public partial class ConnectMachineDialogView : UserControl
 {
     public ConnectMachineDialogView()
     {

@@ -6,7 +6,7 @@ using Avalonia.Markup.Xaml;
 
 namespace SollaTro.App.Views.Main.Machine.Dialogs;
 
-public class ConnectSshDialogView : UserControl
+public partial class ConnectSshDialogView : UserControl
 {
     public ConnectSshDialogView()
     {
@@ -16,13 +16,5 @@ public class ConnectSshDialogView : UserControl
     private void InitializeComponent()
     {
         AvaloniaXamlLoader.Load(this);
-    }
-
-    [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.1.0")]
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-            AvaloniaXamlLoader.Load(this);
     }
 }

@@ -4,14 +4,13 @@ using Avalonia.Layout;
 using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using SollaTro.App.Services.Localization;
-using SollaTro.App.ViewModels.Main.Machine.Dialogs.Shared;
 
 namespace SollaTro.App.Views.Main.Machine.Dialogs;
 
 /// <summary>
 /// Code-behind only loads the XAML; commands and busy state come from the bound view model.
 /// </summary>
-public class RestartMachineDialogView : UserControl
+public partial class RestartMachineDialogView : UserControl
 {
     public RestartMachineDialogView()
     {

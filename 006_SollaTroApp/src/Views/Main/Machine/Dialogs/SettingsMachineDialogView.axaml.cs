@@ -1,7 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
-using SollaTro.App.Models.Machines;
 
 namespace SollaTro.App.Views.Main.Machine.Dialogs;
 

@@ -1,0 +1,284 @@
+using System.Collections.ObjectModel;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
+using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Messaging;
+using SollaTro.App.Services.Dialog;
+using SollaTro.App.Services.Localization;
+using SollaTro.App.Services.Session;
+using SollaTro.App.ViewModels.Main.Machine.Dialogs;
+using SollaTro.Core.Business.Interface;
+using SollaTro.Core.Dto.Content.Machine;
+using SollaTro.Core.Entity.Requests;
+using SollaTro.Core.Entity.Response;
+using SollaTro.Core.Enums.Rental;
+using SollaTro.Core.Enums.Tasks;
+using SollaTro.Core.Helper;
+
+namespace SollaTro.App.ViewModels.Main.Machine;
+
+/// <summary>
+/// The "Machines" section (MachineListView): the rented machines from rental/machines, searched and
+/// ordered on the client, and the machine commands (create, boot, shut down, restart, connect, and
+/// the context menu: settings/rename, reset, remove, renew/fixed rental, deactivate).
+/// </summary>
+public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRecipient<MachineListChangedMessage>
+{
+    public static IReadOnlyList<MachineStatus?> FilterStatuses { get; } =
+        [null, MachineStatus.RUNNING, MachineStatus.OFF];
+
+    public static IReadOnlyList<MachineOrderByOption> OrderByOptions { get; } =
+    [
+        new("A.CREATED_AT", "Machine.List.OrderByCreated"),
+        new("A.NAME", "Machine.List.OrderByName"),
+        new("A.STATUS", "Machine.List.OrderByStatus"),
+    ];
+
+    private readonly IRentalManager _rentalManager;
+    private readonly ISessionService _session;
+    private readonly IDialogService _dialogs;
+    private readonly ILocalizationService _loc;
+    private readonly IServiceProvider _services;
+    private readonly HashSet<long> _expanded = [];
+    private List<MachineDto> _all = [];
+
+    [ObservableProperty] [NotifyPropertyChangedFor(nameof(IsEmpty))] private int _totalCount;
+    [ObservableProperty] private int _runningCount;
+    [ObservableProperty] private string _keywordSearch = string.Empty;
+    [ObservableProperty] private MachineStatus? _selectedStatus;
+    [ObservableProperty] private string _selectedOrderBy = "A.CREATED_AT";
+    [ObservableProperty] private bool _isAscending;
+    [ObservableProperty] private bool _isGridView;
+
+    public MachineViewModel(IRentalManager rentalManager, ISessionService session, IDialogService dialogs,
+        ILocalizationService loc, IServiceProvider services)
+    {
+        _rentalManager = rentalManager;
+        _session = session;
+        _dialogs = dialogs;
+        _loc = loc;
+        _services = services;
+        WeakReferenceMessenger.Default.RegisterAll(this);
+    }
+
+    public ObservableCollection<MachineDto> Machines { get; } = [];
+
+    public bool IsEmpty => !IsBusy && Machines.Count == 0;
+
+    public RemoteDesktopSessionViewModel Sessions => _services.GetRequiredService<RemoteDesktopSessionViewModel>();
+
+    public void OnTabActivated() => _ = LoadAsync();
+
+    public void Receive(MachineListChangedMessage message) => _ = LoadAsync();
+
+    public bool IsMachineExpanded(long machineId) => _expanded.Contains(machineId);
+
+    [RelayCommand]
+    private void ToggleExpand(MachineDto machine)
+    {
+        if (!_expanded.Remove(machine.Id)) _expanded.Add(machine.Id);
+        OnPropertyChanged(nameof(Machines));
+    }
+
+    partial void OnKeywordSearchChanged(string value) => ApplyFilter();
+    partial void OnSelectedStatusChanged(MachineStatus? value) => ApplyFilter();
+    partial void OnSelectedOrderByChanged(string value) => ApplyFilter();
+    partial void OnIsAscendingChanged(bool value) => ApplyFilter();
+
+    [RelayCommand]
+    private Task Refresh() => LoadAsync();
+
+    /// <summary>Loads the machine list; open remote sessions follow it (SyncMachines).</summary>
+    public async Task LoadAsync()
+    {
+        IsBusy = true;
+        try
+        {
+            var request = new MachineListViewRequest
+            {
+                AccessToken = _session.AccessToken ?? string.Empty,
+                DeviceInformation = DeviceInformationBuilder.Build(),
+                ServiceType = ServiceType.ALL,
+                FilterBy = MachineListFilterBy.ALL,
+                OrderBy = SelectedOrderBy,
+                DirectionSort = IsAscending ? "ASC" : "DESC",
+            };
+            var json = ExtractApiJson(await Task.Run(() => _rentalManager.MachineListView(request)));
+            var response = TryDeserialize<ListMachineResponse>(json);
+            if (response?.Data is null)
+            {
+                Notify(_loc["Machine.List.LoadFailed"], NotificationLevel.Error);
+                return;
+            }
+
+            _all = response.Data.Select(MachineDto.Map).Where(m => m is not null).ToList();
+            ApplyFilter();
+            Sessions.SyncMachines(_all);
+        }
+        finally
+        {
+            IsBusy = false;
+            OnPropertyChanged(nameof(IsEmpty));
+        }
+    }
+
+    private void ApplyFilter()
+    {
+        IEnumerable<MachineDto> list = _all;
+        if (!string.IsNullOrWhiteSpace(KeywordSearch))
+            list = list.Where(m => (m.Name ?? string.Empty).Contains(KeywordSearch.Trim(), StringComparison.OrdinalIgnoreCase));
+        if (SelectedStatus is { } status)
+            list = list.Where(m => status == MachineStatus.OFF ? m.IsOff : m.Status == status);
+        Func<MachineDto, object?> key = SelectedOrderBy switch
+        {
+            "A.NAME" => m => m.Name,
+            "A.STATUS" => m => m.Status,
+            _ => m => m.CreatedAt,
+        };
+        list = IsAscending ? list.OrderBy(key) : list.OrderByDescending(key);
+
+        Machines.Clear();
+        foreach (var machine in list)
+            Machines.Add(machine);
+        TotalCount = _all.Count;
+        RunningCount = _all.Count(m => m.IsRunning);
+        OnPropertyChanged(nameof(IsEmpty));
+    }
+
+    /// <summary>Create: pick a package, then the name, operating system and software image.</summary>
+    [RelayCommand]
+    private async Task Add()
+    {
+        var select = _services.GetRequiredService<SelectPackageDialogViewModel>();
+        while (true)
+        {
+            var package = await _dialogs.ShowAsync(select);
+            if (package?.Package is null) return;
+            var details = _services.GetRequiredService<CreateMachineDetailsDialogViewModel>();
+            details.Initialize(package.Package);
+            var result = await _dialogs.ShowAsync(details);
+            if (result is not { Back: true }) return;
+        }
+    }
+
+    [RelayCommand]
+    private async Task Boot(MachineDto machine)
+    {
+        var request = new BootMachineRequest
+        {
+            AccessToken = _session.AccessToken ?? string.Empty,
+            DeviceInformation = DeviceInformationBuilder.Build(),
+            MachineId = machine.Id,
+        };
+        var json = ExtractApiJson(await Task.Run(() => _rentalManager.BootMachine(request)));
+        var response = TryDeserialize<BootMachineResponse>(json);
+        if (response?.Result == Core.Common.ExecutionResult.Status.Success)
+            Notify(string.Format(_loc["Machine.Boot.StartedFormat"], machine.Name), NotificationLevel.Success);
+        else
+            Notify(response?.Message == "BALANCE_NOT_ENOUGH"
+                ? _loc["Machine.Common.RentalBalanceNotEnough"]
+                : _loc["Machine.Boot.Failed"], NotificationLevel.Error);
+        await LoadAsync();
+    }
+
+    [RelayCommand]
+    private async Task Shutdown(MachineDto machine)
+    {
+        var dialog = _services.GetRequiredService<ShutdownMachineDialogViewModel>();
+        dialog.Initialize(machine);
+        if ((await _dialogs.ShowAsync(dialog))?.ShutDown == true)
+            Sessions.DisconnectIfActive(machine.Id);
+    }
+
+    [RelayCommand]
+    private async Task Restart(MachineDto machine)
+    {
+        var dialog = _services.GetRequiredService<RestartMachineDialogViewModel>();
+        dialog.Initialize(machine);
+        if ((await _dialogs.ShowAsync(dialog))?.Restarted == true)
+            await LoadAsync();
+    }
+
+    /// <summary>
+    /// Connect: Windows machines by remote desktop (the connect dialog picks the gateway and
+    /// gives the connection), Ubuntu machines by SSH (terminal tab).
+    /// </summary>
+    [RelayCommand]
+    private async Task Connect(MachineDto machine)
+    {
+        if (Sessions.TryActivateExistingTab(machine.Id)) return;
+        if (machine.OperatingSystem == Core.Enums.Rental.OperatingSystem.UBUNTU)
+        {
+            var ssh = _services.GetRequiredService<ConnectSshDialogViewModel>();
+            var host = machine.RemoteAddress ?? machine.IpAddress ?? string.Empty;
+            var port = string.IsNullOrWhiteSpace(machine.SshPort) ? "22" : machine.SshPort;
+            ssh.Initialize(host, port, machine.RemoteUser ?? string.Empty, machine.RemotePassword ?? string.Empty);
+            if ((await _dialogs.ShowAsync(ssh))?.Connect == true)
+                Sessions.ConnectSsh(machine, new SshConnectionInfo(host, int.TryParse(port, out var p) ? p : 22,
+                    machine.RemoteUser ?? string.Empty, machine.RemotePassword ?? string.Empty));
+            return;
+        }
+
+        var dialog = _services.GetRequiredService<ConnectMachineDialogViewModel>();
+        dialog.Initialize(machine);
+        if (await _dialogs.ShowAsync(dialog) is { } result)
+            Sessions.Connect(machine, result.Connection);
+    }
+
+    /// <summary>The context menu entries of a machine.</summary>
+    public IReadOnlyList<MachineItemContextMenuDto> MenuItems(MachineDto machine) =>
+    [
+        Menu(machine, TypeMachineContextMenuEnum.SETTINGS),
+        Menu(machine, machine.FixedRental ? TypeMachineContextMenuEnum.RENEWAL : TypeMachineContextMenuEnum.FIXED_RENTAL),
+        .. machine.FixedRental ? [Menu(machine, TypeMachineContextMenuEnum.DEACTIVE)] : Array.Empty<MachineItemContextMenuDto>(),
+        Menu(machine, TypeMachineContextMenuEnum.RESET),
+        Menu(machine, TypeMachineContextMenuEnum.REMOVE),
+    ];
+
+    private static MachineItemContextMenuDto Menu(MachineDto machine, TypeMachineContextMenuEnum type) =>
+        new() { MachineId = machine.Id, TypeContextMenu = type, IsEnabled = true };
+
+    [RelayCommand]
+    private async Task MenuAction(MachineItemContextMenuDto item)
+    {
+        var machine = _all.FirstOrDefault(m => m.Id == item.MachineId);
+        if (machine is null) return;
+        switch (item.TypeContextMenu)
+        {
+            case TypeMachineContextMenuEnum.SETTINGS:
+                await _dialogs.ShowAsync(_services.GetRequiredService<Services.Dialog.SettingsDialogWarmup>().Prepare(machine));
+                break;
+            case TypeMachineContextMenuEnum.RENEWAL:
+            case TypeMachineContextMenuEnum.FIXED_RENTAL:
+                var renew = _services.GetRequiredService<RenewMachineDialogViewModel>();
+                renew.Initialize(machine);
+                await _dialogs.ShowAsync(renew);
+                break;
+            case TypeMachineContextMenuEnum.DEACTIVE:
+                var deactivate = _services.GetRequiredService<DeactivateMachineDialogViewModel>();
+                deactivate.Initialize(machine);
+                await _dialogs.ShowAsync(deactivate);
+                break;
+            case TypeMachineContextMenuEnum.RESET:
+                var reset = _services.GetRequiredService<ResetMachineDialogViewModel>();
+                reset.Initialize(machine);
+                await _dialogs.ShowAsync(reset);
+                break;
+            case TypeMachineContextMenuEnum.REMOVE:
+                var remove = _services.GetRequiredService<RemoveMachineDialogViewModel>();
+                remove.Initialize(machine);
+                if ((await _dialogs.ShowAsync(remove)) is not null)
+                    Sessions.DisconnectIfActive(machine.Id);
+                break;
+        }
+    }
+
+    public void ClearForSignOut()
+    {
+        _all = [];
+        _expanded.Clear();
+        Machines.Clear();
+        TotalCount = RunningCount = 0;
+    }
+}

@@ -1,0 +1,45 @@
+// Part of the backend stand-in (see Program.cs): rented machines and the package catalogue, in memory.
+// Packages come only from a test's /_test/packages call. A machine is created by create-image, starts
+// off, and changes status only through the client's boot / shutdown / restart / reset / remove calls.
+// Its connection info points at this machine (settings MACHINE_RDP_HOST/PORT, MACHINE_SSH_HOST/PORT,
+// MACHINE_USER/PASSWORD), never at a fixed outside address.
+namespace ApiServer;
+
+public sealed class Package
+{
+    public string Id { get; init; } = "";
+    public string Name { get; init; } = "";
+    public int GpuCount { get; init; }
+    public string GpuCode { get; init; } = "";
+    public decimal PriceHour { get; init; }
+    public decimal MinimumBoot { get; init; }
+    public int OsId { get; init; } = 1;
+    public string OsName { get; init; } = "";
+    public string OsVersion { get; init; } = "";
+    public string OsBuild { get; init; } = "";
+    public int MasterId { get; init; }
+    public string MasterName { get; init; } = "";
+}
+
+public sealed class RentedMachine
+{
+    // Machine status codes the client reads (001 MachineStatus).
+    public const int Running = 2, Off = 3;
+
+    public int Id { get; init; }
+    public int UserId { get; init; }
+    public string Name { get; set; } = "";
+    public Package Package { get; init; } = new();
+    public int OperatingSystem { get; init; }
+    public string OsVersion { get; init; } = "";
+    public int Status { get; set; } = Off;
+    public bool BootReady { get; set; }
+    public DateTime CreatedAt { get; init; } = DateTime.UtcNow;
+    public DateTime? StartTime { get; set; }
+}
+
+public sealed class MachineState
+{
+    public List<Package> Packages { get; } = [];
+    public List<RentedMachine> Machines { get; } = [];
+}
