@@ -148,6 +148,13 @@ public partial class App : Application
         Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.IBillingManager, SollaTro.Core.Business.BillingManager>(services);
         services.AddSingleton<SollaTro.App.Services.InvoiceExport.IInvoiceExportService, SollaTro.App.Services.InvoiceExport.InvoiceExportService>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Billing.MenuBillingListViewModel>();
+        services.AddSingleton<SollaTro.Core.Business.Interface.IPaymentManager, SollaTro.Core.Business.PaymentManager>();
+        services.AddSingleton<SollaTro.Core.Business.Interface.ITransactionManager, SollaTro.Core.Business.TransactionManager>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Recharge.PaymentGatewayViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Recharge.HistoryRechargeViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Recharge.CouponViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Recharge.AffiliateViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Recharge.MenuRechargeViewModel>();
 
         var provider = services.BuildServiceProvider();
         Services = provider;

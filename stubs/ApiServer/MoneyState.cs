@@ -20,5 +20,32 @@ public sealed class Charge
 
 public sealed class MoneyState
 {
+    /// <summary>Every gateway's limits for one recharge.</summary>
+    public const decimal RechargeMinimum = 5, RechargeMaximum = 5000;
+
     public List<Charge> Charges { get; } = [];
+    public List<Payment> Payments { get; } = [];
+    public List<Coupon> Coupons { get; } = [];
 }
+
+/// <summary>A recharge (Status 3 incomplete until a test's call pays it) or an applied coupon (Status 1).</summary>
+public sealed class Payment
+{
+    public int Id { get; init; }
+    public int UserId { get; init; }
+    public string Code { get; init; } = "";
+    public int Method { get; init; }
+    public decimal Amount { get; init; }
+    public decimal Points { get; init; }
+    public decimal Bonus { get; init; }
+    /// <summary>1 paid, 2 cancelled, 3 incomplete, 4 failed.</summary>
+    public int Status { get; set; } = 3;
+    public bool IsCoupon { get; init; }
+    public string? Details { get; init; }
+    public string? PayUrl { get; init; }
+    public DateTime CreatedAt { get; init; } = DateTime.UtcNow;
+    public DateTime? ExpiresAt { get; init; }
+}
+
+/// <summary>A coupon a test added: its points are credited once per user.</summary>
+public sealed record Coupon(string Code, decimal Points);

@@ -467,6 +467,86 @@ api.MapMethods("/billing/invoice/{id}", getOrPost, async (HttpRequest req, strin
     return Ok(new { payload = html, fileName = $"invoice-{charge.Code}.pdf" });
 });
 
+// Gateway limits and the quote are the same for every method: points equal the amount, with no bonus.
+api.MapMethods("/payment/conditional", getOrPost, async (HttpRequest req) =>
+    await Bearer(req) is null ? Unauthorized() : Ok(new { minimum = MoneyState.RechargeMinimum, maximum = MoneyState.RechargeMaximum, deleted = false }));
+
+api.MapMethods("/payment/calculate", getOrPost, async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    if (await Bearer(req, input) is null) return Unauthorized();
+    var amount = input.Decimal("amount") ?? 0;
+    return Ok(new { fee = 0, total = amount, amount, talbemexPoint = amount, bonusPoint = 0 });
+});
+
+// A recharge is recorded as incomplete (unpaid) with the gateway page's address; only a test's call pays it.
+api.MapPost("/payment", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var amount = input.Decimal("amount") ?? 0;
+    if (amount < MoneyState.RechargeMinimum || amount > MoneyState.RechargeMaximum) return Fail("payment.invalid_amount", "The amount is outside the gateway's limits.");
+    Payment payment;
+    lock (store.Gate)
+    {
+        var id = store.NextId();
+        var code = $"T{id:D6}";
+        payment = new Payment
+        {
+            Id = id, UserId = user.Id, Code = code, Method = input.Int("paymentMethod") ?? 0, Amount = amount, Points = amount,
+            PayUrl = $"{req.Scheme}://{req.Host}/pay/{code}", ExpiresAt = DateTime.UtcNow.AddMinutes(30),
+        };
+        money.Payments.Add(payment);
+    }
+    return Ok(new { id = payment.Code, checkoutUrl = payment.PayUrl, qrPayload = (string?)null, status = "PENDING", method = payment.Method });
+});
+
+api.MapMethods("/transaction", getOrPost, async (HttpRequest req) => await TransactionPage(req, p => !p.IsCoupon));
+
+api.MapMethods("/transaction/coupons", getOrPost, async (HttpRequest req) => await TransactionPage(req, p => p.IsCoupon));
+
+// A paid recharge has an invoice; an unpaid one has none.
+api.MapMethods("/transaction/invoice/{id}", getOrPost, async (HttpRequest req, string id) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    Payment? payment;
+    lock (store.Gate) payment = money.Payments.FirstOrDefault(p => p.UserId == user.Id && (p.Id.ToString() == id || p.Code == id));
+    if (payment is not { Status: 1 }) return Fail("transaction.invoice_unavailable", "Only a paid transaction has an invoice.");
+    var html = $"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>Invoice {payment.Code}</title></head><body>"
+        + $"<h1>Invoice {payment.Code}</h1><p>{System.Net.WebUtility.HtmlEncode(user.UserName)}</p><p>Amount {payment.Amount:0.00}</p><p>Points {payment.Points:0.00}</p></body></html>";
+    return Ok(new { payload = html, transactionCode = payment.Code });
+});
+
+// A coupon a test added credits its points once per user; any other code is refused.
+api.MapPost("/payment/coupon", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var code = input.Str("couponCode")?.Trim();
+    lock (store.Gate)
+    {
+        var coupon = money.Coupons.FirstOrDefault(c => Same(c.Code, code));
+        if (coupon is null) return Fail("payment.coupon_invalid", "The coupon does not exist.");
+        if (money.Payments.Any(p => p.UserId == user.Id && p.IsCoupon && Same(p.Details, coupon.Code)))
+            return Fail("payment.coupon_used", "The coupon was already used.");
+        var id = store.NextId();
+        money.Payments.Add(new Payment
+        {
+            Id = id, UserId = user.Id, Code = $"C{id:D6}", Method = 8, Bonus = coupon.Points, Status = 1, IsCoupon = true, Details = coupon.Code,
+        });
+        user.ExtraBalance += coupon.Points;
+    }
+    await events.BalanceChanged(user);
+    return Ok(null);
+});
+
+// The gateway's page: this stand-in takes no payment.
+app.MapGet("/pay/{code}", (string code) => Results.Content(
+    $"<html><body><p>Payment {System.Net.WebUtility.HtmlEncode(code)}: no payment is taken here.</p></body></html>", "text/html"));
+
 // ---- Test-only routes: the only way to change state that the client cannot change itself ----
 
 var test = app.MapGroup("/_test");
@@ -563,6 +643,30 @@ test.MapPost("/billing", async (HttpRequest req) =>
     return Ok(ChargeJson(charge));
 });
 
+test.MapPost("/payments/paid", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = TestUser(input);
+    if (user is null) return Fail("test.user_not_found", "No such user.", 404);
+    lock (store.Gate)
+    {
+        var payment = money.Payments.FirstOrDefault(p => p.UserId == user.Id && p.Code == input.Str("code") && p.Status == 3);
+        if (payment is null) return Fail("test.payment_not_found", "No such unpaid payment.", 404);
+        payment.Status = 1;
+        user.Balance += payment.Points;
+    }
+    await events.BalanceChanged(user);
+    return Ok(null);
+});
+
+test.MapPost("/coupons", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var coupon = new Coupon(input.Str("code") ?? "", input.Decimal("points") ?? 0);
+    lock (store.Gate) money.Coupons.Add(coupon);
+    return Ok(coupon);
+});
+
 app.Run();
 
 // ---- Helpers ----
@@ -632,6 +736,32 @@ static object UserJson(User u) => new
     affiliateId = u.AffiliateId, status = 1, isPrime = false, balance = u.Balance, extraBalance = u.ExtraBalance,
     createdAt = u.CreatedAt,
 };
+
+async Task<IResult> TransactionPage(HttpRequest req, Func<Payment, bool> kind)
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var pageIndex = Math.Max(0, input.Int("pageIndex") ?? 0);
+    var pageSize = input.Int("pageSize") is > 0 and var size ? size : int.MaxValue;
+    // type 2: paid only; 3: not paid (cancelled, incomplete, failed).
+    var type = input.Int("type") ?? 1;
+    lock (store.Gate)
+    {
+        var mine = money.Payments.Where(p => p.UserId == user.Id && kind(p) && (type == 2 ? p.Status == 1 : type != 3 || p.Status != 1)).ToList();
+        var sorted = Same(input.Str("directionSort"), "ASC") ? mine.OrderBy(p => p.Id) : mine.OrderByDescending(p => p.Id);
+        return Ok(new
+        {
+            items = sorted.Skip((int)Math.Min(int.MaxValue, (long)pageIndex * pageSize)).Take(pageSize).Select(p => new
+            {
+                transactionId = p.Code, code = p.Code, type = 1, status = p.Status, amount = p.IsCoupon ? p.Bonus : p.Amount,
+                extraAmount = p.Bonus, paymentMethodId = p.Method, details = p.Details, createdAt = p.CreatedAt,
+                payUrl = p.Status == 3 ? p.PayUrl : null, expiresAt = p.ExpiresAt,
+            }).ToList(),
+            total = mine.Count,
+        });
+    }
+}
 
 static object ChargeJson(Charge c) => new
 {

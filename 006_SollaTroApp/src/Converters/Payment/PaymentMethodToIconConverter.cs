@@ -19,14 +19,12 @@ public sealed class PaymentMethodToIconConverter : IMultiValueConverter
 
         string? key = method switch
         {
-            PaymentMethod.Paypal   => "LogoPaypal",
-            PaymentMethod.Momo     => "LogoMoMo",
-            PaymentMethod.Bank     => "LogoVietcombank",
-            PaymentMethod.Coupon or PaymentMethod.CashTransfer => "IconCouponActive",
-            PaymentMethod.FreeTrail or PaymentMethod.FreeVerificationOptional or PaymentMethod.FreeTrailDays
-                                   => "IconFreeTrialActive",
-            PaymentMethod.Payoneer => "LogoPayoneer",
-            PaymentMethod.OnePay   => "LogoOnepay",
+            PaymentMethod.PAYPAL   => "LogoPaypal",
+            PaymentMethod.MOMO     => "LogoMoMo",
+            PaymentMethod.BANKING_VIETCOMBANK => "LogoVietcombank",
+            PaymentMethod.COUPON   => "IconCouponActive",
+            PaymentMethod.PAYONEER => "LogoPayoneer",
+            PaymentMethod.ONEPAY   => "LogoOnepay",
             _ => null,
         };
 

@@ -11,7 +11,6 @@ using Avalonia.Markup.Xaml.MarkupExtensions;
 using Avalonia.Media;
 using Avalonia.Styling;
 using Avalonia.Threading;
-using TalbeMex.UI.ViewModels.Main.Recharge;
 using SollaTro.App.Converters;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.Views.Common;
@@ -20,7 +19,6 @@ namespace SollaTro.App.Views.Main.Recharge;
 
 public partial class HistoryRechargeView : UserControl
 {
-    public HistoryRechargeView() => InitializeComponent();
 
     /// <summary>
     /// Builds the view in code. Three panels share one grid cell and are shown one at a time

@@ -20,11 +20,6 @@ namespace SollaTro.App.Views.Main.Recharge;
 
 public partial class HistoryRechargeView : UserControl
 {
-    public HistoryRechargeView()
-    {
-        AvaloniaXamlLoader.Load(this);
-    }
-
     /// <summary>
     /// A new template instance is returned on every read, and each row is built in code, so nothing
     /// is shared between rows; keep bindings relative to the row item.
@@ -44,14 +39,8 @@ public partial class HistoryRechargeView : UserControl
     /// row reaches them through ElementName; renaming that element or the command breaks the
     /// binding silently.
     /// </summary>
-    private static Binding RootCommand(string commandName) => new($"DataContext.{commandName}") { ElementName = "Root" };
+    private static Binding RootCommand(string commandName) => new($"DataContext.{commandName}") { RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(HistoryRechargeView) } };
 
-    /// <summary>
-    /// Binds through a resource observable so the brush or image follows theme changes instead of
-    /// being read once.
-    /// </summary>
-    private static void BindResource(Control control, AvaloniaProperty property, string key)
-        => control.Bind(property, control.GetResourceObservable(key));
 
     /// <summary>
     /// Returns null when the key is not found in the resources reachable from this control; the

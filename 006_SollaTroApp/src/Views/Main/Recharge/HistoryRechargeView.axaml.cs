@@ -21,11 +21,6 @@ namespace SollaTro.App.Views.Main.Recharge
             AttachedToVisualTree += OnAttachedToVisualTree;
         }
 
-        private void InitializeComponent()
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-
         private void OnDataContextChanged(object sender, EventArgs e)
         {
             if (DataContext is HistoryRechargeViewModel vm)

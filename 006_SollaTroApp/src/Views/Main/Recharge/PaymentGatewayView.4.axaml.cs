@@ -7,7 +7,6 @@ using Avalonia.Media;
 using SollaTro.App.Converters;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.ViewModels.Main.Recharge;
-using SollaTro.App.ViewModels.Main.Dashboard;
 
 namespace SollaTro.App.Views.Main.Recharge;
 
