@@ -114,11 +114,15 @@ public partial class App : Application
         services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.AccountSettingsViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.GeneralSettingsViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.SecuritySettingsViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.UpdateSettingsViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.AboutSettingsViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.SettingsContainerViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.Settings.Dialogs.Enter2FactorCodeDialogViewModel>();
 
         // Dashboard
+        services.AddSingleton<ISelfUpdateService, SelfUpdateService>();
+        services.AddTransient<UpdatePopupViewModel>();
+        services.AddSingleton<TrayIconViewModel>();
 
         // Machines
         services.AddSingleton<SollaTro.App.ViewModels.Main.Machine.MachineViewModel>();
@@ -188,6 +192,9 @@ public partial class App : Application
             var loc = services.GetRequiredService<LocalizationService>();
             SollaTro.Core.Localization.Resolve = key => loc[key] is var text && text != key ? text : null;
 
+            // The tray icon (App.axaml) binds to the application's data context.
+            DataContext = services.GetRequiredService<TrayIconViewModel>();
+
             var splash = new SplashWindow();
             splash.Show();
             desktop.Exit += (_, _) => OnExit(services);
@@ -216,6 +223,7 @@ public partial class App : Application
 
         // A second launch asks this instance to show its window.
         new SingleInstanceActivation().Start(() => Dispatcher.UIThread.Post(chrome.ShowWindow));
+        services.GetRequiredService<ISelfUpdateService>().CleanupStaleInstaller();
     }
 
     private static void OnExit(IServiceProvider services)

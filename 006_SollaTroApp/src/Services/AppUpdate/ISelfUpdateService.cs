@@ -24,3 +24,6 @@ public enum SelfUpdateStage
     Downloading,
     Installing,
 }
+
+/// <summary>One progress report: the stage, and the download's percent when its size is known.</summary>
+public sealed record SelfUpdateProgress(SelfUpdateStage Stage, double? PercentComplete);

@@ -197,7 +197,7 @@ public sealed partial class UpdatePopupViewModel : DialogViewModelBase<bool>
     {
         // Paused, Pending and Scheduled tasks count as running too, so the user is asked even when
         // nothing is actively transferring.
-        return _tasks.Tasks.Any(t => t.Status is StatusTaskEnum.Pending or StatusTaskEnum.Scheduled or StatusTaskEnum.Starting or StatusTaskEnum.InProcess or StatusTaskEnum.Paused);
+        return _tasks.Tasks.Any(t => t.Status is StatusTaskEnum.WAITING or StatusTaskEnum.ANALYZING or StatusTaskEnum.RUNNING or StatusTaskEnum.STOPED);
     }
 
     private void OnProgress(SelfUpdateProgress progress)

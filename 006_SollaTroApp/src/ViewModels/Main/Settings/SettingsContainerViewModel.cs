@@ -12,11 +12,12 @@ public sealed partial class SettingsContainerViewModel : DialogViewModelBase<boo
     /// </summary>
     [ObservableProperty] private SettingsTab _selectedTab;
 
-    // The Notifications and InvoiceBilling tabs have no view model or view in the program, and the
-    // Update tab waits for UpdatePopupViewModel, so the container holds the other four.
+    // The Notifications and InvoiceBilling tabs have no view model or view in the program, so the
+    // container holds the other five.
     public AccountSettingsViewModel       Account       { get; }
     public GeneralSettingsViewModel       General       { get; }
     public SecuritySettingsViewModel      Security      { get; }
+    public UpdateSettingsViewModel        Update        { get; }
     public AboutSettingsViewModel         About         { get; }
 
     public bool IsAccountTab       => SelectedTab == SettingsTab.Account;
@@ -31,11 +32,13 @@ public sealed partial class SettingsContainerViewModel : DialogViewModelBase<boo
         AccountSettingsViewModel  account,
         GeneralSettingsViewModel  general,
         SecuritySettingsViewModel security,
+        UpdateSettingsViewModel   update,
         AboutSettingsViewModel    about)
     {
         Account       = account;
         General       = general;
         Security      = security;
+        Update        = update;
         About         = about;
     }
 
@@ -86,6 +89,7 @@ public sealed partial class SettingsContainerViewModel : DialogViewModelBase<boo
             case SettingsTab.Account:       Account.OnTabActivated();       break;
             case SettingsTab.General:       General.OnTabActivated();       break;
             case SettingsTab.Security:      Security.OnTabActivated();      break;
+            case SettingsTab.Update:        Update.OnTabActivated();        break;
         }
     }
 
