@@ -159,6 +159,9 @@ public partial class App : Application
         services.AddSingleton<SollaTro.App.ViewModels.Main.Recharge.CouponViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Recharge.AffiliateViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Recharge.MenuRechargeViewModel>();
+        services.AddSingleton<SollaTro.Core.Business.Interface.IPromotionManager, SollaTro.Core.Business.PromotionManager>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Promotion.CouponVoucher2026ViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Promotion.MenuPromotionViewModel>();
 
         var provider = services.BuildServiceProvider();
         Services = provider;

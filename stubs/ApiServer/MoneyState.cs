@@ -26,6 +26,9 @@ public sealed class MoneyState
     public List<Charge> Charges { get; } = [];
     public List<Payment> Payments { get; } = [];
     public List<Coupon> Coupons { get; } = [];
+    public List<Coupon> Vouchers { get; } = [];
+    /// <summary>Vouchers bought, as (user id, voucher code).</summary>
+    public List<(int UserId, string Code)> HeldVouchers { get; } = [];
 }
 
 /// <summary>A recharge (Status 3 incomplete until a test's call pays it) or an applied coupon (Status 1).</summary>
@@ -47,5 +50,5 @@ public sealed class Payment
     public DateTime? ExpiresAt { get; init; }
 }
 
-/// <summary>A coupon a test added: its points are credited once per user.</summary>
+/// <summary>A coupon a test added (its points are credited once per user), or a voucher (bought for its points).</summary>
 public sealed record Coupon(string Code, decimal Points);

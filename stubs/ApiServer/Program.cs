@@ -543,6 +543,40 @@ api.MapPost("/payment/coupon", async (HttpRequest req) =>
     return Ok(null);
 });
 
+// Vouchers exist only when a test added them; buying one takes its price from the main balance.
+api.MapGet("/promotion/available-vouchers/{platformId}", async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(money.Vouchers.Where(v => !money.HeldVouchers.Contains((user.Id, v.Code))).Select(v => new { code = v.Code, amount = v.Points }).ToList());
+});
+
+api.MapGet("/promotion/my-vouchers/{platformId}", async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(money.Vouchers.Where(v => money.HeldVouchers.Contains((user.Id, v.Code))).Select(v => new { code = v.Code, amount = v.Points }).ToList());
+});
+
+api.MapPost("/promotion/redeem-voucher", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        var voucher = money.Vouchers.FirstOrDefault(v => Same(v.Code, input.Str("code")));
+        if (voucher is null || money.HeldVouchers.Contains((user.Id, voucher.Code))) return Fail("promotion.voucher_unavailable", "The voucher is not available.");
+        if (user.Balance < voucher.Points) return Fail("promotion.balance_not_enough", "The balance does not cover the voucher.");
+        user.Balance -= voucher.Points;
+        money.HeldVouchers.Add((user.Id, voucher.Code));
+    }
+    await events.BalanceChanged(user);
+    return Ok(null);
+});
+
 // The gateway's page: this stand-in takes no payment.
 app.MapGet("/pay/{code}", (string code) => Results.Content(
     $"<html><body><p>Payment {System.Net.WebUtility.HtmlEncode(code)}: no payment is taken here.</p></body></html>", "text/html"));
@@ -665,6 +699,14 @@ test.MapPost("/coupons", async (HttpRequest req) =>
     var coupon = new Coupon(input.Str("code") ?? "", input.Decimal("points") ?? 0);
     lock (store.Gate) money.Coupons.Add(coupon);
     return Ok(coupon);
+});
+
+test.MapPost("/vouchers", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var voucher = new Coupon(input.Str("code") ?? "", input.Decimal("points") ?? 0);
+    lock (store.Gate) money.Vouchers.Add(voucher);
+    return Ok(voucher);
 });
 
 app.Run();

@@ -1,14 +1,10 @@
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using SollaTro.App.Services.Dialog;
+using SollaTro.App.Messaging;
 using SollaTro.App.Services.Localization;
-using SollaTro.App.ViewModels.Main.Promotion.Dialogs;
+using SollaTro.Core.Common;
 using SollaTro.Core.Dto.Promotion;
-using SollaTro.Core.Dto.Rental;
-using SollaTro.Core.Enums.TopUp;
-using SollaTro.Core.Interfaces.Services.Authentication;
-using SollaTro.Core.Interfaces.Services.Rental.Promotion;
 
 namespace SollaTro.App.ViewModels.Main.Promotion;
 
@@ -27,15 +23,12 @@ public partial class CouponVoucher2026ViewModel : ViewModelBase
         // processing dialog comes up again right after the success dialog is dismissed.
         try
         {
-            await _dialogService.ShowProcessingAsync();
-            // The processing dialog stays on screen for two seconds before it is closed.
-            await Task.Delay(2000);
+            IsLoading = true;
+            await LoadAsync();
         }
         finally
         {
-            // Every ShowProcessingAsync call in this flow is paired with exactly one CloseDialog
-            // call.
-            _dialogService.CloseDialog();
+            IsLoading = false;
         }
     }
 
@@ -55,15 +48,15 @@ public partial class CouponVoucher2026ViewModel : ViewModelBase
         try
         {
             // Show dialog processing
-            await _dialogService.ShowProcessingAsync();
+            IsLoading = true;
 
             // Start buying voucher
-            sucess = await _promotionService.BuyVoucherAsync(_userDto.Username, voucher.Id);
+            sucess = (await Task.Run(() => _promotions.RedeemBuyVoucher(voucher, CancellationToken.None))).Result == ExecutionResult.Status.Success;
         }
         finally
         {
             // Close dialog processing after complete
-            _dialogService.CloseDialog();
+            IsLoading = false;
         }
 
         // Prepare to open dialog fetch success
@@ -72,12 +65,12 @@ public partial class CouponVoucher2026ViewModel : ViewModelBase
             // Get fetch success message
             string message = voucher.Type switch
             {
-                CouponVoucherType.Coupon => _localization["Promotion.AddCouponSuccessfulMessage"],
-                _ => _localization["Promotion.BuyVoucherSuccessfulMessage"]
+                CouponVoucherType.Coupon => Text("Promotion.AddCouponSuccessfulMessage"),
+                _ => Text("Promotion.BuyVoucherSuccessfulMessage")
             };
 
             // Show fetch success dialog
-            await _dialogService.ShowAsync(null, message);
+            Notify(message, NotificationLevel.Success);
 
             // Refresh promotion page after success
             RefreshCommand.Execute(null);
@@ -87,12 +80,12 @@ public partial class CouponVoucher2026ViewModel : ViewModelBase
             // Get fetch fail message
             string message = voucher.Type switch
             {
-                CouponVoucherType.Coupon => _localization["Promotion.AddCouponFailedMessage"],
-                _ => _localization["Promotion.BuyVoucherFailedMessage"]
+                CouponVoucherType.Coupon => Text("Promotion.AddCouponFailedMessage"),
+                _ => Text("Promotion.BuyVoucherFailedMessage")
             };
 
             // Show fetch fail dialog
-            await _dialogService.ShowFailAsync(null, message);
+            Notify(message, NotificationLevel.Error);
         }
     }
 

@@ -1,64 +1,67 @@
-using CommunityToolkit.Mvvm.Input;
-using SollaTro.App.Services.Localization;
-using SollaTro.App.ViewModels.Common;
+using CommunityToolkit.Mvvm.ComponentModel;
 using SollaTro.App.ViewModels.Main.Recharge;
 
 namespace SollaTro.App.ViewModels.Main.Promotion;
 
 /// <summary>
-/// Представляет вкладки меню промоакций (акции / партнерская программа).
+/// Представляет вкладки меню промоакций (акции / партнерская программа / купоны).
 /// </summary>
-public class MenuPromotionViewModel : PageViewModel
+public sealed partial class MenuPromotionViewModel : ViewModelBase, ITabLifecycle
 {
-	/// <summary>
-	/// Requires LocalizationService to be set; a null service fails on the first lookup.
-	/// </summary>
-	public string this[string key] => this.LocalizationService![key];
-
-	private int selectedTabIndex;
+	[ObservableProperty]
+	[NotifyPropertyChangedFor(nameof(SelectedTabIndex), nameof(IsPromotionTab), nameof(IsAffiliateTab), nameof(IsCouponTab))]
+	private PromotionTab _selectedTab;
 
 	/// <summary>
-	/// Индекс выбранной вкладки: 0 — акции, 1 — партнерская программа.
+	/// Индекс выбранной вкладки: 0 — акции, 1 — партнерская программа, 2 — купоны.
 	/// </summary>
 	public int SelectedTabIndex
 	{
-		get => this.selectedTabIndex;
-		set
-		{
-			// Dependent flags are notified only when the index actually changes; any value other
-			// than 0 or 1 leaves both flags false.
-			if (this.SetProperty(ref this.selectedTabIndex, value))
-			{
-				this.OnPropertyChanged(nameof(this.IsPromotionTab));
-				this.OnPropertyChanged(nameof(this.IsAffiliateTab));
-			}
-		}
+		get => (int)SelectedTab;
+		set => SelectedTab = (PromotionTab)value;
 	}
 
-	public bool IsPromotionTab => this.selectedTabIndex == 0;
+	public bool IsPromotionTab => SelectedTab == PromotionTab.Promotion;
+
+	public bool IsAffiliateTab => SelectedTab == PromotionTab.Affiliate;
+
+	public bool IsCouponTab => SelectedTab == PromotionTab.Coupon;
 
 	/// <summary>
-	/// Вкладка «Партнерская программа».
+	/// Вкладка «Акции»: coupons and vouchers to get, and the user's own.
 	/// </summary>
-	public bool IsAffiliateTab => this.selectedTabIndex == 1;
-
-	/// <summary>
-	/// Вкладка «Акции».
-	/// </summary>
-	public PromotionViewModel Promotion { get; }
+	public CouponVoucher2026ViewModel Promotion { get; }
 
 	/// <summary>
 	/// Вкладка «Партнерская программа».
 	/// </summary>
 	public AffiliateViewModel Affiliate { get; }
 
-	public MenuPromotionViewModel(ILocalizationService? localizationService) : base(localizationService)
-	{
-		this.Promotion = new PromotionViewModel(null, null);
-		// Back and next on the promotions tab drive this page's own navigation.
-		this.Promotion.BackCommand = new AsyncRelayCommand(this.GoToBackPageAsync);
-		this.Promotion.NextCommand = new AsyncRelayCommand(this.GoToNextPageAsync);
+	public CouponViewModel Coupon { get; }
 
-		this.Affiliate = new AffiliateViewModel();
+	public MenuPromotionViewModel(CouponVoucher2026ViewModel promotion, AffiliateViewModel affiliate, CouponViewModel coupon)
+	{
+		Promotion = promotion;
+		Affiliate = affiliate;
+		Coupon = coupon;
+	}
+
+	public void OnTabActivated() => OnSelectedTabChanged(SelectedTab);
+
+	/// <summary>Each tab loads when it is shown.</summary>
+	partial void OnSelectedTabChanged(PromotionTab value)
+	{
+		switch (value)
+		{
+			case PromotionTab.Promotion:
+				_ = Promotion.LoadAsync();
+				break;
+			case PromotionTab.Affiliate:
+				_ = Affiliate.LoadAsync();
+				break;
+			case PromotionTab.Coupon:
+				_ = Coupon.LoadHistoryAsync();
+				break;
+		}
 	}
 }
