@@ -129,6 +129,11 @@ namespace SollaTro.Core.Entity.Rental
             }
         }
 
+        /// <summary>The weekly plan's saving against the hourly price, shown on the package card.</summary>
+        public bool IsShowSaveOff => GetSaveWeekPromotion > 0;
+
+        public string SaveOffFormat => $"{GetSaveWeekPromotion:0}%";
+
         public string GetGpuInfo => $"{NumberCard} x {DetailGraphic}";
 
         private static double? HourlyFromBlock(double? blockPrice, double hours)

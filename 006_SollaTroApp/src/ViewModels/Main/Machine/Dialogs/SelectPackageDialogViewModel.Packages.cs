@@ -79,14 +79,14 @@ public sealed partial class SelectPackageDialogViewModel : DialogViewModelBase<S
     [RelayCommand]
     private void UpdateMode(object? single)
     {
-        IsSingleMode = single is not string s || !bool.TryParse(s, out var b) || b;
+        IsSingleMode = single as string != SelectPackageFilters.GpuMultiple;
         ApplyFilter();
     }
 
     [RelayCommand]
     private void Update5090(object? on)
     {
-        Is5090 = on is string s && bool.TryParse(s, out var b) && b;
+        Is5090 = on as string == SelectPackageFilters.Model5090;
         ApplyFilter();
     }
 

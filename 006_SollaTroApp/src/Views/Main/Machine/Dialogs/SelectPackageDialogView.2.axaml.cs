@@ -5,19 +5,32 @@ using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using SollaTro.App.Converters;
 using SollaTro.App.Converters.Machine;
-using SollaTro.App.Control.Extensions;
-using SollaTro.App.ViewModels.Base.Controller;
-using SollaTro.App.ViewModels.Machine.Dialogs;
+using Avalonia.Interactivity;
+using SollaTro.App.ViewModels.Main.Machine.Dialogs;
+using SollaTro.Core.Entity.Rental;
 
 namespace SollaTro.App.Views.Main.Machine.Dialogs;
 
 public partial class SelectPackageDialogView : UserControl
 {
+    /// <summary>Size of the small icons in the package cards and the empty state.</summary>
+    public static double WheelStep => 20;
+
     public SelectPackageDialogView()
     {
         // Controls declared in the markup exist only after this call.
         this.InitializeComponent();
+        // The list's SelectedItem binding is one-way; a click on a card picks the package.
+        PackageList.SelectionChanged += (_, _) =>
+        {
+            if (DataContext is SelectPackageDialogViewModel vm && PackageList.SelectedItem is ServicePackageViewEntity package)
+                vm.SelectedPackage = package;
+        };
     }
+
+    private void OnBackClick(object? sender, RoutedEventArgs e) => PackageList.ScrollIntoView(0);
+
+    private void OnNextClick(object? sender, RoutedEventArgs e) => PackageList.ScrollIntoView(Math.Max(0, PackageList.ItemCount - 1));
 
     /// <summary>
     /// Each call builds a new converter; nothing is cached.
