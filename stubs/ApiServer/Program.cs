@@ -401,6 +401,10 @@ api.MapPost("/rental/settings", async (HttpRequest req) =>
     return Ok(null);
 });
 
+// No gateway list here: the client falls back to its Vietnam gateway (the .rdp route below).
+api.MapMethods("/rental/remote-gateways", getOrPost, async (HttpRequest req) =>
+    await Bearer(req) is null ? Unauthorized() : Ok(Array.Empty<object>()));
+
 // The Vietnam gateway's .rdp file for the machine, pointing at this machine's RDP host.
 api.MapGet("/rental/remote-desktop/{id}/{gateway}", async (HttpRequest req, string id) =>
 {

@@ -39,13 +39,27 @@ public sealed class StandIn : IDisposable
         WaitForPort(natsPort);
         var apiPort = FreePort();
         Url = $"http://127.0.0.1:{apiPort}";
-        string[] args = [$"--urls={Url}", $"--NATS_URL=nats://127.0.0.1:{natsPort}", $"--ACCESS_TOKEN_SECONDS={AccessTokenSeconds}", "--Logging:LogLevel:Default=Warning"];
+        string[] args = [$"--urls={Url}", $"--NATS_URL=nats://127.0.0.1:{natsPort}", $"--ACCESS_TOKEN_SECONDS={AccessTokenSeconds}", "--Logging:LogLevel:Default=Warning",
+            // Machines' connection info: SSH to the loopback sshd of the sync hosts, RDP to loopback.
+            $"--MACHINE_SSH_PORT={Host("SFTP_PORT", "22")}", $"--MACHINE_USER={Host("SYNC_TEST_USER", "")}", $"--MACHINE_PASSWORD={Host("SYNC_TEST_PASSWORD", "")}"];
         new Thread(() => typeof(ApiServer.Store).Assembly.EntryPoint!.Invoke(null, [args])) { IsBackground = true }.Start();
         WaitForPort(apiPort);
         Environment.SetEnvironmentVariable("APPDESKTOP_API", Url);
     }
 
     /// <summary>Signs a fresh user in through the starter's login, which opens the main shell.</summary>
+    private static string Host(string key, string fallback)
+    {
+        try
+        {
+            return Sync.SyncHosts.Get(key);
+        }
+        catch (InvalidOperationException)
+        {
+            return fallback;
+        }
+    }
+
     public async Task<(IServiceProvider Services, string User)> SignInAsync()
     {
         var user = await NewUserAsync();

@@ -30,6 +30,40 @@ public class MachineDto : MachineEntity, INotifyPropertyChanged
 
     public bool CanRenew => FixedRental;
 
+    public bool IsHourlyBilling => !FixedRental;
+
+    public bool IsFixedBilling => FixedRental;
+
+    public bool IsOnline => IsMachineOnline;
+
+    public bool IsStatusVisible => Status == MachineStatus.RUNNING;
+
+    public bool IsExpired => FixedRental && EndDate is { } end && end < DateTime.UtcNow;
+
+    public string Location => ServerGateway ?? string.Empty;
+
+    public string PlanName => PackageName ?? string.Empty;
+
+    public string PlanBadge => $"{NumberCard}x";
+
+    /// <summary>Time left in the fixed-rental period, or empty for hourly rental.</summary>
+    public string PlanRemaining => FixedRental && EndDate is { } end ? Span(end - DateTime.UtcNow) : string.Empty;
+
+    public string RemainingTime => PlanRemaining;
+
+    /// <summary>Running time of the current session, from the server's uptime.</summary>
+    public string UsedTime => Span(TimeSpan.FromSeconds(Uptime));
+
+    /// <summary>Time since the current session started.</summary>
+    public string TotalTime => StartTime is { } start ? Span(DateTime.UtcNow - start) : Span(TimeSpan.Zero);
+
+    public decimal? HourlyPrice => PriceHour > 0 ? PriceHour : null;
+
+    public decimal Price => FixedRentalSpent ?? 0;
+
+    private static string Span(TimeSpan span) =>
+        span <= TimeSpan.Zero ? "00:00" : span.TotalDays >= 1 ? $"{(int)span.TotalDays}d {span:hh\\:mm}" : $"{(int)span.TotalHours:00}:{span:mm}";
+
     public bool HasRemotePassword => !string.IsNullOrEmpty(RemotePassword);
 
     /// <summary>The remote desktop address as host:port, or the host alone when no port is set.</summary>

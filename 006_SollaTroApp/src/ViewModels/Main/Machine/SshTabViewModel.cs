@@ -34,6 +34,10 @@ public sealed partial class SshTabViewModel : ViewModelBase
     [ObservableProperty]
     private string _status = string.Empty;
 
+    /// <summary>True while the tab's SSH session is connected (set by SshTabView).</summary>
+    [ObservableProperty]
+    private bool _isConnected;
+
     public SshTabViewModel(
         IDialogService dialogs,
         IServiceProvider services,

@@ -94,36 +94,32 @@ public partial class SshTabView : UserControl
 
         try
         {
-            var credential = viewModel.ResolveCredential(viewModel.SelectedLogin)
-                ?? throw new InvalidOperationException(loc["Machine.Ssh.CredentialMissing"]);
-            var options = viewModel.BuildSessionOptions(credential);
             // Sync the stored size from the new terminal so the session starts at the visible size
             // rather than the defaults.
             ApplyViewportSize();
 
-            var session = new SshShellSession(options);
+            var session = new SshShellSession();
             _session = session;
-            await session.ConnectAsync(CancellationToken.None);
+            // The session reads off the UI thread; its close callback posts back to the UI thread
+            // because it touches the model and the view model.
+            session.Output += data => OnOutput(generation, data);
+            session.Closed += message => Dispatcher.UIThread.Post(() =>
+            {
+                if (generation != Volatile.Read(ref _generation) || Volatile.Read(ref _closed) is not 0)
+                    return;
+                viewModel.IsConnected = false;
+                // An empty message is a plain disconnect: only the status shows it. A
+                // non-empty message is also written into the terminal.
+                var text = string.IsNullOrEmpty(message) ? loc["Machine.Ssh.Disconnected"] : message;
+                ShowStatus(text);
+                if (!string.IsNullOrEmpty(message))
+                    _model.Feed("\r\n" + text + "\r\n");
+            });
+            await session.ConnectAsync(viewModel.Connection, _columns, _rows, CancellationToken.None);
             // The await can outlast a reconnect or a detach; without this check a stale session
-            // would start reading into the new terminal.
+            // would keep writing into the new terminal.
             if (generation != Volatile.Read(ref _generation) || Volatile.Read(ref _closed) is not 0)
                 return;
-
-            // The read loop runs off the UI thread; its disconnect callback posts back to the UI
-            // thread because it touches the model and the view model.
-            _ = Task.Run(() => session.RunReadLoopAsync(data => OnOutput(generation, data),
-                    message => Dispatcher.UIThread.Post(() =>
-                    {
-                        if (generation != Volatile.Read(ref _generation) || Volatile.Read(ref _closed) is not 0)
-                            return;
-                        // An empty message is a plain disconnect: only the status shows it. A
-                        // non-empty message is also written into the terminal.
-                        var text = string.IsNullOrEmpty(message) ? loc["Machine.Ssh.Disconnected"] : message;
-                        ShowStatus(text);
-                        if (!string.IsNullOrEmpty(message))
-                            _model.Feed("\r\n" + text + "\r\n");
-                    })),
-                CancellationToken.None);
 
             Dispatcher.UIThread.Post(() =>
             {
@@ -132,6 +128,7 @@ public partial class SshTabView : UserControl
                 // Reapplied once connected, since the control may have been laid out and resized
                 // while the connection was pending.
                 ApplyViewportSize();
+                viewModel.IsConnected = true;
                 ShowStatus(loc["Machine.Ssh.Connected"]);
                 if (viewModel.IsSelected)
                     TerminalHost.Focus();

@@ -1,0 +1,65 @@
+using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Services.Dialog;
+using SollaTro.App.Services.Ssh;
+using SollaTro.App.ViewModels.Main.Machine;
+using SollaTro.App.ViewModels.Main.Machine.Dialogs;
+using SollaTro.Tests.Shell;
+using SollaTro.Tests.Sync;
+
+using static SollaTro.Tests.HeadlessApp;
+
+namespace SollaTro.Tests.Machines;
+
+/// <summary>
+/// Connect from the machine list: a Windows machine gets an RDP tab for the .rdp file's loopback
+/// address, an Ubuntu machine an SSH tab whose session signs in to the loopback sshd.
+/// </summary>
+[Collection(StandInCollection.Name)]
+public sealed class RemoteAccessTests(StandIn standIn)
+{
+    private static async Task<(MachineViewModel Machines, DialogService Dialogs)> RunningMachineAsync(
+        StandIn standIn, IServiceProvider services, int osId, string name)
+    {
+        var machines = await MachineListTests.CreateMachineAsync(services, await MachineListTests.AddPackageAsync(standIn, osId: osId), name);
+        await machines.BootCommand.ExecuteAsync(machines.Machines[0]);
+        return (machines, (DialogService)services.GetRequiredService<IDialogService>());
+    }
+
+    [Fact]
+    public Task Connect_opens_an_rdp_tab_for_the_loopback_address_of_the_rdp_file() => OnUi(async () =>
+    {
+        var (services, _) = await standIn.SignInAsync();
+        var (machines, dialogs) = await RunningMachineAsync(standIn, services, 1, "Win box");
+
+        var connect = machines.ConnectCommand.ExecuteAsync(machines.Machines[0]);
+        var dialog = Assert.IsType<ConnectMachineDialogViewModel>(dialogs.CurrentDialog);
+        await WaitUntil(() => dialog.Gateways.Count > 0);
+        await dialog.ConnectCommand.ExecuteAsync(null);
+        await connect;
+
+        var sessions = services.GetRequiredService<RemoteDesktopSessionViewModel>();
+        var tab = Assert.Single(sessions.Tabs);
+        Assert.Same(tab, sessions.SelectedTab);
+        Assert.Equal(("127.0.0.1", 3389, RemoteDesktopProtocol.Rdp), (tab.Connection.Host, tab.Connection.Port, tab.Connection.Protocol));
+        await StandIn.CloseAsync(services);
+    });
+
+    [Fact]
+    public Task Connect_opens_an_ssh_tab_whose_session_signs_in_to_the_loopback_sshd() => OnUi(async () =>
+    {
+        var (services, _) = await standIn.SignInAsync();
+        var (machines, dialogs) = await RunningMachineAsync(standIn, services, 2, "Linux box");
+
+        var connect = machines.ConnectCommand.ExecuteAsync(machines.Machines[0]);
+        var dialog = Assert.IsType<ConnectSshDialogViewModel>(dialogs.CurrentDialog);
+        Assert.Equal(("127.0.0.1", SyncHosts.Get("SFTP_PORT"), SyncHosts.User), (dialog.Ip, dialog.Port, dialog.User));
+        dialog.ConnectCommand.Execute(null);
+        await connect;
+
+        var tab = Assert.Single(services.GetRequiredService<RemoteDesktopSessionViewModel>().SshTabs);
+        Assert.True(tab.IsSelected);
+        using var session = new SshShellSession();
+        await session.ConnectAsync(tab.Connection, 80, 24);
+        await StandIn.CloseAsync(services);
+    });
+}
