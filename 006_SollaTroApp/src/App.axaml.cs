@@ -120,6 +120,15 @@ public partial class App : Application
         services.AddTransient<SollaTro.App.ViewModels.Main.Settings.Dialogs.Enter2FactorCodeDialogViewModel>();
 
         // Dashboard
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Dashboard.WelcomeViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Dashboard.BannerViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Dashboard.HistoryViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Dashboard.StatisticInfoViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Dashboard.BalanceStatisticsChartViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Dashboard.PackageStatusViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Dashboard.EarnMorePointViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Dashboard.TalbeMexChannelDashboardViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Dashboard.MenuDashboardViewModel>();
         services.AddSingleton<ISelfUpdateService, SelfUpdateService>();
         services.AddTransient<UpdatePopupViewModel>();
         services.AddSingleton<TrayIconViewModel>();

@@ -20,6 +20,7 @@ if (string.IsNullOrWhiteSpace(config["urls"]))
 var accessSeconds = int.TryParse(config["ACCESS_TOKEN_SECONDS"], out var seconds) && seconds > 0 ? seconds : 900;
 var store = new Store();
 var money = new MoneyState();
+var dashboard = new DashboardState();
 var tokens = new Tokens(TimeSpan.FromSeconds(accessSeconds));
 builder.Services.AddSingleton(sp => new Events(config["NATS_URL"] ?? "nats://127.0.0.1:4222", sp.GetRequiredService<ILogger<Events>>()));
 
@@ -259,6 +260,22 @@ api.MapPost("/auth/two-factor/disable", async (HttpRequest req) =>
 });
 
 // ---- Dashboard routes ----
+
+api.MapMethods("/master/banners/{platformId}", getOrPost, async (HttpRequest req) =>
+{
+    if (await Bearer(req) is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(dashboard.Banners.Select(b => new { id = b.Id, title = b.Title, imageUrl = b.ImageUrl, banner = b.ImageUrl, link = b.Link, type = "LINK", platformId = 4 }).ToList());
+});
+
+// Test-only: a banner the server offers on the dashboard.
+app.MapPost("/_test/dashboard-banners", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var banner = new DashboardBanner(store.NextId(), input.Str("title") ?? "", input.Str("imageUrl"), input.Str("link"));
+    lock (store.Gate) dashboard.Banners.Add(banner);
+    return Ok(banner);
+});
 
 // ---- Machine routes ----
 

@@ -150,7 +150,7 @@ public sealed partial class BannerViewModel : ViewModelBase, IRecipient<Dashboar
         {
             AccessToken = _session.AccessToken ?? string.Empty,
             DeviceInformation = DeviceInformationBuilder.Build(),
-            Platform = Platform.Agent
+            Platform = Platform.DESKTOP_APP
         };
         var result = await Task.Run(() => _paymentManager.PromotionBannerView(request));
         if (!_session.IsCurrent(generation))

@@ -3,6 +3,7 @@ namespace SollaTro.App.ViewModels.Main.Dashboard;
 using System;
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Messaging;
 using SollaTro.App.Services.Session;
 using SollaTro.Core.Business.Interface;
 

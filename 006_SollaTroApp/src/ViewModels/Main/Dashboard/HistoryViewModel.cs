@@ -79,8 +79,8 @@ public sealed partial class HistoryViewModel : ViewModelBase
                 PageIndex = 0,
                 PageSize = 15,
                 DirectionSort = "DESC",
-                Type = BillingHistoryType.SpendingHistory,
-                OrderBy = BillingHistoryOrderBy.CreatedDate,
+                Type = BillingHistoryType.ALL,
+                OrderBy = BillingHistoryOrderBy.CREATED_AT,
             };
 
             // The manager call is synchronous, so it runs off the UI thread.

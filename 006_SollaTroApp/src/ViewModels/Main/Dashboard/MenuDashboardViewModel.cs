@@ -14,6 +14,18 @@ public sealed class MenuDashboardViewModel : ViewModelBase, ITabLifecycle
     public EarnMorePointViewModel EarnMorePoint { get; }
     public TalbeMexChannelDashboardViewModel TalbeMexChannel { get; }
 
+    // Where the view's grid places each section: greeting and banner on top, the usage totals and
+    // the balance card below them, packages on the left, earn-more above the history, the channel
+    // under the balance card.
+    public object TopLeftWidget => Welcome;
+    public object TopRightWidget => Banner;
+    public object SummaryWidget => StatisticInfo;
+    public object SideWidget => BalanceStatisticsChart;
+    public object BottomLeftWidget => PackageStatus;
+    public object MiddleWidget => EarnMorePoint;
+    public object BottomMiddleWidget => History;
+    public object BottomRightWidget => TalbeMexChannel;
+
     public MenuDashboardViewModel(
         WelcomeViewModel welcome,
         BannerViewModel banner,

@@ -98,14 +98,14 @@ public partial class EarnMorePointView : UserControl
             {
                 var requiredFrame = frameInfoArray.Length > index
                     ? frameInfoArray[index].RequiredFrame
-                    : SKCodec.NoFrame;
+                    : -1;
                 // A frame that depends on an earlier one starts from a copy of that fully
                 // composited frame, so the codec draws only the changes on top of it.
                 var frame = requiredFrame >= 0 &&
                     rendered[requiredFrame] is { } requiredBitmap
                         ? requiredBitmap.Copy()
                         : new SKBitmap(sourceInfo);
-                var priorFrame = requiredFrame >= 0 ? requiredFrame : SKCodec.NoFrame;
+                var priorFrame = requiredFrame >= 0 ? requiredFrame : -1;
                 var result = codec.GetPixels(
                     frame.Info,
                     frame.GetPixels(),

@@ -1,0 +1,8 @@
+using Avalonia.Controls;
+
+namespace SollaTro.App.Views.Main.Dashboard;
+
+public partial class PackageStatusView : UserControl
+{
+    public PackageStatusView() => InitializeComponent();
+}
