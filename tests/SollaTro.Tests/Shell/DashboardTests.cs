@@ -2,6 +2,7 @@ using System.Net.Http.Json;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Main.Dashboard;
+using SollaTro.App.ViewModels.Main.Promotion;
 
 using static SollaTro.Tests.HeadlessApp;
 
@@ -49,6 +50,23 @@ public sealed class DashboardTests(StandIn standIn)
         dashboard.Banner.ClickBannerCommand.Execute(null);
 
         Assert.Equal("recharge", shell.ActiveMenuKey);
+        await StandIn.CloseAsync(services);
+    });
+
+    [Fact]
+    public Task Earn_more_opens_the_promotion_section_on_its_promotion_tab() => OnUi(async () =>
+    {
+        var (services, _) = await standIn.SignInAsync();
+        var shell = services.GetRequiredService<MainShellViewModel>();
+        var dashboard = Assert.IsType<MenuDashboardViewModel>(shell.CurrentView);
+        var promotion = services.GetRequiredService<MenuPromotionViewModel>();
+        promotion.SelectedTab = PromotionTab.Affiliate;
+
+        dashboard.EarnMorePoint.GoToEarnMorePointsCommand.Execute(null);
+
+        Assert.Equal("promotion", shell.ActiveMenuKey);
+        Assert.Same(promotion, shell.CurrentView);
+        Assert.Equal(PromotionTab.Promotion, promotion.SelectedTab);
         await StandIn.CloseAsync(services);
     });
 }
