@@ -156,6 +156,14 @@ public partial class App : Application
         // Transfer
         services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TasksViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.TaskDetailDialogViewModel>();
+        services.AddSingleton<SollaTro.App.Services.Network.NetworkStatusService>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TransferWithImage.TransferWithImageContainerViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TransferDataViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.UploadDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.NewFolderDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.RenameItemDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.PropertiesDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.DriveInformationDialogViewModel>();
 
         // Money
         Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.IBillingManager, SollaTro.Core.Business.BillingManager>(services);

@@ -19,7 +19,7 @@ public sealed class ResourceKeyToImageConverter : IValueConverter
         var key = value is DialogIcon icon ? icon.ResourceKey() : value as string;
         return key is not null && Application.Current is { } app
                && app.TryGetResource(key, app.ActualThemeVariant, out var resource)
-            ? resource as IImage
+            ? resource is IImage or IBrush ? resource : null
             : null;
     }
 

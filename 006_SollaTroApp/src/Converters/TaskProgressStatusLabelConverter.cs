@@ -26,7 +26,7 @@ public sealed class TaskProgressStatusLabelConverter : IMultiValueConverter
         // Progress must arrive boxed as double; any other type shows as 0.0.
         var progress = values.Count > 2 && values[2] is double p ? p : 0.0;
 
-        if (status == StatusTaskEnum.Running)
+        if (status == StatusTaskEnum.RUNNING)
         {
             var prefix = LocalizationService.Instance[PrefixKeyFor(type)];
             // The percent is formatted invariantly with one decimal, so 45.25 gives "45.2" or
@@ -53,19 +53,19 @@ public sealed class TaskProgressStatusLabelConverter : IMultiValueConverter
         {
             TypeTaskEnum.Download => "TransferData.Tasks.Prefix.Downloading",
             TypeTaskEnum.Upload   => "TransferData.Tasks.Prefix.Uploading",
-            TypeTaskEnum.Move     => "TransferData.Tasks.Prefix.Moving",
+            TypeTaskEnum.MOVE_TO  => "TransferData.Tasks.Prefix.Moving",
             _                     => "TransferData.Tasks.Prefix.Unknown",
         };
     }
 
     private static string StatusKeyFor(StatusTaskEnum status) => status switch
     {
-        StatusTaskEnum.Success   => "TransferData.Tasks.Status.Completed",
-        StatusTaskEnum.Stopped   => "TransferData.Tasks.Status.Stopped",
-        StatusTaskEnum.Pending   => "TransferData.Tasks.Status.Waiting",
+        StatusTaskEnum.COMPLETED => "TransferData.Tasks.Status.Completed",
+        StatusTaskEnum.STOPED    => "TransferData.Tasks.Status.Stopped",
+        StatusTaskEnum.WAITING   => "TransferData.Tasks.Status.Waiting",
         StatusTaskEnum.Failed    => "TransferData.Tasks.Status.Failed",
-        StatusTaskEnum.Cancelled => "TransferData.Tasks.Status.Cancelled",
-        StatusTaskEnum.Retrying  => "TransferData.Tasks.Status.Retrying",
+        StatusTaskEnum.CANCELLED => "TransferData.Tasks.Status.Cancelled",
+        StatusTaskEnum.RETRYING  => "TransferData.Tasks.Status.Retrying",
         _ => "TransferData.Tasks.Status.Waiting",
     };
 }

@@ -25,15 +25,15 @@ public sealed class TaskShowActionLabelConverter : IMultiValueConverter
 
         // This checks only the status and not the task type. A successful non-download row can
         // therefore get a label while the visibility converter keeps its button hidden.
-        if (status != StatusTaskEnum.Success)
+        if (status != StatusTaskEnum.COMPLETED)
             return null;
 
         // Any other item type, or a missing one, gives null, which matches the hidden state in the
         // visibility converter.
         return typeItem switch
         {
-            TypeItemEnum.TaskFolder    => LocalizationService.Instance["TransferData.Tasks.Action.OpenFolder"],
-            TypeItemEnum.TaskFile      => LocalizationService.Instance["TransferData.Tasks.Action.ShowInFolder"],
+            TypeItemEnum.FOLDER    => LocalizationService.Instance["TransferData.Tasks.Action.OpenFolder"],
+            TypeItemEnum.FILE      => LocalizationService.Instance["TransferData.Tasks.Action.ShowInFolder"],
             _                          => null
         };
     }

@@ -28,8 +28,8 @@ public sealed class TaskShowActionVisibleConverter : IMultiValueConverter
 
         // The "is ... or ..." pattern applies to typeItem alone. A null status, type or item, or
         // too few bound values, therefore always yields false.
-        return status == StatusTaskEnum.Success
+        return status == StatusTaskEnum.COMPLETED
                && typeTask == TypeTaskEnum.Download
-               && typeItem is TypeItemEnum.TaskFolder or TypeItemEnum.TaskFile;
+               && typeItem is TypeItemEnum.FOLDER or TypeItemEnum.FILE;
     }
 }

@@ -20,12 +20,9 @@ public sealed class TasksStatusToBrushConverter : IValueConverter
         var key = value is TasksStatusEnum status
             ? status switch
             {
-                TasksStatusEnum.Movable   => "GreenBrush",
-                TasksStatusEnum.Power     => "GreenBrush",
-                TasksStatusEnum.Grant     => "GreenBrush",
-                TasksStatusEnum.ShareSpace=> "OrangeBrush",
-                TasksStatusEnum.Lock      => "RedBrush",
-                TasksStatusEnum.NasProject=> "GreenBrush",
+                TasksStatusEnum.ANALYZING or TasksStatusEnum.RUNNING or TasksStatusEnum.RUNNING_WITH_ERROR or TasksStatusEnum.COMPLETED => "GreenBrush",
+                TasksStatusEnum.STOPED    => "OrangeBrush",
+                TasksStatusEnum.FAILED    => "RedBrush",
                 _                         => "SecondColorBrush"
             }
             : "SecondColorBrush";

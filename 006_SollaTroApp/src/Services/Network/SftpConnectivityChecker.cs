@@ -8,8 +8,8 @@ namespace SollaTro.App.Services.Network;
 // "OK" from the user's point of view.
 public sealed class SftpConnectivityChecker : ISftpConnectivityChecker
 {
-    private static readonly string Host = Constants.Requests.talbeMexHost.Sftp;
-    private static readonly int Port = 22;
+    private static readonly string Host = SollaTro.Core.Constants.Requests.talbeMexHost.Sftp;
+    private static readonly int Port = SollaTro.Core.Constants.Requests.talbeMexHost.Sftp_port;
     private static readonly TimeSpan ConnectTimeout = TimeSpan.FromSeconds(3);
 
     public async Task<bool> IsReachableAsync(CancellationToken ct)

@@ -39,6 +39,7 @@ public sealed partial class TasksViewModel : ViewModelBase
     private int _index;
     // The drive each task reads or writes (cancel and retry need it).
     private readonly Dictionary<string, DriveEnum> _drives = new();
+    private readonly HashSet<string> _finished = new();
 
     public ObservableCollection<TaskItemDto> Tasks { get; } = new();
 
@@ -47,6 +48,11 @@ public sealed partial class TasksViewModel : ViewModelBase
     [ObservableProperty] private TasksStatusEnum _status;
     [ObservableProperty] private int _activeCount;
     [ObservableProperty] private string _statusText = "Nothing";
+    [ObservableProperty] private string? _completedText;
+    [ObservableProperty] private string? _failedText;
+
+    /// <summary>Raised after each change of a task's progress or of the list.</summary>
+    public event Action? Changed;
 
     public bool IsEmpty => Tasks.Count == 0;
 
@@ -161,9 +167,13 @@ public sealed partial class TasksViewModel : ViewModelBase
     internal void Apply(TranferEventArgs args)
     {
         var task = Tasks.FirstOrDefault(t => t.Id == args.EventId);
-        if (task is null) return;
+        // A progress event raised from another thread can arrive after the job's final one.
+        if (task is null || _finished.Contains(task.Id)) return;
         if (args.TaskDetailDtos is { } detail) task.Detail = detail;
         if (task.Status == StatusTaskEnum.CANCELLED) { Summarize(); return; }
+        var final = args.Status is EnumStatusTranfer.COMPLETED or EnumStatusTranfer.ERROR or EnumStatusTranfer.STOP;
+        if (final)
+            _finished.Add(task.Id);
 
         if (args.HasAggregates)
         {
@@ -173,6 +183,9 @@ public sealed partial class TasksViewModel : ViewModelBase
         }
         else
             task.Calculate();
+        // Files can read as done before their last bytes are counted: only the final event ends a job.
+        if (!final && task.Status is StatusTaskEnum.COMPLETED or StatusTaskEnum.FAILED)
+            task.Status = StatusTaskEnum.RUNNING;
 
         task.Status = args.Status switch
         {
@@ -196,6 +209,11 @@ public sealed partial class TasksViewModel : ViewModelBase
             : Tasks.Any(t => t.Status == StatusTaskEnum.FAILED) ? TasksStatusEnum.FAILED
             : TasksStatusEnum.COMPLETED;
         StatusText = new TasksStatusDto { Status = Status }.StatusText;
+        var done = Tasks.Count(t => t.Status == StatusTaskEnum.COMPLETED);
+        var failed = Tasks.Count(t => t.Status == StatusTaskEnum.FAILED);
+        CompletedText = done == 0 ? null : $"{done} completed";
+        FailedText = failed == 0 ? null : $"{failed} failed";
+        Changed?.Invoke();
     }
 
     [RelayCommand]

@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using SollaTro.App.Services.Setting;
 using SollaTro.App.ViewModels.Main.TransferData;
 
 namespace SollaTro.App.Views.Main.TransferData

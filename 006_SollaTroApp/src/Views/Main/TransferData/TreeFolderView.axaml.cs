@@ -28,7 +28,7 @@ public partial class TreeFolderView : UserControl
         // 跳过 Root 节点的双击展开
         if (e.ClickCount >= 2)
         {
-            if (item.DriveType != Core.Enums.Explorer.DriveEnum.Root)
+            if (item.TypeItem != Core.Enums.Explorer.TypeItemEnum.DRIVE)
                 vm.ExpandCommand.ExecuteAsync(item);
             // The first press of a double-click has already run SelectCommand, so it is not run
             // again here.

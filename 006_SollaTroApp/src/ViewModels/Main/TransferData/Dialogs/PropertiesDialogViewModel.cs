@@ -37,7 +37,7 @@ public sealed partial class PropertiesDialogViewModel : DialogViewModelBase<bool
             {
                 DriveEnum.Input => _loc["TransferData.Drive.Input"],
                 DriveEnum.Output => _loc["TransferData.Drive.Output"],
-                DriveEnum.Software => _loc["TransferData.Drive.Software"],
+                DriveEnum.SOFTWARE => _loc["TransferData.Drive.Software"],
                 _ => item.ParentName,
             };
     }

@@ -2,7 +2,7 @@ using Avalonia.Controls;
 
 namespace SollaTro.App.Views.Main.TransferData.Dialogs;
 
-public class PropertiesDialogView : UserControl
+public partial class PropertiesDialogView : UserControl
 {
     public PropertiesDialogView()
     {

@@ -6,7 +6,7 @@ namespace SollaTro.App.Views.Main.TransferData.Dialogs
     /// <summary>
     /// View for the <see cref="ViewModels.Main.TransferData.Dialogs.UploadDialogViewModel"/>.
     /// </summary>
-    public class UploadDialogView : UserControl
+    public partial class UploadDialogView : UserControl
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="UploadDialogView"/> class.

@@ -1,0 +1,164 @@
+using System.Net.Http.Json;
+using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Services.Dialog;
+using SollaTro.App.Services.Navigation;
+using SollaTro.App.Services.Sync;
+using SollaTro.App.Services.WindowChrome;
+using SollaTro.App.ViewModels.DialogsCommon;
+using SollaTro.App.ViewModels.Main;
+using SollaTro.App.ViewModels.Main.TransferData;
+using SollaTro.App.ViewModels.Main.TransferData.Dialogs;
+using SollaTro.App.ViewModels.Starter;
+using SollaTro.Core.Dto.Content;
+using SollaTro.Core.Dto.Content.TreeFolder;
+using SollaTro.Core.Enums.Explorer;
+using SollaTro.Core.Enums.Tasks;
+using SollaTro.Core.Sync.Enum;
+using SollaTro.Tests.Shell;
+using SollaTro.Tests.Sync;
+
+using static SollaTro.Tests.HeadlessApp;
+
+namespace SollaTro.Tests.Transfer;
+
+/// <summary>
+/// The Transfer data page through the program's composition: signed in as the loopback sshd's
+/// account, its view models drive the real sync engine (SFTP mode). Each test works in its own
+/// folder under INPUT's /data.
+/// </summary>
+[Collection(StandInCollection.Name)]
+public sealed class TransferDataTests(StandIn standIn)
+{
+    private static readonly TimeSpan Long = TimeSpan.FromSeconds(60);
+    private readonly string _name = "t-" + Guid.NewGuid().ToString("N")[..8];
+
+    /// <summary>Signs the sync hosts' account in (registered once in the stand-in) and opens the page on /data.</summary>
+    private async Task<(IServiceProvider Services, TransferDataViewModel Page)> OpenAsync()
+    {
+        await standIn.Http.PostAsJsonAsync($"{standIn.Url}/api/v1/app/auth/register",
+            new { username = SyncHosts.User, email = SyncHosts.User + "@example.test", password = SyncHosts.Password });
+        var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
+        ((TransferTypeService)services.GetRequiredService<ITransferTypeService>()).Mode = EnumTransferTypeMode.Sftp;
+        services.GetRequiredService<INavigationService>().NavigateToStarter();
+        var login = services.GetRequiredService<LoginViewModel>();
+        login.Form.Username = SyncHosts.User;
+        login.Form.Password = SyncHosts.Password;
+        Assert.True(await login.LoginAsync(string.Empty));
+
+        var shell = services.GetRequiredService<MainShellViewModel>();
+        shell.ShowTab("transferData");
+        var page = Assert.IsType<TransferDataViewModel>(shell.CurrentView);
+        await WaitUntil(() => page.Explorer.Items.Any(i => i.Name == "data"), Long);
+        await page.Explorer.OpenCommand.ExecuteAsync(page.Explorer.Items.Single(i => i.Name == "data"));
+        Assert.Equal("/data", page.Explorer.CurrentPath);
+        return (services, page);
+    }
+
+    private static T Dialog<T>(IServiceProvider services) => Assert.IsType<T>(services.GetRequiredService<DialogService>().CurrentDialog);
+
+    private static CloudItemDto Row(TransferDataViewModel page, string name) => page.Explorer.Items.Single(i => i.Name == name);
+
+    [Fact]
+    public Task Explorer_creates_renames_and_deletes_a_folder_on_INPUT() => OnUi(async () =>
+    {
+        var (services, page) = await OpenAsync();
+
+        var create = page.Explorer.NewFolderCommand.ExecuteAsync(null);
+        var newFolder = Dialog<NewFolderDialogViewModel>(services);
+        newFolder.FolderName = _name;
+        await newFolder.CreateCommand.ExecuteAsync(null);
+        await create;
+        Assert.Equal(TypeItemEnum.FOLDER, Row(page, _name).TypeItem);
+        Assert.Contains(page.FolderTree.Items[0].Childs!, n => n.Name == "data");
+
+        var menu = Row(page, _name).ContextMenu.Single(m => m.TypeContextMenu == TypeItemContextMenuEnum.RENAME);
+        var rename = page.Explorer.ToggleColumnCommand.ExecuteAsync(menu);
+        var renameDialog = Dialog<RenameItemDialogViewModel>(services);
+        renameDialog.NewName = _name + "-b";
+        await renameDialog.ConfirmCommand.ExecuteAsync(null);
+        await rename;
+        Assert.DoesNotContain(page.Explorer.Items, i => i.Name == _name);
+
+        page.Explorer.SelectedItems.Add(Row(page, _name + "-b"));
+        var delete = page.Explorer.DeleteCommand.ExecuteAsync(null);
+        Dialog<ConfirmDialogViewModel>(services).ConfirmCommand.Execute(null);
+        await delete;
+        Assert.DoesNotContain(page.Explorer.Items, i => i.Name == _name + "-b");
+
+        // Back and up return to INPUT's root.
+        await page.Breadcrumb.GoUpCommand.ExecuteAsync(null);
+        Assert.Equal("/", page.Explorer.CurrentPath);
+        Assert.True(page.Breadcrumb.CanGoBack);
+        await page.Breadcrumb.GoBackCommand.ExecuteAsync(null);
+        Assert.Equal("/data", page.Explorer.CurrentPath);
+        await StandIn.CloseAsync(services);
+    });
+
+    [Fact]
+    public Task Dropped_folder_uploads_as_one_task_and_downloads_back() => OnUi(async () =>
+    {
+        var (services, page) = await OpenAsync();
+        var local = SyncHosts.TempDir();
+        var source = Path.Combine(local, _name);
+        Directory.CreateDirectory(Path.Combine(source, "sub"));
+        File.WriteAllBytes(Path.Combine(source, "a.bin"), new byte[300_000]);
+        File.WriteAllText(Path.Combine(source, "sub", "b.txt"), "bee");
+
+        await page.Explorer.HandleFilesDroppedAsync([source]);
+        var task = Assert.Single(page.Tasks.Tasks);
+        Assert.Equal(TypeTaskEnum.UPLOAD, task.TypeTask);
+        Assert.True(page.IsTasksOpen);
+        await WaitUntil(() => task.Status == StatusTaskEnum.COMPLETED, Long);
+        Assert.Equal(100, task.Percent);
+        Assert.Equal(TasksStatusEnum.COMPLETED, page.Tasks.Status);
+
+        await page.RefreshAsync();
+        var folder = Row(page, _name);
+        var target = Path.Combine(local, "down");
+        Directory.CreateDirectory(target);
+        await page.Tasks.DownloadAsync([folder], target);
+        var down = page.Tasks.Tasks.Last();
+        await WaitUntil(() => down.Status == StatusTaskEnum.COMPLETED, Long);
+        Assert.Equal("bee", File.ReadAllText(Path.Combine(target, _name, "sub", "b.txt")));
+        Assert.Equal(300_000, new FileInfo(Path.Combine(target, _name, "a.bin")).Length);
+
+        // Clear completed empties the list; the remote folder goes with a delete.
+        await page.Tasks.ContextMenuCommand.ExecuteAsync(down.ContextMenu.Single(m => m.TypeContextMenu == TypeTaskContextMenuEnum.CLEAR_COMPLETED));
+        Assert.True(page.Tasks.IsEmpty);
+        var delete = page.Explorer.DeleteItemsAsync([folder]);
+        Dialog<ConfirmDialogViewModel>(services).ConfirmCommand.Execute(null);
+        await delete;
+        await StandIn.CloseAsync(services);
+    });
+
+    [Fact]
+    public Task Pause_resume_and_stop_act_on_a_running_upload() => OnUi(async () =>
+    {
+        var (services, page) = await OpenAsync();
+        var local = SyncHosts.TempDir();
+        var big = Path.Combine(local, _name + ".bin");
+        File.WriteAllBytes(big, new byte[128 * 1024 * 1024]);
+
+        await page.Explorer.HandleFilesDroppedAsync([big]);
+        var task = Assert.Single(page.Tasks.Tasks);
+        await WaitUntil(() => task.Status == StatusTaskEnum.RUNNING && task.Transferred > 0, Long);
+
+        page.Tasks.Pause(task);
+        Assert.Equal(StatusTaskEnum.STOPED, task.Status);
+        await Task.Delay(700);
+        var held = task.Transferred;
+        await Task.Delay(700);
+        Assert.Equal(held, task.Transferred);
+        Assert.True(held < task.Size);
+        Assert.True(task.ContextMenu.Single(m => m.TypeContextMenu == TypeTaskContextMenuEnum.RESUME).IsEnabled);
+        page.Tasks.Resume(task);
+        Assert.Equal(StatusTaskEnum.RUNNING, task.Status);
+
+        await page.Tasks.CancelAsync(task);
+        Assert.Equal(StatusTaskEnum.CANCELLED, task.Status);
+        await Task.Delay(1000);
+        Assert.Equal(StatusTaskEnum.CANCELLED, task.Status);
+        Assert.True(task.ContextMenu.Single(m => m.TypeContextMenu == TypeTaskContextMenuEnum.RETRY).IsEnabled);
+        await StandIn.CloseAsync(services);
+    });
+}
