@@ -63,3 +63,18 @@ public sealed class RemoteAccessTests(StandIn standIn)
         await StandIn.CloseAsync(services);
     });
 }
+
+/// <summary>The embedded RDP client's command line (xfreerdp on Linux) for a tab's connection.</summary>
+public sealed class FreeRdpArgumentsTests
+{
+    [Fact]
+    public void The_client_draws_into_the_tab_window_at_the_connection_address_with_its_credentials()
+    {
+        var options = new SollaTro.Rdp.RdpConnectionOptions { Host = "127.0.0.1", Port = 3391, Username = "synctest", Password = "pw", Domain = "LAB" };
+
+        var args = SollaTro.App.Views.Main.Machine.FreeRdpHost.Arguments(options, 4242, 100, 900);
+
+        Assert.Equal(["/parent-window:4242", "/v:127.0.0.1:3391", "/cert:ignore", "/size:640x900", "/u:synctest", "/p:pw", "/d:LAB"], args);
+        Assert.DoesNotContain(args, a => a.StartsWith("/g:"));
+    }
+}

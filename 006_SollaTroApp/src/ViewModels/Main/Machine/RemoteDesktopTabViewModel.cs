@@ -184,6 +184,9 @@ public sealed partial class RemoteDesktopTabViewModel : ViewModelBase
     /// </summary>
     public void NotifyFullscreenReturning() => IsFullscreen = false;
 
+    /// <summary>Re-announces an active fullscreen (the view refreshes the embedded layout after it).</summary>
+    public void NotifyFullscreenActive() => OnPropertyChanged(nameof(IsFullscreen));
+
     public void NotifyFullscreenClosed()
     {
         _closeFullscreenWindow = null;

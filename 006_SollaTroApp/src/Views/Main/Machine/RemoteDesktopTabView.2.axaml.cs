@@ -8,6 +8,7 @@ using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using SollaTro.App.Converters;
+using SollaTro.App.Converters.Machine;
 using SollaTro.App.Services.Localization;
 using SollaTro.Rdp;
 using SollaTro.WebRtc;
@@ -39,7 +40,7 @@ public partial class RemoteDesktopTabView : UserControl
         BindResource(this, BackgroundProperty, "BackgroundPopupColorBrush");
 
         Resources.Add("MachineDisconnectedTooltipConverter", new MachineDisconnectedTooltipConverter());
-        Resources.Add("LocFormat", new LocFormatConverter());
+        Resources.Add("LocFormat", new LocalizedFormatConverter());
 
         var root = new Grid { RowDefinitions = new RowDefinitions("Auto,*") };
         root.Children.Add(BuildHeader());
@@ -163,7 +164,7 @@ public partial class RemoteDesktopTabView : UserControl
             FontWeight = FontWeight.SemiBold,
             VerticalAlignment = VerticalAlignment.Center
         };
-        status.Bind(TextBlock.TextProperty, new Binding("ConnectionStatus"));
+        status.Bind(TextBlock.TextProperty, new Binding("ConnectionStatusLog"));
         BindResource(status, TextBlock.ForegroundProperty, "TextColorBrush");
 
         var info = new StackPanel
@@ -240,7 +241,7 @@ public partial class RemoteDesktopTabView : UserControl
 
     private static StackPanel BuildToolbar()
     {
-        var renewButton = LinkButton("RenewTooltip", "RenewCommand");
+        var renewButton = LinkButton("RenewTooltip", "OpenRenewalCommand");
         renewButton.Bind(IsVisibleProperty, new Binding("Machine.CanRenew"));
         renewButton.Content = Icon("IconRenewalMenu", 16);
 
@@ -269,23 +270,23 @@ public partial class RemoteDesktopTabView : UserControl
         // This icon is larger than the 16px ones so its glyph looks the same size as the others.
         settingsButton.Content = Icon("IconSettings", 20.8);
 
-        var detachButton = LinkButton("DetachTabTooltip", "DetachTabCommand");
+        var detachButton = LinkButton("DetachTabTooltip", "DetachCommand");
         // Detach and attach follow IsDetached and its negation, so exactly one of the two is
         // shown. Both use the same icon and differ only in tooltip and command.
         detachButton.Bind(IsVisibleProperty, new Binding("!IsDetached"));
         detachButton.Content = Icon("IconDetachTab", 16);
 
-        var attachButton = LinkButton("AttachTabTooltip", "AttachTabCommand");
+        var attachButton = LinkButton("AttachTabTooltip", "ReattachCommand");
         attachButton.Bind(IsVisibleProperty, new Binding("IsDetached"));
         attachButton.Content = Icon("IconDetachTab", 16);
 
-        var downloadButton = LinkButton("DownloadRdpTooltip", "DownloadRdpFileCommand");
+        var downloadButton = LinkButton("DownloadRdpTooltip", "DownloadRdpCommand");
         downloadButton.Content = Icon("IconDownloadRdp", 16);
 
         var reconnectButton = LinkButton("ReconnectTooltip", "ReconnectCommand");
         reconnectButton.Content = Icon("IconRefresh", 16);
 
-        var fullscreenButton = LinkButton("FullscreenTooltip", "ToggleFullscreenCommand");
+        var fullscreenButton = LinkButton("FullscreenTooltip", "FullscreenCommand");
         fullscreenButton.Content = Icon("IconFullscreen", 16);
 
         var toolbar = new StackPanel
@@ -326,7 +327,7 @@ public partial class RemoteDesktopTabView : UserControl
 
         RdpHost = new FreeRdpHost { Name = "RdpHost" };
         nameScope.Register("RdpHost", RdpHost);
-        RdpHost.Bind(IsVisibleProperty, new Binding("IsRdpVisible"));
+        RdpHost.Bind(IsVisibleProperty, new Binding("IsRdpHostVisible"));
         VideoLayer.Children.Add(RdpHost);
 
         MacRdp = new MacRdpSurface { Name = "MacRdp" };
@@ -338,14 +339,14 @@ public partial class RemoteDesktopTabView : UserControl
 
         WebRtcHost = new WebRtcSessionHost { Name = "WebRtcHost" };
         nameScope.Register("WebRtcHost", WebRtcHost);
-        WebRtcHost.Bind(IsVisibleProperty, new Binding("IsWebRtcVisible"));
+        WebRtcHost.Bind(IsVisibleProperty, new Binding("IsWebRtcHostVisible"));
         VideoLayer.Children.Add(WebRtcHost);
 
         // Overlays are added after the three video hosts so they draw on top of them. Grid
         // children in the same cell stack in the order they are added. If both flags are true, the
         // full-screen overlay sits above the detached one.
-        VideoLayer.Children.Add(BuildOverlay("IsDetached", "TabDetachedMessage", "ReattachTab", "AttachTabCommand"));
-        VideoLayer.Children.Add(BuildOverlay("IsFullscreen", "FullscreenActiveMessage", "ExitFullscreen", "ToggleFullscreenCommand"));
+        VideoLayer.Children.Add(BuildOverlay("IsDetached", "TabDetachedMessage", "ReattachTab", "ReattachCommand"));
+        VideoLayer.Children.Add(BuildOverlay("IsFullscreen", "FullscreenActiveMessage", "ExitFullscreen", "FullscreenCommand"));
         return VideoLayer;
     }
 
@@ -423,7 +424,7 @@ public partial class RemoteDesktopTabView : UserControl
     /// <summary>
     /// A null weight or brush leaves the value inherited from the parent TextBlock unchanged.
     /// </summary>
-    private static Run BoundRun(IBinding binding, FontWeight? weight = null, IBrush? foreground = null)
+    private static Run BoundRun(BindingBase binding, FontWeight? weight = null, IBrush? foreground = null)
     {
         var run = new Run();
         run.Bind(Run.TextProperty, binding);

@@ -3,11 +3,9 @@ using SollaTro.App.Messaging;
 using SollaTro.App.Services;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.ViewModels.Main.Machine;
-using SollaTro.Core.Entity.Model;
 using SollaTro.Core.Entity.Response;
 using SollaTro.Rdp;
 using SollaTro.WebRtc;
-using SollaTro.Core.Network;
 using CommunityToolkit.Mvvm.Messaging;
 
 namespace SollaTro.App.Views.Main.Machine;
@@ -201,7 +199,7 @@ public partial class RemoteDesktopTabView : UserControl
             }
             WebRtcDiagnostics.Offer(connection.MachineId, offer.Length);
 
-            var answer = await SignalAsync(connection, sessionId, "offer", offer);
+            var answer = await TrySignalWebRtcViaHttpAsync(connection, sessionId, "offer", offer, null);
             if (generation != _connectGeneration)
                 return;
 
@@ -246,7 +244,7 @@ public partial class RemoteDesktopTabView : UserControl
             WebRtcDiagnostics.LocalCandidates(connection.MachineId, localCandidates.Count);
             foreach (var candidate in localCandidates)
             {
-                await SignalAsync(connection, sessionId, "candidate", candidate: candidate);
+                await TrySignalWebRtcViaHttpAsync(connection, sessionId, "candidate", null, candidate);
             }
         }
         catch (Exception ex)
@@ -274,51 +272,6 @@ public partial class RemoteDesktopTabView : UserControl
         WeakReferenceMessenger.Default.Send(new NotificationMessage(
             LocalizationService.Instance[localizationKey], NotificationLevel.Warning));
         _viewModel.FallbackToRdp();
-    }
-
-    private async Task<WebRtcSignalEntity?> SignalAsync(
-        RemoteDesktopConnectionInfo connection,
-        Guid sessionId,
-        string kind,
-        string? sdp = null,
-        TalbeMex.Core.WebRtcIceCandidate? candidate = null)
-    {
-#pragma warning disable CS0618
-        var endpoint = ServiceUtils.Parse<RemoteEndpointEntity>(connection.Hostname);
-#pragma warning restore CS0618
-        // Signaling needs an endpoint with the "webrtc" scheme; anything else yields null, which
-        // the caller treats as a failed signal.
-        if (endpoint is not { Scheme: "webrtc" })
-        {
-            return null;
-        }
-        var entity = new WebRtcSignalEntity
-        {
-            MachineId = connection.MachineId,
-            SessionId = sessionId.ToString("N"),
-            Kind = kind,
-            Sdp = sdp,
-            Candidates = candidate == null
-            ? null
-            : [
-                    new WebRtcCandidateEntity
-                    {
-                        Candidate = candidate.Candidate,
-                        SdpMid = candidate.SdpMid,
-                        SdpMLineIndex = candidate.SdpMLineIndex
-                    }
-            ]
-        };
-        // Only the "noip" driver on a schema version that supports signaling goes through the
-        // relay; every other case posts directly to the endpoint host and port, defaulting to the
-        // connection's own.
-        return FeatureCatalog.SupportsSignaling(endpoint.SchemaVersion)
-            && connection.Driver?.Id == "noip"
-            ? await RemoteDesktopNoIpRelay.SignalAsync(connection, entity)
-            : await APIClient.Api
-                .WithHost(NetworkUtils.GetAddress(endpoint.Host ?? connection.Host))
-                .WithPort(NetworkUtils.GetPort(endpoint.Port, connection.Port))
-                .ToApiWebRtc().PostSignalAsync(entity);
     }
 
     private void OnWebRtcIceFailed(object? sender, EventArgs e)
