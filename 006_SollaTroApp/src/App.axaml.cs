@@ -179,6 +179,10 @@ public partial class App : Application
         services.AddSingleton<SollaTro.Core.Business.Interface.IPromotionManager, SollaTro.Core.Business.PromotionManager>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Promotion.CouponVoucher2026ViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Promotion.MenuPromotionViewModel>();
+        Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.ICreditbackManager, SollaTro.Core.Business.CreditbackManager>(services);
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Creditback.CreditbackListViewModel>();
+        services.AddSingleton<SollaTro.Core.Business.Interface.IDeveloperManager, SollaTro.Core.Business.DeveloperManager>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Api.MenuApiViewModel>();
 
         var provider = services.BuildServiceProvider();
         Services = provider;

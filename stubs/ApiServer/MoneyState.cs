@@ -27,6 +27,9 @@ public sealed class MoneyState
     public List<Payment> Payments { get; } = [];
     public List<Coupon> Coupons { get; } = [];
     public List<Coupon> Vouchers { get; } = [];
+    public List<Creditback> Creditbacks { get; } = [];
+    /// <summary>Developer API settings by user id.</summary>
+    public Dictionary<int, DeveloperApi> Developer { get; } = [];
     /// <summary>Vouchers bought, as (user id, voucher code).</summary>
     public List<(int UserId, string Code)> HeldVouchers { get; } = [];
 }
@@ -52,3 +55,13 @@ public sealed class Payment
 
 /// <summary>A coupon a test added (its points are credited once per user), or a voucher (bought for its points).</summary>
 public sealed record Coupon(string Code, decimal Points);
+
+/// <summary>Points given back on a charge; only a test adds them.</summary>
+public sealed record Creditback(int Id, int UserId, decimal Amount, string Note, DateTime CreatedAt);
+
+public sealed class DeveloperApi
+{
+    public bool Enabled { get; set; }
+    public string? Token { get; set; }
+    public List<string> Restrictions { get; } = [];
+}

@@ -598,6 +598,75 @@ api.MapPost("/promotion/redeem-voucher", async (HttpRequest req) =>
     return Ok(null);
 });
 
+api.MapMethods("/creditback", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate) return Ok(new { total = money.Creditbacks.Where(c => c.UserId == user.Id).Sum(c => c.Amount), estimate = 0 });
+});
+
+api.MapMethods("/creditback/history", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(money.Creditbacks.Where(c => c.UserId == user.Id).OrderByDescending(c => c.Id)
+            .Select(c => new { id = c.Id, amount = c.Amount, createdAt = c.CreatedAt, note = c.Note }).ToList());
+});
+
+// Developer API: enabling (again) hands out a new token; restrictions are the addresses the token may be used from.
+api.MapMethods("/developer", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate) return Ok(DeveloperJson(user));
+});
+
+api.MapPost("/developer/enable", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        var dev = Developer(user);
+        dev.Enabled = Same(input.Str("isEnabled"), "true");
+        if (dev.Enabled) dev.Token = Convert.ToHexString(RandomNumberGenerator.GetBytes(20));
+        return Ok(DeveloperJson(user));
+    }
+});
+
+api.MapPost("/developer/restriction", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var address = input.Str("domainOrIp")?.Trim();
+    lock (store.Gate)
+    {
+        var dev = Developer(user);
+        if (string.IsNullOrEmpty(address) || dev.Restrictions.Contains(address, StringComparer.OrdinalIgnoreCase))
+            return Fail("developer.invalid_restriction", "The address is empty or already listed.");
+        dev.Restrictions.Add(address);
+        return Ok(DeveloperJson(user));
+    }
+});
+
+api.MapPost("/developer/restriction/remove", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        Developer(user).Restrictions.RemoveAll(r => Same(r, input.Str("domainOrIp")));
+        return Ok(DeveloperJson(user));
+    }
+});
+
+// The caller's address, for the API section's "add my IP" (PUBLIC_IP_URL points the client here).
+app.MapGet("/ip", (HttpContext ctx) => Results.Text(ctx.Connection.RemoteIpAddress?.MapToIPv4().ToString() ?? ""));
+
 // The gateway's page: this stand-in takes no payment.
 app.MapGet("/pay/{code}", (string code) => Results.Content(
     $"<html><body><p>Payment {System.Net.WebUtility.HtmlEncode(code)}: no payment is taken here.</p></body></html>", "text/html"));
@@ -730,6 +799,20 @@ test.MapPost("/vouchers", async (HttpRequest req) =>
     return Ok(voucher);
 });
 
+test.MapPost("/creditback", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = TestUser(input);
+    if (user is null) return Fail("test.user_not_found", "No such user.", 404);
+    Creditback entry;
+    lock (store.Gate)
+    {
+        entry = new Creditback(store.NextId(), user.Id, input.Decimal("amount") ?? 0, input.Str("note") ?? "", DateTime.UtcNow);
+        money.Creditbacks.Add(entry);
+    }
+    return Ok(entry);
+});
+
 app.Run();
 
 // ---- Helpers ----
@@ -824,6 +907,15 @@ async Task<IResult> TransactionPage(HttpRequest req, Func<Payment, bool> kind)
             total = mine.Count,
         });
     }
+}
+
+DeveloperApi Developer(User user) =>
+    money.Developer.TryGetValue(user.Id, out var dev) ? dev : money.Developer[user.Id] = new DeveloperApi();
+
+object DeveloperJson(User user)
+{
+    var dev = Developer(user);
+    return new { enabled = dev.Enabled, token = dev.Token, restrictions = dev.Restrictions.ToList() };
 }
 
 static object ChargeJson(Charge c) => new

@@ -419,12 +419,14 @@ public sealed partial class MenuApiViewModel : ViewModelBase, ITabLifecycle
     /// <summary>解析公网 IP（多镜像回退，带校验）。</summary>
     private static async Task<string> ResolvePublicIpAsync()
     {
-        string[] endpoints =
-        {
-            "https://icanhazip.com",
-            "http://icanhazip.com",
-            "https://api.ipify.org",
-        };
+        // PUBLIC_IP_URL points the lookup at a service of this machine (as APPDESKTOP_API does the API).
+        string[] endpoints = Environment.GetEnvironmentVariable("PUBLIC_IP_URL") is { Length: > 0 } own
+            ? [own]
+            : [
+                "https://icanhazip.com",
+                "http://icanhazip.com",
+                "https://api.ipify.org",
+            ];
 
         foreach (string endpoint in endpoints)
         {
