@@ -69,7 +69,8 @@ public sealed class TransferDataTests(StandIn standIn)
         await newFolder.CreateCommand.ExecuteAsync(null);
         await create;
         Assert.Equal(TypeItemEnum.FOLDER, Row(page, _name).TypeItem);
-        Assert.Contains(page.FolderTree.Items[0].Childs!, n => n.Name == "data");
+        var data = Assert.Single(page.FolderTree.Items[0].Childs!, n => n.Name == "data");
+        Assert.True(data.IsSelected && page.FolderTree.Items[0].IsExpanded);
 
         var menu = Row(page, _name).ContextMenu.Single(m => m.TypeContextMenu == TypeItemContextMenuEnum.RENAME);
         var rename = page.Explorer.ToggleColumnCommand.ExecuteAsync(menu);
@@ -159,6 +160,13 @@ public sealed class TransferDataTests(StandIn standIn)
         await Task.Delay(1000);
         Assert.Equal(StatusTaskEnum.CANCELLED, task.Status);
         Assert.True(task.ContextMenu.Single(m => m.TypeContextMenu == TypeTaskContextMenuEnum.RETRY).IsEnabled);
+        await page.RefreshAsync();
+        if (page.Explorer.Items.FirstOrDefault(i => i.Name == _name + ".bin") is { } partial)
+        {
+            var delete = page.Explorer.DeleteItemsAsync([partial]);
+            Dialog<ConfirmDialogViewModel>(services).ConfirmCommand.Execute(null);
+            await delete;
+        }
         await StandIn.CloseAsync(services);
     });
 }

@@ -54,6 +54,9 @@ public sealed partial class TasksViewModel : ViewModelBase
     /// <summary>Raised after each change of a task's progress or of the list.</summary>
     public event Action? Changed;
 
+    /// <summary>Raised when a task's final event (completed, failed, stopped) arrives.</summary>
+    public event Action<TaskItemDto>? Finished;
+
     public bool IsEmpty => Tasks.Count == 0;
 
     public TasksViewModel(ISyncEngineProvider engines, IServiceProvider services)
@@ -196,6 +199,8 @@ public sealed partial class TasksViewModel : ViewModelBase
             _ => task.Status,
         };
         Summarize();
+        if (final)
+            Finished?.Invoke(task);
     }
 
     private void Summarize()

@@ -61,6 +61,12 @@ public sealed partial class TransferDataViewModel : ViewModelBase, ITabLifecycle
         Breadcrumb = new BreadcrumbViewModel(this);
         FolderTree = new TreeFolderViewModel(this);
         Tasks.Changed += UpdateProgress;
+        // A finished upload into the open folder shows its rows.
+        Tasks.Finished += task =>
+        {
+            if (task.TypeTask == Core.Enums.Tasks.TypeTaskEnum.UPLOAD && Explorer.Drive == DriveEnum.Input && task.TargetPathRaw == Explorer.CurrentPath)
+                _ = NavigateAsync(DriveEnum.Input, Explorer.CurrentPath, record: false);
+        };
     }
 
     /// <summary>Each visit lists the open folder (INPUT's root at first) of the signed-in account's engine.</summary>

@@ -53,9 +53,15 @@ public sealed partial class TreeFolderViewModel : ViewModelBase
             if (_selected is not null) _selected.IsSelected = false;
             node.IsSelected = true;
             _selected = node;
+            // The folders above the listed one open, so its node shows.
+            foreach (var parent in Items.SelectMany(Nodes).Where(n => n.Childs?.Contains(node) == true))
+                parent.IsExpanded = true;
         }
         if (path == "/")
-            _ = CountAsync(drive);
+        {
+            _ = CountAsync(DriveEnum.Input);
+            _ = CountAsync(DriveEnum.Output);
+        }
     }
 
     // A folder gets one empty child so its expander shows until it is opened.
