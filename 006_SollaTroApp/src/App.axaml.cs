@@ -157,6 +157,8 @@ public partial class App : Application
         services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TasksViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.TaskDetailDialogViewModel>();
         services.AddSingleton<SollaTro.App.Services.Network.NetworkStatusService>();
+        services.AddSingleton<SollaTro.App.Services.Network.ISftpConnectivityChecker, SollaTro.App.Services.Network.SftpConnectivityChecker>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.NetworkWarningDialogViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TransferWithImage.TransferWithImageContainerViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TransferDataViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.UploadDialogViewModel>();

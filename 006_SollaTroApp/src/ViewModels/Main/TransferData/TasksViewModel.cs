@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -12,6 +13,7 @@ using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App.Services;
 using SollaTro.App.Services.Dialog;
 using SollaTro.App.Services.FilePicker;
+using SollaTro.App.Services.Network;
 using SollaTro.App.Services.Sync;
 using SollaTro.App.ViewModels.Main.TransferData.Dialogs;
 using SollaTro.Core.Dto.Content;
@@ -78,9 +80,21 @@ public sealed partial class TasksViewModel : ViewModelBase
         return engine;
     }
 
+    /// <summary>
+    /// False, after the firewall warning, when the SFTP host does not answer: no transfer is queued then.
+    /// </summary>
+    private async Task<bool> SftpReachableAsync()
+    {
+        if (await _services.GetRequiredService<ISftpConnectivityChecker>().IsReachableAsync(CancellationToken.None))
+            return true;
+        await _services.GetRequiredService<IDialogService>().ShowAsync(_services.GetRequiredService<NetworkWarningDialogViewModel>());
+        return false;
+    }
+
     /// <summary>Queues the upload of local files and folders into <paramref name="destination"/> of INPUT.</summary>
     public async Task UploadAsync(IEnumerable<string> localPaths, string destination)
     {
+        if (!await SftpReachableAsync()) return;
         var jobs = new List<TransferObject>();
         foreach (var path in localPaths)
         {
@@ -106,6 +120,7 @@ public sealed partial class TasksViewModel : ViewModelBase
     /// <summary>Queues the download of cloud items (files or folders) into a local folder.</summary>
     public async Task DownloadAsync(IEnumerable<CloudItemDto> items, string localFolder)
     {
+        if (!await SftpReachableAsync()) return;
         var engine = Engine();
         var jobs = new List<TransferObject>();
         foreach (var item in items)

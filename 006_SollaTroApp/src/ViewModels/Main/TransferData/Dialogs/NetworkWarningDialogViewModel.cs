@@ -20,7 +20,7 @@ public sealed partial class NetworkWarningDialogViewModel : DialogViewModelBase<
     /// any user locale.
     /// </summary>
     public static readonly string Host = talbeMexHost.Sftp;
-    public static readonly string Port = 22.ToString(CultureInfo.InvariantCulture);
+    public static readonly string Port = talbeMexHost.Sftp_port.ToString(CultureInfo.InvariantCulture);
 
     public string FirewallInstructionText { get; }
     public string HostLabel { get; }
