@@ -185,6 +185,8 @@ public partial class App : Application
         services.AddSingleton<SollaTro.App.ViewModels.Main.Creditback.CreditbackListViewModel>();
         services.AddSingleton<SollaTro.Core.Business.Interface.IDeveloperManager, SollaTro.Core.Business.DeveloperManager>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Api.MenuApiViewModel>();
+        Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.IExtraServiceManager, SollaTro.Core.Business.ExtraServiceManager>(services);
+        services.AddSingleton<SollaTro.App.ViewModels.Main.ExtraService.ServiceHistoryViewModel>();
 
         var provider = services.BuildServiceProvider();
         Services = provider;

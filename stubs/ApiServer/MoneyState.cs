@@ -28,6 +28,7 @@ public sealed class MoneyState
     public List<Coupon> Coupons { get; } = [];
     public List<Coupon> Vouchers { get; } = [];
     public List<Creditback> Creditbacks { get; } = [];
+    public List<ServiceRequest> ServiceRequests { get; } = [];
     /// <summary>Developer API settings by user id.</summary>
     public Dictionary<int, DeveloperApi> Developer { get; } = [];
     /// <summary>Vouchers bought, as (user id, voucher code).</summary>
@@ -64,4 +65,10 @@ public sealed class DeveloperApi
     public bool Enabled { get; set; }
     public string? Token { get; set; }
     public List<string> Restrictions { get; } = [];
+}
+
+/// <summary>An extra-service request or issue report (type 8); it stays pending (1): staff would handle it.</summary>
+public sealed record ServiceRequest(int Id, int UserId, int Type, int? MachineId, string? Details, string? Note, DateTime CreatedAt)
+{
+    public int Status { get; init; } = 1;
 }

@@ -667,6 +667,42 @@ api.MapPost("/developer/restriction/remove", async (HttpRequest req) =>
 // The caller's address, for the API section's "add my IP" (PUBLIC_IP_URL points the client here).
 app.MapGet("/ip", (HttpContext ctx) => Results.Text(ctx.Connection.RemoteIpAddress?.MapToIPv4().ToString() ?? ""));
 
+// Extra services: a request (or issue report, type 8) is recorded as pending; the same pending type for the same
+// machine is refused as a duplicate.
+api.MapGet("/extra-service", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var status = input.Int("status") ?? 0;
+    lock (store.Gate)
+    {
+        var mine = money.ServiceRequests.Where(r => r.UserId == user.Id && (status == 0 || r.Status == status));
+        var sorted = Same(input.Str("directionSort"), "ASC") ? mine.OrderBy(r => r.Id) : mine.OrderByDescending(r => r.Id);
+        return Ok(sorted.Select(r => new
+        {
+            id = r.Id.ToString(), extraServiceId = r.Type, status = r.Status, serviceDetails = r.Details ?? "", machineId = r.MachineId,
+            note = r.Note, staffNote = (string?)null, createdAt = r.CreatedAt, lastModifiedAt = r.CreatedAt,
+        }).ToList());
+    }
+});
+
+api.MapPost("/extra-service", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var type = input.Int("type") ?? 0;
+    var machineId = input.Int("machineId") is > 0 and var id ? id : (int?)null;
+    lock (store.Gate)
+    {
+        if (money.ServiceRequests.Any(r => r.UserId == user.Id && r.Type == type && r.MachineId == machineId && r.Status == 1 && type != 8))
+            return Fail("catalog.extra_service_already_exists", "The same request is already pending.");
+        money.ServiceRequests.Add(new ServiceRequest(store.NextId(), user.Id, type, machineId, input.Str("value"), input.Str("note"), DateTime.UtcNow));
+    }
+    return Ok(null);
+});
+
 // The gateway's page: this stand-in takes no payment.
 app.MapGet("/pay/{code}", (string code) => Results.Content(
     $"<html><body><p>Payment {System.Net.WebUtility.HtmlEncode(code)}: no payment is taken here.</p></body></html>", "text/html"));

@@ -11,6 +11,13 @@ using SollaTro.App.ViewModels.Main.Api;
 using SollaTro.App.ViewModels.Main.Creditback;
 using SollaTro.App.Views.Main.Api;
 using SollaTro.App.Views.Main.Creditback;
+using SollaTro.App.Services.Session;
+using SollaTro.App.ViewModels.Main.ExtraService;
+using SollaTro.App.Views.Main.ExtraService;
+using SollaTro.Core.Business.Interface;
+using SollaTro.Core.Common;
+using SollaTro.Core.Entity.Requests;
+using SollaTro.Core.Enums.Rental.ExtraService;
 using SollaTro.Tests.Shell;
 
 namespace SollaTro.Tests.Money;
@@ -80,6 +87,39 @@ public sealed class ServicesTests(StandIn standIn)
             finally
             {
                 Environment.SetEnvironmentVariable("PUBLIC_IP_URL", null);
+                await StandIn.CloseAsync(services);
+            }
+        });
+
+    [Fact]
+    public Task The_extra_services_menu_lists_a_request_and_keeps_issue_reports_apart() =>
+        HeadlessApp.OnUi(async () =>
+        {
+            var (services, _) = await standIn.SignInAsync();
+            try
+            {
+                var manager = services.GetRequiredService<IExtraServiceManager>();
+                var token = services.GetRequiredService<ISessionService>().AccessToken;
+                var storage = new CommonCreateRequestRequest { AccessToken = token, Type = ExtraServiceType.EXPAND_STORAGE_THRESHOLD, StorageThreshold = 100, Note = "more room" };
+                Assert.Equal(ExecutionResult.Status.Success, (await Task.Run(() => manager.CreateRequest(storage))).Result);
+                var report = new CommonCreateRequestRequest { AccessToken = token, Type = ExtraServiceType.REPORT_ISSUES, Note = "slow" };
+                Assert.Equal(ExecutionResult.Status.Success, (await Task.Run(() => manager.CreateRequest(report))).Result);
+
+                var shell = services.GetRequiredService<MainShellViewModel>();
+                shell.ShowTab("extraService");
+                var history = Assert.IsType<ServiceHistoryViewModel>(shell.CurrentView);
+                var window = Show(history);
+                await HeadlessApp.WaitUntil(() => history.Items.Count == 1 && !history.IsRefreshing);
+                Assert.Equal((1, "more room"), (history.Items[0].Status, history.Items[0].Message));
+                Assert.Single(window.GetVisualDescendants().OfType<ServiceHistoryView>());
+
+                history.Kind = ServiceHistoryKind.Reports;
+                await history.LoadAsync();
+                Assert.Equal("slow", Assert.Single(history.Items).Message);
+                window.Close();
+            }
+            finally
+            {
                 await StandIn.CloseAsync(services);
             }
         });

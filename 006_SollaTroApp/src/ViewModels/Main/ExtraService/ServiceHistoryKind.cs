@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using SollaTro.App.Services.ExtraServices;
 
 namespace SollaTro.App.ViewModels.Main.ExtraService;
 

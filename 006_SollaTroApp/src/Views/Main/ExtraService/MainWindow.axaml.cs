@@ -1,5 +1,3 @@
-using System.Net.Sockets;
-using System.Text.Json;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Presenters;
@@ -10,25 +8,7 @@ using Avalonia.Interactivity;
 using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Threading;
-using TalbeMex.Core.Contracts;
-using TalbeMex.Core.Models.Cloud.Sinwan;
-using SollaTro.App.Builders.Models;
-using SollaTro.App.Constants;
 using SollaTro.App.Converters;
-using SollaTro.App.Enums;
-using SollaTro.App.Services;
-using SollaTro.App.ViewModels;
-using SollaTro.App.ViewModels.Controls.Base;
-using SollaTro.App.ViewModels.Main.ExtraService;
-using SollaTro.App.Views.Main.ExtraService.ServiceDetail.Controls;
-using SollaTro.App.Resources;
-using SollaTro.Core.Repositories.Inventory;
-using SollaTro.Core.Localization;
-using SollaTro.App.Extensions;
-using SvcSystems.UI.Terminal;
-using SollaTro.App.Controls;
-using Avalonia.Media.Imaging;
-using Avalonia.Platform;
 
 namespace SollaTro.App.Views.Main.ExtraService;
 
@@ -39,6 +19,12 @@ public partial class ServiceHistoryView : UserControl
 
     /// <summary>Bordered template that centres its content inside the templated control.</summary>
     private static readonly FuncControlTemplate<ContentControl> CenteredContentTemplate = new(BuildCenteredContent);
+
+    /// <summary>The "LocKey" resource ServiceHistoryView.2 adds deferred.</summary>
+    private static object? BuildLocKeyResource(IServiceProvider? _) => KeyConverter;
+
+    /// <summary>The sort toggles' template: the centred, bordered content above.</summary>
+    private static Control BuildSortToggleTemplate(ToggleButton toggle, INameScope scope) => BuildCenteredContent(toggle, scope);
 
     /// <summary>
     /// Called each time the template is applied, building a new tree per control, since one visual

@@ -11,7 +11,7 @@ using Avalonia.Media.Immutable;
 using Avalonia.Styling;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.Views.Common;
-using SollaTro.Core.Dto.Payment;
+using SollaTro.App.ViewModels.Main.ExtraService;
 
 namespace SollaTro.App.Views.Main.ExtraService
 {
@@ -255,7 +255,7 @@ namespace SollaTro.App.Views.Main.ExtraService
             // paging state from the same view model.
             var pagingView = new PagingView { Margin = new Thickness(0, 12, 0, 0) };
             DockPanel.SetDock(pagingView, Dock.Bottom);
-            pagingView.Bind(StyledElement.DataContextProperty, new ReflectionBinding("DataContext"));
+            pagingView.Bind(StyledElement.DataContextProperty, new ReflectionBinding("Paging"));
             mainDock.Children.Add(pagingView);
 
             var bodyDock = new DockPanel();
@@ -333,7 +333,7 @@ namespace SollaTro.App.Views.Main.ExtraService
 
             var historyList = new ItemsControl
             {
-                ItemTemplate = new FuncDataTemplate<ExtraServiceHistoryDto>(BuildHistoryRow)
+                ItemTemplate = new FuncDataTemplate<ServiceHistoryItemViewModel>((_, _) => BuildHistoryRow())
             };
             historyList.Bind(ItemsControl.ItemsSourceProperty, new ReflectionBinding("Items"));
             scrollViewer.Content = historyList;

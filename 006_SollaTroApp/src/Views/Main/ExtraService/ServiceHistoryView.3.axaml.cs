@@ -8,7 +8,6 @@ using Avalonia.Layout;
 using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using SollaTro.App.Converters;
-using SollaTro.App.Converters.ExtraService;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.Services.Theming;
 using SollaTro.App.ViewModels.Main.ExtraService;
@@ -29,7 +28,7 @@ namespace SollaTro.App.Views.Main.ExtraService
             // Row DataContext is the history item, so commands and view-wide flags are read from
             // the view model through the element named "Root" instead of from the item.
             Binding RootBinding(string path) =>
-                new Binding("DataContext." + path) { ElementName = "Root", NameScope = rootScope };
+                new Binding("DataContext." + path) { RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor) { AncestorType = typeof(ServiceHistoryView) } };
 
             static Binding Localized(string path) =>
                 new Binding(path) { Source = LocalizationService.Instance };
