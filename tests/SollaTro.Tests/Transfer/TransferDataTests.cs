@@ -1,4 +1,6 @@
 using System.Net.Http.Json;
+using Amazon.Runtime;
+using SollaTro.Sync.Provider;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App.Services.Dialog;
 using SollaTro.App.Services.Navigation;
@@ -33,12 +35,12 @@ public sealed class TransferDataTests(StandIn standIn)
     private readonly string _name = "t-" + Guid.NewGuid().ToString("N")[..8];
 
     /// <summary>Signs the sync hosts' account in (registered once in the stand-in) and opens the page on /data.</summary>
-    private async Task<(IServiceProvider Services, TransferDataViewModel Page)> OpenAsync()
+    private async Task<(IServiceProvider Services, TransferDataViewModel Page)> OpenAsync(EnumTransferTypeMode mode = EnumTransferTypeMode.Sftp)
     {
         await standIn.Http.PostAsJsonAsync($"{standIn.Url}/api/v1/app/auth/register",
             new { username = SyncHosts.User, email = SyncHosts.User + "@example.test", password = SyncHosts.Password });
         var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
-        ((TransferTypeService)services.GetRequiredService<ITransferTypeService>()).Mode = EnumTransferTypeMode.Sftp;
+        ((TransferTypeService)services.GetRequiredService<ITransferTypeService>()).Mode = mode;
         services.GetRequiredService<INavigationService>().NavigateToStarter();
         var login = services.GetRequiredService<LoginViewModel>();
         login.Form.Username = SyncHosts.User;
@@ -167,6 +169,51 @@ public sealed class TransferDataTests(StandIn standIn)
             Dialog<ConfirmDialogViewModel>(services).ConfirmCommand.Execute(null);
             await delete;
         }
+        await StandIn.CloseAsync(services);
+    });
+
+    /// <summary>The user's object storage: INPUT's uploads under the user's name, OUTPUT under name + "_output".</summary>
+    private static AwsS3Provider Storage(string repository)
+        => new("uid", SyncHosts.Get("S3_BUCKET"), SyncHosts.Get("S3_ACCESS_KEY"), SyncHosts.Get("S3_SECRET_KEY"), repository, false, 0, 0, false,
+            new BasicAWSCredentials(SyncHosts.Get("S3_ACCESS_KEY"), SyncHosts.Get("S3_SECRET_KEY")), SyncHosts.Get("S3_ENDPOINT"));
+
+    [Fact]
+    public Task In_S3_mode_uploads_reach_the_bucket_and_OUTPUT_downloads_its_results() => OnUi(async () =>
+    {
+        var (services, page) = await OpenAsync(EnumTransferTypeMode.S3);
+        var local = SyncHosts.TempDir();
+        var file = Path.Combine(local, _name + ".txt");
+        File.WriteAllText(file, "to the bucket");
+
+        await page.Explorer.HandleFilesDroppedAsync([file]);
+        var up = Assert.Single(page.Tasks.Tasks);
+        await WaitUntil(() => up.Status == StatusTaskEnum.COMPLETED, Long);
+        var input = Storage(SyncHosts.User);
+        Assert.Contains(input.GetListObjects("/data")!, o => o.Name == _name + ".txt");
+
+        // A result on OUTPUT's bucket lists on the OUTPUT drive and downloads from there.
+        var output = Storage(SyncHosts.User + "_output");
+        var result = Path.Combine(local, _name + "-result.txt");
+        File.WriteAllText(result, "result");
+        output.UploadManuals_MultipleFiles(new SollaTro.Core.Sync.Model.TransferObject
+        {
+            Id = Guid.NewGuid().ToString(), Index = 1, Path = result, TargetPath = "/" + _name, TargetPathRaw = "/" + _name, DriveType = DriveEnum.Output,
+            Detail = [new SollaTro.Core.Dto.Content.Tasks.TaskDetailDto { Path = result, TargetPath = "/" + _name, TargetPathRaw = "/" + _name, Status = StatusTaskEnum.WAITING }],
+        });
+        await page.FolderTree.SelectCommand.ExecuteAsync(page.FolderTree.Items[1]);
+        await page.NavigateAsync(DriveEnum.Output, "/", refresh: true);
+        await page.Explorer.OpenCommand.ExecuteAsync(Row(page, _name));
+        var row = Row(page, _name + "-result.txt");
+        page.Explorer.SelectedItems.Add(row);
+        Assert.True(page.Explorer.CanDownload);
+        var target = Path.Combine(local, "down");
+        Directory.CreateDirectory(target);
+        await page.Tasks.DownloadAsync([row], target);
+        await WaitUntil(() => page.Tasks.Tasks.Last().Status == StatusTaskEnum.COMPLETED, Long);
+        Assert.Equal("result", File.ReadAllText(Path.Combine(target, _name + "-result.txt")));
+
+        input.Delete("/data/" + _name + ".txt", false, CancellationToken.None);
+        output.Delete("/" + _name, true, CancellationToken.None);
         await StandIn.CloseAsync(services);
     });
 }
