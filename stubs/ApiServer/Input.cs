@@ -34,6 +34,9 @@ public sealed class Input(JsonObject? body, IQueryCollection query)
         return key is null ? null : query[key].ToString();
     }
 
+    /// <summary>A body field as it stands (arrays, objects), or null.</summary>
+    public JsonNode? Node(string name) => body?.FirstOrDefault(p => string.Equals(p.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
+
     public int? Int(string name) => int.TryParse(Str(name), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : null;
 
     public decimal? Decimal(string name) => decimal.TryParse(Str(name), NumberStyles.Number, CultureInfo.InvariantCulture, out var v) ? v : null;

@@ -1,7 +1,8 @@
 // Part of the backend stand-in (see Program.cs): rented machines and the package catalogue, in memory.
 // Packages come only from a test's /_test/packages call. A machine is created by create-image, starts
 // off, and changes status only through the client's boot / shutdown / restart / reset / remove calls.
-// Its connection info points at this machine (settings MACHINE_RDP_HOST/PORT, MACHINE_SSH_HOST/PORT,
+// A fixed rental is bought from the balance (price per hour × the period's hours); without the balance it is
+// refused, as the backend does. Its connection info points at this machine (settings MACHINE_RDP_HOST/PORT, MACHINE_SSH_HOST/PORT,
 // MACHINE_USER/PASSWORD), never at a fixed outside address.
 namespace ApiServer;
 
@@ -36,6 +37,8 @@ public sealed class RentedMachine
     public bool BootReady { get; set; }
     public DateTime CreatedAt { get; init; } = DateTime.UtcNow;
     public DateTime? StartTime { get; set; }
+    public bool FixedRental { get; set; }
+    public DateTime? EndDate { get; set; }
 }
 
 public sealed class MachineState

@@ -287,7 +287,7 @@ object MachineJson(RentedMachine m) => new
     id = m.Id, name = m.Name, computerName = m.Name, status = m.Status, bootReady = m.BootReady, canBoot = m.Status == RentedMachine.Off,
     operatingSystem = m.OperatingSystem, osVersion = m.OsVersion, packageId = m.Package.Id, packageName = m.Package.Name,
     gpuCount = m.Package.GpuCount, gpuCode = m.Package.GpuCode, priceHour = m.Package.PriceHour, minimumBoot = m.Package.MinimumBoot,
-    masterName = m.Package.MasterName, createdAt = m.CreatedAt, startTime = m.StartTime,
+    masterName = m.Package.MasterName, createdAt = m.CreatedAt, startTime = m.StartTime, fixedRental = m.FixedRental, endDate = m.EndDate,
     remoteAddress = Setting("MACHINE_RDP_HOST", "127.0.0.1"), remotePort = int.Parse(Setting("MACHINE_RDP_PORT", "3389")),
     ipAddress = Setting("MACHINE_RDP_HOST", "127.0.0.1"), sshPort = Setting("MACHINE_SSH_PORT", "22"),
     remoteUser = Setting("MACHINE_USER", ""), remotePassword = Setting("MACHINE_PASSWORD", ""),
@@ -415,6 +415,60 @@ api.MapPost("/rental/settings", async (HttpRequest req) =>
     if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
     lock (store.Gate)
         machine.Name = input.Str("renameMachine") is { Length: > 0 } name ? name : machine.Name;
+    return Ok(null);
+});
+
+// Fixed rental: buy (fixed-rental/) or extend (renewal-machine) a period for the listed machines, paid from
+// the balance; deactivate returns them to hourly rental.
+int PeriodHours(int? period) => period switch { 1 => 168, 2 => 720, 3 => 24, 4 => 6, 5 => 3, _ => 1 };
+
+async Task<IResult> BuyFixedRental(HttpRequest req, int? period, int? units, IEnumerable<int> ids)
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        var owned = machines.Machines.Where(m => m.UserId == user.Id && ids.Contains(m.Id)).ToList();
+        if (owned.Count == 0) return Fail("rental.machine_not_found", "No such machine.");
+        var hours = PeriodHours(period) * Math.Max(1, units ?? 1);
+        var cost = owned.Sum(m => m.Package.PriceHour * hours);
+        if (user.Balance < cost) return Fail("rental.balance_not_enough", "The balance does not cover the period.");
+        user.Balance -= cost;
+        foreach (var m in owned)
+        {
+            m.FixedRental = true;
+            m.EndDate = (m.EndDate > DateTime.UtcNow ? m.EndDate.Value : DateTime.UtcNow).AddHours(hours);
+        }
+        return Ok(new { fixedRental = true, packageId = owned[0].Package.Id });
+    }
+}
+
+static IEnumerable<int> Ids(JsonNode? node) => node is JsonArray array ? array.Select(n => (int?)n?.GetValue<long>() ?? 0) : [];
+
+api.MapPost("/fixed-rental", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    return await BuyFixedRental(req, input.Int("timeUnit"), input.Int("periodUnit"), Ids(input.Node("machineIds")));
+});
+
+api.MapPost("/fixed-rental/renewal-machine", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    return await BuyFixedRental(req, input.Int("period"), input.Int("periodUnit"), Ids(input.Node("listMachineId")));
+});
+
+api.MapPost("/fixed-rental/deactivate", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var ids = Ids(input.Node("listMachineId")).ToList();
+    lock (store.Gate)
+        foreach (var m in machines.Machines.Where(m => m.UserId == user.Id && ids.Contains(m.Id)))
+        {
+            m.FixedRental = false;
+            m.EndDate = null;
+        }
     return Ok(null);
 });
 

@@ -1,3 +1,4 @@
+using System.Net.Http.Json;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App.Services.Dialog;
 using SollaTro.App.ViewModels.Main.Machine;
@@ -14,9 +15,12 @@ namespace SollaTro.Tests.Machines;
 [Collection(StandInCollection.Name)]
 public sealed class MachineCommandTests(StandIn standIn)
 {
+    private string _user = "";
+
     private async Task<(IServiceProvider Services, MachineViewModel Machines, DialogService Dialogs)> MachineAsync(string name)
     {
-        var (services, _) = await standIn.SignInAsync();
+        var (services, user) = await standIn.SignInAsync();
+        _user = user;
         var machines = await MachineListTests.CreateMachineAsync(services, await MachineListTests.AddPackageAsync(standIn), name);
         return (services, machines, (DialogService)services.GetRequiredService<IDialogService>());
     }
@@ -73,6 +77,49 @@ public sealed class MachineCommandTests(StandIn standIn)
         Assert.False(await Restart(machines.Machines[0]));
         await machines.BootCommand.ExecuteAsync(machines.Machines[0]);
         Assert.True(await Restart(machines.Machines[0]));
+        await StandIn.CloseAsync(services);
+    });
+
+    [Fact]
+    public Task Fixed_rental_is_refused_without_the_balance_then_bought_and_deactivated() => OnUi(async () =>
+    {
+        var (services, machines, dialogs) = await MachineAsync("Plan box");
+
+        async Task Dialog<T>(TypeMachineContextMenuEnum type, Func<T, Task> confirm)
+        {
+            var menu = Menu(machines, type);
+            await confirm(Assert.IsType<T>(dialogs.CurrentDialog));
+            await menu;
+        }
+
+        // The renew dialog reports its outcome in an alert and waits for it to be closed.
+        async Task ConfirmAndCloseAlert(RenewMachineDialogViewModel d)
+        {
+            var confirm = d.ConfirmCommand.ExecuteAsync(null);
+            await WaitUntil(() => dialogs.CurrentDialog is SollaTro.App.ViewModels.DialogsCommon.AlertDialogViewModel);
+            dialogs.CloseCurrent();
+            await confirm;
+        }
+
+        await Dialog<RenewMachineDialogViewModel>(TypeMachineContextMenuEnum.FIXED_RENTAL, ConfirmAndCloseAlert);
+        Assert.False(machines.Machines[0].FixedRental);
+
+        (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/balance", new { userName = _user, balance = 100 })).EnsureSuccessStatusCode();
+        await Dialog<RenewMachineDialogViewModel>(TypeMachineContextMenuEnum.FIXED_RENTAL, d =>
+        {
+            d.Calculator.Period = SollaTro.Core.Enums.Rental.Period.DAY;
+            d.Calculator.PeriodUnit = 2;
+            return ConfirmAndCloseAlert(d);
+        });
+        await WaitUntil(() => machines.Machines[0].FixedRental);
+        Assert.InRange(machines.Machines[0].EndDate!.Value, DateTime.UtcNow.AddHours(47), DateTime.UtcNow.AddHours(49));
+
+        await Dialog<DeactivateMachineDialogViewModel>(TypeMachineContextMenuEnum.DEACTIVE, d =>
+        {
+            d.ConfirmCommand.Execute(null);
+            return Task.CompletedTask;
+        });
+        await WaitUntil(() => !machines.Machines[0].FixedRental);
         await StandIn.CloseAsync(services);
     });
 }
