@@ -187,6 +187,8 @@ public partial class App : Application
         services.AddSingleton<SollaTro.App.ViewModels.Main.Api.MenuApiViewModel>();
         Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.IExtraServiceManager, SollaTro.Core.Business.ExtraServiceManager>(services);
         services.AddSingleton<SollaTro.App.ViewModels.Main.ExtraService.ServiceHistoryViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.StakingPoint.HistoryStakingPointViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.StakingPoint.StakingPointViewModel>();
 
         var provider = services.BuildServiceProvider();
         Services = provider;

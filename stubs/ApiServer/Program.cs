@@ -20,6 +20,7 @@ if (string.IsNullOrWhiteSpace(config["urls"]))
 var accessSeconds = int.TryParse(config["ACCESS_TOKEN_SECONDS"], out var seconds) && seconds > 0 ? seconds : 900;
 var store = new Store();
 var money = new MoneyState();
+var staking = new StakingState();
 var dashboard = new DashboardState();
 var tokens = new Tokens(TimeSpan.FromSeconds(accessSeconds));
 builder.Services.AddSingleton(sp => new Events(config["NATS_URL"] ?? "nats://127.0.0.1:4222", sp.GetRequiredService<ILogger<Events>>()));
@@ -757,6 +758,87 @@ api.MapPost("/extra-service", async (HttpRequest req) =>
     return Ok(null);
 });
 
+// Staking: the campaigns and periods are those a test adds; a stake moves points from the balance and an unstake
+// gives them back. The reward is the real server's to pay when a stake ends; none is paid here.
+api.MapMethods("/staking/campaigns", getOrPost, async (HttpRequest req) =>
+{
+    if (await Bearer(req) is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(staking.Campaigns.Select(c => new { id = c.Id, name = c.Name, minimumAmount = c.MinimumAmount, startsAt = c.CreatedAt, createdAt = c.CreatedAt, lastModifiedAt = c.CreatedAt, active = true }).ToList());
+});
+
+foreach (var path in new[] { "/staking/policy", "/staking/time" })
+    api.MapMethods(path, getOrPost, async (HttpRequest req) =>
+    {
+        if (await Bearer(req) is null) return Unauthorized();
+        lock (store.Gate)
+            return Ok(staking.Policies.Select(p => new { numberOfMonth = p.NumberOfMonth, interestRate = p.InterestRate, fromAmount = 0, limitToAmount = 0, typeOfStaking = 1 }).ToList());
+    });
+
+api.MapMethods("/staking/balance", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate) return Ok(new { balance = staking.Stakes.Where(s => s.UserId == user.Id && !s.IsEnded).Sum(s => s.Amount), kind = "staking" });
+});
+
+api.MapMethods("/staking/transactions", getOrPost, async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var pageIndex = Math.Max(0, input.Int("pageIndex") ?? 0);
+    var pageSize = input.Int("pageSize") is > 0 and var size ? size : int.MaxValue;
+    lock (store.Gate)
+    {
+        var mine = staking.Stakes.Where(s => s.UserId == user.Id).ToList();
+        var sorted = Same(input.Str("directionSort"), "ASC") ? mine.OrderBy(s => s.StartDate) : mine.OrderByDescending(s => s.StartDate);
+        var items = sorted.Skip((int)Math.Min(int.MaxValue, (long)pageIndex * pageSize)).Take(pageSize).Select(s => new
+        {
+            id = s.Id, campaignId = s.CampaignId, amount = s.Amount, interestRate = s.InterestRate, timeStaking = s.Months,
+            startDate = s.StartDate, endDate = s.EndDate, estimatedEarning = s.Amount * (decimal)s.InterestRate / 100 * s.Months / 12,
+            isEnded = s.IsEnded, isCanceled = s.IsCanceled, createdAt = s.StartDate, kind = "stake",
+        }).ToList();
+        return Ok(new { stakingPage = 1, items, total = mine.Count });
+    }
+});
+
+api.MapPost("/staking/stake", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var amount = input.Decimal("amount") ?? 0;
+    lock (store.Gate)
+    {
+        var campaign = staking.Campaigns.FirstOrDefault(c => c.Id == input.Int("campaignId"));
+        var policy = staking.Policies.FirstOrDefault(p => p.NumberOfMonth == input.Int("stakingTime"));
+        if (campaign is null || policy is null) return Fail("staking.not_found", "No such campaign or staking period.");
+        if (amount <= 0 || amount < campaign.MinimumAmount) return Fail("staking.amount_too_small", "The amount is below the campaign's minimum.");
+        if (user.Balance < amount) return Fail("staking.balance_not_enough", "The balance does not cover the amount.");
+        user.Balance -= amount;
+        staking.Stakes.Add(new Stake { UserId = user.Id, CampaignId = campaign.Id, Amount = amount, InterestRate = policy.InterestRate, Months = policy.NumberOfMonth });
+    }
+    await events.BalanceChanged(user);
+    return Ok(null);
+});
+
+api.MapPost("/staking/unstake", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        var stake = staking.Stakes.FirstOrDefault(s => s.UserId == user.Id && s.Id.ToString() == input.Str("transId")?.ToLowerInvariant());
+        if (stake is null || stake.IsEnded) return Fail("staking.not_found", "No running stake with this id.");
+        stake.IsCanceled = true;
+        user.Balance += stake.Amount;
+    }
+    await events.BalanceChanged(user);
+    return Ok(null);
+});
+
 // The gateway's page: this stand-in takes no payment.
 app.MapGet("/pay/{code}", (string code) => Results.Content(
     $"<html><body><p>Payment {System.Net.WebUtility.HtmlEncode(code)}: no payment is taken here.</p></body></html>", "text/html"));
@@ -901,6 +983,19 @@ test.MapPost("/creditback", async (HttpRequest req) =>
         money.Creditbacks.Add(entry);
     }
     return Ok(entry);
+});
+
+test.MapPost("/staking", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var periods = (input.Node("periods") as System.Text.Json.Nodes.JsonArray ?? []).Select(n => new StakePolicy((int?)n?["numberOfMonth"] ?? 1, (double?)n?["interestRate"] ?? 0)).ToList();
+    lock (store.Gate)
+    {
+        var campaign = new StakeCampaign(store.NextId(), input.Str("name") ?? "", input.Decimal("minimumAmount") ?? 0, DateTime.UtcNow);
+        staking.Campaigns.Add(campaign);
+        staking.Policies.AddRange(periods);
+        return Ok(new { campaign.Id, periods = staking.Policies.Count });
+    }
 });
 
 app.Run();

@@ -14,4 +14,6 @@ public interface IStakingPointManager
     ExecutionResult GetTransactionOfUser(GetTransactionOfUserRequest request);
     ExecutionResult StakeTransaction(StakeTransactionRequest request);
     ExecutionResult UnstakeTransaction(UnstakeTransactionRequest request);
+    ExecutionResult GetActivePolicy(GetActivePolicyRequest request);
+    ExecutionResult GetBalanceStake(GetBalanceStakeRequest request);
 }

@@ -1,0 +1,70 @@
+using System.Net.Http.Json;
+using Avalonia.Controls;
+using Avalonia.Themes.Fluent;
+using Avalonia.VisualTree;
+using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App;
+using SollaTro.App.Services.Dialog;
+using SollaTro.App.ViewModels.Main;
+using SollaTro.App.ViewModels.Main.StakingPoint;
+using SollaTro.App.ViewModels.Main.StakingPoint.Dialogs;
+using SollaTro.App.Views.Main.StakingPoint;
+using SollaTro.Tests.Shell;
+
+namespace SollaTro.Tests.Money;
+
+/// <summary>The staking section through the program's composition, against the backend stand-in.</summary>
+[Collection(StandInCollection.Name)]
+public sealed class StakingTests(StandIn standIn)
+{
+    [Fact]
+    public Task The_staking_menu_stakes_points_from_the_balance_after_the_summary_and_unstakes_them() =>
+        HeadlessApp.OnUi(async () =>
+        {
+            var (services, user) = await standIn.SignInAsync();
+            try
+            {
+                (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/staking",
+                    new { name = "Spring", minimumAmount = 10, periods = new[] { new { numberOfMonth = 3, interestRate = 12.0 } } })).EnsureSuccessStatusCode();
+                (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/balance", new { userName = user, balance = 100 })).EnsureSuccessStatusCode();
+
+                var shell = services.GetRequiredService<MainShellViewModel>();
+                shell.ShowTab("staking");
+                var staking = Assert.IsType<StakingPointViewModel>(shell.CurrentView);
+                var window = new Window { Content = staking, DataTemplates = { new ViewLocator() }, Styles = { new FluentTheme() } };
+                window.Show();
+                await HeadlessApp.WaitUntil(() => staking.SelectedWalletOption is not null);
+                Assert.Single(window.GetVisualDescendants().OfType<HistoryStakingPointView>());
+                Assert.Equal(12.0, staking.Apr);
+
+                staking.SetAmountCommand.Execute("50");
+                Assert.Equal(50m, staking.Amount);
+                await staking.CreateStakeCommand.ExecuteAsync(null);
+                Assert.True(staking.HasValidationErrors);
+
+                staking.AgreedToStake = true;
+                var staking1 = staking.CreateStakeCommand.ExecuteAsync(null);
+                var dialogs = services.GetRequiredService<DialogService>();
+                await HeadlessApp.WaitUntil(() => dialogs.CurrentDialog is PopupSummaryStakingPointDialogViewModel);
+                var summary = (PopupSummaryStakingPointDialogViewModel)dialogs.CurrentDialog!;
+                Assert.Equal((90, 1.5m), (summary.LockDays, summary.TotalReward));
+                summary.ConfirmCommand.Execute(null);
+                await staking1;
+                var stake = Assert.Single(staking.StakesContent.Data);
+                Assert.Equal((50m, 3, true), (stake.Amount, stake.TimeStaking, stake.IsStaking));
+                staking.SetMaxAmountCommand.Execute(null);
+                Assert.Equal(50m, staking.Amount);
+
+                await staking.StakesContent.ToUnstakeTimeCommand.ExecuteAsync(stake);
+                Assert.True(Assert.Single(staking.StakesContent.Data).IsCanceled);
+                await staking.LoadAsync();
+                staking.SetMaxAmountCommand.Execute(null);
+                Assert.Equal(100m, staking.Amount);
+                window.Close();
+            }
+            finally
+            {
+                await StandIn.CloseAsync(services);
+            }
+        });
+}
