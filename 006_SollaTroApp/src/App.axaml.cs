@@ -154,6 +154,9 @@ public partial class App : Application
         services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.ConnectSshDialogViewModel>();
 
         // Transfer
+        services.AddSingleton<SollaTro.Core.Business.Interface.ITransferWithImageManager, SollaTro.Core.Business.TransferWithImageManager>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TransferWithImage.MachinePickerViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TransferWithImage.TransferWithImageTaskListViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TasksViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.TaskDetailDialogViewModel>();
         services.AddSingleton<SollaTro.App.Services.Network.NetworkStatusService>();

@@ -489,6 +489,59 @@ api.MapGet("/rental/remote-desktop/{id}/{gateway}", async (HttpRequest req, stri
 
 // ---- Transfer routes ----
 
+var transfers = new TransferState();
+
+// 001 reads the job rows in PascalCase.
+object JobJson(TransferJob j) => new Dictionary<string, object?>
+{
+    ["Id"] = j.Id, ["Type"] = j.Type, ["Status"] = j.Status, ["Data"] = j.Data, ["MessageText"] = null, ["TotalFile"] = j.TotalFile,
+    ["FileTransferred"] = j.FileTransferred, ["TotalByte"] = j.TotalByte, ["ByteTransferred"] = j.ByteTransferred, ["HangfireJobId"] = j.Id,
+    ["CreatedAt"] = j.CreatedAt, ["LastModifiedAt"] = j.LastModifiedAt,
+};
+
+// A copy job into or out of one of the caller's machines' image; it waits until a test moves it.
+api.MapPost("/transfer-with-image/add-job-transfer-with-image", async (HttpRequest req) =>
+{
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    var input = await Input.Read(req);
+    var job = new TransferJob { Id = store.NextId(), UserId = user.Id, MachineId = machine.Id, Type = input.Int("typeId") ?? 0, Data = input.Str("data") ?? "[]" };
+    lock (store.Gate) transfers.Jobs.Add(job);
+    return Ok(job.Id);
+});
+
+api.MapPost("/transfer-with-image/get-job-transfer-with-image-by-token", async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(transfers.Jobs.Where(j => j.UserId == user.Id).OrderByDescending(j => j.Id).Select(JobJson).ToList());
+});
+
+api.MapPost("/transfer-with-image/retry-job-transfer-with-image", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        var job = transfers.Jobs.FirstOrDefault(j => j.UserId == user.Id && j.Id == input.Int("jobId"));
+        if (job is null) return Fail("transfer.job_not_found", "No such job.");
+        job.Status = TransferJob.Waiting;
+        job.LastModifiedAt = DateTime.UtcNow;
+    }
+    return Ok(true);
+});
+
+api.MapPost("/transfer-with-image/delete-all-job-transfer-done", async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate) transfers.Jobs.RemoveAll(j => j.UserId == user.Id && j.Status == TransferJob.Done);
+    return Ok(true);
+});
+
 // ---- Money routes ----
 
 api.MapMethods("/billing/history", getOrPost, async (HttpRequest req) =>
@@ -846,6 +899,24 @@ app.MapGet("/pay/{code}", (string code) => Results.Content(
 // ---- Test-only routes: the only way to change state that the client cannot change itself ----
 
 var test = app.MapGroup("/_test");
+
+// A job's progress, as the image host would report it: {jobId, status, totalFile, fileTransferred, totalByte, byteTransferred}.
+test.MapPost("/transfer-with-image/progress", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    lock (store.Gate)
+    {
+        var job = transfers.Jobs.FirstOrDefault(j => j.Id == input.Int("jobId"));
+        if (job is null) return Fail("transfer.job_not_found", "No such job.", 404);
+        job.Status = input.Int("status") ?? job.Status;
+        job.TotalFile = input.Int("totalFile") ?? job.TotalFile;
+        job.FileTransferred = input.Int("fileTransferred") ?? job.FileTransferred;
+        job.TotalByte = input.Int("totalByte") ?? job.TotalByte;
+        job.ByteTransferred = input.Int("byteTransferred") ?? job.ByteTransferred;
+        job.LastModifiedAt = DateTime.UtcNow;
+        return Ok(JobJson(job));
+    }
+});
 
 test.MapPost("/notifications", async (HttpRequest req) =>
 {

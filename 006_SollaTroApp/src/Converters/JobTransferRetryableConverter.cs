@@ -18,7 +18,7 @@ public sealed class JobTransferRetryableConverter : IValueConverter
         JobTransferWithImageStatus status;
         // The tuple only serves to assign status in a pattern expression; any non-enum value ends
         // up not retryable.
-        var converted = value switch
+        var (_, converted) = value switch
         {
             JobTransferWithImageStatus typed => (status = typed, true),
             _ => (status = default, false)

@@ -11,5 +11,8 @@ public enum JobTransferWithImageType
     COPY_Y_TO_IMAGE,
     COPY_IMAGE_TO_Y,
     COPY_Z_TO_Y,
-    COPY_Y_TO_Z
+    COPY_Y_TO_Z,
+    // The app's names for the jobs that copy out of the image.
+    CopyImageToStorage = COPY_IMAGE_TO_Z,
+    CopyImageToLocal = COPY_IMAGE_TO_Y
 }

@@ -58,6 +58,7 @@ public sealed partial class TransferDataViewModel : ViewModelBase, ITabLifecycle
         Tasks = tasks;
         TransferWithImage = transferWithImage;
         Explorer = new ExplorerViewModel(this);
+        TransferWithImage.UseSource(Explorer);
         Breadcrumb = new BreadcrumbViewModel(this);
         FolderTree = new TreeFolderViewModel(this);
         Tasks.Changed += UpdateProgress;

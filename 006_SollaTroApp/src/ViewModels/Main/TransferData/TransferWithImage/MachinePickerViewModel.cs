@@ -97,16 +97,16 @@ namespace SollaTro.App.ViewModels.Main.TransferData.TransferWithImage
         public static bool HasFirstBoot(MachineDto machine)
         {
             var s = machine.Status;
-            // Any status other than the two install-confirmation states counts as having finished
-            // first boot.
-            return !(s == MachineStatus.CONFIRMING_INSTALL || s == MachineStatus.CONFIRMING_INSTALL_RDS);
+            // Any status but CREATING counts as having finished first boot (001's MachineStatus has
+            // no install-confirmation states).
+            return s != MachineStatus.CREATING;
         }
 
         public static bool IsOff(MachineDto machine)
         {
             var s = machine.Status;
-            // Both INACTIVE and UNPAID count as switched off.
-            return s == MachineStatus.INACTIVE || s == MachineStatus.UNPAID;
+            // Both OFF and SAVED count as switched off.
+            return s == MachineStatus.OFF || s == MachineStatus.SAVED;
         }
 
         /// <summary>Localization key explaining why a machine can't be connected, or null when it can.</summary>
@@ -145,7 +145,7 @@ namespace SollaTro.App.ViewModels.Main.TransferData.TransferWithImage
                 {
                     AccessToken = _session.AccessToken ?? string.Empty,
                     DeviceInformation = DeviceInformationBuilder.Build(),
-                    ServiceType = SollaTro.Core.Enums.Rental.ServiceType.All,
+                    ServiceType = SollaTro.Core.Enums.Rental.ServiceType.ALL,
                     FilterBy = MachineListFilterBy.ALL,
                     OrderBy = "A.CREATED_AT",
                     DirectionSort = "DESC"
@@ -204,8 +204,8 @@ namespace SollaTro.App.ViewModels.Main.TransferData.TransferWithImage
 
             // Windows: turned off → not turned off; Ubuntu at the bottom.
             var osMachines = windows
-                .Where(m => m.Status == MachineStatus.INACTIVE || m.Status == MachineStatus.UNPAID)
-                .Concat(windows.Where(m => m.Status != MachineStatus.INACTIVE && m.Status != MachineStatus.UNPAID))
+                .Where(IsOff)
+                .Concat(windows.Where(m => !IsOff(m)))
                 .Concat(ubuntu);
 
             Machines.Clear();

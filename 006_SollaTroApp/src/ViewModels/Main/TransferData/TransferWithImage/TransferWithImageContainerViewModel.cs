@@ -1,34 +1,141 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using Newtonsoft.Json;
+using SollaTro.App.Messaging;
+using SollaTro.App.Services.Session;
+using SollaTro.Core.Business.Interface;
+using SollaTro.Core.Dto.Content.TreeFolder;
+using SollaTro.Core.Dto.Content.Machine;
+using SollaTro.Core.Dto.TransferWithImage;
+using SollaTro.Core.Entity.Requests;
+using SollaTro.Core.Entity.Response;
+using SollaTro.Core.Enums.Explorer;
+using SollaTro.Core.Enums.TransferWithImage;
 
 namespace SollaTro.App.ViewModels.Main.TransferData.TransferWithImage;
 
 /// <summary>
 /// The transfer-with-image panel over the Transfer data page: "Move to image" and "Connect image"
-/// open it, Close returns to the drives.
+/// open it, Close returns to the drives. A machine chosen in the picker is the image the page's
+/// selected items are copied into (a job on the server, listed in the task list).
 /// </summary>
 public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
 {
+    private readonly ITransferWithImageManager _manager;
+    private readonly ISessionService _session;
+    private ExplorerViewModel? _source;
+
     [ObservableProperty] private bool _isOpen;
     [ObservableProperty] private bool _isImageConnected;
     [ObservableProperty] private string? _connectedImageName;
     [ObservableProperty] private bool _isTasksOpen;
+    [ObservableProperty] private MachineDto? _connectedMachine;
+
+    public MachinePickerViewModel MachinePicker { get; }
+    public TransferWithImageTaskListViewModel TaskList { get; }
 
     public bool IsTaskListVisible => IsTasksOpen;
 
-    [RelayCommand]
-    private void MoveToImage() => IsOpen = true;
+    /// <summary>A machine is chosen and the page has a selection to copy.</summary>
+    public bool CanTransfer => IsImageConnected && !IsBusy && _source?.SelectedItems.Count > 0;
+
+    public TransferWithImageContainerViewModel(MachinePickerViewModel machinePicker, TransferWithImageTaskListViewModel taskList,
+        ITransferWithImageManager manager, ISessionService session)
+    {
+        MachinePicker = machinePicker;
+        TaskList = taskList;
+        _manager = manager;
+        _session = session;
+        MachinePicker.ConnectRequested += machine =>
+        {
+            ConnectedMachine = machine;
+            ConnectedImageName = machine.Name;
+            IsImageConnected = true;
+            OnPropertyChanged(nameof(CanTransfer));
+        };
+    }
+
+    /// <summary>The page's explorer, whose selection (INPUT or OUTPUT) is the copy's source.</summary>
+    public void UseSource(ExplorerViewModel source)
+    {
+        _source = source;
+        source.SelectedItems.CollectionChanged += (_, _) => OnPropertyChanged(nameof(CanTransfer));
+    }
 
     [RelayCommand]
-    private void ConnectImage() => IsOpen = true;
+    private void MoveToImage() => Open();
 
     [RelayCommand]
-    private void Close() => IsOpen = false;
+    private void ConnectImage() => Open();
+
+    private void Open()
+    {
+        IsOpen = true;
+        _ = MachinePicker.LoadAsync();
+        TaskList.StartPolling();
+    }
+
+    [RelayCommand]
+    private void Close()
+    {
+        IsOpen = false;
+        TaskList.StopPolling();
+    }
+
+    [RelayCommand]
+    private void DisconnectImage()
+    {
+        IsImageConnected = false;
+        ConnectedMachine = null;
+        ConnectedImageName = null;
+        OnPropertyChanged(nameof(CanTransfer));
+    }
 
     [RelayCommand]
     private void ToggleTaskList()
     {
         IsTasksOpen = !IsTasksOpen;
         OnPropertyChanged(nameof(IsTaskListVisible));
+    }
+
+    /// <summary>Queues one job copying the selected items of INPUT (Z) or OUTPUT (Y) into the image's root.</summary>
+    [RelayCommand]
+    private async Task Transfer()
+    {
+        if (!CanTransfer || ConnectedMachine is not { } machine || _source is null)
+            return;
+        var type = _source.Drive == DriveEnum.Output ? JobTransferWithImageType.COPY_Y_TO_IMAGE : JobTransferWithImageType.COPY_Z_TO_IMAGE;
+        var data = JsonConvert.SerializeObject(_source.SelectedItems.OfType<CloudItemDto>().Select(item => new AddJobCopyDataRequest
+        {
+            SourceFile = item.Path, SourceIsFolder = item.TypeItem == TypeItemEnum.FOLDER, DestFile = "/",
+        }).ToList());
+        IsBusy = true;
+        OnPropertyChanged(nameof(CanTransfer));
+        try
+        {
+            var request = new AddJobTransferWithImageRequest
+            {
+                AccessToken = _session.AccessToken ?? string.Empty, MachineId = (int)machine.Id,
+                TypeId = (int)type, CommandId = (int)type, Status = (int)JobTransferWithImageStatus.Waiting, Data = data,
+            };
+            var response = TryDeserialize<AddJobTransferWithImageResponse>(ExtractApiJson(await Task.Run(() => _manager.AddJobTransferWithImage(request))));
+            if (response is not { Data: > 0 })
+            {
+                Notify(response?.Message ?? "The transfer could not be queued.", NotificationLevel.Error);
+                return;
+            }
+            TaskList.AddOptimistic(new JobTransferWithImageDto
+            {
+                Id = response.Data, Type = type, Status = JobTransferWithImageStatus.Waiting, Data = data,
+                CreatedAt = DateTime.UtcNow, LastModifiedAt = DateTime.UtcNow,
+            });
+            IsTasksOpen = true;
+            OnPropertyChanged(nameof(IsTaskListVisible));
+        }
+        finally
+        {
+            IsBusy = false;
+            OnPropertyChanged(nameof(CanTransfer));
+        }
     }
 }

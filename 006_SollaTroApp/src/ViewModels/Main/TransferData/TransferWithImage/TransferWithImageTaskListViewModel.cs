@@ -4,12 +4,10 @@ using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using TalbeMex.Core.Enums.TransferWithImage;
 using SollaTro.App.Messaging;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.Services.Session;
 using SollaTro.Core.Business.Interface;
-using SollaTro.Core.Business.TransferWithImage;
 using SollaTro.Core.Common;
 using SollaTro.Core.Dto.TransferWithImage;
 using SollaTro.Core.Entity.Requests;
@@ -87,7 +85,7 @@ public sealed partial class TransferWithImageTaskListViewModel : ViewModelBase, 
     {
         var progress = message.Progress.Message;
         // Relies on the enum order: Failure and every value after it count as terminal.
-        var isTerminal = progress.Status >= ProgressStatusStep.Failure;
+        var isTerminal = progress.Status >= JobTransferWithImageStatus.Failure;
 
         // Throttle non-terminal updates; terminal updates always pass.
         var now = Environment.TickCount64;
@@ -134,7 +132,7 @@ public sealed partial class TransferWithImageTaskListViewModel : ViewModelBase, 
         {
             SummaryNumber = "-";
             SummaryText = _loc["TransferData.Tasks.SummaryNothing"];
-            SummaryStatus = TasksStatusEnum.Unknown;
+            SummaryStatus = TasksStatusEnum.INIT;
             return;
         }
 
@@ -152,31 +150,31 @@ public sealed partial class TransferWithImageTaskListViewModel : ViewModelBase, 
         {
             SummaryNumber = running.ToString();
             SummaryText = _loc["TransferData.Tasks.SummaryRunning"];
-            SummaryStatus = failed > 0 ? TasksStatusEnum.PartialFailure : TasksStatusEnum.Running;
+            SummaryStatus = failed > 0 ? TasksStatusEnum.RUNNING_WITH_ERROR : TasksStatusEnum.RUNNING;
         }
         else if (waiting > 0)
         {
             SummaryNumber = waiting.ToString();
             SummaryText = _loc["TransferData.Tasks.SummaryWaiting"];
-            SummaryStatus = TasksStatusEnum.Pending;
+            SummaryStatus = TasksStatusEnum.WAITING;
         }
         else if (failed > 0)
         {
             SummaryNumber = failed.ToString();
             SummaryText = _loc["TransferData.Tasks.SummaryFailed"];
-            SummaryStatus = TasksStatusEnum.Failure;
+            SummaryStatus = TasksStatusEnum.FAILED;
         }
         else if (done > 0)
         {
             SummaryNumber = done.ToString();
             SummaryText = _loc["TransferData.Tasks.SummaryCompleted"];
-            SummaryStatus = TasksStatusEnum.Done;
+            SummaryStatus = TasksStatusEnum.COMPLETED;
         }
         else
         {
             SummaryNumber = "-";
             SummaryText = _loc["TransferData.Tasks.SummaryNothing"];
-            SummaryStatus = TasksStatusEnum.Unknown;
+            SummaryStatus = TasksStatusEnum.INIT;
         }
     }
 

@@ -1,0 +1,27 @@
+// Part of the backend stand-in (see Program.cs): the transfer-with-image jobs, in memory. A job is what the
+// client created; only a test's /_test/ call moves its progress (the stand-in copies nothing into an image).
+namespace ApiServer;
+
+public sealed class TransferJob
+{
+    // Job states the client reads (001 JobTransferWithImageStatus): NONE 0 waiting, PROCESSING 1, SUCCEED 2.
+    public const int Waiting = 0, Done = 2;
+
+    public int Id { get; init; }
+    public int UserId { get; init; }
+    public int MachineId { get; init; }
+    public int Type { get; init; }
+    public string Data { get; init; } = "[]";
+    public int Status { get; set; } = Waiting;
+    public int TotalFile { get; set; }
+    public int FileTransferred { get; set; }
+    public long TotalByte { get; set; }
+    public long ByteTransferred { get; set; }
+    public DateTime CreatedAt { get; init; } = DateTime.UtcNow;
+    public DateTime LastModifiedAt { get; set; } = DateTime.UtcNow;
+}
+
+public sealed class TransferState
+{
+    public List<TransferJob> Jobs { get; } = [];
+}

@@ -1,0 +1,77 @@
+using System.Net.Http.Json;
+using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Services.Navigation;
+using SollaTro.App.Services.WindowChrome;
+using SollaTro.App.ViewModels.Main;
+using SollaTro.App.ViewModels.Main.TransferData;
+using SollaTro.App.ViewModels.Starter;
+using SollaTro.Core.Enums.Tasks;
+using SollaTro.Core.Enums.TransferWithImage;
+using SollaTro.Tests.Machines;
+using SollaTro.Tests.Shell;
+using SollaTro.Tests.Sync;
+
+using static SollaTro.Tests.HeadlessApp;
+
+namespace SollaTro.Tests.Transfer;
+
+/// <summary>
+/// "Move to image" on the Transfer data page through the program's composition: the picker lists the
+/// account's machines, the selected INPUT folder becomes a copy job on the stand-in, and the task list
+/// shows the job's progress as the stand-in reports it.
+/// </summary>
+[Collection(StandInCollection.Name)]
+public sealed class TransferWithImageTests(StandIn standIn)
+{
+    [Fact]
+    public Task Move_to_image_queues_a_job_for_the_picked_machine_and_lists_it_until_done() => OnUi(async () =>
+    {
+        await standIn.Http.PostAsJsonAsync($"{standIn.Url}/api/v1/app/auth/register",
+            new { username = SyncHosts.User, email = SyncHosts.User + "@example.test", password = SyncHosts.Password });
+        var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
+        services.GetRequiredService<INavigationService>().NavigateToStarter();
+        var login = services.GetRequiredService<LoginViewModel>();
+        login.Form.Username = SyncHosts.User;
+        login.Form.Password = SyncHosts.Password;
+        Assert.True(await login.LoginAsync(string.Empty));
+        var name = "Image box " + Guid.NewGuid().ToString("N")[..6];
+        await MachineListTests.CreateMachineAsync(services, await MachineListTests.AddPackageAsync(standIn), name);
+
+        var shell = services.GetRequiredService<MainShellViewModel>();
+        shell.ShowTab("transferData");
+        var page = Assert.IsType<TransferDataViewModel>(shell.CurrentView);
+        await WaitUntil(() => page.Explorer.Items.Any(i => i.Name == "data"), TimeSpan.FromSeconds(60));
+        page.Explorer.SelectedItems.Add(page.Explorer.Items.Single(i => i.Name == "data"));
+
+        var panel = page.TransferWithImage;
+        panel.MoveToImageCommand.Execute(null);
+        Assert.True(panel.IsOpen);
+        await WaitUntil(() => panel.MachinePicker.Machines.Any(m => m.Name == name));
+        Assert.False(panel.CanTransfer);
+        panel.MachinePicker.ConnectCommand.Execute(panel.MachinePicker.Machines.Single(m => m.Name == name));
+        Assert.True(panel.IsImageConnected);
+        Assert.True(panel.CanTransfer);
+
+        var before = panel.TaskList.Jobs.Count;
+        await panel.TransferCommand.ExecuteAsync(null);
+        Assert.Equal(before + 1, panel.TaskList.Jobs.Count);
+        var job = panel.TaskList.Jobs[0];
+        Assert.Equal(JobTransferWithImageType.COPY_Z_TO_IMAGE, job.Type);
+        Assert.Equal(JobTransferWithImageStatus.Waiting, job.Status);
+        Assert.Equal(TasksStatusEnum.WAITING, panel.TaskList.SummaryStatus);
+
+        // Reopening the panel lists the jobs again: still waiting until the stand-in reports the copy done.
+        panel.CloseCommand.Execute(null);
+        panel.MoveToImageCommand.Execute(null);
+        await Task.Delay(500);
+        Assert.Equal(JobTransferWithImageStatus.Waiting, job.Status);
+        (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/transfer-with-image/progress",
+            new { jobId = job.Id, status = (int)JobTransferWithImageStatus.SUCCEED, totalFile = 1, fileTransferred = 1 })).EnsureSuccessStatusCode();
+        panel.CloseCommand.Execute(null);
+        panel.MoveToImageCommand.Execute(null);
+        await WaitUntil(() => job.Status == JobTransferWithImageStatus.Done);
+        Assert.Equal(1, job.FileTransferred);
+        Assert.Equal(TasksStatusEnum.COMPLETED, panel.TaskList.SummaryStatus);
+        await StandIn.CloseAsync(services);
+    });
+}
