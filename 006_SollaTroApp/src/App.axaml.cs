@@ -192,6 +192,9 @@ public partial class App : Application
         services.AddSingleton<SollaTro.App.ViewModels.Main.ExtraService.ServiceHistoryViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.StakingPoint.HistoryStakingPointViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.StakingPoint.StakingPointViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Support.ChatWidgetViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Support.ChatHistoryViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Support.MenuSupportViewModel>();
 
         var provider = services.BuildServiceProvider();
         Services = provider;

@@ -21,6 +21,7 @@ var accessSeconds = int.TryParse(config["ACCESS_TOKEN_SECONDS"], out var seconds
 var store = new Store();
 var money = new MoneyState();
 var staking = new StakingState();
+var support = new SupportState();
 var dashboard = new DashboardState();
 var tokens = new Tokens(TimeSpan.FromSeconds(accessSeconds));
 builder.Services.AddSingleton(sp => new Events(config["NATS_URL"] ?? "nats://127.0.0.1:4222", sp.GetRequiredService<ILogger<Events>>()));
@@ -892,6 +893,43 @@ api.MapPost("/staking/unstake", async (HttpRequest req) =>
     return Ok(null);
 });
 
+// Support chat history: the user's conversations (of one day with filterDate), newest activity first, and the
+// messages of one conversation, oldest first.
+api.MapMethods("/chat/conversations", getOrPost, async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var day = DateTime.TryParse(input.Str("filterDate"), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal, out var d) ? d.Date : (DateTime?)null;
+    lock (store.Gate)
+        return Ok(support.Conversations
+            .Where(c => c.UserId == user.Id)
+            .Select(c => (c, last: c.Messages.Count > 0 ? c.Messages[^1] : null))
+            .Where(x => day is null || (x.last?.CreatedAt ?? x.c.CreatedAt).Date == day)
+            .OrderByDescending(x => x.last?.CreatedAt ?? x.c.CreatedAt)
+            .Select(x => new { id = x.c.Id.ToString(), lastMessage = x.last?.Body ?? "", lastActivityAt = x.last?.CreatedAt ?? x.c.CreatedAt, status = 1, createdAt = x.c.CreatedAt })
+            .ToList());
+});
+
+api.MapMethods("/chat", getOrPost, async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    var pageIndex = Math.Max(0, input.Int("pageIndex") ?? 0);
+    var pageSize = input.Int("pageSize") is > 0 and var size ? size : int.MaxValue;
+    lock (store.Gate)
+    {
+        var conversation = support.Conversations.FirstOrDefault(c => c.UserId == user.Id && c.Id.ToString() == input.Str("conversationId"));
+        if (conversation is null) return Fail("chat.not_found", "No such conversation.");
+        return Ok(conversation.Messages.Skip((int)Math.Min(int.MaxValue, (long)pageIndex * pageSize)).Take(pageSize).Select(m => new
+        {
+            id = m.Id, body = m.Body, conversationId = conversation.Id, messageType = m.IsUser ? 0 : 1, status = 0, createdAt = m.CreatedAt, isUser = m.IsUser,
+            attachments = m.AttachmentUrls.Select((url, i) => new { id = i + 1, message_id = m.Id, data_url = url }).ToList(),
+        }).ToList());
+    }
+});
+
 // The gateway's page: this stand-in takes no payment.
 app.MapGet("/pay/{code}", (string code) => Results.Content(
     $"<html><body><p>Payment {System.Net.WebUtility.HtmlEncode(code)}: no payment is taken here.</p></body></html>", "text/html"));
@@ -1066,6 +1104,23 @@ test.MapPost("/staking", async (HttpRequest req) =>
         staking.Campaigns.Add(campaign);
         staking.Policies.AddRange(periods);
         return Ok(new { campaign.Id, periods = staking.Policies.Count });
+    }
+});
+
+test.MapPost("/chat", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = TestUser(input);
+    if (user is null) return Fail("test.user_not_found", "No such user.", 404);
+    var at = input.Node("at") is { } node ? node.GetValue<DateTime>().ToUniversalTime() : DateTime.UtcNow;
+    lock (store.Gate)
+    {
+        var messages = (input.Node("messages") as System.Text.Json.Nodes.JsonArray ?? []).Select((n, i) => new ChatMessage(
+            store.NextId(), (string?)n?["body"] ?? "", (bool?)n?["isUser"] ?? false, at.AddMinutes(i),
+            (n?["attachments"] as System.Text.Json.Nodes.JsonArray ?? []).Select(a => (string?)a ?? "").ToList())).ToList();
+        var conversation = new ChatConversation(store.NextId(), user.Id, at, messages);
+        support.Conversations.Add(conversation);
+        return Ok(new { id = conversation.Id });
     }
 });
 

@@ -106,6 +106,7 @@ public sealed partial class MainShellViewModel : ViewModelBase, IMainNavigator, 
                 new("documentation", "Menu.Item.Documentation", "IconFile"),
             ]),
         ];
+        ChatWidget = Resolve("Support.ChatWidgetViewModel");
         WeakReferenceMessenger.Default.RegisterAll(this);
     }
 

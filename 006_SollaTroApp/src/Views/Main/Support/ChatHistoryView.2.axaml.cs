@@ -2,7 +2,6 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Data;
 using Avalonia.Layout;
-using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using SollaTro.App.Converters;
 using SollaTro.App.Services.Localization;
@@ -11,26 +10,21 @@ namespace SollaTro.App.Views.Main.Support;
 
 public partial class ChatHistoryView : UserControl
 {
-    private void InitializeComponent()
-    {
-        AvaloniaXamlLoader.Load(this);
-    }
-
-    private static IBrush CreateLightBrush()
+    private static IBrush BuildLightScrollEndsHoverBrush()
     {
         return new SolidColorBrush { Color = Color.FromUInt32(0xFFE5E5EA) };
     }
 
-    private static IBrush CreateDarkBrush()
+    private static IBrush BuildDarkScrollEndsHoverBrush()
     {
         return new SolidColorBrush { Color = Color.FromUInt32(0xFF353535) };
     }
 
     /// <summary>
     /// Builds one row; its relative bindings resolve against the row's DataContext, which must
-    /// expose CreatedAt and Title.
+    /// expose CreatedAt and LastMessage (ChatHistoryConversationEntity).
     /// </summary>
-    private static Control BuildHistoryItem()
+    private static Control BuildConversationItem()
     {
         var border = new Border
         {
@@ -85,7 +79,7 @@ public partial class ChatHistoryView : UserControl
             TextTrimming = TextTrimming.CharacterEllipsis
         };
         title.Bind(TextBlock.ForegroundProperty, title.GetResourceObservable("SecondColorBrush"));
-        title.Bind(TextBlock.TextProperty, new Binding("Title"));
+        title.Bind(TextBlock.TextProperty, new Binding("LastMessage"));
         details.Children.Add(title);
 
         return border;

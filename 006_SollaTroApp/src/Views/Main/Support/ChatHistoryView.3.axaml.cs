@@ -21,7 +21,7 @@ namespace SollaTro.App.Views.Main.Support
         /// avatar. Either IsMine value shows exactly one of the two avatars, because their
         /// visibility bindings are opposites.
         /// </summary>
-        private Control BuildChatMessageItem()
+        private Control BuildMessageItem()
         {
             var root = new Grid
             {
@@ -44,7 +44,7 @@ namespace SollaTro.App.Views.Main.Support
                     Source = LoadAsset("avares://SollaTro/Assets/icon.png")
                 }
             };
-            supportAvatar.Bind(IsVisibleProperty, new Binding("IsMine") { Converter = BoolConverters.Not });
+            supportAvatar.Bind(IsVisibleProperty, new Binding("IsUser") { Converter = BoolConverters.Not });
             root.Children.Add(supportAvatar);
 
             var content = new Grid
@@ -64,10 +64,10 @@ namespace SollaTro.App.Views.Main.Support
             bubble.Classes.Add("chatBubble");
             // The "mine" class lets styles on "chatBubble" give the user's own bubbles a different
             // look.
-            bubble.BindClass("mine", new Binding("IsMine"), null);
+            bubble.BindClass("mine", new Binding("IsUser"), null);
             // The bubble is capped at 450 wide, so the converter moves it to one side of the star
             // column according to the sender.
-            bubble.Bind(HorizontalAlignmentProperty, new Binding("IsMine") { Converter = BoolToHorizontalAlignmentConverter.Instance });
+            bubble.Bind(HorizontalAlignmentProperty, new Binding("IsUser") { Converter = BoolToHorizontalAlignmentConverter.Instance });
             content.Children.Add(bubble);
 
             var stack = new StackPanel
@@ -82,7 +82,7 @@ namespace SollaTro.App.Views.Main.Support
                 FontSize = 13,
                 TextWrapping = TextWrapping.Wrap
             };
-            messageText.Bind(TextBlock.TextProperty, new Binding("Message"));
+            messageText.Bind(TextBlock.TextProperty, new Binding("Content"));
             stack.Children.Add(messageText);
 
             var attachments = new ItemsControl
@@ -100,7 +100,7 @@ namespace SollaTro.App.Views.Main.Support
             };
             // Taken as a resource observable so the brush follows theme changes.
             timeText.Bind(TextBlock.ForegroundProperty, timeText.GetResourceObservable("SecondColorBrush"));
-            timeText.Bind(HorizontalAlignmentProperty, new Binding("IsMine") { Converter = BoolToHorizontalAlignmentConverter.Instance });
+            timeText.Bind(HorizontalAlignmentProperty, new Binding("IsUser") { Converter = BoolToHorizontalAlignmentConverter.Instance });
             var timeBinding = new MultiBinding
             {
                 Converter = DatetimeToReadFormatConverter.Instance
@@ -123,7 +123,7 @@ namespace SollaTro.App.Views.Main.Support
                 VerticalAlignment = VerticalAlignment.Bottom
             };
             Grid.SetColumn(userAvatar, 1);
-            userAvatar.Bind(IsVisibleProperty, new Binding("IsMine"));
+            userAvatar.Bind(IsVisibleProperty, new Binding("IsUser"));
             content.Children.Add(userAvatar);
 
             var avatarPanel = new Panel();

@@ -9,9 +9,18 @@ namespace SollaTro.App.Views.Main.Support;
 
 public partial class ChatHistoryView : UserControl
 {
+    /// <summary>The signed-in user's picture on their own messages; the default avatar shows while it is null.</summary>
+    public static readonly StyledProperty<IImage?> UserAvatarProperty = AvaloniaProperty.Register<ChatHistoryView, IImage?>(nameof(UserAvatar));
+
     public ChatHistoryView()
     {
         InitializeComponent();
+    }
+
+    public IImage? UserAvatar
+    {
+        get => GetValue(UserAvatarProperty);
+        set => SetValue(UserAvatarProperty, value);
     }
 
     /// <summary>
@@ -43,7 +52,7 @@ public partial class ChatHistoryView : UserControl
         fileButton.Classes.Add("link");
         // The file button and the view/download pair are toggled by opposite IsImage bindings, so
         // each attachment shows exactly one of the two layouts.
-        fileButton.Bind(Visual.IsVisibleProperty, new Binding("!IsImage"));
+        fileButton.Bind(Visual.IsVisibleProperty, new Binding("!is_image"));
         fileButton.Bind(Button.CommandProperty, RootBinding("DownloadAttachmentCommand"));
         // An empty Binding passes the attachment item itself, so the download command receives the
         // whole attachment rather than a single field.
@@ -67,7 +76,7 @@ public partial class ChatHistoryView : UserControl
             FontSize = 13,
             TextWrapping = TextWrapping.Wrap
         };
-        fileName.Bind(TextBlock.TextProperty, new Binding("FileName"));
+        fileName.Bind(TextBlock.TextProperty, new Binding("file_name"));
         fileContent.Children.Add(fileName);
 
         fileButton.Content = fileContent;
@@ -77,11 +86,11 @@ public partial class ChatHistoryView : UserControl
         viewButton.Classes.Add("link");
         // Bound to the localization service so the label follows the current language.
         viewButton.Bind(ContentControl.ContentProperty, new Binding("ViewImage") { Source = LocalizationService.Instance });
-        viewButton.Bind(Visual.IsVisibleProperty, new Binding("IsImage"));
+        viewButton.Bind(Visual.IsVisibleProperty, new Binding("is_image"));
         viewButton.Bind(Button.CommandProperty, RootBinding("OpenImageCommand"));
         // Opening an image passes only its Url, unlike the download buttons, which pass the whole
         // attachment.
-        viewButton.Bind(Button.CommandParameterProperty, new Binding("Url"));
+        viewButton.Bind(Button.CommandParameterProperty, new Binding("data_url"));
         panel.Children.Add(viewButton);
 
         var downloadButton = new Button
@@ -91,7 +100,7 @@ public partial class ChatHistoryView : UserControl
             Opacity = 0.75
         };
         downloadButton.Classes.Add("headerIcon");
-        downloadButton.Bind(Visual.IsVisibleProperty, new Binding("IsImage"));
+        downloadButton.Bind(Visual.IsVisibleProperty, new Binding("is_image"));
         downloadButton.Bind(Button.CommandProperty, RootBinding("DownloadAttachmentCommand"));
         downloadButton.Bind(Button.CommandParameterProperty, new Binding());
 

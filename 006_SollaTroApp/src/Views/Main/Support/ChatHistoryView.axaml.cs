@@ -479,7 +479,7 @@ public partial class ChatHistoryView : UserControl
         bool atBottom = viewer.Offset.Y + viewer.Viewport.Height >= viewer.Extent.Height - (viewer.Extent.Height * 0.1);
         // The flag is only written when the DataContext is this exact view model type; otherwise
         // scrolling changes nothing.
-        if (DataContext is NewSupportTicketViewModel vm)
+        if (DataContext is ChatHistoryViewModel vm)
             vm.FloatingScrollToBottomVisible = !atBottom;
     }
 

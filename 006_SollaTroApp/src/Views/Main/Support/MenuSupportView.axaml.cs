@@ -3,7 +3,7 @@ using Avalonia.Markup.Xaml;
 
 namespace SollaTro.App.Views.Main.Support
 {
-    public class MenuSupportView : UserControl
+    public partial class MenuSupportView : UserControl
     {
         public MenuSupportView()
         {
