@@ -156,6 +156,8 @@ public partial class App : Application
         // Transfer
         services.AddSingleton<SollaTro.Core.Business.Interface.ITransferWithImageManager, SollaTro.Core.Business.TransferWithImageManager>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TransferWithImage.MachinePickerViewModel>();
+        services.AddSingleton<SollaTro.App.Services.Sync.IImageMountProvider, SollaTro.App.Services.Sync.ImageMountApiProvider>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TransferWithImage.MachineExplorerViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TransferWithImage.TransferWithImageTaskListViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.TransferData.TasksViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.TaskDetailDialogViewModel>();

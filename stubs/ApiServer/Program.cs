@@ -543,6 +543,99 @@ api.MapPost("/transfer-with-image/delete-all-job-transfer-done", async (HttpRequ
     return Ok(true);
 });
 
+// ---- Image mounts: a machine's image, mounted for the caller, and its folders ----
+
+static string ParentOf(string path) => path.LastIndexOf('/') <= 0 ? "/" : path[..path.LastIndexOf('/')];
+static string Under(string folder, string name) => folder.TrimEnd('/') + "/" + name;
+
+api.MapPost("/image-mounts/{id}", async (HttpRequest req, string id) =>
+{
+    var (user, machine) = await OwnMachine(req, id);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate) transfers.Image(machine.Id).Mounted = true;
+    return Ok(new { mounted = true });
+});
+
+api.MapGet("/image-mounts/{id}", async (HttpRequest req, string id) =>
+{
+    var (user, machine) = await OwnMachine(req, id);
+    if (user is null) return Unauthorized();
+    lock (store.Gate) return Ok(new { mounted = machine is not null && transfers.Image(machine.Id).Mounted });
+});
+
+api.MapDelete("/image-mounts/{id}", async (HttpRequest req, string id) =>
+{
+    var (user, machine) = await OwnMachine(req, id);
+    if (user is null) return Unauthorized();
+    if (machine is not null) lock (store.Gate) transfers.Image(machine.Id).Mounted = false;
+    return Ok(true);
+});
+
+// The caller's mounted image, or an error reply.
+async Task<(MachineImage? Image, IResult? Error)> MountedImage(HttpRequest req, string id)
+{
+    var (user, machine) = await OwnMachine(req, id);
+    if (user is null) return (null, Unauthorized());
+    lock (store.Gate)
+        return machine is not null && transfers.Image(machine.Id).Mounted
+            ? (transfers.Image(machine.Id), null) : (null, Fail("image.not_mounted", "The machine's image is not mounted."));
+}
+
+api.MapGet("/image-mounts/{id}/entries", async (HttpRequest req, string id) =>
+{
+    var (image, error) = await MountedImage(req, id);
+    if (image is null) return error!;
+    var folder = (await Input.Read(req)).Str("path") is { Length: > 0 } p ? p : "/";
+    lock (store.Gate)
+        return Ok(image.Entries.Where(e => ParentOf(e.Key) == folder.TrimEnd('/').PadRight(1, '/')).Select(e => new Dictionary<string, object>
+        {
+            ["Name"] = e.Key[(e.Key.LastIndexOf('/') + 1)..], ["Path"] = e.Key, ["IsDirectory"] = e.Value.IsDirectory,
+            ["Size"] = e.Value.Size, ["ModifiedUtc"] = e.Value.ModifiedUtc,
+        }).ToList());
+});
+
+api.MapPost("/image-mounts/{id}/directories", async (HttpRequest req, string id) =>
+{
+    var (image, error) = await MountedImage(req, id);
+    if (image is null) return error!;
+    var path = (await Input.Read(req)).Str("path") ?? "";
+    if (!path.StartsWith('/') || path == "/") return Fail("image.bad_path", "A folder path under / is needed.");
+    lock (store.Gate) image.Entries[path.TrimEnd('/')] = (true, 0, DateTime.UtcNow);
+    return Ok(true);
+});
+
+api.MapPost("/image-mounts/{id}/rename", async (HttpRequest req, string id) =>
+{
+    var (image, error) = await MountedImage(req, id);
+    if (image is null) return error!;
+    var input = await Input.Read(req);
+    var (path, newName) = (input.Str("path") ?? "", input.Str("newName") ?? "");
+    var target = Under(ParentOf(path), newName);
+    lock (store.Gate)
+    {
+        if (!image.Entries.ContainsKey(path) || newName.Length == 0 || newName.Contains('/') || image.Entries.ContainsKey(target))
+            return Fail("image.bad_rename", "No such entry, or the new name is taken.");
+        foreach (var key in image.Entries.Keys.Where(k => k == path || k.StartsWith(path + "/")).ToList())
+        {
+            image.Entries[target + key[path.Length..]] = image.Entries[key];
+            image.Entries.Remove(key);
+        }
+    }
+    return Ok(true);
+});
+
+api.MapDelete("/image-mounts/{id}/entries", async (HttpRequest req, string id) =>
+{
+    var (image, error) = await MountedImage(req, id);
+    if (image is null) return error!;
+    var path = (await Input.Read(req)).Str("path") ?? "";
+    lock (store.Gate)
+        foreach (var key in image.Entries.Keys.Where(k => k == path || k.StartsWith(path + "/")).ToList())
+            image.Entries.Remove(key);
+    return Ok(true);
+});
+
 // ---- Money routes ----
 
 api.MapMethods("/billing/history", getOrPost, async (HttpRequest req) =>
@@ -952,6 +1045,13 @@ test.MapPost("/transfer-with-image/progress", async (HttpRequest req) =>
         job.TotalByte = input.Int("totalByte") ?? job.TotalByte;
         job.ByteTransferred = input.Int("byteTransferred") ?? job.ByteTransferred;
         job.LastModifiedAt = DateTime.UtcNow;
+        if (job.Status == TransferJob.Done && JsonNode.Parse(job.Data) is JsonArray items)
+            foreach (var item in items.OfType<JsonObject>())
+            {
+                var source = item["SourceFile"]?.GetValue<string>() ?? "";
+                transfers.Image(job.MachineId).Entries[Under(item["DestFile"]?.GetValue<string>() ?? "/", source.TrimEnd('/')[(source.TrimEnd('/').LastIndexOf('/') + 1)..])] =
+                    (item["SourceIsFolder"]?.GetValue<bool>() == true, 0, DateTime.UtcNow);
+            }
         return Ok(JobJson(job));
     }
 });

@@ -21,7 +21,17 @@ public sealed class TransferJob
     public DateTime LastModifiedAt { get; set; } = DateTime.UtcNow;
 }
 
+// A machine's image as the image-mount routes show it: mounted or not, and its entries by full path.
+public sealed class MachineImage
+{
+    public bool Mounted { get; set; }
+    public SortedDictionary<string, (bool IsDirectory, long Size, DateTime ModifiedUtc)> Entries { get; } = new(StringComparer.Ordinal);
+}
+
 public sealed class TransferState
 {
     public List<TransferJob> Jobs { get; } = [];
+    public Dictionary<int, MachineImage> Images { get; } = [];
+
+    public MachineImage Image(int machineId) => Images.TryGetValue(machineId, out var image) ? image : Images[machineId] = new MachineImage();
 }

@@ -17,8 +17,8 @@ namespace SollaTro.Tests.Transfer;
 
 /// <summary>
 /// "Move to image" on the Transfer data page through the program's composition: the picker lists the
-/// account's machines, the selected INPUT folder becomes a copy job on the stand-in, and the task list
-/// shows the job's progress as the stand-in reports it.
+/// account's machines, the picked one's image is mounted, the selected INPUT folder becomes a copy job
+/// into it, and the task list shows the job's progress as the stand-in reports it.
 /// </summary>
 [Collection(StandInCollection.Name)]
 public sealed class TransferWithImageTests(StandIn standIn)
@@ -49,8 +49,8 @@ public sealed class TransferWithImageTests(StandIn standIn)
         await WaitUntil(() => panel.MachinePicker.Machines.Any(m => m.Name == name));
         Assert.False(panel.CanTransfer);
         panel.MachinePicker.ConnectCommand.Execute(panel.MachinePicker.Machines.Single(m => m.Name == name));
-        Assert.True(panel.IsImageConnected);
-        Assert.True(panel.CanTransfer);
+        await WaitUntil(() => panel.IsImageConnected && panel.CanTransfer);
+        Assert.True(panel.MachineExplorer.IsEmpty);
 
         var before = panel.TaskList.Jobs.Count;
         await panel.TransferCommand.ExecuteAsync(null);
@@ -72,6 +72,10 @@ public sealed class TransferWithImageTests(StandIn standIn)
         await WaitUntil(() => job.Status == JobTransferWithImageStatus.Done);
         Assert.Equal(1, job.FileTransferred);
         Assert.Equal(TasksStatusEnum.COMPLETED, panel.TaskList.SummaryStatus);
+        // The copied folder is in the mounted image's root.
+        await panel.MachineExplorer.RefreshCommand.ExecuteAsync(null);
+        Assert.True(Assert.Single(panel.MachineExplorer.Items).IsDirectory);
+        Assert.Equal("data", panel.MachineExplorer.Items[0].Name);
         await StandIn.CloseAsync(services);
     });
 }

@@ -3,7 +3,7 @@ using System.Text.Json;
 using Flurl.Http;
 using SollaTro.App.Services.Session;
 using SollaTro.Core.Common;
-using SollaTro.Core.Constants;
+using SollaTro.Core.Constants.Requests;
 using SollaTro.Core.Helper.Request;
 using Newtonsoft.Json;
 
@@ -16,7 +16,7 @@ namespace SollaTro.App.Services.Sync;
 public sealed class ImageMountApiProvider : IImageMountProvider
 {
     private readonly ISessionService _session;
-    private readonly string _baseUrl = Requests.talbeMexHost.AppDesktopApi + "/api/v1/app/image-mounts";
+    private readonly string _baseUrl = talbeMexHost.AppDesktopApi + "/api/v1/app/image-mounts";
 
     public ImageMountApiProvider(ISessionService session) => _session = session;
 
@@ -64,7 +64,7 @@ public sealed class ImageMountApiProvider : IImageMountProvider
         _ = await $"{_baseUrl}/{MachineId}"
             .WithOAuthBearerToken(Token)
             .WithTimeout(30)
-            .DeleteAsync(cancellationToken)
+            .DeleteAsync(cancellationToken: cancellationToken)
             .ConfigureAwait(false);
         MachineId = 0;
     }
@@ -110,7 +110,7 @@ public sealed class ImageMountApiProvider : IImageMountProvider
 
         // Only GET is told apart; every other method, DELETE included, is sent as POST here.
         var response = method == HttpMethod.Get
-            ? await request.GetAsync(cancellationToken).ConfigureAwait(false)
+            ? await request.GetAsync(cancellationToken: cancellationToken).ConfigureAwait(false)
             : await request
                 .PostStringAsync(body == null ? string.Empty : EncryptionHelper.Encrypt(body), cancellationToken)
                 .ConfigureAwait(false);
@@ -119,7 +119,7 @@ public sealed class ImageMountApiProvider : IImageMountProvider
         // DoneSuccessfully throws with the server message.
         var encrypted = await response.GetJsonAsync<EncryptionEntity>().ConfigureAwait(false);
         var result = JsonConvert.DeserializeObject<ExecutionResult>(EncryptionHelper.Decrypt(encrypted));
-        if (result is not { Result: SollaTro.Client.Enum.ErrorCodes.DoneSuccessfully })
+        if (result is not { Result: ExecutionResult.Status.Success })
             throw new InvalidOperationException(result?.Message ?? "Image mount API request failed.");
         // Data is re-serialised to text and parsed again as T, so T must match the JSON shape of
         // Data.
@@ -134,7 +134,7 @@ public sealed class ImageMountApiProvider : IImageMountProvider
             .WithTimeout(600);
         if (method == HttpMethod.Delete)
         {
-            _ = await request.DeleteAsync(cancellationToken).ConfigureAwait(false);
+            _ = await request.DeleteAsync(cancellationToken: cancellationToken).ConfigureAwait(false);
             return;
         }
 

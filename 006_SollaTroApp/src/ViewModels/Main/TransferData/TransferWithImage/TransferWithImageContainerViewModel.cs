@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using Newtonsoft.Json;
 using SollaTro.App.Messaging;
 using SollaTro.App.Services.Session;
+using SollaTro.App.Services.Sync;
 using SollaTro.Core.Business.Interface;
 using SollaTro.Core.Dto.Content.TreeFolder;
 using SollaTro.Core.Dto.Content.Machine;
@@ -16,13 +17,14 @@ namespace SollaTro.App.ViewModels.Main.TransferData.TransferWithImage;
 
 /// <summary>
 /// The transfer-with-image panel over the Transfer data page: "Move to image" and "Connect image"
-/// open it, Close returns to the drives. A machine chosen in the picker is the image the page's
-/// selected items are copied into (a job on the server, listed in the task list).
+/// open it, Close returns to the drives. A machine chosen in the picker has its image mounted; the page's
+/// selected items are copied into the image's open folder (a job on the server, listed in the task list).
 /// </summary>
 public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
 {
     private readonly ITransferWithImageManager _manager;
     private readonly ISessionService _session;
+    private readonly IImageMountProvider _mounts;
     private ExplorerViewModel? _source;
 
     [ObservableProperty] private bool _isOpen;
@@ -33,6 +35,7 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
 
     public MachinePickerViewModel MachinePicker { get; }
     public TransferWithImageTaskListViewModel TaskList { get; }
+    public MachineExplorerViewModel MachineExplorer { get; }
 
     public bool IsTaskListVisible => IsTasksOpen;
 
@@ -40,19 +43,42 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
     public bool CanTransfer => IsImageConnected && !IsBusy && _source?.SelectedItems.Count > 0;
 
     public TransferWithImageContainerViewModel(MachinePickerViewModel machinePicker, TransferWithImageTaskListViewModel taskList,
-        ITransferWithImageManager manager, ISessionService session)
+        ITransferWithImageManager manager, ISessionService session, IImageMountProvider mounts, MachineExplorerViewModel machineExplorer)
     {
         MachinePicker = machinePicker;
         TaskList = taskList;
+        MachineExplorer = machineExplorer;
         _manager = manager;
         _session = session;
-        MachinePicker.ConnectRequested += machine =>
+        _mounts = mounts;
+        MachinePicker.ConnectRequested += machine => _ = ConnectAsync(machine);
+    }
+
+    /// <summary>Mounts the machine's image and lists its root.</summary>
+    private async Task ConnectAsync(MachineDto machine)
+    {
+        IsBusy = true;
+        try
         {
+            if (!await _mounts.MountAsync((int)machine.Id))
+            {
+                Notify("The machine's image could not be mounted.", NotificationLevel.Error);
+                return;
+            }
             ConnectedMachine = machine;
             ConnectedImageName = machine.Name;
             IsImageConnected = true;
+            await MachineExplorer.LoadAsync("/");
+        }
+        catch (Exception ex)
+        {
+            Notify(ex.Message, NotificationLevel.Error);
+        }
+        finally
+        {
+            IsBusy = false;
             OnPropertyChanged(nameof(CanTransfer));
-        };
+        }
     }
 
     /// <summary>The page's explorer, whose selection (INPUT or OUTPUT) is the copy's source.</summary>
@@ -83,8 +109,17 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
     }
 
     [RelayCommand]
-    private void DisconnectImage()
+    private async Task DisconnectImage()
     {
+        try
+        {
+            await _mounts.UnmountAsync();
+        }
+        catch (Exception ex)
+        {
+            Notify(ex.Message, NotificationLevel.Error);
+            return;
+        }
         IsImageConnected = false;
         ConnectedMachine = null;
         ConnectedImageName = null;
@@ -98,7 +133,7 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
         OnPropertyChanged(nameof(IsTaskListVisible));
     }
 
-    /// <summary>Queues one job copying the selected items of INPUT (Z) or OUTPUT (Y) into the image's root.</summary>
+    /// <summary>Queues one job copying the selected items of INPUT (Z) or OUTPUT (Y) into the image's open folder.</summary>
     [RelayCommand]
     private async Task Transfer()
     {
@@ -107,7 +142,7 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
         var type = _source.Drive == DriveEnum.Output ? JobTransferWithImageType.COPY_Y_TO_IMAGE : JobTransferWithImageType.COPY_Z_TO_IMAGE;
         var data = JsonConvert.SerializeObject(_source.SelectedItems.OfType<CloudItemDto>().Select(item => new AddJobCopyDataRequest
         {
-            SourceFile = item.Path, SourceIsFolder = item.TypeItem == TypeItemEnum.FOLDER, DestFile = "/",
+            SourceFile = item.Path, SourceIsFolder = item.TypeItem == TypeItemEnum.FOLDER, DestFile = MachineExplorer.CurrentPath,
         }).ToList());
         IsBusy = true;
         OnPropertyChanged(nameof(CanTransfer));
