@@ -197,6 +197,7 @@ public partial class App : Application
         services.AddSingleton<SollaTro.App.ViewModels.Main.Support.ChatWidgetViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Support.ChatHistoryViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Support.MenuSupportViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Documentation.MenuDocumentationViewModel>();
 
         var provider = services.BuildServiceProvider();
         Services = provider;
