@@ -152,6 +152,10 @@ public partial class App : Application
         services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.DeactivateMachineDialogViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.ConnectMachineDialogViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.ConnectSshDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.SnapshotMachineDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.ConfirmSnapshotActionDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.SoftwareLicenseDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.MachineReadyDialogViewModel>();
 
         // Transfer
         services.AddSingleton<SollaTro.Core.Business.Interface.ITransferWithImageManager, SollaTro.Core.Business.TransferWithImageManager>();

@@ -28,6 +28,17 @@ public sealed class Events(string natsUrl, ILogger<Events> logger) : IAsyncDispo
         at = DateTime.UtcNow,
     });
 
+    // Status codes as 005 TalbeMex.Core.MachineStatus (2 running, 3 shut down).
+    public Task MachineStatusChanged(int userId, int machineId, int status) => Publish($"desktop.user.{userId}.machine-status", new
+    {
+        machineId,
+        status,
+        online = true,
+        loadingProgress = 0,
+        vhdxTransferring = false,
+        at = DateTimeOffset.UtcNow,
+    });
+
     private async Task Publish(string subject, object payload)
     {
         try

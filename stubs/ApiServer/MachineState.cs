@@ -3,7 +3,9 @@
 // off, and changes status only through the client's boot / shutdown / restart / reset / remove calls.
 // A fixed rental is bought from the balance (price per hour × the period's hours); without the balance it is
 // refused, as the backend does. Its connection info points at this machine (settings MACHINE_RDP_HOST/PORT, MACHINE_SSH_HOST/PORT,
-// MACHINE_USER/PASSWORD), never at a fixed outside address.
+// MACHINE_USER/PASSWORD), never at a fixed outside address. Snapshots are taken and restored only while the machine
+// is off, at most MaxSnapshots a machine. A software licence can be switched on only where a test's /_test/software-license
+// call marked it paid; otherwise the stand-in refuses, as for an unpaid licence.
 namespace ApiServer;
 
 public sealed class Package
@@ -39,10 +41,27 @@ public sealed class RentedMachine
     public DateTime? StartTime { get; set; }
     public bool FixedRental { get; set; }
     public DateTime? EndDate { get; set; }
+    public int SoftwareLicenseId { get; set; }
+    public bool SoftwareLicensePaid { get; set; }
+    public bool SoftwareLicenseEnabled { get; set; }
+}
+
+public sealed class Snapshot
+{
+    // Snapshot status the client reads (001 SnapshotStatus.SUCCEED).
+    public const int Succeed = 2;
+
+    public int Id { get; init; }
+    public int MachineId { get; init; }
+    public string Name { get; init; } = "";
+    public string Description { get; init; } = "";
+    public DateTime CreatedAt { get; init; } = DateTime.UtcNow;
 }
 
 public sealed class MachineState
 {
     public List<Package> Packages { get; } = [];
     public List<RentedMachine> Machines { get; } = [];
+    public List<Snapshot> Snapshots { get; } = [];
+    public const int MaxSnapshots = 3;
 }

@@ -293,6 +293,7 @@ object MachineJson(RentedMachine m) => new
     remoteAddress = Setting("MACHINE_RDP_HOST", "127.0.0.1"), remotePort = int.Parse(Setting("MACHINE_RDP_PORT", "3389")),
     ipAddress = Setting("MACHINE_RDP_HOST", "127.0.0.1"), sshPort = Setting("MACHINE_SSH_PORT", "22"),
     remoteUser = Setting("MACHINE_USER", ""), remotePassword = Setting("MACHINE_PASSWORD", ""),
+    softwareLicenseId = m.SoftwareLicenseId, softwareLicenseEnabled = m.SoftwareLicenseEnabled,
 };
 
 // The caller's machine of the request's machineId, or null.
@@ -373,8 +374,9 @@ api.MapPost("/rental/boot", async (HttpRequest req) =>
         machine.Status = RentedMachine.Running;
         machine.BootReady = true;
         machine.StartTime = DateTime.UtcNow;
-        return Ok(new { bootResult = 1 });
     }
+    await events.MachineStatusChanged(user.Id, machine.Id, RentedMachine.Running);
+    return Ok(new { bootResult = 1 });
 });
 
 api.MapPost("/rental/shutdown", async (HttpRequest req) =>
@@ -382,15 +384,17 @@ api.MapPost("/rental/shutdown", async (HttpRequest req) =>
     var (user, machine) = await OwnMachine(req);
     if (user is null) return Unauthorized();
     if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    DateTime started;
     lock (store.Gate)
     {
         if (machine.Status != RentedMachine.Running) return Fail("rental.invalid_state", "The machine is not running.");
-        var started = machine.StartTime ?? DateTime.UtcNow;
+        started = machine.StartTime ?? DateTime.UtcNow;
         machine.Status = RentedMachine.Off;
         machine.BootReady = false;
         machine.StartTime = null;
-        return Ok(new { MachineId = machine.Id, BillingStartTime = started, BillingEndTime = DateTime.UtcNow });
     }
+    await events.MachineStatusChanged(user.Id, machine.Id, RentedMachine.Off);
+    return Ok(new { MachineId = machine.Id, BillingStartTime = started, BillingEndTime = DateTime.UtcNow });
 });
 
 foreach (var action in new[] { "restart", "reset", "remove" })
@@ -487,6 +491,85 @@ api.MapGet("/rental/remote-desktop/{id}/{gateway}", async (HttpRequest req, stri
     var rdp = $"full address:s:{Setting("MACHINE_RDP_HOST", "127.0.0.1")}:{Setting("MACHINE_RDP_PORT", "3389")}\r\nusername:s:{Setting("MACHINE_USER", "")}\r\n";
     return Results.Bytes(System.Text.Encoding.UTF8.GetBytes(rdp), "application/x-rdp");
 });
+
+// Software licence on or off: on only where the licence was paid (a test's /_test/software-license).
+api.MapPost("/rental/license", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    var enable = bool.TryParse(input.Str("isEnabled"), out var on) && on;
+    lock (store.Gate)
+    {
+        if (enable && (!machine.SoftwareLicensePaid || input.Int("typeSoftwareId") != machine.SoftwareLicenseId))
+            return Fail("rental.license_unpaid", "No paid licence for this machine.");
+        machine.SoftwareLicenseEnabled = enable;
+    }
+    return Ok(null);
+});
+
+// Snapshots of the caller's machines: listed, checked, taken and restored while the machine is off.
+object SnapshotJson(Snapshot s) => new { id = s.Id, machineId = s.MachineId, name = s.Name, description = s.Description, status = Snapshot.Succeed, loadingProgress = 0 };
+
+string? SnapshotRefusal(RentedMachine machine) =>
+    machine.Status != RentedMachine.Off ? "Shut the machine down first."
+    : machines.Snapshots.Count(s => s.MachineId == machine.Id) >= MachineState.MaxSnapshots ? $"A machine keeps at most {MachineState.MaxSnapshots} snapshots."
+    : null;
+
+api.MapMethods("/machine-snapshot/{id:int}", getOrPost, async (HttpRequest req, string id) =>
+{
+    var (user, machine) = await OwnMachine(req, id);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+        return Ok(machines.Snapshots.Where(s => s.MachineId == machine.Id).Select(SnapshotJson).ToList());
+});
+
+api.MapMethods("/machine-snapshot/conditional/{id:int}", getOrPost, async (HttpRequest req, string id) =>
+{
+    var (user, machine) = await OwnMachine(req, id);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+    {
+        var refusal = SnapshotRefusal(machine);
+        return Ok(new { allowed = refusal is null, reason = refusal, maxSnapshot = MachineState.MaxSnapshots, typeUser = 0 });
+    }
+});
+
+api.MapPost("/machine-snapshot", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+    {
+        if (SnapshotRefusal(machine) is { } refusal) return Fail("rental.invalid_state", refusal);
+        machines.Snapshots.Add(new Snapshot { Id = store.NextId(), MachineId = machine.Id, Name = input.Str("name") ?? "", Description = input.Str("description") ?? "" });
+    }
+    return Ok(null);
+});
+
+foreach (var action in new[] { "restore", "remove" })
+{
+    api.MapPost("/machine-snapshot/" + action, async (HttpRequest req) =>
+    {
+        var input = await Input.Read(req);
+        var user = await Bearer(req, input);
+        if (user is null) return Unauthorized();
+        lock (store.Gate)
+        {
+            var snapshot = machines.Snapshots.FirstOrDefault(s => s.Id == input.Int("id"));
+            var machine = machines.Machines.FirstOrDefault(m => m.Id == snapshot?.MachineId && m.UserId == user.Id);
+            if (snapshot is null || machine is null) return Fail("rental.machine_not_found", "No such snapshot.");
+            if (action == "remove") machines.Snapshots.Remove(snapshot);
+            else if (machine.Status != RentedMachine.Off) return Fail("rental.invalid_state", "Shut the machine down first.");
+        }
+        return Ok(null);
+    });
+}
 
 // ---- Transfer routes ----
 
@@ -1089,6 +1172,20 @@ test.MapPost("/packages", async (HttpRequest req) =>
     };
     lock (store.Gate) machines.Packages.Add(package);
     return Ok(new { id = package.Id });
+});
+
+// Marks a machine's software licence paid (the only way it can be switched on).
+test.MapPost("/software-license", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    lock (store.Gate)
+    {
+        var machine = machines.Machines.FirstOrDefault(m => m.Id == input.Int("machineId"));
+        if (machine is null) return Fail("rental.machine_not_found", "No such machine.", 404);
+        machine.SoftwareLicenseId = input.Int("softwareLicenseId") ?? machine.SoftwareLicenseId;
+        machine.SoftwareLicensePaid = true;
+        return Ok(new { machineId = machine.Id, softwareLicenseId = machine.SoftwareLicenseId });
+    }
 });
 
 test.MapPost("/balance", async (HttpRequest req) =>

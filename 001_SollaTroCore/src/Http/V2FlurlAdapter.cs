@@ -244,9 +244,10 @@ public static class V2FlurlAdapter
 				return true;
 		}
 
-		// Snapshot update, restore and remove are writes and are excluded before the general
+		// Snapshot create (the bare base path), update, restore and remove are writes and are excluded before the general
 		// /machine-snapshot/ prefix below would catch them.
-		if (path.Contains("/machine-snapshot/update", StringComparison.OrdinalIgnoreCase) ||
+		if (path.EndsWith("/machine-snapshot/", StringComparison.OrdinalIgnoreCase) ||
+		    path.Contains("/machine-snapshot/update", StringComparison.OrdinalIgnoreCase) ||
 		    path.Contains("/machine-snapshot/restore", StringComparison.OrdinalIgnoreCase) ||
 		    path.Contains("/machine-snapshot/remove", StringComparison.OrdinalIgnoreCase))
 			return false;

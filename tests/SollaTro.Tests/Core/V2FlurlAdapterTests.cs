@@ -61,6 +61,15 @@ public class V2FlurlAdapterTests
     }
 
     [Fact]
+    public async Task Snapshot_create_on_the_base_path_stays_a_post_with_its_body()
+    {
+        var body = """{"Name":"s1","MachineId":5}""";
+        var seen = await SendAsync("machine-snapshot/", body);
+        Assert.Equal("POST", seen.Method);
+        Assert.Equal(body, seen.Body);
+    }
+
+    [Fact]
     public async Task Unlisted_path_is_left_alone()
     {
         var seen = await SendAsync("rental/restart", """{"MachineId":5}""");

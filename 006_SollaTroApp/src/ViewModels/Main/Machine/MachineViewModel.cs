@@ -21,9 +21,11 @@ namespace SollaTro.App.ViewModels.Main.Machine;
 /// <summary>
 /// The "Machines" section (MachineListView): the rented machines from rental/machines, searched and
 /// ordered on the client, and the machine commands (create, boot, shut down, restart, connect, and
-/// the context menu: settings/rename, reset, remove, renew/fixed rental, deactivate).
+/// the context menu: settings/rename, snapshots, software licence, reset, remove, renew/fixed rental,
+/// deactivate; the machine-ready popup from realtime status).
 /// </summary>
-public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRecipient<MachineListChangedMessage>
+public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRecipient<MachineListChangedMessage>,
+    IRecipient<MachineImageProgressMessage>
 {
     public static IReadOnlyList<MachineStatus?> FilterStatuses { get; } =
         [null, MachineStatus.RUNNING, MachineStatus.OFF];
@@ -71,6 +73,24 @@ public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRe
     public void OnTabActivated() => _ = LoadAsync();
 
     public void Receive(MachineListChangedMessage message) => _ = LoadAsync();
+
+    /// <summary>
+    /// A listed machine's realtime status turned to running: the machine-ready popup, whose connect
+    /// button connects it.
+    /// </summary>
+    public void Receive(MachineImageProgressMessage message)
+    {
+        if (message.Status != MachineStatus.RUNNING) return;
+        Avalonia.Threading.Dispatcher.UIThread.Post(async () =>
+        {
+            // Not stacked over a dialog the user is in.
+            if (_all.FirstOrDefault(m => m.Id == message.MachineId) is not { } machine || _dialogs is DialogService { CurrentDialog: not null }) return;
+            var ready = _services.GetRequiredService<MachineReadyDialogViewModel>();
+            ready.Initialize(machine);
+            if (await _dialogs.ShowAsync(ready))
+                await Connect(machine);
+        });
+    }
 
     public bool IsMachineExpanded(long machineId) => _expanded.Contains(machineId);
 
@@ -232,6 +252,8 @@ public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRe
         Menu(machine, TypeMachineContextMenuEnum.SETTINGS),
         Menu(machine, machine.FixedRental ? TypeMachineContextMenuEnum.RENEWAL : TypeMachineContextMenuEnum.FIXED_RENTAL),
         .. machine.FixedRental ? [Menu(machine, TypeMachineContextMenuEnum.DEACTIVE)] : Array.Empty<MachineItemContextMenuDto>(),
+        Menu(machine, TypeMachineContextMenuEnum.SNAPSHOT),
+        Menu(machine, TypeMachineContextMenuEnum.ACTIVATE_LICENSE),
         Menu(machine, TypeMachineContextMenuEnum.RESET),
         Menu(machine, TypeMachineContextMenuEnum.REMOVE),
     ];
@@ -259,6 +281,17 @@ public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRe
                 var deactivate = _services.GetRequiredService<DeactivateMachineDialogViewModel>();
                 deactivate.Initialize(machine);
                 await _dialogs.ShowAsync(deactivate);
+                break;
+            case TypeMachineContextMenuEnum.SNAPSHOT:
+                var snapshots = _services.GetRequiredService<SnapshotMachineDialogViewModel>();
+                var shown = _dialogs.ShowAsync(snapshots);
+                await snapshots.InitializeAsync(machine);
+                await shown;
+                break;
+            case TypeMachineContextMenuEnum.ACTIVATE_LICENSE:
+                var license = _services.GetRequiredService<SoftwareLicenseDialogViewModel>();
+                license.Initialize(machine);
+                await _dialogs.ShowAsync(license);
                 break;
             case TypeMachineContextMenuEnum.RESET:
                 var reset = _services.GetRequiredService<ResetMachineDialogViewModel>();
