@@ -14,8 +14,6 @@ namespace SollaTro.App.Views.Main.TransferData.TransferWithImage;
 
 public partial class MachineExplorerView : UserControl
 {
-    public MachineExplorerView() => AvaloniaXamlLoader.Load(this);
-
     private static ITemplate<Panel?> BreadcrumbItemsPanel { get; } =
         new FuncTemplate<Panel?>(() =>
         {
@@ -37,13 +35,9 @@ public partial class MachineExplorerView : UserControl
             Button button = new Button { Padding = new Thickness(4, 0, 4, 0) };
             button.Classes.Add("breadcrumb");
             button.Bind(ContentControl.ContentProperty, new Binding("Name"));
-            // Each segment's DataContext is the segment itself, so the command is taken from the
-            // element named Root.
-            button.Bind(Button.CommandProperty, new Binding("DataContext.NavigateToFolderCommand")
-            {
-                ElementName = "Root",
-                NameScope = new WeakReference<INameScope?>(NameScope.GetNameScope(this))
-            });
+            // Each segment's DataContext is the segment itself, so the command is taken from this
+            // view's DataContext.
+            button.Bind(Button.CommandProperty, new Binding("DataContext.NavigateToFolderCommand") { Source = this });
             // An empty binding passes the segment itself to the command.
             button.Bind(Button.CommandParameterProperty, new Binding());
             panel.Children.Add(button);

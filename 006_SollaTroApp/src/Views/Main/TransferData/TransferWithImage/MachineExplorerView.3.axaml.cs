@@ -19,11 +19,6 @@ public partial class MachineExplorerView : UserControl
 {
     private FuncDataTemplate<FileNodeViewModel>? _nodeTemplate;
 
-    public override void Render(DrawingContext context)
-    {
-        base.Render(context);
-    }
-
     private void OnItemDoubleTapped(object? sender, TappedEventArgs e)
     {
         // The command runs in a later dispatcher pass, after the double-tap routing has finished,

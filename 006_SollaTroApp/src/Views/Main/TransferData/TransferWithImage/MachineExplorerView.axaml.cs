@@ -17,6 +17,7 @@ using Avalonia.Styling;
 using SollaTro.App.Converters;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.ViewModels.Main.TransferData;
+using SollaTro.App.ViewModels.Main.TransferData.TransferWithImage;
 using SollaTro.Core.Dto.Content;
 using SollaTro.Core.Dto.Content.TreeFolder;
 using Path = Avalonia.Controls.Shapes.Path;
@@ -255,8 +256,8 @@ public partial class MachineExplorerView : UserControl
 
         var breadcrumbs = new ItemsControl
         {
-            ItemsPanel = new FuncTemplate<Panel>(BuildBreadcrumbPanel),
-            ItemTemplate = new FuncDataTemplate<BreadcrumbItemDto>((item, _) => BuildBreadcrumbItem(item))
+            ItemsPanel = BreadcrumbItemsPanel,
+            ItemTemplate = CreateBreadcrumbItemTemplate()
         };
         breadcrumbs.Bind(ItemsControl.ItemsSourceProperty, new Binding("Breadcrumbs"));
 
@@ -386,7 +387,7 @@ public partial class MachineExplorerView : UserControl
         {
             SelectionMode = SelectionMode.Multiple,
             BorderThickness = new Thickness(0, 0, 0, 1),
-            ItemTemplate = new FuncDataTemplate<CloudItemDto>((item, _) => BuildExplorerRow(item))
+            ItemTemplate = new FuncDataTemplate<FileNodeViewModel>((_, _) => BuildNodeRow())
         };
         list.Classes.Add("explorerRows");
         list.Bind(ItemsControl.ItemsSourceProperty, new Binding("Items"));

@@ -1,4 +1,5 @@
 using Avalonia;
+using Avalonia.Input;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
 using Avalonia.Data;
@@ -19,7 +20,7 @@ public partial class TransferWithImageContainerView : UserControl
     /// height, 3 the 3 px splitter, and 4 the task list. Row 4 starts at 0 px and only the splitter
     /// changes its height, up to the 560 cap.
     /// </summary>
-    private void InitializeComponent()
+    private void BuildContent()
     {
         var nameScope = new NameScope();
         this.Bind(Visual.IsVisibleProperty, new Binding("IsOpen"));

@@ -23,7 +23,7 @@ namespace SollaTro.App.Views.Main.TransferData.TransferWithImage
 
         private void InitializeComponent()
         {
-            AvaloniaXamlLoader.Load(this);
+            BuildContent();
 
             var contentGrid = this.FindControl<Grid>("TransferWithImageContentGrid");
             if (contentGrid != null)
