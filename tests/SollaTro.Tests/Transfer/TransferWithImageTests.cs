@@ -1,4 +1,9 @@
 using System.Net.Http.Json;
+using Avalonia.Controls;
+using Avalonia.Themes.Fluent;
+using Avalonia.VisualTree;
+using SollaTro.App;
+using SollaTro.App.Views.Main.TransferData.TransferWithImage;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App.Services.Navigation;
 using SollaTro.App.Services.WindowChrome;
@@ -43,10 +48,18 @@ public sealed class TransferWithImageTests(StandIn standIn)
         await WaitUntil(() => page.Explorer.Items.Any(i => i.Name == "data"), TimeSpan.FromSeconds(60));
         page.Explorer.SelectedItems.Add(page.Explorer.Items.Single(i => i.Name == "data"));
 
+        var window = new Window { Content = page, DataTemplates = { new ViewLocator() }, Styles = { new FluentTheme() } };
+        window.Show();
+        await WaitUntil(() => window.GetVisualDescendants().OfType<TransferWithImageContainerView>().Any());
+        var panelView = window.GetVisualDescendants().OfType<TransferWithImageContainerView>().Single();
+        Assert.False(panelView.IsVisible);
+
         var panel = page.TransferWithImage;
         panel.MoveToImageCommand.Execute(null);
-        Assert.True(panel.IsOpen);
+        Assert.True(panel.IsOpen && panelView.IsVisible);
         await WaitUntil(() => panel.MachinePicker.Machines.Any(m => m.Name == name));
+        // The picker's tile for the machine shows in the panel.
+        await WaitUntil(() => panelView.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == name));
         Assert.False(panel.CanTransfer);
         panel.MachinePicker.ConnectCommand.Execute(panel.MachinePicker.Machines.Single(m => m.Name == name));
         await WaitUntil(() => panel.IsImageConnected && panel.CanTransfer);
@@ -76,6 +89,7 @@ public sealed class TransferWithImageTests(StandIn standIn)
         await panel.MachineExplorer.RefreshCommand.ExecuteAsync(null);
         Assert.True(Assert.Single(panel.MachineExplorer.Items).IsDirectory);
         Assert.Equal("data", panel.MachineExplorer.Items[0].Name);
+        window.Close();
         await StandIn.CloseAsync(services);
     });
 }

@@ -16,6 +16,8 @@ public sealed partial class MachineExplorerViewModel(IImageMountProvider mounts)
     public ObservableCollection<object> SelectedItems { get; } = new();
     public ObservableCollection<BreadcrumbItemDto> Breadcrumbs { get; } = new();
     public bool IsEmpty => Items.Count == 0;
+    /// <summary>An image's entries carry no sync state, so the views' status columns stay collapsed.</summary>
+    public bool ShowSyncStatus => false;
 
     /// <summary>Lists a folder of the mounted image.</summary>
     public async Task LoadAsync(string path)

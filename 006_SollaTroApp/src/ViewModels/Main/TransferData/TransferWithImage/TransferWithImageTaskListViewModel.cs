@@ -264,6 +264,7 @@ public sealed partial class TransferWithImageTaskListViewModel : ViewModelBase, 
         }
     }
 
+    [RelayCommand]
     private async Task RefreshAsync()
     {
         try

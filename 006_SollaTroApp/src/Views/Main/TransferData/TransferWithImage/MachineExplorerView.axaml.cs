@@ -348,7 +348,7 @@ public partial class MachineExplorerView : UserControl
         Grid.SetRow(header, 0);
         header.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
         // Both the status column and the gap column collapse through the converter when
-        // ShowStatusColumn is false. The string width is passed as the converter parameter.
+        // ShowSyncStatus is false. The string width is passed as the converter parameter.
         header.ColumnDefinitions.Add(CreateStatusColumn("50"));
         header.ColumnDefinitions.Add(CreateStatusColumn("24"));
         header.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(85) });
@@ -368,7 +368,7 @@ public partial class MachineExplorerView : UserControl
             TextTrimming = TextTrimming.CharacterEllipsis
         };
         Grid.SetColumn(status, 1);
-        status.Bind(Visual.IsVisibleProperty, new Binding("ShowStatusColumn"));
+        status.Bind(Visual.IsVisibleProperty, new Binding("ShowSyncStatus"));
         status.Bind(TextBlock.TextProperty, Localized("Status"));
         status.Bind(ToolTip.TipProperty, Localized("Status"));
         header.Children.Add(status);
@@ -438,11 +438,13 @@ public partial class MachineExplorerView : UserControl
     /// The width string, such as "50", is passed as the converter parameter and is used when the
     /// status column is shown.
     /// </summary>
-    private static ColumnDefinition CreateStatusColumn(string width)
+    private ColumnDefinition CreateStatusColumn(string width)
     {
+        // A column has no DataContext of its own: the view's, as the rows' columns do.
         var column = new ColumnDefinition();
-        column.Bind(ColumnDefinition.WidthProperty, new Binding("ShowStatusColumn")
+        column.Bind(ColumnDefinition.WidthProperty, new Binding("DataContext.ShowSyncStatus")
         {
+            Source = this,
             Converter = BoolToGridLengthConverter.Instance,
             ConverterParameter = width
         });
