@@ -1,4 +1,6 @@
 using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Themes.Fluent;
 using Avalonia.Headless;
 using Avalonia.Markup.Xaml.Styling;
 
@@ -25,6 +27,14 @@ public sealed class HeadlessApp : Application
 
     public static Task Run(Action action) =>
         HeadlessUnitTestSession.GetOrStartForAssembly(typeof(HeadlessApp).Assembly).Dispatch(action, CancellationToken.None);
+
+    /// <summary>Shows a view model in a headless window, its view found as the app finds it (ViewLocator).</summary>
+    public static Window Show(object viewModel)
+    {
+        var window = new Window { Content = viewModel, DataTemplates = { new SollaTro.App.ViewLocator() }, Styles = { new FluentTheme() } };
+        window.Show();
+        return window;
+    }
 
     /// <summary>Runs an async test body on the headless UI thread.</summary>
     public static Task OnUi(Func<Task> body) =>

@@ -1,6 +1,5 @@
 using System.Net.Http.Json;
 using Avalonia.Controls;
-using Avalonia.Themes.Fluent;
 using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App;
@@ -34,8 +33,7 @@ public sealed class BillingTests(StandIn standIn)
                 Assert.Equal(("B-TEST-1", "gpu-01", 12.5m, 2m), (row.Code, row.GetMachineName, row.TalbemexPointCharged, row.BonusPointCharged));
                 Assert.Equal((1, 12.5, 2.0), (billing.TotalCount, billing.TotalSpent, billing.TotalBonus));
 
-                var window = new Window { Content = billing, DataTemplates = { new ViewLocator() }, Styles = { new FluentTheme() } };
-                window.Show();
+                var window = HeadlessApp.Show(billing);
                 await HeadlessApp.WaitUntil(() => window.GetVisualDescendants().OfType<BillingHistoryRowView>().Any());
 
                 await billing.OpenBillingDetailCommand.ExecuteAsync(row);

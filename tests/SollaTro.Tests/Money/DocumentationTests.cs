@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Themes.Fluent;
 using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App;
@@ -24,8 +23,7 @@ public sealed class DocumentationTests(StandIn standIn)
                 var shell = services.GetRequiredService<MainShellViewModel>();
                 shell.ShowTab("documentation");
                 var docs = Assert.IsType<MenuDocumentationViewModel>(shell.CurrentView);
-                var window = new Window { Content = docs, DataTemplates = { new ViewLocator() }, Styles = { new FluentTheme() } };
-                window.Show();
+                var window = HeadlessApp.Show(docs);
                 await HeadlessApp.WaitUntil(() => window.GetVisualDescendants().OfType<MenuDocumentationView>().Any());
                 docs.OpenFaqCommand.Execute(null);
                 Assert.False(docs.IsWebViewVisible);

@@ -1,6 +1,5 @@
 using System.Net.Http.Json;
 using Avalonia.Controls;
-using Avalonia.Themes.Fluent;
 using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App;
@@ -25,8 +24,7 @@ public sealed class RechargeTests(StandIn standIn)
                 var shell = services.GetRequiredService<MainShellViewModel>();
                 shell.ShowTab("recharge");
                 var recharge = Assert.IsType<MenuRechargeViewModel>(shell.CurrentView);
-                var window = new Window { Content = recharge, DataTemplates = { new ViewLocator() }, Styles = { new FluentTheme() } };
-                window.Show();
+                var window = HeadlessApp.Show(recharge);
                 await HeadlessApp.WaitUntil(() => window.GetVisualDescendants().OfType<PaymentGatewayView>().Any());
 
                 var gateway = recharge.PaymentGateway;

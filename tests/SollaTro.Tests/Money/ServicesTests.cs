@@ -1,6 +1,5 @@
 using System.Net.Http.Json;
 using Avalonia.Controls;
-using Avalonia.Themes.Fluent;
 using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App;
@@ -26,13 +25,6 @@ namespace SollaTro.Tests.Money;
 [Collection(StandInCollection.Name)]
 public sealed class ServicesTests(StandIn standIn)
 {
-    private static Window Show(object viewModel)
-    {
-        var window = new Window { Content = viewModel, DataTemplates = { new ViewLocator() }, Styles = { new FluentTheme() } };
-        window.Show();
-        return window;
-    }
-
     [Fact]
     public Task The_creditback_menu_lists_the_points_given_back_and_their_total() =>
         HeadlessApp.OnUi(async () =>
@@ -44,7 +36,7 @@ public sealed class ServicesTests(StandIn standIn)
                 var shell = services.GetRequiredService<MainShellViewModel>();
                 shell.ShowTab("creditback");
                 var creditback = Assert.IsType<CreditbackListViewModel>(shell.CurrentView);
-                var window = Show(creditback);
+                var window = HeadlessApp.Show(creditback);
                 await HeadlessApp.WaitUntil(() => creditback.CreditbackHistories.Count == 1 && creditback.TotalCreditback == 3.5m);
                 Assert.Equal(3.5m, creditback.CreditbackHistories[0].CashbackAmount);
                 Assert.Single(window.GetVisualDescendants().OfType<CreditbackListView>());
@@ -67,7 +59,7 @@ public sealed class ServicesTests(StandIn standIn)
                 var shell = services.GetRequiredService<MainShellViewModel>();
                 shell.ShowTab("api");
                 var api = Assert.IsType<MenuApiViewModel>(shell.CurrentView);
-                var window = Show(api);
+                var window = HeadlessApp.Show(api);
                 await HeadlessApp.WaitUntil(() => api.CurrentIp == "127.0.0.1");
                 Assert.Single(window.GetVisualDescendants().OfType<MenuApiView>());
 
@@ -108,7 +100,7 @@ public sealed class ServicesTests(StandIn standIn)
                 var shell = services.GetRequiredService<MainShellViewModel>();
                 shell.ShowTab("extraService");
                 var history = Assert.IsType<ServiceHistoryViewModel>(shell.CurrentView);
-                var window = Show(history);
+                var window = HeadlessApp.Show(history);
                 await HeadlessApp.WaitUntil(() => history.Items.Count == 1 && !history.IsRefreshing);
                 Assert.Equal((1, "more room"), (history.Items[0].Status, history.Items[0].Message));
                 Assert.Single(window.GetVisualDescendants().OfType<ServiceHistoryView>());

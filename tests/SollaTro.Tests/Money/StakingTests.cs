@@ -1,6 +1,5 @@
 using System.Net.Http.Json;
 using Avalonia.Controls;
-using Avalonia.Themes.Fluent;
 using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App;
@@ -31,8 +30,7 @@ public sealed class StakingTests(StandIn standIn)
                 var shell = services.GetRequiredService<MainShellViewModel>();
                 shell.ShowTab("staking");
                 var staking = Assert.IsType<StakingPointViewModel>(shell.CurrentView);
-                var window = new Window { Content = staking, DataTemplates = { new ViewLocator() }, Styles = { new FluentTheme() } };
-                window.Show();
+                var window = HeadlessApp.Show(staking);
                 await HeadlessApp.WaitUntil(() => staking.SelectedWalletOption is not null);
                 Assert.Single(window.GetVisualDescendants().OfType<HistoryStakingPointView>());
                 Assert.Equal(12.0, staking.Apr);

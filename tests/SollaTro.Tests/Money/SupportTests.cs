@@ -1,6 +1,5 @@
 using System.Net.Http.Json;
 using Avalonia.Controls;
-using Avalonia.Themes.Fluent;
 using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App;
@@ -36,8 +35,7 @@ public sealed class SupportTests(StandIn standIn)
                 var shell = services.GetRequiredService<MainShellViewModel>();
                 shell.ShowTab("support");
                 var support = Assert.IsType<MenuSupportViewModel>(shell.CurrentView);
-                var window = new Window { Content = support, DataTemplates = { new ViewLocator() }, Styles = { new FluentTheme() } };
-                window.Show();
+                var window = HeadlessApp.Show(support);
                 support.SelectedTabIndex = (int)SupportTab.ChatHistory;
                 var chat = support.ChatHistoryView;
                 await HeadlessApp.WaitUntil(() => chat.Messages.Count == 2);

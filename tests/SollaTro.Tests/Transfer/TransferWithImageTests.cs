@@ -1,6 +1,5 @@
 using System.Net.Http.Json;
 using Avalonia.Controls;
-using Avalonia.Themes.Fluent;
 using Avalonia.VisualTree;
 using SollaTro.App;
 using SollaTro.App.Views.Main.TransferData.TransferWithImage;
@@ -48,8 +47,7 @@ public sealed class TransferWithImageTests(StandIn standIn)
         await WaitUntil(() => page.Explorer.Items.Any(i => i.Name == "data"), TimeSpan.FromSeconds(60));
         page.Explorer.SelectedItems.Add(page.Explorer.Items.Single(i => i.Name == "data"));
 
-        var window = new Window { Content = page, DataTemplates = { new ViewLocator() }, Styles = { new FluentTheme() } };
-        window.Show();
+        var window = HeadlessApp.Show(page);
         await WaitUntil(() => window.GetVisualDescendants().OfType<TransferWithImageContainerView>().Any());
         var panelView = window.GetVisualDescendants().OfType<TransferWithImageContainerView>().Single();
         Assert.False(panelView.IsVisible);
