@@ -6,7 +6,7 @@ namespace SollaTro.Sync.Util;
 /// System.Timers.Timer with two extra strings set by the caller. The timer's behaviour is
 /// unchanged.
 /// </summary>
-class CustomTimer : Timer
+class CustomTimer : System.Timers.Timer
 {
     public string id;
     public string des;

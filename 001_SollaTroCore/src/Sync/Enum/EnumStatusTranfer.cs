@@ -26,5 +26,6 @@ namespace SollaTro.Core.Sync.Enum
         Finish = SUCCEED,
         Cancel = STOP,
         PAUSED = PAUSE,
+        ThucThi = TRANFERING,
     }
 }

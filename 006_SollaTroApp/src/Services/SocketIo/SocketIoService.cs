@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.Messaging;
 using SollaTro.App.Messaging;
-using SollaTro.Core.Constants;
+using SollaTro.Core.Constants.Requests;
 using SollaTro.Core.Entity.Application;
-using SollaTro.Core.Entity.Enum;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -28,7 +27,7 @@ public sealed class SocketIoService : ISocketIoService
     {
         _logger = logger;
         _messenger = messenger ?? WeakReferenceMessenger.Default;
-        _client = new SocketIO(Requests.talbeMexHost.SocketClient, new SocketIOOptions
+        _client = new SocketIO(talbeMexHost.AppDesktopApi, new SocketIOOptions
         {
             Reconnection = true,
             ConnectionTimeout = TimeSpan.FromSeconds(20),
