@@ -762,12 +762,12 @@ namespace SollaTro.Core.Dto.Content
             }
         }
 
-        /// <summary>
-        /// Any state set here is overwritten on the next status change by ProcessMenuContext.
-        /// </summary>
         // The collection has no START entry, so its positions are one off the enum values: look up by type.
         private TaskItemContextMenuDto MenuEntry(int type) => ContextMenu.First(m => (int)m.TypeContextMenu == type);
 
+        /// <summary>
+        /// Any state set here is overwritten on the next status change by ProcessMenuContext.
+        /// </summary>
         public void SetEnableContextMenu(int index, bool isEnable)
         {
             MenuEntry(index).IsEnabled = isEnable;

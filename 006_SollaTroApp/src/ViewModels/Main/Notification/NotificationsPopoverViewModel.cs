@@ -1,137 +1,131 @@
-using System.Collections.ObjectModel;
-using Avalonia.Threading;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Avalonia.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using CommunityToolkit.Mvvm.Messaging;
-using Microsoft.Extensions.DependencyInjection;
-using SollaTro.App.Messaging;
-using SollaTro.App.Services.Session;
-using SollaTro.Core.Business;
-using SollaTro.Core.Business.Interface;
-using SollaTro.Core.Common;
-using SollaTro.Core.Entity.Requests;
-using SollaTro.Core.Http;
+using SollaTro.App.Assets.Controls.Notification;
+using SollaTro.App.Services.Dialog;
+using SollaTro.App.Services.Localization;
+using SollaTro.Core.Dto.Rental;
+using SollaTro.Core.Dto.Ticket;
+using SollaTro.Core.Enums.Notifications;
+using SollaTro.Core.Interfaces.Services.Authentication;
+using SollaTro.Core.Interfaces.Services.Rental;
 
 namespace SollaTro.App.ViewModels.Main.Notification;
 
-/// <summary>
-/// The bell's popover: the user's notifications (newest first) and the unread count, reloaded when
-/// the server reports a change (UserNotificationsChangedMessage). Opening, accepting or declining a
-/// notification marks it read; Open also shows the section it is about.
-/// </summary>
-public partial class NotificationsPopoverViewModel : ViewModelBase, IRecipient<UserNotificationsChangedMessage>
+public partial class NotificationsPopoverViewModel : ViewModelBase
 {
-    private readonly INotificationsManager _notifications;
-    private readonly ISessionService _session;
-    private readonly IServiceProvider _services;
-    private int _loads;
+    #region Private Field
 
-    [ObservableProperty]
-    private bool _isLoading;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(HasUnread), nameof(UnreadText))]
-    private int _unreadCount;
-
-    public NotificationsPopoverViewModel(INotificationsManager notifications, ISessionService session, IServiceProvider services)
+    // Mapping between notification id, resource key, and button icon
+    private static readonly Dictionary<NotificationId, (string ResourceKey, string IconPath)> NotificationMapping = new()
     {
-        _notifications = notifications;
-        _session = session;
-        _services = services;
-        Notifications.CollectionChanged += (_, _) => OnPropertyChanged(nameof(IsEmpty));
-        WeakReferenceMessenger.Default.RegisterAll(this);
-    }
+        // Promotion notification
+        { NotificationId.Promotion, ("Notification.StarDot", "StarDotIcon") },
 
-    public ObservableCollection<NotificationItemViewModel> Notifications { get; } = [];
+        // Billing notification
+        { NotificationId.Billing, ("Notification.AlertSquareRounded", "AlertSquareRoundedIcon") },
 
-    public bool IsEmpty => Notifications.Count == 0;
+        // Invoice notification
+        { NotificationId.Invoices, ("Notification.HorizontalDoc", "HorizontalDocIcon") },
 
-    public bool HasUnread => UnreadCount > 0;
+        // Order notification
+        { NotificationId.Orders, ("Notification.DocumentDownload", "DocumentDownloadIcon") },
 
-    /// <summary>The bell badge: the count, capped as "99+".</summary>
-    public string UnreadText => UnreadCount > 99 ? "99+" : UnreadCount.ToString();
+        // Maintenance notification
+        { NotificationId.Maintenance, ("Notification.AUiRadar", "AUiRadarIcon") },
 
-    public void Receive(UserNotificationsChangedMessage message) => Dispatcher.UIThread.Post(() => _ = RefreshAsync());
+        // Ticket notification
+        { NotificationId.Incident, ("Notification.Ticket", "TicketIcon") },
 
-    /// <summary>Reloads the list; a failed request keeps what is shown. Only the latest load is applied.</summary>
-    public async Task RefreshAsync()
-    {
-        if (!_session.IsLoggedIn)
-            return;
-        var load = ++_loads;
-        IsLoading = true;
-        var request = new NotificationsViewRequest { AccessToken = _session.AccessToken };
-        var result = await Task.Run(() => _notifications.NotificationsView(request));
-        if (load != _loads)
-            return;
-        IsLoading = false;
-        if (result.Result != ExecutionResult.Status.Success)
-            return;
-        var page = NotificationListParser.Parse(result.Data as string);
-        Notifications.Clear();
-        foreach (var item in page.Items.OrderByDescending(x => x.CreatedAt))
-            Notifications.Add(new NotificationItemViewModel(item));
-        UnreadCount = page.UnseenCount;
-    }
+        // History purchase
+        { NotificationId.RentalWalletHistory, ("Notification.RentalWalletHistory", "RentalWalletHistoryIcon") },
+    };
 
-    /// <summary>Empties the list, e.g. when another user signs in.</summary>
-    public void Clear()
-    {
-        _loads++;
-        IsLoading = false;
-        Notifications.Clear();
-        UnreadCount = 0;
-    }
-
-    /// <summary>Marks one notification read on the server, then reloads.</summary>
-    public async Task MarkReadAsync(NotificationItemViewModel item)
-    {
-        // NotificationsMarkStatus is on NotificationsManager only, not on INotificationsManager.
-        if (item.IsRead || _notifications is not NotificationsManager manager)
-            return;
-        var request = new NotificationsMarkStatusRequest { Id = item.Id, AccessToken = _session.AccessToken };
-        await Task.Run(() => manager.NotificationsMarkStatus(request));
-        await RefreshAsync();
-    }
-
-    [RelayCommand]
-    public async Task MarkAllRead()
-    {
-        var request = new NotificationsMarkAllReadRequest { AccessToken = _session.AccessToken };
-        await Task.Run(() => _notifications.NotificationsMarkAllRead(request));
-        await RefreshAsync();
-    }
-
-    [RelayCommand]
-    private async Task Open(NotificationItemViewModel item)
-    {
-        WeakReferenceMessenger.Default.Send(new CloseNotificationsPopoverMessage());
-        if (item.TargetMenuKey is { } key)
-            _services.GetRequiredService<IMainNavigator>().ShowTab(key);
-        if (!string.IsNullOrEmpty(item.Dto.TransactionCode))
-            OnOpenInvoice(item.Dto.TransactionCode);
-        await MarkReadAsync(item);
-    }
-
-    /// <summary>
-    /// Shows the invoice of a transaction notification in the recharge history; written in
-    /// ViewModels/Main/Recharge/NotificationsPopoverViewModel.Recharge.cs, which builds with the
-    /// recharge view models.
-    /// </summary>
-    partial void OnOpenInvoice(string transactionCode);
-
-    [RelayCommand]
-    private async Task Accept(NotificationItemViewModel item)
-    {
-        WeakReferenceMessenger.Default.Send(new CloseNotificationsPopoverMessage());
-        _services.GetRequiredService<IMainNavigator>().ShowTab("machines");
-        await MarkReadAsync(item);
-    }
-
-    [RelayCommand]
-    private Task Decline(NotificationItemViewModel item) => MarkReadAsync(item);
+    #endregion
 
     #region Methods
+
+    /// <summary>
+    /// Parse loaded notifications and update collections
+    /// </summary>
+    private void RefreshState()
+    {
+        // Get current locale
+        var currentLocale = _localization.IsServiceAvailable ? _localization.CurrentLocale : _localization.GetSetting()?.Locale;
+
+        // Clear notifications
+        this.Notifications.Clear();
+
+        // Get all notification item
+        var items = _notificationServices.LoadNotifications() ?? [];
+
+        // Order notification
+        var sorted = items.OrderByDescending(x => x.CreatedAt);
+
+        // Notification index
+        var i = 0;
+
+        // Foreach notification item
+        foreach (var item in sorted)
+        {
+            // Get notification id
+            var id = item.NotificationId;
+
+            // Get create at
+            var createdAt = item.CreatedAt;
+
+            // Convert to relative time
+            var timeAgo = ConvertToRelativeTime(createdAt, currentLocale);
+
+            // Calculate unread count
+            if (!item.Seen)
+            {
+                // Unread items are counted before the mapping check, so an item with an unmapped
+                // id still adds to the badge even though it is not listed.
+                this.NotificationCount++;
+            }
+
+            // Try get mapping for this notification type
+            if (!NotificationMapping.TryGetValue(id, out var mapping))
+            {
+                // Skipped items do not advance i, so listed Ids stay contiguous from 0 in
+                // newest-first order. For example, if the second of three items is unmapped, the
+                // listed Ids are 0 and 1.
+                continue;
+            }
+
+            // Get title from localization using provided resource key
+            var title = _localization[mapping.ResourceKey];
+
+            // Build description message
+            var message = $"<p>{item.ContentShow}</p><p>{timeAgo}</p>";
+
+            // Load icon from resources with theme variant
+            var icon = _windowThemeService.GetResource(mapping.IconPath);
+
+            // Check if current notification should display button ("Check invoice").
+            item.ShowButtonInvoice = id == NotificationId.Orders;
+
+            // Check if current notification should display button ("Rate it").
+            item.ShowButtonRating = id == NotificationId.RentalWalletHistory;
+
+            // Check if current notification should display button ("To billing").
+            item.ShowButtonBilling = id == NotificationId.Billing;
+
+            // Add notification to list
+            this.Notifications.Add(new NotificationItemControlViewModel
+            {
+                Id = i++,
+                AppModel = item,
+                Icon = icon,
+                Title = title,
+                Message = message,
+            });
+        }
+    }
 
     /// <summary>
     /// Convert DateTime to relative time string (e.g. "2 seconds ago")
