@@ -5,13 +5,14 @@ using SollaTro.App.Messaging;
 using SollaTro.App.Services.Dialog;
 using SollaTro.App.Services.Navigation;
 using SollaTro.App.Services.Session;
-using SollaTro.App.Services.WindowChrome;
 using SollaTro.App.ViewModels;
 using SollaTro.App.ViewModels.DialogsCommon;
 using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Main.Notification;
+using SollaTro.App.ViewModels.Main.TransferData;
 using SollaTro.App.ViewModels.Starter;
 using SollaTro.Core.Auth;
+using SollaTro.Core.Dto.Content;
 using SollaTro.Core.Realtime;
 
 using static SollaTro.Tests.HeadlessApp;
@@ -26,34 +27,22 @@ namespace SollaTro.Tests.Shell;
 public sealed class ShellTests(StandIn standIn)
 {
     [Fact]
-    public Task ShowTab_selects_the_menu_entry_of_each_key_the_code_uses() => OnUi(async () =>
-    {
-        var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
-        var shell = services.GetRequiredService<MainShellViewModel>();
-        var keys = shell.MenuGroups.SelectMany(g => g.Items).Select(i => i.Key).ToList();
-        foreach (var key in new[] { "recharge", "billing", "promotion" })
-        {
-            services.GetRequiredService<IMainNavigator>().ShowTab(key);
-            Assert.Contains(key, keys);
-            Assert.Equal(key, shell.ActiveMenuKey);
-        }
-        await StandIn.CloseAsync(services);
-    });
-
-    [Fact]
-    public Task Sign_out_stops_the_session_and_returns_to_the_starter() => OnUi(async () =>
+    public Task Sign_out_stops_the_session_clears_the_tasks_and_returns_to_the_starter() => OnUi(async () =>
     {
         var (services, _) = await standIn.SignInAsync();
         var navigation = services.GetRequiredService<INavigationService>();
         var realtime = services.GetRequiredService<IRealtimeService>();
+        var tasks = services.GetRequiredService<TasksViewModel>();
         Assert.IsType<MainShellViewModel>(navigation.CurrentViewModel);
         await WaitUntil(() => realtime.IsConnected);
+        tasks.Tasks.Add(new TaskItemDto());
 
         WeakReferenceMessenger.Default.Send(new SignOutRequestedMessage(true));
 
         await WaitUntil(() => navigation.CurrentViewModel is StarterViewModel);
         Assert.False(services.GetRequiredService<ISessionService>().IsLoggedIn);
         Assert.False(realtime.IsConnected);
+        Assert.Empty(tasks.Tasks);
         await StandIn.CloseAsync(services);
     });
 

@@ -56,6 +56,7 @@ public sealed partial class MainShellViewModel : ViewModelBase, IMainNavigator, 
         "Dashboard.CreditbackHighlightViewModel",
         "TransferData.TransferWithImage.MachinePickerViewModel",
         "TransferData.Dialogs.SyncManagementDialogViewModel",
+        "TransferData.TasksViewModel",
     ];
 
     private readonly IServiceProvider _services;

@@ -294,6 +294,17 @@ public sealed partial class TasksViewModel : ViewModelBase
         }
     }
 
+    /// <summary>Drops the signed-out user's tasks; the engine they ran on is reset at sign-out.</summary>
+    public void ClearForSignOut()
+    {
+        if (_subscribed is not null) _subscribed.tranferEvent -= OnTransfer;
+        _subscribed = null;
+        Tasks.Clear();
+        SelectedTasks.Clear();
+        _drives.Clear();
+        _finished.Clear();
+    }
+
     private void Clear(params StatusTaskEnum[] statuses)
     {
         foreach (var t in Tasks.Where(t => statuses.Contains(t.Status)).ToList())
