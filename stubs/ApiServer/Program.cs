@@ -892,11 +892,21 @@ api.MapMethods("/creditback", getOrPost, async (HttpRequest req) =>
 
 api.MapMethods("/creditback/history", getOrPost, async (HttpRequest req) =>
 {
-    var user = await Bearer(req);
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
     if (user is null) return Unauthorized();
+    var pageIndex = Math.Max(0, input.Int("pageIndex") ?? 0);
+    var pageSize = input.Int("pageSize") is > 0 and var size ? size : int.MaxValue;
     lock (store.Gate)
-        return Ok(money.Creditbacks.Where(c => c.UserId == user.Id).OrderByDescending(c => c.Id)
-            .Select(c => new { id = c.Id, amount = c.Amount, createdAt = c.CreatedAt, note = c.Note }).ToList());
+    {
+        var mine = money.Creditbacks.Where(c => c.UserId == user.Id).OrderByDescending(c => c.Id).ToList();
+        return Ok(new
+        {
+            items = mine.Skip((int)Math.Min(int.MaxValue, (long)pageIndex * pageSize)).Take(pageSize)
+                .Select(c => new { id = c.Id, amount = c.Amount, createdAt = c.CreatedAt, note = c.Note }).ToList(),
+            total = mine.Count,
+        });
+    }
 });
 
 // Developer API: enabling (again) hands out a new token; restrictions are the addresses the token may be used from.
@@ -1232,11 +1242,12 @@ test.MapPost("/billing", async (HttpRequest req) =>
     Charge charge;
     lock (store.Gate)
     {
+        var machine = machines.Machines.FirstOrDefault(m => m.Id == input.Int("machineId"));
         var id = store.NextId();
         charge = new Charge
         {
             Id = id, UserId = user.Id, Code = input.Str("code") ?? $"B{id:D6}", MachineId = input.Int("machineId"),
-            MachineName = input.Str("machineName") ?? "", PackageName = input.Str("packageName"),
+            MachineName = input.Str("machineName") ?? machine?.Name ?? "", PackageName = input.Str("packageName") ?? machine?.Package.Name,
             Amount = input.Decimal("amount") ?? 0, Bonus = input.Decimal("bonus") ?? 0, PriceHour = input.Decimal("priceHour") ?? 0,
             StartedAt = ended.AddHours(-(double)hours), EndedAt = ended,
         };
@@ -1383,11 +1394,12 @@ object StorageSession(User user) => new
     cloudflare = false, expiresAt = DateTimeOffset.UtcNow.AddHours(1),
 };
 
+// affiliateId is the user's own referral id (the user name here), which a new user enters on registering.
 static object UserJson(User u) => new
 {
     id = u.Id, userName = u.UserName, email = u.Email, phone = u.Phone, countryCode = u.CountryCode,
     fullName = u.FullName, gender = u.Gender, birthday = u.Birthday, profilePhoto = u.ProfilePhoto,
-    affiliateId = u.AffiliateId, status = 1, isPrime = false, balance = u.Balance, extraBalance = u.ExtraBalance,
+    affiliateId = u.UserName, status = 1, isPrime = false, balance = u.Balance, extraBalance = u.ExtraBalance,
     createdAt = u.CreatedAt,
 };
 
@@ -1430,7 +1442,8 @@ static object ChargeJson(Charge c) => new
 {
     id = c.Id, code = c.Code, machineId = c.MachineId, machineName = c.MachineName, amountCharged = c.Amount,
     bonusPointCharged = c.Bonus, priceHour = c.PriceHour, fixedRental = false, period = 0, packageName = c.PackageName,
-    serviceType = 0, startedAt = c.StartedAt, endedAt = c.EndedAt,
+    packageDescription = string.Join(" · ", new[] { c.MachineName, c.PackageName }.Where(n => !string.IsNullOrEmpty(n))),
+    serviceType = 1, startedAt = c.StartedAt, endedAt = c.EndedAt,
 };
 
 static object NotificationJson(Notification n) => new

@@ -121,7 +121,7 @@ public static class V2FlurlAdapter
 					// Transaction lists get paging here and their type filter again below; both
 					// just set query params, so a repeat key is overwritten, not duplicated.
 					if (IsBillingHistory(path) || IsNotificationsList(path) ||
-					    IsStakingTransactions(path) || IsTransactionList(path))
+					    IsStakingTransactions(path) || IsTransactionList(path) || IsCreditbackHistory(path))
 					{
 						CopyPagingQuery(call);
 					}
@@ -270,6 +270,10 @@ public static class V2FlurlAdapter
 	private static bool IsNotificationsList(string path) =>
 		path.EndsWith("/notifications", StringComparison.OrdinalIgnoreCase) ||
 		path.EndsWith("/notifications/", StringComparison.OrdinalIgnoreCase);
+
+	private static bool IsCreditbackHistory(string path) =>
+		path.EndsWith("/creditback/history", StringComparison.OrdinalIgnoreCase) ||
+		path.EndsWith("/creditback/history/", StringComparison.OrdinalIgnoreCase);
 
 	private static bool IsBillingHistory(string path) =>
 		path.EndsWith("/billing/history", StringComparison.OrdinalIgnoreCase) ||

@@ -2,6 +2,9 @@ using Avalonia;
 using Avalonia.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
+using Avalonia.Threading;
+using SollaTro.App.Messaging;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using SollaTro.App.Services.Session;
@@ -20,7 +23,7 @@ public sealed record PieSlice(Geometry Geometry, IBrush Fill, string TitleKey);
 /// The balance card: balance and total deposit from the user's profile, spending from the billing
 /// summary, and a pie of the spending parts.
 /// </summary>
-public sealed partial class BalanceStatisticsChartViewModel : ViewModelBase
+public sealed partial class BalanceStatisticsChartViewModel : ViewModelBase, IRecipient<UserBalanceChangedMessage>
 {
     /// <summary>From this chart-area width on, the total-spent legend moves beside the pie.</summary>
     private const double WideWidth = 360;
@@ -45,7 +48,11 @@ public sealed partial class BalanceStatisticsChartViewModel : ViewModelBase
         _billingManager = billingManager;
         _session = session;
         _services = services;
+        WeakReferenceMessenger.Default.Register(this);
     }
+
+    /// <summary>A realtime balance change: the card reads the balance again.</summary>
+    public void Receive(UserBalanceChangedMessage message) => Dispatcher.UIThread.Post(() => _ = RefreshAsync());
 
     public double TotalSpent => RenderSpent + StorageSpent;
 

@@ -308,8 +308,17 @@ public sealed partial class BannerViewModel : ViewModelBase, IRecipient<Dashboar
     [RelayCommand]
     private void ClickBanner()
     {
-        // A click does nothing while there are no slides.
-        if (_slides.Count != 0)
+        // A click does nothing while there are no slides; a banner with a web link opens it, any
+        // other opens Recharge.
+        if (_slides.Count == 0)
+        {
+            return;
+        }
+        if (Uri.TryCreate(_slides[_index].Entity.Link, UriKind.Absolute, out var link) && (link.Scheme == Uri.UriSchemeHttp || link.Scheme == Uri.UriSchemeHttps))
+        {
+            OpenUrl(link.AbsoluteUri);
+        }
+        else
         {
             _services.GetRequiredService<IMainNavigator>().ShowTab("recharge");
         }

@@ -106,10 +106,12 @@ public sealed partial class ServiceHistoryViewModel : ViewModelBase, ITabLifecyc
             if (!_session.IsCurrent(generation) || TryDeserialize<GetExtraServiceHistoryViewResponse>(ExtractApiJson(result))?.Data is not { } page)
                 return;
             Items.Clear();
-            foreach (var item in page.Data ?? [])
-                if ((item.ExtraServiceId == ReportIssueType) == (Kind == ServiceHistoryKind.Reports))
-                    Items.Add(new ServiceHistoryItemViewModel(item));
-            Paging.TotalRecords = page.PagingItem?.OutRowsNumber ?? Items.Count;
+            // The whole history comes back (the request carries no page): the page is cut here,
+            // and the total counts only this kind.
+            var kind = (page.Data ?? []).Where(item => (item.ExtraServiceId == ReportIssueType) == (Kind == ServiceHistoryKind.Reports)).ToList();
+            foreach (var item in kind.Skip((Paging.PageIndex - 1) * Paging.PageSize).Take(Paging.PageSize))
+                Items.Add(new ServiceHistoryItemViewModel(item));
+            Paging.TotalRecords = kind.Count;
         }
         finally
         {

@@ -1,6 +1,8 @@
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
+using Avalonia.Threading;
 using SollaTro.App.Messaging;
 using SollaTro.App.Services.Clipboard;
 using SollaTro.App.Services.InvoiceExport;
@@ -19,8 +21,9 @@ namespace SollaTro.App.ViewModels.Main.Recharge;
 /// The recharge history tab: the user's payments (filtered by outcome, newest first unless sorted
 /// ascending), paying an incomplete one again through its gateway page, and the invoice of a paid one.
 /// </summary>
-public sealed partial class HistoryRechargeViewModel : ViewModelBase
+public sealed partial class HistoryRechargeViewModel : ViewModelBase, IRecipient<UserBalanceChangedMessage>
 {
+    private readonly DispatcherTimer _countdown = new() { Interval = TimeSpan.FromSeconds(1) };
     private readonly ITransactionManager _transactions;
     private readonly ISessionService _session;
     private readonly IInvoiceExportService _export;
@@ -54,7 +57,18 @@ public sealed partial class HistoryRechargeViewModel : ViewModelBase
         ];
         _selectedStatusFilter = StatusFilters[0];
         Paging = new PagingViewModel(LoadHistoryAsync, 20);
+        // Each second the pending rows count down; it stops once none is left to pay.
+        _countdown.Tick += (_, _) =>
+        {
+            var now = DateTimeOffset.UtcNow;
+            if (Transactions.Count(t => t.Entity.RefreshPayLink(now)) == 0)
+                _countdown.Stop();
+        };
+        WeakReferenceMessenger.Default.Register(this);
     }
+
+    /// <summary>A realtime balance change (a payment settled on the server): the list reloads.</summary>
+    public void Receive(UserBalanceChangedMessage message) => Dispatcher.UIThread.Post(() => _ = LoadHistoryAsync());
 
     public sealed record StatusFilter(TransactionRechargeType Type, string Key)
     {
@@ -121,6 +135,8 @@ public sealed partial class HistoryRechargeViewModel : ViewModelBase
                 Transactions.Add(new TransactionRowViewModel(item));
             }
             Paging.TotalRecords = page.PagingItem?.OutRowsNumber ?? Transactions.Count;
+            if (Transactions.Any(t => t.IsPending))
+                _countdown.Start();
         }
         finally
         {

@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.ComponentModel;
 using SollaTro.Core.Entity.Payment;
 using SollaTro.Core.Enums.Rental.Transaction;
 
@@ -6,11 +7,17 @@ namespace SollaTro.App.ViewModels.Main.Recharge;
 /// <summary>
 /// One recharge or coupon transaction as the history rows show it, over the server's
 /// TransactionHistoryEntity. Status: 1 paid, 2 cancelled, 3 incomplete (unpaid, payable until it
-/// expires), 4 failed.
+/// expires), 4 failed. A change on the entity (the countdown, an expiry) refreshes every column.
 /// </summary>
-public sealed class TransactionRowViewModel(TransactionHistoryEntity entity)
+public sealed class TransactionRowViewModel : ObservableObject
 {
-    public TransactionHistoryEntity Entity { get; } = entity;
+    public TransactionRowViewModel(TransactionHistoryEntity entity)
+    {
+        Entity = entity;
+        entity.PropertyChanged += (_, _) => OnPropertyChanged(string.Empty);
+    }
+
+    public TransactionHistoryEntity Entity { get; }
 
     public string? Id => Entity.Id;
     public string? TransactionId => Entity.TransactionId;

@@ -204,7 +204,7 @@ namespace SollaTro.App.Views.Main.ExtraService
                 DisplayMemberBinding = new ReflectionBinding("Label")
             };
             sortComboBox.Bind(ItemsControl.ItemsSourceProperty, new ReflectionBinding("SortOptions"));
-            sortComboBox.Bind(SelectingItemsControl.SelectedValueProperty, new ReflectionBinding("SelectedSortOption"));
+            sortComboBox.Bind(SelectingItemsControl.SelectedItemProperty, new ReflectionBinding("SelectedSortOption"));
             toolbar.Children.Add(sortComboBox);
 
             var pageSizeComboBox = new ComboBox
@@ -216,7 +216,7 @@ namespace SollaTro.App.Views.Main.ExtraService
                 DisplayMemberBinding = new ReflectionBinding("Label")
             };
             pageSizeComboBox.Bind(ItemsControl.ItemsSourceProperty, new ReflectionBinding("PageSizes"));
-            pageSizeComboBox.Bind(SelectingItemsControl.SelectedValueProperty, new ReflectionBinding("SelectedPageSize"));
+            pageSizeComboBox.Bind(SelectingItemsControl.SelectedItemProperty, new ReflectionBinding("SelectedPageSize"));
             toolbar.Children.Add(pageSizeComboBox);
 
             var togglePanel = new StackPanel

@@ -423,12 +423,12 @@ public partial class HistoryRechargeView : UserControl
                 Children =
                 {
                     CreateHeaderCell(0, "TransactionId"),
-                    CreateHeaderCell(1, "Time"),
+                    CreateHeaderCell(1, "Status"),
                     methodHeader,
                     CreateHeaderCell(3, "Amount", alignRight: true),
                     CreateHeaderCell(4, "Bonus", alignRight: true),
                     CreateHeaderCell(5, "Total", alignRight: true),
-                    CreateHeaderCell(6, "Status")
+                    CreateHeaderCell(6, "Time")
                 }
             }
         };

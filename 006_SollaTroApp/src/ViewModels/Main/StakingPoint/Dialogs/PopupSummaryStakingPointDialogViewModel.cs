@@ -17,6 +17,9 @@ public sealed partial class PopupSummaryStakingPointDialogViewModel : DialogView
         DailyReward = LockDays > 0 ? TotalReward / LockDays : 0;
     }
 
+    /// <summary>A press beside the card goes back without staking (the close icon is a blank placeholder).</summary>
+    public override bool CanLightDismiss => true;
+
     public decimal Amount { get; }
 
     public string PackageName { get; }
