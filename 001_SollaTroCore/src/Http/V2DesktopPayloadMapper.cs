@@ -109,7 +109,7 @@ public static class V2DesktopPayloadMapper
             if (TryMapPagedBilling(obj, out var paged)) return paged;
             if (TryMapPagedTransaction(obj, out var pagedTx)) return pagedTx;
             // A creditback history page: its rows with the server's total.
-            if (obj["items"] is JArray creditbacks && obj["total"] is not null && creditbacks.OfType<JObject>().FirstOrDefault() is { } creditback && IsCreditbackHistory(creditback))
+            if (obj["items"] is JArray creditbacks && obj["total"] is not null && creditbacks.OfType<JObject>().FirstOrDefault() is { } creditback && IsCreditbackHistory(creditback) && !IsStakingHistoryPage(obj))
                 return Paged(creditbacks.OfType<JObject>().Select(MapCreditbackHistory), obj.Value<int?>("total"));
             if (IsMachine(obj)) return MapMachine(obj);
             if (IsRemoteDesktop(obj)) return new JArray { MapRemoteDesktop(obj) };

@@ -3,6 +3,7 @@ using Avalonia.Controls;
 using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App;
+using SollaTro.App.Services.Localization;
 using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Main.Recharge;
 using SollaTro.App.Views.Main.Recharge;
@@ -50,6 +51,59 @@ public sealed class RechargeTests(StandIn standIn)
                 await history.ViewDetailCommand.ExecuteAsync(row);
                 Assert.Contains(row.TransactionId!, history.InvoiceHtml);
                 window.Close();
+            }
+            finally
+            {
+                await StandIn.CloseAsync(services);
+            }
+        });
+
+    [Fact]
+    public Task The_history_titles_its_columns_counts_a_pending_payment_down_and_shows_it_paid_when_the_server_says_so() =>
+        HeadlessApp.OnUi(async () =>
+        {
+            var (services, user) = await standIn.SignInAsync();
+            try
+            {
+                var recharge = services.GetRequiredService<MenuRechargeViewModel>();
+                var window = HeadlessApp.Show(recharge);
+                recharge.OnTabActivated();
+                await HeadlessApp.WaitUntil(() => recharge.PaymentGateway.Maximum > 0);
+                recharge.PaymentGateway.Amount = "20";
+                await recharge.PaymentGateway.RechargeAsync();
+                recharge.SelectedTabIndex = (int)RechargeTab.History;
+                var history = recharge.History;
+                await HeadlessApp.WaitUntil(() => history.Transactions.Count == 1);
+                var row = history.Transactions[0];
+
+                await HeadlessApp.WaitUntil(() => window.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Classes.Contains("historyHeaderCell")));
+                var headers = window.GetVisualDescendants().OfType<TextBlock>().Where(t => t.Classes.Contains("historyHeaderCell")).ToDictionary(Grid.GetColumn, t => t.Text);
+                Assert.Equal((LocalizationService.Instance!.Status, LocalizationService.Instance.Time), (headers[1], headers[6]));
+
+                var remaining = row.RemainingTime;
+                await HeadlessApp.WaitUntil(() => row.RemainingTime != remaining, TimeSpan.FromSeconds(5));
+
+                (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/payments/paid", new { userName = user, code = row.TransactionId })).EnsureSuccessStatusCode();
+                await HeadlessApp.WaitUntil(() => history.Transactions.Count == 1 && history.Transactions[0].Status == 1);
+                window.Close();
+            }
+            finally
+            {
+                await StandIn.CloseAsync(services);
+            }
+        });
+
+    [Fact]
+    public Task The_affiliate_tab_shows_the_users_referral_id_as_the_link() =>
+        HeadlessApp.OnUi(async () =>
+        {
+            var (services, user) = await standIn.SignInAsync();
+            try
+            {
+                var recharge = services.GetRequiredService<MenuRechargeViewModel>();
+                recharge.SelectedTabIndex = (int)RechargeTab.Affiliate;
+                await HeadlessApp.WaitUntil(() => recharge.Affiliate.AffiliateLink == user);
+                Assert.True(recharge.Affiliate.CopyAffiliateLinkCommand.CanExecute(null));
             }
             finally
             {

@@ -4,6 +4,7 @@ using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App;
 using SollaTro.App.Services.Dialog;
+using SollaTro.App.Services.Localization;
 using SollaTro.App.ViewModels.DialogsCommon;
 using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Main.Api;
@@ -49,6 +50,32 @@ public sealed class ServicesTests(StandIn standIn)
         });
 
     [Fact]
+    public Task The_creditback_history_shows_the_page_the_pager_asks_for() =>
+        HeadlessApp.OnUi(async () =>
+        {
+            var (services, user) = await standIn.SignInAsync();
+            try
+            {
+                foreach (var amount in new[] { 1m, 2m, 3m })
+                    (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/creditback", new { userName = user, amount, note = "gpu" })).EnsureSuccessStatusCode();
+                var creditback = services.GetRequiredService<CreditbackListViewModel>();
+                creditback.OnTabActivated();
+                await HeadlessApp.WaitUntil(() => creditback.CreditbackHistories.Count == 3 && !creditback.IsLoading);
+
+                creditback.Paging.PageSize = 2;
+                await HeadlessApp.WaitUntil(() => creditback.CreditbackHistories.Count == 2 && !creditback.IsLoading);
+                Assert.Equal((3, 2), (creditback.Paging.TotalRecords, creditback.Paging.TotalPages));
+                await creditback.Paging.NextCommand.ExecuteAsync(null);
+                await HeadlessApp.WaitUntil(() => creditback.CreditbackHistories.Count == 1 && !creditback.IsLoading);
+                Assert.Equal(1m, creditback.CreditbackHistories[0].CashbackAmount);
+            }
+            finally
+            {
+                await StandIn.CloseAsync(services);
+            }
+        });
+
+    [Fact]
     public Task The_api_menu_enables_a_token_and_adds_and_removes_this_machines_address() =>
         HeadlessApp.OnUi(async () =>
         {
@@ -65,8 +92,14 @@ public sealed class ServicesTests(StandIn standIn)
 
                 api.EnableApi = true;
                 await HeadlessApp.WaitUntil(() => api.TokenApi.Length > 0);
-                await api.AddCurrentIpCommand.ExecuteAsync(null);
+                var noDomain = window.GetVisualDescendants().OfType<TextBlock>().Single(t => t.Text == LocalizationService.Instance!.ApiDomainNotSet);
+                Assert.True(noDomain.IsEffectivelyVisible);
+                Assert.Contains(window.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == "127.0.0.1" && t.IsEffectivelyVisible);
+                var addMine = window.GetVisualDescendants().OfType<Button>().Single(b => ReferenceEquals(b.Command, api.AddCurrentIpCommand));
+                addMine.Command!.Execute(null);
+                await HeadlessApp.WaitUntil(() => api.Restrictions.Count == 1);
                 Assert.Equal(["127.0.0.1"], api.Restrictions);
+                Assert.False(noDomain.IsEffectivelyVisible);
 
                 var removing = api.RemoveRestrictionCommand.ExecuteAsync("127.0.0.1");
                 var dialogs = services.GetRequiredService<DialogService>();
@@ -79,6 +112,37 @@ public sealed class ServicesTests(StandIn standIn)
             finally
             {
                 Environment.SetEnvironmentVariable("PUBLIC_IP_URL", null);
+                await StandIn.CloseAsync(services);
+            }
+        });
+
+    [Fact]
+    public Task The_extra_services_sort_and_page_size_boxes_set_the_order_and_the_page_size() =>
+        HeadlessApp.OnUi(async () =>
+        {
+            var (services, _) = await standIn.SignInAsync();
+            try
+            {
+                var manager = services.GetRequiredService<IExtraServiceManager>();
+                var token = services.GetRequiredService<ISessionService>().AccessToken;
+                foreach (var (type, note) in new[] { (ExtraServiceType.EXPAND_STORAGE_THRESHOLD, "first"), (ExtraServiceType.EXPAND_IMAGE_THRESHOLD, "second") })
+                    Assert.Equal(ExecutionResult.Status.Success, (await Task.Run(() => manager.CreateRequest(new CommonCreateRequestRequest { AccessToken = token, Type = type, StorageThreshold = 100, Note = note }))).Result);
+
+                var history = services.GetRequiredService<ServiceHistoryViewModel>();
+                var window = HeadlessApp.Show(history);
+                history.OnTabActivated();
+                await HeadlessApp.WaitUntil(() => history.Items.Count == 2 && !history.IsRefreshing);
+                Assert.Equal("second", history.Items[0].Message);
+
+                var boxes = window.GetVisualDescendants().OfType<ComboBox>().ToList();
+                boxes.Single(b => ReferenceEquals(b.ItemsSource, history.SortOptions)).SelectedIndex = 1;
+                await HeadlessApp.WaitUntil(() => history.Items.Count == 2 && history.Items[0].Message == "first" && !history.IsRefreshing);
+                boxes.Single(b => ReferenceEquals(b.ItemsSource, history.PageSizes)).SelectedIndex = 1;
+                Assert.Equal(50, history.Paging.PageSize);
+                window.Close();
+            }
+            finally
+            {
                 await StandIn.CloseAsync(services);
             }
         });
@@ -104,6 +168,8 @@ public sealed class ServicesTests(StandIn standIn)
                 await HeadlessApp.WaitUntil(() => history.Items.Count == 1 && !history.IsRefreshing);
                 Assert.Equal((1, "more room"), (history.Items[0].Status, history.Items[0].Message));
                 Assert.Single(window.GetVisualDescendants().OfType<ServiceHistoryView>());
+
+                Assert.Equal(1, history.Paging.TotalRecords);
 
                 history.Kind = ServiceHistoryKind.Reports;
                 await history.LoadAsync();

@@ -15,7 +15,7 @@ public sealed class DashboardTests(StandIn standIn)
     private const string Pixel = "data:image/png;base64,iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==";
 
     [Fact]
-    public Task Sign_in_lands_on_an_empty_dashboard_that_shows_the_users_balance_and_charges_on_the_next_visit() => OnUi(async () =>
+    public Task Sign_in_lands_on_an_empty_dashboard_whose_balance_follows_the_server_and_that_shows_charges_on_the_next_visit() => OnUi(async () =>
     {
         var (services, user) = await standIn.SignInAsync();
         var dashboard = Assert.IsType<MenuDashboardViewModel>(services.GetRequiredService<MainShellViewModel>().CurrentView);
@@ -24,14 +24,16 @@ public sealed class DashboardTests(StandIn standIn)
         Assert.True(dashboard.BalanceStatisticsChart.IsEmpty);
 
         (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/balance", new { userName = user, balance = 25.5 })).EnsureSuccessStatusCode();
-        (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/billing", new { userName = user, machineName = "m1", amount = 3, bonus = 1, hours = 2 })).EnsureSuccessStatusCode();
+        await WaitUntil(() => dashboard.BalanceStatisticsChart.Balance == 25.5);
+        (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/billing", new { userName = user, machineName = "m1", packageName = "RTX", amount = 3, bonus = 1, hours = 2 })).EnsureSuccessStatusCode();
         services.GetRequiredService<IMainNavigator>().ShowTab("billing");
         services.GetRequiredService<IMainNavigator>().ShowTab("dashboard");
 
         await WaitUntil(() => dashboard.BalanceStatisticsChart.Balance == 25.5 && dashboard.BalanceStatisticsChart.RenderSpent == 3);
         Assert.True(dashboard.BalanceStatisticsChart.HasSlices);
         await WaitUntil(() => dashboard.History.HistoryUseList.Count == 1);
-        Assert.Equal("m1", dashboard.History.HistoryUseList[0].MachineName);
+        var row = dashboard.History.HistoryUseList[0];
+        Assert.Equal(("m1", "m1 · RTX", SollaTro.Core.Enums.Rental.ServiceType.DORVONEX), (row.MachineName, row.PackageDescription, row.ServiceType));
         await WaitUntil(() => dashboard.StatisticInfo.TotalBonusBalanceCharge == 1);
         await StandIn.CloseAsync(services);
     });
