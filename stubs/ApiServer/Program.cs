@@ -261,6 +261,28 @@ api.MapPost("/auth/two-factor/disable", async (HttpRequest req) =>
     return Ok(new { TwoFactorEnabled = false, ValidateTwoFactorPIN = true });
 });
 
+// ---- Issue 13: the release feed and its installer (UPDATE_FEED_URL=http://127.0.0.1:5080/updates/release_notes.json) ----
+
+// The versions a test added (/_test/releases), as AppUpdateHelper reads them: a plain JSON list, no envelope.
+var releases = new List<object>();
+string? newestRelease = null;
+app.MapGet("/updates/release_notes.json", () =>
+{
+    lock (store.Gate) return Results.Json(releases.ToList());
+});
+
+// The Linux installer next to the feed (SelfUpdateService's feed-sibling address): 1 MiB naming the newest
+// version, with its length, so the download reports progress. It is no real package.
+app.MapGet("/updates/talbeMexGPU_Linux.deb", () =>
+{
+    string? newest;
+    lock (store.Gate) newest = newestRelease;
+    if (newest is null) return Results.NotFound();
+    var bytes = new byte[1 << 20];
+    System.Text.Encoding.ASCII.GetBytes($"SollaTro {newest} installer stand-in\n").CopyTo(bytes, 0);
+    return Results.File(bytes, "application/vnd.debian.binary-package");
+});
+
 // ---- Dashboard routes ----
 
 api.MapMethods("/master/banners/{platformId}", getOrPost, async (HttpRequest req) =>
@@ -1222,6 +1244,24 @@ test.MapPost("/login-banners", async (HttpRequest req) =>
     return Ok(banner);
 });
 
+// A released version in the update feed: {version, description, important, changes: [text]}.
+test.MapPost("/releases", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var version = input.Str("version") ?? "";
+    var changes = input.Node("changes") is JsonArray list ? list.Select(c => new { title = c?.ToString() ?? "" }).ToList() : [];
+    lock (store.Gate)
+    {
+        releases.Add(new
+        {
+            id = store.NextId(), version, description = input.Str("description") ?? "", important = input.Str("important") == "true",
+            changeLog = new { title = version, released = DateTime.UtcNow, details = changes },
+        });
+        newestRelease = version;
+    }
+    return Ok(new { version });
+});
+
 test.MapPost("/billing", async (HttpRequest req) =>
 {
     var input = await Input.Read(req);
@@ -1388,7 +1428,8 @@ static object UserJson(User u) => new
     id = u.Id, userName = u.UserName, email = u.Email, phone = u.Phone, countryCode = u.CountryCode,
     fullName = u.FullName, gender = u.Gender, birthday = u.Birthday, profilePhoto = u.ProfilePhoto,
     affiliateId = u.AffiliateId, status = 1, isPrime = false, balance = u.Balance, extraBalance = u.ExtraBalance,
-    createdAt = u.CreatedAt,
+    // The client reads the registration time as milliseconds since the Unix epoch.
+    registerAt = new DateTimeOffset(u.CreatedAt).ToUnixTimeMilliseconds(),
 };
 
 async Task<IResult> TransactionPage(HttpRequest req, Func<Payment, bool> kind)

@@ -5,8 +5,13 @@ namespace SollaTro.Core.Helper;
 
 public static class AppUpdateHelper
 {
-	public const string UpdateJsonUrl =
-		"https://updates.example/desktop/release_notes.json";
+	/// <summary>
+	/// The release feed. An explicit UPDATE_FEED_URL value overrides it, as APPDESKTOP_API does the API.
+	/// </summary>
+	public static string UpdateJsonUrl =>
+		Environment.GetEnvironmentVariable("UPDATE_FEED_URL") is { } url && !string.IsNullOrWhiteSpace(url)
+			? url.Trim()
+			: "https://updates.example/desktop/release_notes.json";
 
 	/// <summary>
 	/// Resolves relative to the feed URL, so a plain file name replaces release_notes.json within

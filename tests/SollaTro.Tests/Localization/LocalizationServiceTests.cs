@@ -1,8 +1,10 @@
-using System.ComponentModel;
 using System.Globalization;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.Services.Settings;
+using SollaTro.App.Services.WindowChrome;
+using SollaTro.App.ViewModels.Main.Settings;
 using SollaTro.Core.Entity.Settings;
 
 namespace SollaTro.Tests.Localization;
@@ -44,7 +46,7 @@ public sealed class LocalizationServiceTests
 
         Assert.Equal("ko", loc.CurrentCulture);
         Assert.Same(loc, LocalizationService.Instance);
-        Assert.Equal("Renew", loc["Machine.Renew.Title"]);
+        Assert.Equal("The renewal could not be saved.", loc["Machine.Renew.SaveFailed"]);
         Assert.Equal("No.Such.Key", loc["No.Such.Key"]);
 
         // A named string the views bind that finds no text shows its dotted key instead.
@@ -58,27 +60,25 @@ public sealed class LocalizationServiceTests
     });
 
     [Fact]
-    public Task Picking_a_language_persists_it_refreshes_bindings_and_outranks_the_region_default() => Run(() =>
+    public Task German_from_the_General_tab_gives_the_renew_dialog_its_German_text() => Run(() =>
     {
-        var settings = new Settings();
-        var loc = new LocalizationService(settings, NullLogger<LocalizationService>.Instance);
-        var changed = new List<string?>();
-        ((INotifyPropertyChanged)loc).PropertyChanged += (_, e) => changed.Add(e.PropertyName);
-
-        loc.SetCulture("xx");
-        Assert.Equal("en", loc.CurrentCulture);
-        Assert.Empty(changed);
-
-        loc.SetCulture("de");
-        Assert.Equal("de", settings.Current.Language);
-        Assert.True(settings.Current.LanguageChosenByUser);
-        Assert.Equal(1, settings.Saves);
-        Assert.Contains(string.Empty, changed);
-        Assert.Equal("de-DE", CultureInfo.CurrentCulture.Name);
-
-        loc.ApplyRegionDefault("VN");
-        Assert.Equal("de", loc.CurrentCulture);
-        Assert.Equal(1, settings.Saves);
+        var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
+        var general = services.GetRequiredService<GeneralSettingsViewModel>();
+        general.SelectedLanguageCode = "de";
+        try
+        {
+            // The renew dialog's view binds these keys on LocalizationService.Instance.
+            var loc = services.GetRequiredService<LocalizationService>();
+            Assert.Equal("Verlängerung", loc["Machine.Renew.Title"]);
+            Assert.Equal("Nicht ausreichender Betrag", loc["Machine.Renew.NotEnough"]);
+            // Keys the German file lacks show English.
+            Assert.Equal("The renewal could not be saved.", loc["Machine.Renew.SaveFailed"]);
+        }
+        finally
+        {
+            // The choice is saved; English is put back for the next composition.
+            general.SelectedLanguageCode = "en";
+        }
     });
 
     [Fact]

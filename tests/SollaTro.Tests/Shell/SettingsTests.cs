@@ -1,5 +1,8 @@
+using Avalonia.Controls;
 using Avalonia.Headless;
+using Avalonia.VisualTree;
 using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Services.Autostart;
 using SollaTro.App.Services.Dialog;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.Services.Navigation;
@@ -57,5 +60,44 @@ public sealed class SettingsTests(StandIn standIn)
                 settings.Save();
                 await StandIn.CloseAsync(services);
             }
+        });
+
+    [Fact]
+    public Task The_account_tab_shows_the_registration_date_and_saves_a_new_nickname() =>
+        HeadlessApp.OnUi(async () =>
+        {
+            var (services, _) = await standIn.SignInAsync();
+            var account = services.GetRequiredService<AccountSettingsViewModel>();
+            await account.LoadAsync();
+            Assert.Equal(DateTime.UtcNow.ToString("MM/dd/yyyy"), account.Profile!.RegisterAtShow);
+
+            var window = HeadlessApp.Show(account);
+            account.EditProfileCommand.Execute(null);
+            var nickname = window.GetVisualDescendants().OfType<TextBox>().Single(box =>
+                box.Parent is Grid row && row.Children.OfType<TextBlock>().Any(label => label.Text == LocalizationService.Instance!.Nickname));
+            nickname.Text = "Neo";
+            await account.SaveSettingsCommand.ExecuteAsync(null);
+
+            Assert.False(account.IsEditMode);
+            Assert.Equal("Neo", account.Profile!.FullName);
+            window.Close();
+            await StandIn.CloseAsync(services);
+        });
+
+    [Fact]
+    public Task Start_with_system_writes_and_removes_the_autostart_entry() =>
+        HeadlessApp.OnUi(() =>
+        {
+            var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
+            var general = services.GetRequiredService<GeneralSettingsViewModel>();
+
+            general.StartWithSystem = true;
+            Assert.Contains($"Exec=\"{Environment.ProcessPath}\"", File.ReadAllLines(LinuxAutostartService.EntryPath));
+            Assert.True(new SettingsService().Current.StartupWithWindows);
+
+            general.StartWithSystem = false;
+            Assert.False(File.Exists(LinuxAutostartService.EntryPath));
+            Assert.False(new SettingsService().Current.StartupWithWindows);
+            return Task.CompletedTask;
         });
 }

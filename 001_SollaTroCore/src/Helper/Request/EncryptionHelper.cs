@@ -504,6 +504,7 @@ namespace SollaTro.Core.Helper.Request
                 IsShowWarningLowBalance = lowBalance,
                 minAmountToPrimeUser = minDeposit,
                 expiredRequestDownload,
+                registerAt = user.Value<long?>("registerAt") ?? default,
                 objectStorageProvider = user.Value<string>("objectStorageProvider"),
             };
         }

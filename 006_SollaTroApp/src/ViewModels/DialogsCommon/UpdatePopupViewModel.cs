@@ -202,9 +202,9 @@ public sealed partial class UpdatePopupViewModel : DialogViewModelBase<bool>
 
     private void OnProgress(SelfUpdateProgress progress)
     {
-        // Progress<T> posts reports asynchronously, so some can arrive after Cancel. Dropping them
-        // keeps a late stage from overwriting the state after a cancel.
-        if (_cts?.IsCancellationRequested == true)
+        // Progress<T> posts reports asynchronously, so some can arrive after Cancel or a failure.
+        // Dropping them keeps a late stage from overwriting the state after a cancel or a failure.
+        if (_cts?.IsCancellationRequested == true || !IsUpdating)
             return;
 
         switch (progress.Stage)

@@ -1,3 +1,4 @@
+using SollaTro.App.Services.Autostart;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.Services.Settings;
 using SollaTro.App.Services.WindowChrome;
@@ -14,13 +15,16 @@ public sealed class GeneralSettingsViewModel : ViewModelBase, ITabLifecycle
     private readonly ISettingsService _settings;
     private readonly ILocalizationService _localization;
     private readonly IWindowChromeService _chrome;
+    private readonly IAutostartService? _autostart;
     private bool _minimizeToTray;
 
-    public GeneralSettingsViewModel(ISettingsService settings, ILocalizationService localization, IWindowChromeService chrome)
+    /// <param name="autostart">None where the platform has no implementation; the setting is then only saved.</param>
+    public GeneralSettingsViewModel(ISettingsService settings, ILocalizationService localization, IWindowChromeService chrome, IAutostartService? autostart = null)
     {
         _settings = settings;
         _localization = localization;
         _chrome = chrome;
+        _autostart = autostart;
     }
 
     private SettingsEntity Current => _settings.Current;
@@ -37,7 +41,8 @@ public sealed class GeneralSettingsViewModel : ViewModelBase, ITabLifecycle
     public bool StartWithSystem
     {
         get => Current.StartupWithWindows;
-        set => Save(() => Current.StartupWithWindows = value);
+        // A registration that fails keeps the setting at the state in effect.
+        set => Save(() => Current.StartupWithWindows = _autostart?.SetEnabled(value) == false ? !value : value);
     }
 
     /// <summary>The settings hold no value for it, so closing to the tray lasts for this run.</summary>
