@@ -156,6 +156,8 @@ public partial class App : Application
         services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.ConfirmSnapshotActionDialogViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.SoftwareLicenseDialogViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.MachineReadyDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.CloneMachineDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.ReportIssueDialogViewModel>();
 
         // Transfer
         services.AddSingleton<SollaTro.Core.Business.Interface.ITransferWithImageManager, SollaTro.Core.Business.TransferWithImageManager>();

@@ -32,7 +32,7 @@ public sealed class RentedMachine
     public int Id { get; init; }
     public int UserId { get; init; }
     public string Name { get; set; } = "";
-    public Package Package { get; init; } = new();
+    public Package Package { get; set; } = new();
     public int OperatingSystem { get; init; }
     public string OsVersion { get; init; } = "";
     public int Status { get; set; } = Off;

@@ -424,6 +424,43 @@ api.MapPost("/rental/settings", async (HttpRequest req) =>
     return Ok(null);
 });
 
+// Clone: copies of an off machine (its package and system), listed off; change package: an off or saved machine
+// moves to another package.
+api.MapPost("/rental/clone", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+    {
+        if (machine.Status != RentedMachine.Off) return Fail("rental.invalid_state", "Shut the machine down first.");
+        for (var i = 1; i <= Math.Max(1, input.Int("numberOfCopy") ?? 1); i++)
+            machines.Machines.Add(new RentedMachine
+            {
+                Id = store.NextId(), UserId = user.Id, Name = $"{machine.Name} ({i})", Package = machine.Package,
+                OperatingSystem = machine.OperatingSystem, OsVersion = machine.OsVersion,
+            });
+    }
+    return Ok(new { cloneImageResult = 1 });
+});
+
+api.MapPost("/rental/change-package", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+    {
+        var package = machines.Packages.FirstOrDefault(p => p.Id == input.Str("packageId"));
+        if (package is null) return Fail("rental.invalid_request", "Unknown package.");
+        if (machine.Status != RentedMachine.Off) return Fail("rental.invalid_state", "Shut the machine down first.");
+        machine.Package = package;
+    }
+    return Ok(null);
+});
+
 // Fixed rental: buy (fixed-rental/) or extend (renewal-machine) a period for the listed machines, paid from
 // the balance; deactivate returns them to hourly rental.
 int PeriodHours(int? period) => period switch { 1 => 168, 2 => 720, 3 => 24, 4 => 6, 5 => 3, _ => 1 };
@@ -445,7 +482,7 @@ async Task<IResult> BuyFixedRental(HttpRequest req, int? period, int? units, IEn
             m.FixedRental = true;
             m.EndDate = (m.EndDate > DateTime.UtcNow ? m.EndDate.Value : DateTime.UtcNow).AddHours(hours);
         }
-        return Ok(new { fixedRental = true, packageId = owned[0].Package.Id });
+        return Ok(new { fixedRental = true, packageId = owned[0].Package.Id, endDate = owned[0].EndDate });
     }
 }
 
@@ -1172,6 +1209,21 @@ test.MapPost("/packages", async (HttpRequest req) =>
     };
     lock (store.Gate) machines.Packages.Add(package);
     return Ok(new { id = package.Id });
+});
+
+// A machine's status as the server changes it on its own (e.g. a shutdown): stored and sent as a realtime event.
+test.MapPost("/machine-status", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    RentedMachine? machine;
+    lock (store.Gate)
+    {
+        machine = machines.Machines.FirstOrDefault(m => m.Id == input.Int("machineId"));
+        if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+        machine.Status = input.Int("status") ?? machine.Status;
+    }
+    await events.MachineStatusChanged(machine.UserId, machine.Id, machine.Status);
+    return Ok(null);
 });
 
 // Marks a machine's software licence paid (the only way it can be switched on).

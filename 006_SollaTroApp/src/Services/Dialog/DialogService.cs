@@ -71,9 +71,10 @@ public sealed partial class DialogService : ObservableObject, IDialogService
         // default result.
         _stack.Push(new StackedDialog(viewModel, () => OnRequestClose(default!)));
 
-        CurrentDialog = viewModel;
-        // DialogOpened fires on every push, including when a dialog is stacked over another.
+        // DialogOpened fires on every push, including when a dialog is stacked over another,
+        // before CurrentDialog changes: listeners still see the dialog (if any) that was showing.
         DialogOpened?.Invoke();
+        CurrentDialog = viewModel;
 
         return tcs.Task;
     }

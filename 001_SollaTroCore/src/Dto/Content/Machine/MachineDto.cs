@@ -22,6 +22,8 @@ public class MachineDto : MachineEntity, INotifyPropertyChanged
 
     public bool IsRunning => Status == MachineStatus.RUNNING;
 
+    public bool CanReportIssues => MachineConditions.CanReportIssuesStatus.Contains(Status);
+
     public bool IsSoftwareLicenseEnabled => SoftwareLicenseEnabled;
 
     public bool IsFixedPlan => FixedRental;

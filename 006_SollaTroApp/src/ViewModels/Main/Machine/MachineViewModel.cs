@@ -10,6 +10,7 @@ using SollaTro.App.Services.Session;
 using SollaTro.App.ViewModels.Main.Machine.Dialogs;
 using SollaTro.Core.Business.Interface;
 using SollaTro.Core.Dto.Content.Machine;
+using SollaTro.Core.Entity.Machine;
 using SollaTro.Core.Entity.Requests;
 using SollaTro.Core.Entity.Response;
 using SollaTro.Core.Enums.Rental;
@@ -75,11 +76,20 @@ public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRe
     public void Receive(MachineListChangedMessage message) => _ = LoadAsync();
 
     /// <summary>
-    /// A listed machine's realtime status turned to running: the machine-ready popup, whose connect
-    /// button connects it.
+    /// A listed machine's realtime status: the row (and its open tabs) follow it; on running, the
+    /// machine-ready popup, whose connect button connects it.
     /// </summary>
     public void Receive(MachineImageProgressMessage message)
     {
+        Avalonia.Threading.Dispatcher.UIThread.Post(() =>
+        {
+            if (!Enum.IsDefined(message.Status) || _all.FirstOrDefault(m => m.Id == message.MachineId) is not { } changed
+                || changed.Status == message.Status) return;
+            changed.Status = message.Status;
+            changed.IsMachineOnline = message.Online;
+            ApplyFilter();
+            Sessions.SyncMachines(_all);
+        });
         if (message.Status != MachineStatus.RUNNING) return;
         Avalonia.Threading.Dispatcher.UIThread.Post(async () =>
         {
@@ -246,20 +256,26 @@ public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRe
             Sessions.Connect(machine, result.Connection);
     }
 
-    /// <summary>The context menu entries of a machine.</summary>
+    /// <summary>
+    /// The context menu entries of a machine. Clone needs it off, a package change off or saved
+    /// (MachineConditions); an .rdp file is for Windows machines.
+    /// </summary>
     public IReadOnlyList<MachineItemContextMenuDto> MenuItems(MachineDto machine) =>
     [
         Menu(machine, TypeMachineContextMenuEnum.SETTINGS),
         Menu(machine, machine.FixedRental ? TypeMachineContextMenuEnum.RENEWAL : TypeMachineContextMenuEnum.FIXED_RENTAL),
         .. machine.FixedRental ? [Menu(machine, TypeMachineContextMenuEnum.DEACTIVE)] : Array.Empty<MachineItemContextMenuDto>(),
         Menu(machine, TypeMachineContextMenuEnum.SNAPSHOT),
+        Menu(machine, TypeMachineContextMenuEnum.CLONE, MachineConditions.IsShuttingDown.Contains(machine.Status)),
+        Menu(machine, TypeMachineContextMenuEnum.CHANGE_PACKAGE, MachineConditions.CanChangeServicePackageStatus.Contains(machine.Status)),
+        Menu(machine, TypeMachineContextMenuEnum.DOWNLOAD_RDP, machine.OperatingSystem != Core.Enums.Rental.OperatingSystem.UBUNTU),
         Menu(machine, TypeMachineContextMenuEnum.ACTIVATE_LICENSE),
         Menu(machine, TypeMachineContextMenuEnum.RESET),
         Menu(machine, TypeMachineContextMenuEnum.REMOVE),
     ];
 
-    private static MachineItemContextMenuDto Menu(MachineDto machine, TypeMachineContextMenuEnum type) =>
-        new() { MachineId = machine.Id, TypeContextMenu = type, IsEnabled = true };
+    private static MachineItemContextMenuDto Menu(MachineDto machine, TypeMachineContextMenuEnum type, bool enabled = true) =>
+        new() { MachineId = machine.Id, TypeContextMenu = type, IsEnabled = enabled };
 
     [RelayCommand]
     private async Task MenuAction(MachineItemContextMenuDto item)
@@ -288,6 +304,20 @@ public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRe
                 await snapshots.InitializeAsync(machine);
                 await shown;
                 break;
+            case TypeMachineContextMenuEnum.CLONE:
+                var clone = _services.GetRequiredService<CloneMachineDialogViewModel>();
+                clone.Initialize(machine);
+                await _dialogs.ShowAsync(clone);
+                break;
+            case TypeMachineContextMenuEnum.CHANGE_PACKAGE:
+                if ((await _dialogs.ShowAsync(_services.GetRequiredService<SelectPackageDialogViewModel>()))?.Package is { } package)
+                    await ChangePackage(machine, package.Id);
+                break;
+            case TypeMachineContextMenuEnum.DOWNLOAD_RDP:
+                var download = _services.GetRequiredService<ConnectMachineDialogViewModel>();
+                download.Initialize(machine, startInDownloadMode: true);
+                await _dialogs.ShowAsync(download);
+                break;
             case TypeMachineContextMenuEnum.ACTIVATE_LICENSE:
                 var license = _services.GetRequiredService<SoftwareLicenseDialogViewModel>();
                 license.Initialize(machine);
@@ -305,6 +335,35 @@ public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRe
                     Sessions.DisconnectIfActive(machine.Id);
                 break;
         }
+    }
+
+    /// <summary>Moves the machine to the package picked in the package dialog (rental/change-package).</summary>
+    private async Task ChangePackage(MachineDto machine, string packageId)
+    {
+        var request = new ChangeServicePackageRequest
+        {
+            AccessToken = _session.AccessToken ?? string.Empty,
+            DeviceInformation = DeviceInformationBuilder.Build(),
+            MachineId = machine.Id,
+            PackageId = packageId,
+        };
+        var response = TryDeserialize<BaseResponse>(ExtractApiJson(await Task.Run(() => _rentalManager.ChangePackageMachine(request))));
+        if (response?.Result == Core.Common.ExecutionResult.Status.Success)
+            Notify(string.Format(_loc["Machine.ChangePackage.SuccessFormat"], machine.Name), NotificationLevel.Success);
+        else
+            Notify(response?.Message == "BALANCE_NOT_ENOUGH"
+                ? _loc["Machine.Common.RentalBalanceNotEnough"]
+                : _loc["Machine.ChangePackage.Failed"], NotificationLevel.Error);
+        await LoadAsync();
+    }
+
+    /// <summary>Report an issue about a machine (shown where MachineConditions.CanReportIssuesStatus allows it).</summary>
+    [RelayCommand]
+    private async Task ReportIssue(MachineDto machine)
+    {
+        var report = _services.GetRequiredService<ReportIssueDialogViewModel>();
+        report.Initialize(machine);
+        await _dialogs.ShowAsync(report);
     }
 
     public void ClearForSignOut()

@@ -108,7 +108,10 @@ public sealed partial class RenewMachineDialogViewModel : DialogViewModelBase<Re
             switch (status)
             {
                 case FixedRentalStatus.SUCCESS:
-                    await NotifyDialog(string.Format(_loc["Machine.Renew.SavedFormat"], Machine.Name), DialogIcon.Success);
+                    // The reply carries the period's new end date.
+                    var endDate = (Newtonsoft.Json.Linq.JObject.Parse(json)["Data"] as Newtonsoft.Json.Linq.JObject)
+                        ?.GetValue("endDate", StringComparison.OrdinalIgnoreCase)?.ToObject<DateTime?>();
+                    await NotifyDialog(string.Format(_loc["Machine.Renew.SavedFormat"], endDate?.ToLocalTime().ToString("g")), DialogIcon.Success);
                     // Only a successful save refreshes the machine list and the balance.
                     WeakReferenceMessenger.Default.Send(new MachineListChangedMessage());
                     WeakReferenceMessenger.Default.Send(new UserBalanceChangedMessage());

@@ -7,7 +7,7 @@ using SollaTro.App.Services.LoadingOverlay;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.Services.Session;
 using SollaTro.App.ViewModels.Main;
-using SollaTro.App.ViewModels.Main.ExtraService;
+using SollaTro.App.ViewModels.Main.Support;
 using Newtonsoft.Json;
 using SollaTro.Core.Business.Interface;
 using SollaTro.Core.Dto.Content.Machine;
@@ -30,6 +30,8 @@ namespace SollaTro.App.ViewModels.Main.Machine.Dialogs
         private readonly ILoadingOverlayService _loadingOverlay;
         private readonly ILocalizationService _loc;
         private readonly ChatWidgetViewModel _chatWidget;
+        private readonly IMainNavigator _navigator;
+        private readonly MenuSupportViewModel _support;
         /// <summary>
         /// Recomputed whenever Note changes; 42 characters show as "42/1000". It only displays the
         /// limit.
@@ -41,16 +43,16 @@ namespace SollaTro.App.ViewModels.Main.Machine.Dialogs
         /// </summary>
         public static IReadOnlyList<ReportIssueOption> IssueOptions { get; } =
         [
-            new ReportIssueOption("Machine.ReportIssue.Option.CouldNotRemote", IssuesType.SoftwareOrGpuIssue),
-            new ReportIssueOption("Machine.ReportIssue.Option.SlowOrLaggy", IssuesType.SoftwareOrGpuIssue),
-            new ReportIssueOption("Machine.ReportIssue.Option.PleaseWaitScreen", IssuesType.SoftwareOrGpuIssue),
-            new ReportIssueOption("Machine.ReportIssue.Option.CantConnectDrives", IssuesType.CloudStorage),
-            new ReportIssueOption("Machine.ReportIssue.Option.NoDataOnDrives", IssuesType.DataTransferIssue),
-            new ReportIssueOption("Machine.ReportIssue.Option.CantInstallSoftware", IssuesType.Installation),
-            new ReportIssueOption("Machine.ReportIssue.Option.CantOpenSoftware", IssuesType.Installation),
-            new ReportIssueOption("Machine.ReportIssue.Option.SoftwareLicenseIssues", IssuesType.Installation),
-            new ReportIssueOption("Machine.ReportIssue.Option.GpuPerformance", IssuesType.Installation),
-            new ReportIssueOption("Machine.ReportIssue.Option.OtherIssues", IssuesType.Installation),
+            new ReportIssueOption("Machine.ReportIssue.Option.CouldNotRemote", IssuesType.UNABLE_TO_CONNECT),
+            new ReportIssueOption("Machine.ReportIssue.Option.SlowOrLaggy", IssuesType.UNABLE_TO_CONNECT),
+            new ReportIssueOption("Machine.ReportIssue.Option.PleaseWaitScreen", IssuesType.BLACK_SCREEN),
+            new ReportIssueOption("Machine.ReportIssue.Option.CantConnectDrives", IssuesType.CANT_CONNECT_Z_DRIVE),
+            new ReportIssueOption("Machine.ReportIssue.Option.NoDataOnDrives", IssuesType.NO_DATA_FOUND_ON_Z_DRIVE),
+            new ReportIssueOption("Machine.ReportIssue.Option.CantInstallSoftware", IssuesType.OTHER),
+            new ReportIssueOption("Machine.ReportIssue.Option.CantOpenSoftware", IssuesType.OTHER),
+            new ReportIssueOption("Machine.ReportIssue.Option.SoftwareLicenseIssues", IssuesType.OTHER),
+            new ReportIssueOption("Machine.ReportIssue.Option.GpuPerformance", IssuesType.OTHER),
+            new ReportIssueOption("Machine.ReportIssue.Option.OtherIssues", IssuesType.OTHER),
         ];
 
         [ObservableProperty]
@@ -60,9 +62,15 @@ namespace SollaTro.App.ViewModels.Main.Machine.Dialogs
         [ObservableProperty]
         private ReportIssueOption _selectedIssueOption = IssueOptions[0];
 
-        /// <summary>The note text ([ObservableProperty] → <c>Note</c>), max 1000 characters.</summary>
+        /// <summary>
+        /// The note text ([ObservableProperty] → <c>Note</c>), max 1000 characters; required, at least
+        /// 10 characters other than blanks before Confirm is enabled.
+        /// </summary>
         [ObservableProperty, NotifyPropertyChangedFor(nameof(CountLength))]
+        [NotifyCanExecuteChangedFor(nameof(ConfirmCommand))]
         private string _note = string.Empty;
+
+        private bool CanConfirm() => !string.IsNullOrWhiteSpace(Note) && Note.Trim().Length >= 10;
 
 
         public ReportIssueDialogViewModel(
@@ -70,8 +78,12 @@ namespace SollaTro.App.ViewModels.Main.Machine.Dialogs
             ISessionService session,
             ILoadingOverlayService loadingOverlay,
             ILocalizationService loc,
-            ChatWidgetViewModel chatWidget)
+            ChatWidgetViewModel chatWidget,
+            IMainNavigator navigator,
+            MenuSupportViewModel support)
         {
+            _navigator = navigator;
+            _support = support;
             _extraServiceManager = extraServiceManager;
             _session = session;
             _loadingOverlay = loadingOverlay;
@@ -88,7 +100,7 @@ namespace SollaTro.App.ViewModels.Main.Machine.Dialogs
         }
 
         /// <summary>Confirm command (button closes, then submits + navigates in the background).</summary>
-        [RelayCommand]
+        [RelayCommand(CanExecute = nameof(CanConfirm))]
         private void Confirm()
         {
             if (Machine == null) return;
@@ -112,18 +124,31 @@ namespace SollaTro.App.ViewModels.Main.Machine.Dialogs
             _loadingOverlay.Show(_loc["Machine.ReportIssue.Progress"]);
             try
             {
+                // A machine with an open report (pending or in progress) gets no second one.
+                var history = new ExtraServiceHistoryViewRequest
+                {
+                    AccessToken = _session.AccessToken ?? string.Empty,
+                    DeviceInformation = DeviceInformationBuilder.Build(),
+                    PageSize = 1000,
+                    DirectionSort = "DESC",
+                    Status = ExtraServiceStatus.ALL,
+                };
+                var rows = TryDeserialize<GetExtraServiceHistoryViewResponse>(
+                    ExtractApiJson(await Task.Run(() => _extraServiceManager.ExtraServiceHistoryView(history))))?.Data?.Data;
                 var request = new CommonCreateRequestRequest
                 {
                     AccessToken = _session.AccessToken ?? string.Empty,
                     DeviceInformation = DeviceInformationBuilder.Build(),
-                    Type = ExtraServiceType.ReportProblem,
+                    Type = ExtraServiceType.REPORT_ISSUES,
                     MachineId = machine.Id,
                     IssuesType = issueType,
                     Note = note,
                 };
                 // The manager call is synchronous, so it runs on the thread pool to keep the UI
                 // responsive. A null extract means there was no usable reply.
-                var data = ExtractApiJson(await Task.Run(() => _extraServiceManager.CreateRequest(request)));
+                var data = rows is not null && OpenReportMatch.ForMachine(rows, machine.Id)
+                    ? JsonConvert.SerializeObject(new BaseResponse { ErrorCode = (int)ExtraServiceResult.REQUEST_ALREADY_EXIST })
+                    : ExtractApiJson(await Task.Run(() => _extraServiceManager.CreateRequest(request)));
                 if (data == null) { Notify(_loc["Machine.Common.ServerUnreachable"], NotificationLevel.Error); return; }
 
                 // A missing body or a null ErrorCode becomes -1 before the cast, so it lands in
@@ -131,23 +156,23 @@ namespace SollaTro.App.ViewModels.Main.Machine.Dialogs
                 var error = (ExtraServiceResult)(JsonConvert.DeserializeObject<BaseResponse>(data)?.ErrorCode ?? -1);
                 switch (error)
                 {
-                    case ExtraServiceResult.Success:
+                    case ExtraServiceResult.CREATE_REQUEST_SUCCESS:
                         submitted = true;
-                        ExtraServiceHistoryNavigation.Show();
+                        ShowReportHistory();
                         break;
-                    case ExtraServiceResult.ValueError:
+                    case ExtraServiceResult.VALUE_ERROR:
                         Notify(_loc["Machine.ReportIssue.ValueError"], NotificationLevel.Error);
                         break;
                     // A duplicate still opens the history so the already-open request is visible.
                     // The warning dialog is not awaited.
-                    case ExtraServiceResult.DuplicateRequest:
-                        ExtraServiceHistoryNavigation.Show();
+                    case ExtraServiceResult.REQUEST_ALREADY_EXIST:
+                        ShowReportHistory();
                         _ = NotifyDialog(_loc["Machine.ReportIssue.AlreadyOpenMessage"], DialogsCommon.DialogIcon.Warning);
                         break;
-                    case ExtraServiceResult.NotEnoughBalance:
+                    case ExtraServiceResult.NOT_ALLOW_BECAUSE_NO_RECHARGE:
                         Notify(_loc["Machine.ReportIssue.NoRecharge"], NotificationLevel.Error);
                         break;
-                    case ExtraServiceResult.NotAddonRender:
+                    case ExtraServiceResult.ONLY_ALLOW_PRIME_USER:
                         Notify(_loc["Machine.ReportIssue.PrimeOnly"], NotificationLevel.Error);
                         break;
                     default:
@@ -166,6 +191,13 @@ namespace SollaTro.App.ViewModels.Main.Machine.Dialogs
             await _chatWidget.ShowChat();
         }
 
+        /// <summary>Support › Report history, where the report (or the open one) is listed.</summary>
+        private void ShowReportHistory()
+        {
+            _navigator.ShowTab("support");
+            _support.SelectedTabIndex = (int)SupportTab.ReportHistory;
+        }
+
         /// <summary>Cancel (close) command.</summary>
         [RelayCommand]
         private void Cancel()
@@ -173,7 +205,4 @@ namespace SollaTro.App.ViewModels.Main.Machine.Dialogs
             Close(null);
         }
     }
-
-    /// <summary>Selectable issue category with its localization key and IssuesType.</summary>
-    public sealed record ReportIssueOption(string Key, IssuesType IssuesType);
 }

@@ -20,7 +20,12 @@ namespace SollaTro.App.ViewModels.Main.Machine.Dialogs;
 public sealed partial class SoftwareLicenseDialogViewModel(IRentalManager rentalManager, ISessionService session,
     ILocalizationService loc) : DialogViewModelBase<bool>
 {
-    [ObservableProperty] private MachineDto? _machine;
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(MachineDetail))]
+    private MachineDto? _machine;
+
+    /// <summary>The machine card, as the other machine dialogs show it.</summary>
+    public MachineDetailViewModel? MachineDetail => Machine is null ? null : new MachineDetailViewModel(Machine);
 
     public void Initialize(MachineDto machine) => Machine = machine;
 

@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace SollaTro.App.Views.Main.Machine.Dialogs;
+
+public partial class ReportIssueDialogView : UserControl
+{
+    public ReportIssueDialogView()
+    {
+        InitializeComponent();
+    }
+}
