@@ -53,8 +53,8 @@ public sealed class Snapshot
 
     public int Id { get; init; }
     public int MachineId { get; init; }
-    public string Name { get; init; } = "";
-    public string Description { get; init; } = "";
+    public string Name { get; set; } = "";
+    public string Description { get; set; } = "";
     public DateTime CreatedAt { get; init; } = DateTime.UtcNow;
 }
 

@@ -546,7 +546,7 @@ api.MapPost("/rental/license", async (HttpRequest req) =>
     return Ok(null);
 });
 
-// Snapshots of the caller's machines: listed, checked, taken and restored while the machine is off.
+// Snapshots of the caller's machines: listed, checked, taken and restored while the machine is off; renamed at any time.
 object SnapshotJson(Snapshot s) => new { id = s.Id, machineId = s.MachineId, name = s.Name, description = s.Description, status = Snapshot.Succeed, loadingProgress = 0 };
 
 string? SnapshotRefusal(RentedMachine machine) =>
@@ -589,7 +589,7 @@ api.MapPost("/machine-snapshot", async (HttpRequest req) =>
     return Ok(null);
 });
 
-foreach (var action in new[] { "restore", "remove" })
+foreach (var action in new[] { "restore", "remove", "update" })
 {
     api.MapPost("/machine-snapshot/" + action, async (HttpRequest req) =>
     {
@@ -602,6 +602,11 @@ foreach (var action in new[] { "restore", "remove" })
             var machine = machines.Machines.FirstOrDefault(m => m.Id == snapshot?.MachineId && m.UserId == user.Id);
             if (snapshot is null || machine is null) return Fail("rental.machine_not_found", "No such snapshot.");
             if (action == "remove") machines.Snapshots.Remove(snapshot);
+            else if (action == "update")
+            {
+                snapshot.Name = input.Str("name") ?? snapshot.Name;
+                snapshot.Description = input.Str("description") ?? snapshot.Description;
+            }
             else if (machine.Status != RentedMachine.Off) return Fail("rental.invalid_state", "Shut the machine down first.");
         }
         return Ok(null);

@@ -92,6 +92,9 @@ public sealed partial class RemoteDesktopSessionViewModel : ViewModelBase
         if (existing is not null)
         {
             SetSelectedSshTab(existing);
+            // A tab whose session ended connects again.
+            if (!existing.IsConnected)
+                existing.ReconnectCommand.Execute(null);
             return;
         }
 

@@ -56,7 +56,7 @@ public sealed partial class SshTabViewModel : ViewModelBase
 
     public long MachineId { get; }
     public string MachineName { get; }
-    public string Title => $"SSH {MachineId}";
+    public string Title => $"SSH {MachineName}";
     public SshConnectionInfo Connection { get; }
 
     /// <summary>

@@ -28,6 +28,8 @@ public sealed partial class SnapshotMachineDialogViewModel : DialogViewModelBase
     private readonly ILocalizationService _loc;
     private readonly IServiceProvider _services;
     private MachineDto? _machine;
+    /// <summary>The snapshot the form modifies (row menu Modify), or null while it creates one.</summary>
+    private int? _modifyingId;
 
     [ObservableProperty] private MachineDetailViewModel? _machineDetail;
     [ObservableProperty] private bool _isCreateMode;
@@ -91,12 +93,17 @@ public sealed partial class SnapshotMachineDialogViewModel : DialogViewModelBase
     }
 
     [RelayCommand]
-    private void ShowCreate() => IsCreateMode = true;
+    private void ShowCreate()
+    {
+        _modifyingId = null;
+        IsCreateMode = true;
+    }
 
     [RelayCommand]
     private void CancelCreate()
     {
         IsCreateMode = false;
+        _modifyingId = null;
         SnapshotName = SnapshotDescription = string.Empty;
     }
 
@@ -109,8 +116,13 @@ public sealed partial class SnapshotMachineDialogViewModel : DialogViewModelBase
             Notify(_loc["Machine.Snapshot.Required"], NotificationLevel.Warning);
             return;
         }
-        var request = Stamp(new SnapshotCreateRequest { MachineId = _machine.Id, Name = SnapshotName.Trim(), Description = SnapshotDescription.Trim() });
-        if (Report(await Task.Run(() => _snapshots.CreateSnapshot(request)), "Machine.Snapshot.Created"))
+        // The same form saves a modified name and description (machine-snapshot/update).
+        var saved = _modifyingId is { } id
+            ? Report(await Task.Run(() => _snapshots.UpdateSnapshot(Stamp(new SnapshotUpdateRequest
+                { Id = id, Name = SnapshotName.Trim(), Description = SnapshotDescription.Trim() }))), "Machine.Snapshot.Modified")
+            : Report(await Task.Run(() => _snapshots.CreateSnapshot(Stamp(new SnapshotCreateRequest
+                { MachineId = _machine.Id, Name = SnapshotName.Trim(), Description = SnapshotDescription.Trim() }))), "Machine.Snapshot.Created");
+        if (saved)
             CancelCreate();
         await Refresh();
     }
@@ -124,10 +136,18 @@ public sealed partial class SnapshotMachineDialogViewModel : DialogViewModelBase
         await Refresh();
     }
 
-    /// <summary>The row menu (SnapshotDto.GetMenuContext); remove asks first.</summary>
+    /// <summary>The row menu (SnapshotDto.GetMenuContext): modify opens the form on the snapshot; remove asks first.</summary>
     [RelayCommand]
     private async Task ContextMenuItem(SnapshotContextMenuDto item)
     {
+        if (item.TypeContextMenu == SnapshotContextMenuEnum.MODIFY && Snapshots.FirstOrDefault(s => s.Id == item.SnapshotId) is { } snapshot)
+        {
+            SnapshotName = snapshot.Name ?? string.Empty;
+            SnapshotDescription = snapshot.Description ?? string.Empty;
+            _modifyingId = snapshot.Id;
+            IsCreateMode = true;
+            return;
+        }
         if (item.TypeContextMenu != SnapshotContextMenuEnum.REMOVE) return;
         if (!await Confirm("Machine.Snapshot.RemoveTitle", "Machine.Snapshot.RemoveMessage")) return;
         var request = Stamp(new SnapshotRemoveRequest { Id = item.SnapshotId });
