@@ -158,6 +158,7 @@ public partial class App : Application
         services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.MachineReadyDialogViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.CloneMachineDialogViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.ReportIssueDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Machine.Dialogs.MachineBillDialogViewModel>();
 
         // Transfer
         services.AddSingleton<SollaTro.Core.Business.Interface.ITransferWithImageManager, SollaTro.Core.Business.TransferWithImageManager>();

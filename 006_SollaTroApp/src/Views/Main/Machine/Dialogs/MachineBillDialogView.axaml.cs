@@ -8,7 +8,7 @@ namespace SollaTro.App.Views.Main.Machine.Dialogs;
 
 // View for machine billing. Code-behind is limited to navigating the WebView
 // with pre-rendered HTML produced by the view-model.
-public class MachineBillDialogView : UserControl
+public partial class MachineBillDialogView : UserControl
 {
     private NativeWebView _invoiceWebView;
     private string _pendingInvoiceHtml;
@@ -23,11 +23,6 @@ public class MachineBillDialogView : UserControl
             _invoiceWebView.NavigationCompleted += OnInvoiceNavigationCompleted;
         }
         DataContextChanged += OnDataContextChanged;
-    }
-
-    private void InitializeComponent()
-    {
-        AvaloniaXamlLoader.Load(this);
     }
 
     private void OnDataContextChanged(object sender, EventArgs e)
