@@ -44,6 +44,14 @@ public sealed class MachineDialogTests(StandIn standIn)
         Assert.Equal("Before update", row.Name);
         Assert.False(snap.IsCreateMode);
 
+        await snap.ContextMenuItemCommand.ExecuteAsync(row.GetMenuContext.Single(i => i.TypeContextMenu == SnapshotContextMenuEnum.MODIFY));
+        Assert.True(snap.IsCreateMode);
+        Assert.Equal("Clean install", snap.SnapshotDescription);
+        snap.SnapshotName = "After update";
+        await snap.CreateSnapshotCommand.ExecuteAsync(null);
+        row = Assert.Single(snap.Snapshots);
+        Assert.Equal(("After update", "Clean install"), (row.Name, row.Description));
+
         var restore = snap.RestoreSnapshotCommand.ExecuteAsync(row.Id);
         Assert.IsType<ConfirmSnapshotActionDialogViewModel>(dialogs.CurrentDialog).ConfirmCommand.Execute(null);
         await restore;
@@ -67,6 +75,7 @@ public sealed class MachineDialogTests(StandIn standIn)
 
         var menu = Menu(machines, TypeMachineContextMenuEnum.ACTIVATE_LICENSE);
         var license = Assert.IsType<SoftwareLicenseDialogViewModel>(dialogs.CurrentDialog);
+        Assert.Equal("Licence box", license.MachineDetail!.ComputerName);
         await license.ToggleSoftwareLicenseCommand.ExecuteAsync(null);
         Assert.Same(license, dialogs.CurrentDialog);
         license.CloseCommand.Execute(null);
@@ -94,6 +103,23 @@ public sealed class MachineDialogTests(StandIn standIn)
         ready.ConnectCommand.Execute(null);
         await WaitUntil(() => dialogs.CurrentDialog is ConnectMachineDialogViewModel);
         dialogs.CloseCurrent();
+        await StandIn.CloseAsync(services);
+    });
+
+    [Fact]
+    public Task Machine_bill_shows_the_invoice_of_the_billing_record() => OnUi(async () =>
+    {
+        var (services, user) = await standIn.SignInAsync();
+        (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/billing",
+            new { userName = user, code = "B-BILL-1", machineName = "Billed box", amount = 3 })).EnsureSuccessStatusCode();
+
+        var bill = services.GetRequiredService<MachineBillDialogViewModel>();
+        await bill.InitializeAsync("B-BILL-1");
+
+        Assert.True(bill.IsInvoiceReady);
+        Assert.Contains("Billed box", bill.InvoiceHtml);
+        await bill.InitializeAsync("B-NONE");
+        Assert.Equal(("The invoice could not be loaded.", false), (bill.ErrorMessage, bill.IsInvoiceReady));
         await StandIn.CloseAsync(services);
     });
 }

@@ -100,4 +100,20 @@ public sealed class MachineListTests(StandIn standIn)
         Assert.Equal(MachineStatus.OFF, machines.Machines[0].Status);
         await StandIn.CloseAsync(services);
     });
+
+    [Fact]
+    public Task A_shutdown_by_the_server_shows_in_the_list_without_a_refresh() => OnUi(async () =>
+    {
+        var (services, _) = await standIn.SignInAsync();
+        var machines = await CreateMachineAsync(services, await AddPackageAsync(standIn), "Server box");
+        await machines.BootCommand.ExecuteAsync(machines.Machines[0]);
+        Assert.Equal(MachineStatus.RUNNING, machines.Machines[0].Status);
+
+        (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/machine-status",
+            new { machineId = machines.Machines[0].Id, status = (int)MachineStatus.OFF })).EnsureSuccessStatusCode();
+
+        await WaitUntil(() => machines.Machines[0].Status == MachineStatus.OFF);
+        Assert.Equal(0, machines.RunningCount);
+        await StandIn.CloseAsync(services);
+    });
 }

@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App.Services.Dialog;
-using SollaTro.App.Services.Ssh;
 using SollaTro.App.ViewModels.Main.Machine;
 using SollaTro.App.ViewModels.Main.Machine.Dialogs;
 using SollaTro.Tests.Shell;
@@ -41,6 +40,14 @@ public sealed class RemoteAccessTests(StandIn standIn)
         var tab = Assert.Single(sessions.Tabs);
         Assert.Same(tab, sessions.SelectedTab);
         Assert.Equal(("127.0.0.1", 3389, RemoteDesktopProtocol.Rdp), (tab.Connection.Host, tab.Connection.Port, tab.Connection.Protocol));
+
+        // A dialog opened over the tab hides its native RDP window until it closes.
+        Assert.True(tab.IsRdpHostVisible);
+        var settings = machines.MenuActionCommand.ExecuteAsync(machines.MenuItems(machines.Machines[0])[0]);
+        Assert.False(tab.IsRdpHostVisible);
+        dialogs.CloseCurrent();
+        await settings;
+        Assert.True(tab.IsRdpHostVisible);
         await StandIn.CloseAsync(services);
     });
 
@@ -58,8 +65,10 @@ public sealed class RemoteAccessTests(StandIn standIn)
 
         var tab = Assert.Single(services.GetRequiredService<RemoteDesktopSessionViewModel>().SshTabs);
         Assert.True(tab.IsSelected);
-        using var session = new SshShellSession();
-        await session.ConnectAsync(tab.Connection, 80, 24);
+        Assert.Equal("SSH Linux box", tab.Title);
+        var window = Show(tab);
+        await WaitUntil(() => tab.IsConnected);
+        window.Close();
         await StandIn.CloseAsync(services);
     });
 }
