@@ -52,22 +52,32 @@ public sealed class RemoteAccessTests(StandIn standIn)
     });
 
     [Fact]
-    public Task Connect_opens_an_ssh_tab_whose_session_signs_in_to_the_loopback_sshd() => OnUi(async () =>
+    public Task Connect_opens_an_ssh_tab_whose_session_signs_in_to_the_loopback_sshd_and_a_dead_tab_connects_again() => OnUi(async () =>
     {
         var (services, _) = await standIn.SignInAsync();
         var (machines, dialogs) = await RunningMachineAsync(standIn, services, 2, "Linux box");
 
-        var connect = machines.ConnectCommand.ExecuteAsync(machines.Machines[0]);
-        var dialog = Assert.IsType<ConnectSshDialogViewModel>(dialogs.CurrentDialog);
-        Assert.Equal(("127.0.0.1", SyncHosts.Get("SFTP_PORT"), SyncHosts.User), (dialog.Ip, dialog.Port, dialog.User));
-        dialog.ConnectCommand.Execute(null);
-        await connect;
+        async Task Connect()
+        {
+            var connect = machines.ConnectCommand.ExecuteAsync(machines.Machines[0]);
+            var dialog = Assert.IsType<ConnectSshDialogViewModel>(dialogs.CurrentDialog);
+            Assert.Equal(("127.0.0.1", SyncHosts.Get("SFTP_PORT"), SyncHosts.User), (dialog.Ip, dialog.Port, dialog.User));
+            dialog.ConnectCommand.Execute(null);
+            await connect;
+        }
 
+        await Connect();
         var tab = Assert.Single(services.GetRequiredService<RemoteDesktopSessionViewModel>().SshTabs);
         Assert.True(tab.IsSelected);
         Assert.Equal("SSH Linux box", tab.Title);
+        // The loopback account is SFTP-only: its shell signs in, then the server ends it.
+        var sessions = 0;
+        tab.PropertyChanged += (_, e) => sessions += e.PropertyName == nameof(tab.IsConnected) && tab.IsConnected ? 1 : 0;
         var window = Show(tab);
-        await WaitUntil(() => tab.IsConnected);
+        await WaitUntil(() => sessions == 1 && !tab.IsConnected);
+
+        await Connect();
+        await WaitUntil(() => sessions == 2);
         window.Close();
         await StandIn.CloseAsync(services);
     });
