@@ -21,7 +21,11 @@ public sealed class RemoteAccessTests(StandIn standIn)
     {
         var machines = await MachineListTests.CreateMachineAsync(services, await MachineListTests.AddPackageAsync(standIn, osId: osId), name);
         await machines.BootCommand.ExecuteAsync(machines.Machines[0]);
-        return (machines, (DialogService)services.GetRequiredService<IDialogService>());
+        var dialogs = (DialogService)services.GetRequiredService<IDialogService>();
+        // The realtime "running" status raises the machine-ready popup; it is closed before the test goes on.
+        await WaitUntil(() => dialogs.CurrentDialog is MachineReadyDialogViewModel);
+        dialogs.CloseCurrent();
+        return (machines, dialogs);
     }
 
     [Fact]
