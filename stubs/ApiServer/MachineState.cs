@@ -32,7 +32,7 @@ public sealed class RentedMachine
     public int Id { get; init; }
     public int UserId { get; init; }
     public string Name { get; set; } = "";
-    public Package Package { get; init; } = new();
+    public Package Package { get; set; } = new();
     public int OperatingSystem { get; init; }
     public string OsVersion { get; init; } = "";
     public int Status { get; set; } = Off;
@@ -53,8 +53,8 @@ public sealed class Snapshot
 
     public int Id { get; init; }
     public int MachineId { get; init; }
-    public string Name { get; init; } = "";
-    public string Description { get; init; } = "";
+    public string Name { get; set; } = "";
+    public string Description { get; set; } = "";
     public DateTime CreatedAt { get; init; } = DateTime.UtcNow;
 }
 

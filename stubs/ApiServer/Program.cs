@@ -446,6 +446,43 @@ api.MapPost("/rental/settings", async (HttpRequest req) =>
     return Ok(null);
 });
 
+// Clone: copies of an off machine (its package and system), listed off; change package: an off or saved machine
+// moves to another package.
+api.MapPost("/rental/clone", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+    {
+        if (machine.Status != RentedMachine.Off) return Fail("rental.invalid_state", "Shut the machine down first.");
+        for (var i = 1; i <= Math.Max(1, input.Int("numberOfCopy") ?? 1); i++)
+            machines.Machines.Add(new RentedMachine
+            {
+                Id = store.NextId(), UserId = user.Id, Name = $"{machine.Name} ({i})", Package = machine.Package,
+                OperatingSystem = machine.OperatingSystem, OsVersion = machine.OsVersion,
+            });
+    }
+    return Ok(new { cloneImageResult = 1 });
+});
+
+api.MapPost("/rental/change-package", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+    {
+        var package = machines.Packages.FirstOrDefault(p => p.Id == input.Str("packageId"));
+        if (package is null) return Fail("rental.invalid_request", "Unknown package.");
+        if (machine.Status != RentedMachine.Off) return Fail("rental.invalid_state", "Shut the machine down first.");
+        machine.Package = package;
+    }
+    return Ok(null);
+});
+
 // Fixed rental: buy (fixed-rental/) or extend (renewal-machine) a period for the listed machines, paid from
 // the balance; deactivate returns them to hourly rental.
 int PeriodHours(int? period) => period switch { 1 => 168, 2 => 720, 3 => 24, 4 => 6, 5 => 3, _ => 1 };
@@ -467,7 +504,7 @@ async Task<IResult> BuyFixedRental(HttpRequest req, int? period, int? units, IEn
             m.FixedRental = true;
             m.EndDate = (m.EndDate > DateTime.UtcNow ? m.EndDate.Value : DateTime.UtcNow).AddHours(hours);
         }
-        return Ok(new { fixedRental = true, packageId = owned[0].Package.Id });
+        return Ok(new { fixedRental = true, packageId = owned[0].Package.Id, endDate = owned[0].EndDate });
     }
 }
 
@@ -531,7 +568,7 @@ api.MapPost("/rental/license", async (HttpRequest req) =>
     return Ok(null);
 });
 
-// Snapshots of the caller's machines: listed, checked, taken and restored while the machine is off.
+// Snapshots of the caller's machines: listed, checked, taken and restored while the machine is off; renamed at any time.
 object SnapshotJson(Snapshot s) => new { id = s.Id, machineId = s.MachineId, name = s.Name, description = s.Description, status = Snapshot.Succeed, loadingProgress = 0 };
 
 string? SnapshotRefusal(RentedMachine machine) =>
@@ -574,7 +611,7 @@ api.MapPost("/machine-snapshot", async (HttpRequest req) =>
     return Ok(null);
 });
 
-foreach (var action in new[] { "restore", "remove" })
+foreach (var action in new[] { "restore", "remove", "update" })
 {
     api.MapPost("/machine-snapshot/" + action, async (HttpRequest req) =>
     {
@@ -587,6 +624,11 @@ foreach (var action in new[] { "restore", "remove" })
             var machine = machines.Machines.FirstOrDefault(m => m.Id == snapshot?.MachineId && m.UserId == user.Id);
             if (snapshot is null || machine is null) return Fail("rental.machine_not_found", "No such snapshot.");
             if (action == "remove") machines.Snapshots.Remove(snapshot);
+            else if (action == "update")
+            {
+                snapshot.Name = input.Str("name") ?? snapshot.Name;
+                snapshot.Description = input.Str("description") ?? snapshot.Description;
+            }
             else if (machine.Status != RentedMachine.Off) return Fail("rental.invalid_state", "Shut the machine down first.");
         }
         return Ok(null);
@@ -1204,6 +1246,21 @@ test.MapPost("/packages", async (HttpRequest req) =>
     };
     lock (store.Gate) machines.Packages.Add(package);
     return Ok(new { id = package.Id });
+});
+
+// A machine's status as the server changes it on its own (e.g. a shutdown): stored and sent as a realtime event.
+test.MapPost("/machine-status", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    RentedMachine? machine;
+    lock (store.Gate)
+    {
+        machine = machines.Machines.FirstOrDefault(m => m.Id == input.Int("machineId"));
+        if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+        machine.Status = input.Int("status") ?? machine.Status;
+    }
+    await events.MachineStatusChanged(machine.UserId, machine.Id, machine.Status);
+    return Ok(null);
 });
 
 // Marks a machine's software licence paid (the only way it can be switched on).

@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App.Services.Dialog;
-using SollaTro.App.Services.Ssh;
 using SollaTro.App.ViewModels.Main.Machine;
 using SollaTro.App.ViewModels.Main.Machine.Dialogs;
 using SollaTro.Tests.Shell;
@@ -22,7 +21,11 @@ public sealed class RemoteAccessTests(StandIn standIn)
     {
         var machines = await MachineListTests.CreateMachineAsync(services, await MachineListTests.AddPackageAsync(standIn, osId: osId), name);
         await machines.BootCommand.ExecuteAsync(machines.Machines[0]);
-        return (machines, (DialogService)services.GetRequiredService<IDialogService>());
+        var dialogs = (DialogService)services.GetRequiredService<IDialogService>();
+        // The realtime "running" status raises the machine-ready popup; it is closed before the test goes on.
+        await WaitUntil(() => dialogs.CurrentDialog is MachineReadyDialogViewModel);
+        dialogs.CloseCurrent();
+        return (machines, dialogs);
     }
 
     [Fact]
@@ -41,25 +44,45 @@ public sealed class RemoteAccessTests(StandIn standIn)
         var tab = Assert.Single(sessions.Tabs);
         Assert.Same(tab, sessions.SelectedTab);
         Assert.Equal(("127.0.0.1", 3389, RemoteDesktopProtocol.Rdp), (tab.Connection.Host, tab.Connection.Port, tab.Connection.Protocol));
+
+        // A dialog opened over the tab hides its native RDP window until it closes.
+        Assert.True(tab.IsRdpHostVisible);
+        var settings = machines.MenuActionCommand.ExecuteAsync(machines.MenuItems(machines.Machines[0])[0]);
+        Assert.False(tab.IsRdpHostVisible);
+        dialogs.CloseCurrent();
+        await settings;
+        Assert.True(tab.IsRdpHostVisible);
         await StandIn.CloseAsync(services);
     });
 
     [Fact]
-    public Task Connect_opens_an_ssh_tab_whose_session_signs_in_to_the_loopback_sshd() => OnUi(async () =>
+    public Task Connect_opens_an_ssh_tab_whose_session_signs_in_to_the_loopback_sshd_and_a_dead_tab_connects_again() => OnUi(async () =>
     {
         var (services, _) = await standIn.SignInAsync();
         var (machines, dialogs) = await RunningMachineAsync(standIn, services, 2, "Linux box");
 
-        var connect = machines.ConnectCommand.ExecuteAsync(machines.Machines[0]);
-        var dialog = Assert.IsType<ConnectSshDialogViewModel>(dialogs.CurrentDialog);
-        Assert.Equal(("127.0.0.1", SyncHosts.Get("SFTP_PORT"), SyncHosts.User), (dialog.Ip, dialog.Port, dialog.User));
-        dialog.ConnectCommand.Execute(null);
-        await connect;
+        async Task Connect()
+        {
+            var connect = machines.ConnectCommand.ExecuteAsync(machines.Machines[0]);
+            var dialog = Assert.IsType<ConnectSshDialogViewModel>(dialogs.CurrentDialog);
+            Assert.Equal(("127.0.0.1", SyncHosts.Get("SFTP_PORT"), SyncHosts.User), (dialog.Ip, dialog.Port, dialog.User));
+            dialog.ConnectCommand.Execute(null);
+            await connect;
+        }
 
+        await Connect();
         var tab = Assert.Single(services.GetRequiredService<RemoteDesktopSessionViewModel>().SshTabs);
         Assert.True(tab.IsSelected);
-        using var session = new SshShellSession();
-        await session.ConnectAsync(tab.Connection, 80, 24);
+        Assert.Equal("SSH Linux box", tab.Title);
+        // The loopback account is SFTP-only: its shell signs in, then the server ends it.
+        var sessions = 0;
+        tab.PropertyChanged += (_, e) => sessions += e.PropertyName == nameof(tab.IsConnected) && tab.IsConnected ? 1 : 0;
+        var window = Show(tab);
+        await WaitUntil(() => sessions == 1 && !tab.IsConnected);
+
+        await Connect();
+        await WaitUntil(() => sessions == 2);
+        window.Close();
         await StandIn.CloseAsync(services);
     });
 }
