@@ -1,34 +1,56 @@
-using CommunityToolkit.Mvvm.ComponentModel;
+using SollaTro.App.Services.Localization;
 using SollaTro.App.ViewModels.Main.Recharge;
 
 namespace SollaTro.App.ViewModels.Main.Promotion;
 
 /// <summary>
-/// Представляет вкладки меню промоакций (акции / партнерская программа / купоны).
+/// Представляет вкладки меню промоакций (акции / партнерская программа).
 /// </summary>
-public sealed partial class MenuPromotionViewModel : ViewModelBase, ITabLifecycle
+public class MenuPromotionViewModel : ViewModelBase, ITabLifecycle
 {
-	[ObservableProperty]
-	[NotifyPropertyChangedFor(nameof(SelectedTabIndex), nameof(IsPromotionTab), nameof(IsAffiliateTab), nameof(IsCouponTab))]
-	private PromotionTab _selectedTab;
+	/// <summary>
+	/// Requires LocalizationService to be set; a null service fails on the first lookup.
+	/// </summary>
+	public string this[string key] => this.LocalizationService![key];
+
+	private ILocalizationService? LocalizationService { get; }
+
+	private int selectedTabIndex;
 
 	/// <summary>
-	/// Индекс выбранной вкладки: 0 — акции, 1 — партнерская программа, 2 — купоны.
+	/// Индекс выбранной вкладки: 0 — акции, 1 — партнерская программа.
 	/// </summary>
 	public int SelectedTabIndex
 	{
-		get => (int)SelectedTab;
-		set => SelectedTab = (PromotionTab)value;
+		get => this.selectedTabIndex;
+		set
+		{
+			// Dependent flags are notified only when the index actually changes; any value other
+			// than 0 or 1 leaves both flags false.
+			if (this.SetProperty(ref this.selectedTabIndex, value))
+			{
+				this.OnPropertyChanged(nameof(this.IsPromotionTab));
+				this.OnPropertyChanged(nameof(this.IsAffiliateTab));
+				this.OnPropertyChanged(nameof(this.IsCouponTab));
+				this.OnTabActivated();
+			}
+		}
 	}
 
-	public bool IsPromotionTab => SelectedTab == PromotionTab.Promotion;
+	/// <summary>The tab by name (EarnMorePointViewModel opens the promotions tab through it).</summary>
+	public PromotionTab SelectedTab { get => (PromotionTab)this.SelectedTabIndex; set => this.SelectedTabIndex = (int)value; }
 
-	public bool IsAffiliateTab => SelectedTab == PromotionTab.Affiliate;
-
-	public bool IsCouponTab => SelectedTab == PromotionTab.Coupon;
+	public bool IsPromotionTab => this.selectedTabIndex == 0;
 
 	/// <summary>
-	/// Вкладка «Акции»: coupons and vouchers to get, and the user's own.
+	/// Вкладка «Партнерская программа».
+	/// </summary>
+	public bool IsAffiliateTab => this.selectedTabIndex == 1;
+
+	public bool IsCouponTab => this.selectedTabIndex == 2;
+
+	/// <summary>
+	/// Вкладка «Акции».
 	/// </summary>
 	public CouponVoucher2026ViewModel Promotion { get; }
 
@@ -39,29 +61,19 @@ public sealed partial class MenuPromotionViewModel : ViewModelBase, ITabLifecycl
 
 	public CouponViewModel Coupon { get; }
 
-	public MenuPromotionViewModel(CouponVoucher2026ViewModel promotion, AffiliateViewModel affiliate, CouponViewModel coupon)
+	public MenuPromotionViewModel(ILocalizationService? localizationService, CouponVoucher2026ViewModel promotion, AffiliateViewModel affiliate, CouponViewModel coupon)
 	{
-		Promotion = promotion;
-		Affiliate = affiliate;
-		Coupon = coupon;
+		this.LocalizationService = localizationService;
+		this.Promotion = promotion;
+		this.Affiliate = affiliate;
+		this.Coupon = coupon;
 	}
-
-	public void OnTabActivated() => OnSelectedTabChanged(SelectedTab);
 
 	/// <summary>Each tab loads when it is shown.</summary>
-	partial void OnSelectedTabChanged(PromotionTab value)
+	public void OnTabActivated() => _ = this.selectedTabIndex switch
 	{
-		switch (value)
-		{
-			case PromotionTab.Promotion:
-				_ = Promotion.LoadAsync();
-				break;
-			case PromotionTab.Affiliate:
-				_ = Affiliate.LoadAsync();
-				break;
-			case PromotionTab.Coupon:
-				_ = Coupon.LoadHistoryAsync();
-				break;
-		}
-	}
+		0 => this.Promotion.LoadAsync(),
+		1 => this.Affiliate.LoadAsync(),
+		_ => this.Coupon.LoadHistoryAsync(),
+	};
 }
