@@ -196,6 +196,9 @@ public partial class App : Application
         services.AddSingleton<SollaTro.App.ViewModels.Main.Api.MenuApiViewModel>();
         Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.IExtraServiceManager, SollaTro.Core.Business.ExtraServiceManager>(services);
         services.AddSingleton<SollaTro.App.ViewModels.Main.ExtraService.ServiceHistoryViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.ExtraService.MenuExtraServiceViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.ExtraService.Dialogs.PopupAddExtraServiceViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.ExtraService.Dialogs.PopupIntroExtraServiceViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.StakingPoint.HistoryStakingPointViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.StakingPoint.StakingPointViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Support.ChatWidgetViewModel>();

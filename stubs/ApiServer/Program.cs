@@ -953,7 +953,8 @@ api.MapPost("/developer/restriction/remove", async (HttpRequest req) =>
 app.MapGet("/ip", (HttpContext ctx) => Results.Text(ctx.Connection.RemoteIpAddress?.MapToIPv4().ToString() ?? ""));
 
 // Extra services: a request (or issue report, type 8) is recorded as pending; the same pending type for the same
-// machine is refused as a duplicate.
+// machine is refused as a duplicate, and one whose type needs a value (storage, ports, package, licence) without it
+// is refused as empty. A port is taken while an open-port request (type 3) that is not rejected or closed lists it.
 api.MapGet("/extra-service", async (HttpRequest req) =>
 {
     var input = await Input.Read(req);
@@ -972,6 +973,13 @@ api.MapGet("/extra-service", async (HttpRequest req) =>
     }
 });
 
+api.MapMethods("/extra-service/port-available/{port:int}", getOrPost, async (HttpRequest req, int port) =>
+{
+    if (await Bearer(req) is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(new { port, available = !money.ServiceRequests.Any(r => r.Type == 3 && r.Status <= 3 && (r.Details ?? "").Split(',').Contains(port.ToString())) });
+});
+
 api.MapPost("/extra-service", async (HttpRequest req) =>
 {
     var input = await Input.Read(req);
@@ -981,6 +989,8 @@ api.MapPost("/extra-service", async (HttpRequest req) =>
     var machineId = input.Int("machineId") is > 0 and var id ? id : (int?)null;
     lock (store.Gate)
     {
+        if (type is >= 1 and <= 7 and not 4 and not 5 && string.IsNullOrEmpty(input.Str("value")))
+            return Fail("catalog.invalid_value", "The request holds no value for its service.");
         if (money.ServiceRequests.Any(r => r.UserId == user.Id && r.Type == type && r.MachineId == machineId && r.Status == 1 && type != 8))
             return Fail("catalog.extra_service_already_exists", "The same request is already pending.");
         money.ServiceRequests.Add(new ServiceRequest(store.NextId(), user.Id, type, machineId, input.Str("value"), input.Str("note"), DateTime.UtcNow));

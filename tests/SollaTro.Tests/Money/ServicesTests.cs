@@ -99,7 +99,7 @@ public sealed class ServicesTests(StandIn standIn)
 
                 var shell = services.GetRequiredService<MainShellViewModel>();
                 shell.ShowTab("extraService");
-                var history = Assert.IsType<ServiceHistoryViewModel>(shell.CurrentView);
+                var history = Assert.IsType<MenuExtraServiceViewModel>(shell.CurrentView).History;
                 var window = HeadlessApp.Show(history);
                 await HeadlessApp.WaitUntil(() => history.Items.Count == 1 && !history.IsRefreshing);
                 Assert.Equal((1, "more room"), (history.Items[0].Status, history.Items[0].Message));

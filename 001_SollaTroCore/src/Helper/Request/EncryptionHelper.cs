@@ -613,6 +613,7 @@ namespace SollaTro.Core.Helper.Request
                 "rental.balance_not_enough" => 2,
                 "rental.machine_not_found" => 3,
                 "rental.forbidden" => 3,
+                "catalog.invalid_value" => 1,
                 "catalog.extra_service_already_exists" => 2,
                 "rental.invalid_state" => 5,
                 _ => 0

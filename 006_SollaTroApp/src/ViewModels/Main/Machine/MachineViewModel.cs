@@ -254,6 +254,7 @@ public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRe
         .. machine.FixedRental ? [Menu(machine, TypeMachineContextMenuEnum.DEACTIVE)] : Array.Empty<MachineItemContextMenuDto>(),
         Menu(machine, TypeMachineContextMenuEnum.SNAPSHOT),
         Menu(machine, TypeMachineContextMenuEnum.ACTIVATE_LICENSE),
+        Menu(machine, TypeMachineContextMenuEnum.OPEN_PORT),
         Menu(machine, TypeMachineContextMenuEnum.RESET),
         Menu(machine, TypeMachineContextMenuEnum.REMOVE),
     ];
@@ -292,6 +293,9 @@ public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRe
                 var license = _services.GetRequiredService<SoftwareLicenseDialogViewModel>();
                 license.Initialize(machine);
                 await _dialogs.ShowAsync(license);
+                break;
+            case TypeMachineContextMenuEnum.OPEN_PORT:
+                await _services.GetRequiredService<ExtraService.MenuExtraServiceViewModel>().AddServiceAsync(SollaTro.Core.Enums.Rental.ExtraService.ExtraServiceType.OPEN_PORT, machine);
                 break;
             case TypeMachineContextMenuEnum.RESET:
                 var reset = _services.GetRequiredService<ResetMachineDialogViewModel>();

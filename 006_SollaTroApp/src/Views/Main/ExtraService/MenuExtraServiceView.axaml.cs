@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace SollaTro.App.Views.Main.ExtraService;
+
+public partial class MenuExtraServiceView : UserControl
+{
+    public MenuExtraServiceView()
+    {
+        InitializeComponent();
+    }
+}
