@@ -190,6 +190,7 @@ public partial class App : Application
         services.AddSingleton<SollaTro.Core.Business.Interface.IPromotionManager, SollaTro.Core.Business.PromotionManager>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Promotion.CouponVoucher2026ViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Promotion.MenuPromotionViewModel>();
+        services.AddTransient<PromotionPopupViewModel>();
         Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.ICreditbackManager, SollaTro.Core.Business.CreditbackManager>(services);
         services.AddSingleton<SollaTro.App.ViewModels.Main.Creditback.CreditbackListViewModel>();
         services.AddSingleton<SollaTro.Core.Business.Interface.IDeveloperManager, SollaTro.Core.Business.DeveloperManager>();

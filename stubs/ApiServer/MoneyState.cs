@@ -33,6 +33,8 @@ public sealed class MoneyState
     public Dictionary<int, DeveloperApi> Developer { get; } = [];
     /// <summary>Vouchers bought, as (user id, voucher code).</summary>
     public List<(int UserId, string Code)> HeldVouchers { get; } = [];
+    /// <summary>The active promotion popup a test set (id, title, image address), if any.</summary>
+    public (int Id, string Title, string ImageUrl)? PromotionPopup { get; set; }
 }
 
 /// <summary>A recharge (Status 3 incomplete until a test's call pays it) or an applied coupon (Status 1).</summary>

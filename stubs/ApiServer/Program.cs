@@ -858,6 +858,14 @@ api.MapGet("/promotion/available-vouchers/{platformId}", async (HttpRequest req)
         return Ok(money.Vouchers.Where(v => !money.HeldVouchers.Contains((user.Id, v.Code))).Select(v => new { code = v.Code, amount = v.Points }).ToList());
 });
 
+// The active promotion popup is the one a test set through /_test/promotion-popup (none otherwise, or once a test
+// sends none).
+api.MapMethods("/promotion/active-promotion-popup/{platformId}", getOrPost, (string platformId) =>
+{
+    lock (store.Gate)
+        return Ok(money.PromotionPopup is { } p ? new { id = p.Id, title = p.Title, imageUrl = p.ImageUrl, popup = true, platformId, startAt = DateTime.UtcNow.Date } : null);
+});
+
 api.MapGet("/promotion/my-vouchers/{platformId}", async (HttpRequest req) =>
 {
     var user = await Bearer(req);
@@ -1277,6 +1285,13 @@ test.MapPost("/coupons", async (HttpRequest req) =>
     var coupon = new Coupon(input.Str("code") ?? "", input.Decimal("points") ?? 0);
     lock (store.Gate) money.Coupons.Add(coupon);
     return Ok(coupon);
+});
+
+test.MapPost("/promotion-popup", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    lock (store.Gate) money.PromotionPopup = input.Str("imageUrl") is { } url ? (input.Int("id") ?? 1, input.Str("title") ?? "", url) : null;
+    return Ok(null);
 });
 
 test.MapPost("/vouchers", async (HttpRequest req) =>

@@ -6,6 +6,10 @@ using Avalonia.Labs.Gif;
 using Avalonia.Media.Imaging;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Services.Dialog;
+using SollaTro.App.Services.Settings;
+using SollaTro.Core.Business.Interface;
 using SollaTro.Core.Dto.Promotion;
 
 namespace SollaTro.App.ViewModels.DialogsCommon;
@@ -94,4 +98,25 @@ public sealed partial class PromotionPopupViewModel : DialogViewModelBase<bool>
 
     [RelayCommand]
     private void ClosePopup() => Close(false);
+
+    /// <summary>Closes with true: this popup is not shown again (SettingsEntity.DontShowPromotionPopupAgain).</summary>
+    [RelayCommand]
+    private void DontShowAgain() => Close(true);
+
+    /// <summary>
+    /// After sign-in: the server's active promotion popup, unless the user turned it off or its image
+    /// does not load; turning it off is saved under the popup's id.
+    /// </summary>
+    public static async Task ShowIfActiveAsync(IServiceProvider services)
+    {
+        var result = await Task.Run(() => services.GetRequiredService<IPromotionManager>().GetActivePromotionPopup());
+        var settings = services.GetRequiredService<ISettingsService>();
+        if (result.Data is not PromotionPopupImageInfo info || settings.Current.DontShowPromotionPopupAgain.GetValueOrDefault(info.Id.ToString()))
+            return;
+        var popup = services.GetRequiredService<PromotionPopupViewModel>();
+        if (!await popup.LoadAsync(info) || !await services.GetRequiredService<IDialogService>().ShowAsync(popup))
+            return;
+        settings.Current.DontShowPromotionPopupAgain[info.Id.ToString()] = true;
+        settings.Save();
+    }
 }

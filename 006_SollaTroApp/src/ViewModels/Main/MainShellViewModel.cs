@@ -151,6 +151,7 @@ public sealed partial class MainShellViewModel : ViewModelBase, IMainNavigator, 
             return;
         _services.GetRequiredService<SessionTokenRefreshService>().Start();
         _ = _services.GetRequiredService<IRealtimeService>().ConnectAsync(_session.UserId, _session.AccessToken);
+        _ = PromotionPopupViewModel.ShowIfActiveAsync(_services);
     }
 
     [RelayCommand]
