@@ -191,6 +191,12 @@ public partial class App : Application
         services.AddSingleton<SollaTro.App.ViewModels.Main.Promotion.CouponVoucher2026ViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Promotion.MenuPromotionViewModel>();
         services.AddTransient<PromotionPopupViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Promotion.Dialogs.BuyVoucherDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Promotion.Dialogs.BuyVoucherSuccessfulDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Promotion.Dialogs.CouponActionCompletedDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Promotion.Dialogs.SurveyRewardDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Promotion.Dialogs.ShowcaseContributionDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.Promotion.Dialogs.SocialAmbassadorDialogViewModel>();
         Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.ICreditbackManager, SollaTro.Core.Business.CreditbackManager>(services);
         services.AddSingleton<SollaTro.App.ViewModels.Main.Creditback.CreditbackListViewModel>();
         services.AddSingleton<SollaTro.Core.Business.Interface.IDeveloperManager, SollaTro.Core.Business.DeveloperManager>();

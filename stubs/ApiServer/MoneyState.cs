@@ -26,7 +26,9 @@ public sealed class MoneyState
     public List<Charge> Charges { get; } = [];
     public List<Payment> Payments { get; } = [];
     public List<Coupon> Coupons { get; } = [];
-    public List<Coupon> Vouchers { get; } = [];
+    public List<Voucher> Vouchers { get; } = [];
+    /// <summary>Showcase and social entries sent for a coupon, which staff would check: (user id, coupon id, payload).</summary>
+    public List<(int UserId, int VoucherId, string Payload)> CouponEntries { get; } = [];
     public List<Creditback> Creditbacks { get; } = [];
     public List<ServiceRequest> ServiceRequests { get; } = [];
     /// <summary>Developer API settings by user id.</summary>
@@ -58,6 +60,13 @@ public sealed class Payment
 
 /// <summary>A coupon a test added (its points are credited once per user), or a voucher (bought for its points).</summary>
 public sealed record Coupon(string Code, decimal Points);
+
+/// <summary>
+/// A coupon or voucher of the promotion wallet (type 1 coupon, 2 voucher, 0 unsaid); a coupon earned by a survey
+/// (reference type 1, its questions under the reference id) or by a showcase or social entry (reference type 2).
+/// </summary>
+public sealed record Voucher(int Id, string Code, decimal Points, int Type, int? ReferenceType, string? ReferenceId, string? ReferenceParams,
+    System.Text.Json.Nodes.JsonNode? Questions);
 
 /// <summary>Points given back on a charge; only a test adds them.</summary>
 public sealed record Creditback(int Id, int UserId, decimal Amount, string Note, DateTime CreatedAt);

@@ -855,7 +855,7 @@ api.MapGet("/promotion/available-vouchers/{platformId}", async (HttpRequest req)
     var user = await Bearer(req);
     if (user is null) return Unauthorized();
     lock (store.Gate)
-        return Ok(money.Vouchers.Where(v => !money.HeldVouchers.Contains((user.Id, v.Code))).Select(v => new { code = v.Code, amount = v.Points }).ToList());
+        return Ok(money.Vouchers.Where(v => !money.HeldVouchers.Contains((user.Id, v.Code))).Select(VoucherJson).ToList());
 });
 
 // The active promotion popup is the one a test set through /_test/promotion-popup (none otherwise, or once a test
@@ -871,7 +871,50 @@ api.MapGet("/promotion/my-vouchers/{platformId}", async (HttpRequest req) =>
     var user = await Bearer(req);
     if (user is null) return Unauthorized();
     lock (store.Gate)
-        return Ok(money.Vouchers.Where(v => money.HeldVouchers.Contains((user.Id, v.Code))).Select(v => new { code = v.Code, amount = v.Points }).ToList());
+        return Ok(money.Vouchers.Where(v => money.HeldVouchers.Contains((user.Id, v.Code))).Select(VoucherJson).ToList());
+});
+
+object VoucherJson(Voucher v) => new
+{
+    id = v.Id, code = v.Code, amount = v.Points, type = v.Type, referenceType = v.ReferenceType, referenceId = v.ReferenceId,
+    referenceParams = v.ReferenceParams,
+};
+
+// A survey coupon's questions are those the test gave it; answering every one adds the coupon to the wallet. A showcase
+// or social entry is kept for staff to check, so its coupon is not added here.
+api.MapGet("/promotion/survey-questions/{platformId}/{refId}", async (HttpRequest req, string refId) =>
+{
+    if (await Bearer(req) is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        var questions = money.Vouchers.FirstOrDefault(v => v.ReferenceType == 1 && v.ReferenceId == refId)?.Questions?.DeepClone() as System.Text.Json.Nodes.JsonArray ?? [];
+        foreach (var question in questions.OfType<System.Text.Json.Nodes.JsonObject>())
+            question["refId"] = int.TryParse(refId, out var id) ? id : 0;
+        return Ok(questions);
+    }
+});
+
+api.MapPost("/promotion/showcase", async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    var form = await req.ReadFormAsync();
+    var payload = System.Text.Json.Nodes.JsonNode.Parse(form["payload"].ToString() is { Length: > 0 } text ? text : "{}");
+    var id = (int?)payload?["CouponVoucherId"] ?? 0;
+    lock (store.Gate)
+    {
+        var voucher = money.Vouchers.FirstOrDefault(v => v.Id == id);
+        if (voucher is null || money.HeldVouchers.Contains((user.Id, voucher.Code))) return Fail("promotion.voucher_unavailable", "The coupon is not available.");
+        if (voucher.ReferenceType == 1)
+        {
+            var answers = System.Text.Json.Nodes.JsonNode.Parse((string?)payload?["JsonAnswers"] ?? "[]") as System.Text.Json.Nodes.JsonArray ?? [];
+            if (answers.Count < (voucher.Questions as System.Text.Json.Nodes.JsonArray)?.Count) return Fail("promotion.survey_incomplete", "Every question needs an answer.");
+            money.HeldVouchers.Add((user.Id, voucher.Code));
+        }
+        else
+            money.CouponEntries.Add((user.Id, voucher.Id, payload?.ToJsonString() ?? "{}"));
+    }
+    return Ok(true);
 });
 
 api.MapPost("/promotion/redeem-voucher", async (HttpRequest req) =>
@@ -1297,9 +1340,13 @@ test.MapPost("/promotion-popup", async (HttpRequest req) =>
 test.MapPost("/vouchers", async (HttpRequest req) =>
 {
     var input = await Input.Read(req);
-    var voucher = new Coupon(input.Str("code") ?? "", input.Decimal("points") ?? 0);
-    lock (store.Gate) money.Vouchers.Add(voucher);
-    return Ok(voucher);
+    lock (store.Gate)
+    {
+        var voucher = new Voucher(store.NextId(), input.Str("code") ?? "", input.Decimal("points") ?? 0, input.Int("type") ?? 0,
+            input.Int("referenceType"), input.Str("referenceId"), input.Str("referenceParams"), input.Node("questions")?.DeepClone());
+        money.Vouchers.Add(voucher);
+        return Ok(VoucherJson(voucher));
+    }
 });
 
 test.MapPost("/creditback", async (HttpRequest req) =>

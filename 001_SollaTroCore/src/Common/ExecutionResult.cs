@@ -15,6 +15,8 @@ public class ExecutionResult
     public int ErrorCode { get; set; }
     public enum Status
     {
-        Success, Failed
+        Success, Failed,
+        // The promotion dialogs' spellings of Success.
+        Ok = Success, Completed = Success
     }
 }

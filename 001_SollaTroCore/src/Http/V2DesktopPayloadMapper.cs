@@ -722,7 +722,14 @@ public static class V2DesktopPayloadMapper
         ["Code"] = src["code"],
         ["Name"] = src["code"],
         ["Price"] = src["amount"] ?? src["price"],
-        ["BonusAmount"] = src["amount"] ?? 0
+        ["BonusAmount"] = src["amount"] ?? 0,
+        // Which dialog a coupon opens (survey, showcase, social) and what it holds.
+        ["Id"] = src["id"] ?? 0,
+        ["Type"] = src["type"] ?? 0,
+        ["Description"] = src["description"],
+        ["ReferenceType"] = src["referenceType"],
+        ["ReferenceId"] = src["referenceId"],
+        ["ReferenceParams"] = src["referenceParams"]
     };
 
     private static JObject MapSurvey(JObject src) => new JObject
@@ -731,7 +738,9 @@ public static class V2DesktopPayloadMapper
         ["Title"] = src["text"] ?? src["title"],
         ["Description"] = src["text"] ?? src["description"],
         ["RefId"] = src["refId"],
-        ["IsActive"] = true
+        ["IsActive"] = true,
+        // The answers to choose from, as the DTO parses them.
+        ["JsonOptions"] = src["options"]?.ToString(Formatting.None)
     };
 
     // extraServiceId: 1=image 2=storage 3=port 7=license 8=issue

@@ -75,6 +75,15 @@ public abstract partial class ViewModelBase : ObservableObject
 
     public static void OpenUrl(string url) => UrlLauncher.Open(url);
 
+    /// <summary>Checks each field a form lists (ListObj) against its rules; the first error shows as a toast.</summary>
+    protected static bool ValidateForm(SollaTro.Core.Dto.BaseDto form)
+    {
+        var error = (form.ListObj ?? []).Select(name => form[name]).ToList().FirstOrDefault(message => !string.IsNullOrEmpty(message));
+        if (error is not null)
+            Notify(error, NotificationLevel.Warning);
+        return error is null;
+    }
+
     /// <summary>Shows an alert dialog with the message and waits until the user closes it.</summary>
     protected async Task NotifyDialog(string message, DialogIcon icon)
     {

@@ -31,5 +31,7 @@ public enum CouponVoucherUsage
 public enum ReferenceTypeEnum
 {
     SurveyReward = 1,
-    Others = 2
+    Others = 2,
+    /// <summary>The survey dialog's spelling of SurveyReward.</summary>
+    Survey = SurveyReward
 }

@@ -16,7 +16,13 @@ public partial class CouponVoucher2026ViewModel
     [ObservableProperty] private bool _isAvailableEmpty = true;
     [ObservableProperty] private bool _isMyEmpty = true;
 
-    public CouponVoucher2026ViewModel(IPromotionManager promotions) => _promotions = promotions;
+    private readonly IServiceProvider _services;
+
+    public CouponVoucher2026ViewModel(IPromotionManager promotions, IServiceProvider services)
+    {
+        _promotions = promotions;
+        _services = services;
+    }
 
     /// <summary>The coupons and vouchers the user can get (a voucher costs points).</summary>
     public ObservableCollection<CouponVoucherItemDto> AvailableItems { get; } = [];

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App.Messaging;
 using SollaTro.App.Services.Localization;
 using SollaTro.Core.Common;
@@ -40,6 +41,9 @@ public partial class CouponVoucher2026ViewModel : ViewModelBase
     {
         // Check if voucher object is valid
         if (object.ReferenceEquals(voucher, null)) return;
+
+        // Vouchers, surveys, showcases and social posts go through their own dialog
+        if (await GetThroughDialogAsync(voucher)) return;
 
         // Define fetch success flag property
         bool sucess;
@@ -97,6 +101,9 @@ public partial class CouponVoucher2026ViewModel : ViewModelBase
     {
         // Check if voucher object is valid
         if (object.ReferenceEquals(voucher, null)) return;
+
+        // Use it where the completed dialog leads (ShowDashboard)
+        _services.GetRequiredService<IMainNavigator>().ShowTab("dashboard");
     }
 
     #endregion

@@ -4,16 +4,15 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using SollaTro.App.Services.Dialog;
 using SollaTro.App.Services.Localization;
+using SollaTro.Core.Common;
 using SollaTro.Core.Dto.Promotion;
-using SollaTro.Core.Dto.Rental;
-using SollaTro.Core.Interfaces.Services.Rental.Promotion;
 
 namespace SollaTro.App.ViewModels.Main.Promotion.Dialogs;
 
 /// <summary>
 /// View model for the Buy voucher dialog.
 /// </summary>
-public partial class BuyVoucherDialogViewModel : ViewModelBase
+public partial class BuyVoucherDialogViewModel : DialogViewModelBase<bool>
 {
     #region Commands
 
@@ -24,7 +23,7 @@ public partial class BuyVoucherDialogViewModel : ViewModelBase
     private void Cancel()
     {
         // Close dialog
-        _close([(int)ButtonType.Cancel]);
+        Close(false);
     }
 
     /// <summary>
@@ -46,14 +45,14 @@ public partial class BuyVoucherDialogViewModel : ViewModelBase
         // leaves the command and ErrorMessage stays cleared.
         try
         {
-            await _dialogService.ShowProcessingAsync();
-            success = await _promotionService.BuyVoucherAsync(_userDto.Username, this.VoucherInfo.Id);
+            this.IsBusy = true;
+            success = (await Task.Run(() => _promotions.RedeemBuyVoucher(this.VoucherInfo, System.Threading.CancellationToken.None))).Result == ExecutionResult.Status.Success;
         }
         finally
         {
             // The processing dialog is closed before the result is handled, so it never covers the
             // closing dialog or the error text.
-            _dialogService.CloseDialog();
+            this.IsBusy = false;
         }
 
         // Prepare to close dialog successfully
@@ -61,7 +60,7 @@ public partial class BuyVoucherDialogViewModel : ViewModelBase
         {
             // The result is passed as a one-element array holding the ButtonType cast to int,
             // where Purchase is 0 and Cancel is 1.
-            _close([(int)ButtonType.Purchase]);
+            Close(true);
         }
         else
         {

@@ -1,19 +1,18 @@
-using System.Net.Http;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using SollaTro.App.Services.Dialog;
-using SollaTro.App.Services.Localization;
 using SollaTro.Core.Dto.Promotion;
-using SollaTro.Core.Enums.Navigation;
-using SollaTro.Core.Interfaces.Services.Rental.Promotion;
 
 namespace SollaTro.App.ViewModels.Main.Promotion.Dialogs;
 
 /// <summary>
 /// View model for the Buy voucher successful dialog.
 /// </summary>
-public partial class BuyVoucherSuccessfulDialogViewModel : ViewModelBase
+public partial class BuyVoucherSuccessfulDialogViewModel(IMainNavigator navigator) : DialogViewModelBase<bool>
 {
+    /// <summary>The voucher bought.</summary>
+    [ObservableProperty]
+    private CouponVoucherItemDto? _voucher;
+
     #region Commands
 
     /// <summary>
@@ -23,7 +22,7 @@ public partial class BuyVoucherSuccessfulDialogViewModel : ViewModelBase
     private void CloseDialog()
     {
         // Close dialog
-        _close();
+        Close(false);
     }
 
     /// <summary>
@@ -33,10 +32,10 @@ public partial class BuyVoucherSuccessfulDialogViewModel : ViewModelBase
     private void GoToRecharge()
     {
         // Close dialog
-        _close();
+        Close(true);
 
         // Go to topup page
-        _mainNavigationService.TrySwitchPage(MainPage.TopUp);
+        navigator.ShowTab("recharge");
     }
 
     #endregion

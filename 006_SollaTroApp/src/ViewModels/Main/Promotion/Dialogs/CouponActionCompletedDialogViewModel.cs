@@ -1,22 +1,22 @@
-using System.Net.Http;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using SollaTro.App.Services.Dialog;
-using SollaTro.App.Services.Localization;
-using SollaTro.App.ViewModels.Main.Topup;
-using SollaTro.App.Views.Main.Promotion.Dialogs;
 using SollaTro.Core.Dto.Promotion;
-using SollaTro.Core.Enums.Navigation;
-using SollaTro.Core.Interfaces.Services.Rental.Promotion;
-using SollaTro.Core.Providers.Rental.Promotion;
 
 namespace SollaTro.App.ViewModels.Main.Promotion.Dialogs;
 
 /// <summary>
 /// View model for the Coupon action completed dialog.
 /// </summary>
-public partial class CouponActionCompletedDialogViewModel : ViewModelBase
+public partial class CouponActionCompletedDialogViewModel(IMainNavigator navigator) : DialogViewModelBase<CouponActionCompletedDialogResult>
 {
+    /// <summary>The coupon the completed action earns.</summary>
+    [ObservableProperty]
+    private CouponVoucherItemDto? _coupon;
+
+    /// <summary>True when the coupon was added at once (a survey); a showcase or social entry is checked by staff first.</summary>
+    [ObservableProperty]
+    private bool _isCouponAutoAdded;
+
     #region Commands
 
     /// <summary>
@@ -26,7 +26,7 @@ public partial class CouponActionCompletedDialogViewModel : ViewModelBase
     private void CloseDialog()
     {
         // Close dialog
-        _close();
+        Close(new CouponActionCompletedDialogResult(false));
     }
 
     /// <summary>
@@ -36,10 +36,10 @@ public partial class CouponActionCompletedDialogViewModel : ViewModelBase
     private void ShowDashboard()
     {
         // Close dialog
-        _close();
+        Close(new CouponActionCompletedDialogResult(true));
 
         // Go to rental page
-        _mainNavigationService.TrySwitchPage(MainPage.Rental);
+        navigator.ShowTab("dashboard");
     }
 
     #endregion

@@ -3,7 +3,7 @@ using Avalonia.Markup.Xaml;
 
 namespace SollaTro.App.Views.Main.Promotion.Dialogs;
 
-public class BuyVoucherDialogView : UserControl
+public partial class BuyVoucherDialogView : UserControl
 {
     public BuyVoucherDialogView()
     {

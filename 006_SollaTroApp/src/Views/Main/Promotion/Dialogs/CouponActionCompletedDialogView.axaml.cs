@@ -3,7 +3,7 @@ using Avalonia.Markup.Xaml;
 
 namespace SollaTro.App.Views.Main.Promotion.Dialogs;
 
-public class CouponActionCompletedDialogView : UserControl
+public partial class CouponActionCompletedDialogView : UserControl
 {
     public CouponActionCompletedDialogView()
     {
