@@ -919,7 +919,15 @@ api.MapGet("/promotion/available-vouchers/{platformId}", async (HttpRequest req)
     var user = await Bearer(req);
     if (user is null) return Unauthorized();
     lock (store.Gate)
-        return Ok(money.Vouchers.Where(v => !money.HeldVouchers.Contains((user.Id, v.Code))).Select(v => new { code = v.Code, amount = v.Points }).ToList());
+        return Ok(money.Vouchers.Where(v => !money.HeldVouchers.Contains((user.Id, v.Code))).Select(VoucherJson).ToList());
+});
+
+// The active promotion popup is the one a test set through /_test/promotion-popup (none otherwise, or once a test
+// sends none).
+api.MapMethods("/promotion/active-promotion-popup/{platformId}", getOrPost, (string platformId) =>
+{
+    lock (store.Gate)
+        return Ok(money.PromotionPopup is { } p ? new { id = p.Id, title = p.Title, imageUrl = p.ImageUrl, popup = true, platformId, startAt = DateTime.UtcNow.Date } : null);
 });
 
 api.MapGet("/promotion/my-vouchers/{platformId}", async (HttpRequest req) =>
@@ -927,7 +935,50 @@ api.MapGet("/promotion/my-vouchers/{platformId}", async (HttpRequest req) =>
     var user = await Bearer(req);
     if (user is null) return Unauthorized();
     lock (store.Gate)
-        return Ok(money.Vouchers.Where(v => money.HeldVouchers.Contains((user.Id, v.Code))).Select(v => new { code = v.Code, amount = v.Points }).ToList());
+        return Ok(money.Vouchers.Where(v => money.HeldVouchers.Contains((user.Id, v.Code))).Select(VoucherJson).ToList());
+});
+
+object VoucherJson(Voucher v) => new
+{
+    id = v.Id, code = v.Code, amount = v.Points, type = v.Type, referenceType = v.ReferenceType, referenceId = v.ReferenceId,
+    referenceParams = v.ReferenceParams,
+};
+
+// A survey coupon's questions are those the test gave it; answering every one adds the coupon to the wallet. A showcase
+// or social entry is kept for staff to check, so its coupon is not added here.
+api.MapGet("/promotion/survey-questions/{platformId}/{refId}", async (HttpRequest req, string refId) =>
+{
+    if (await Bearer(req) is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        var questions = money.Vouchers.FirstOrDefault(v => v.ReferenceType == 1 && v.ReferenceId == refId)?.Questions?.DeepClone() as System.Text.Json.Nodes.JsonArray ?? [];
+        foreach (var question in questions.OfType<System.Text.Json.Nodes.JsonObject>())
+            question["refId"] = int.TryParse(refId, out var id) ? id : 0;
+        return Ok(questions);
+    }
+});
+
+api.MapPost("/promotion/showcase", async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    var form = await req.ReadFormAsync();
+    var payload = System.Text.Json.Nodes.JsonNode.Parse(form["payload"].ToString() is { Length: > 0 } text ? text : "{}");
+    var id = (int?)payload?["CouponVoucherId"] ?? 0;
+    lock (store.Gate)
+    {
+        var voucher = money.Vouchers.FirstOrDefault(v => v.Id == id);
+        if (voucher is null || money.HeldVouchers.Contains((user.Id, voucher.Code))) return Fail("promotion.voucher_unavailable", "The coupon is not available.");
+        if (voucher.ReferenceType == 1)
+        {
+            var answers = System.Text.Json.Nodes.JsonNode.Parse((string?)payload?["JsonAnswers"] ?? "[]") as System.Text.Json.Nodes.JsonArray ?? [];
+            if (answers.Count < (voucher.Questions as System.Text.Json.Nodes.JsonArray)?.Count) return Fail("promotion.survey_incomplete", "Every question needs an answer.");
+            money.HeldVouchers.Add((user.Id, voucher.Code));
+        }
+        else
+            money.CouponEntries.Add((user.Id, voucher.Id, payload?.ToJsonString() ?? "{}"));
+    }
+    return Ok(true);
 });
 
 api.MapPost("/promotion/redeem-voucher", async (HttpRequest req) =>
@@ -1027,7 +1078,8 @@ api.MapPost("/developer/restriction/remove", async (HttpRequest req) =>
 app.MapGet("/ip", (HttpContext ctx) => Results.Text(ctx.Connection.RemoteIpAddress?.MapToIPv4().ToString() ?? ""));
 
 // Extra services: a request (or issue report, type 8) is recorded as pending; the same pending type for the same
-// machine is refused as a duplicate.
+// machine is refused as a duplicate, and one whose type needs a value (storage, ports, package, licence) without it
+// is refused as empty. A port is taken while an open-port request (type 3) that is not rejected or closed lists it.
 api.MapGet("/extra-service", async (HttpRequest req) =>
 {
     var input = await Input.Read(req);
@@ -1046,6 +1098,13 @@ api.MapGet("/extra-service", async (HttpRequest req) =>
     }
 });
 
+api.MapMethods("/extra-service/port-available/{port:int}", getOrPost, async (HttpRequest req, int port) =>
+{
+    if (await Bearer(req) is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(new { port, available = !money.ServiceRequests.Any(r => r.Type == 3 && r.Status <= 3 && (r.Details ?? "").Split(',').Contains(port.ToString())) });
+});
+
 api.MapPost("/extra-service", async (HttpRequest req) =>
 {
     var input = await Input.Read(req);
@@ -1055,6 +1114,8 @@ api.MapPost("/extra-service", async (HttpRequest req) =>
     var machineId = input.Int("machineId") is > 0 and var id ? id : (int?)null;
     lock (store.Gate)
     {
+        if (type is >= 1 and <= 7 and not 4 and not 5 && string.IsNullOrEmpty(input.Str("value")))
+            return Fail("catalog.invalid_value", "The request holds no value for its service.");
         if (money.ServiceRequests.Any(r => r.UserId == user.Id && r.Type == type && r.MachineId == machineId && r.Status == 1 && type != 8))
             return Fail("catalog.extra_service_already_exists", "The same request is already pending.");
         money.ServiceRequests.Add(new ServiceRequest(store.NextId(), user.Id, type, machineId, input.Str("value"), input.Str("note"), DateTime.UtcNow));
@@ -1377,12 +1438,23 @@ test.MapPost("/coupons", async (HttpRequest req) =>
     return Ok(coupon);
 });
 
+test.MapPost("/promotion-popup", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    lock (store.Gate) money.PromotionPopup = input.Str("imageUrl") is { } url ? (input.Int("id") ?? 1, input.Str("title") ?? "", url) : null;
+    return Ok(null);
+});
+
 test.MapPost("/vouchers", async (HttpRequest req) =>
 {
     var input = await Input.Read(req);
-    var voucher = new Coupon(input.Str("code") ?? "", input.Decimal("points") ?? 0);
-    lock (store.Gate) money.Vouchers.Add(voucher);
-    return Ok(voucher);
+    lock (store.Gate)
+    {
+        var voucher = new Voucher(store.NextId(), input.Str("code") ?? "", input.Decimal("points") ?? 0, input.Int("type") ?? 0,
+            input.Int("referenceType"), input.Str("referenceId"), input.Str("referenceParams"), input.Node("questions")?.DeepClone());
+        money.Vouchers.Add(voucher);
+        return Ok(VoucherJson(voucher));
+    }
 });
 
 test.MapPost("/creditback", async (HttpRequest req) =>

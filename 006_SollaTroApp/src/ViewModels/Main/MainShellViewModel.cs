@@ -38,7 +38,7 @@ public sealed partial class MainShellViewModel : ViewModelBase, IMainNavigator, 
         ["promotion"] = "Promotion.MenuPromotionViewModel",
         ["staking"] = "StakingPoint.StakingPointViewModel",
         ["creditback"] = "Creditback.CreditbackListViewModel",
-        ["extraService"] = "ExtraService.ServiceHistoryViewModel",
+        ["extraService"] = "ExtraService.MenuExtraServiceViewModel",
         ["support"] = "Support.MenuSupportViewModel",
         ["api"] = "Api.MenuApiViewModel",
         ["documentation"] = "Documentation.MenuDocumentationViewModel",
@@ -152,6 +152,7 @@ public sealed partial class MainShellViewModel : ViewModelBase, IMainNavigator, 
             return;
         _services.GetRequiredService<SessionTokenRefreshService>().Start();
         _ = _services.GetRequiredService<IRealtimeService>().ConnectAsync(_session.UserId, _session.AccessToken);
+        _ = PromotionPopupViewModel.ShowIfActiveAsync(_services);
     }
 
     [RelayCommand]

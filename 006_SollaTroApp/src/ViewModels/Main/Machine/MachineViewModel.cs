@@ -270,6 +270,7 @@ public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRe
         Menu(machine, TypeMachineContextMenuEnum.CHANGE_PACKAGE, MachineConditions.CanChangeServicePackageStatus.Contains(machine.Status)),
         Menu(machine, TypeMachineContextMenuEnum.DOWNLOAD_RDP, machine.OperatingSystem != Core.Enums.Rental.OperatingSystem.UBUNTU),
         Menu(machine, TypeMachineContextMenuEnum.ACTIVATE_LICENSE),
+        Menu(machine, TypeMachineContextMenuEnum.OPEN_PORT),
         Menu(machine, TypeMachineContextMenuEnum.RESET),
         Menu(machine, TypeMachineContextMenuEnum.REMOVE),
     ];
@@ -322,6 +323,9 @@ public sealed partial class MachineViewModel : ViewModelBase, ITabLifecycle, IRe
                 var license = _services.GetRequiredService<SoftwareLicenseDialogViewModel>();
                 license.Initialize(machine);
                 await _dialogs.ShowAsync(license);
+                break;
+            case TypeMachineContextMenuEnum.OPEN_PORT:
+                await _services.GetRequiredService<ExtraService.MenuExtraServiceViewModel>().AddServiceAsync(SollaTro.Core.Enums.Rental.ExtraService.ExtraServiceType.OPEN_PORT, machine);
                 break;
             case TypeMachineContextMenuEnum.RESET:
                 var reset = _services.GetRequiredService<ResetMachineDialogViewModel>();
