@@ -126,7 +126,7 @@ public sealed class ServicesTests(StandIn standIn)
                 var manager = services.GetRequiredService<IExtraServiceManager>();
                 var token = services.GetRequiredService<ISessionService>().AccessToken;
                 foreach (var (type, note) in new[] { (ExtraServiceType.EXPAND_STORAGE_THRESHOLD, "first"), (ExtraServiceType.EXPAND_IMAGE_THRESHOLD, "second") })
-                    Assert.Equal(ExecutionResult.Status.Success, (await Task.Run(() => manager.CreateRequest(new CommonCreateRequestRequest { AccessToken = token, Type = type, StorageThreshold = 100, Note = note }))).Result);
+                    Assert.Equal(ExecutionResult.Status.Success, (await Task.Run(() => manager.CreateRequest(new CommonCreateRequestRequest { AccessToken = token, Type = type, StorageThreshold = 100, ImageThreshold = 100, Note = note }))).Result);
 
                 var history = services.GetRequiredService<ServiceHistoryViewModel>();
                 var window = HeadlessApp.Show(history);
