@@ -115,6 +115,8 @@ public partial class App : Application
         services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.GeneralSettingsViewModel>();
         if (OperatingSystem.IsLinux())
             services.AddSingleton<SollaTro.App.Services.Autostart.IAutostartService, SollaTro.App.Services.Autostart.LinuxAutostartService>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.NotificationsSettingsViewModel>();
+        services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.InvoiceBillingSettingsViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.SecuritySettingsViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.UpdateSettingsViewModel>();
         services.AddSingleton<SollaTro.App.ViewModels.Main.Settings.AboutSettingsViewModel>();

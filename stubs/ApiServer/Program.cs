@@ -213,6 +213,35 @@ api.MapMethods("/auth/profile-settings", getOrPost, async (HttpRequest req) =>
     return Ok(UserJson(user));
 });
 
+// Notification and invoice settings: a GET reads the user's own, a POST stores the fields it carries.
+api.MapMethods("/auth/notification-settings", getOrPost, async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        foreach (var name in user.NotificationSettings.Keys.ToList())
+            if (bool.TryParse(input.Str(name), out var on))
+                user.NotificationSettings[name] = on;
+        return Ok(new Dictionary<string, bool>(user.NotificationSettings));
+    }
+});
+
+api.MapMethods("/auth/invoice-settings", getOrPost, async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+    {
+        user.InvoiceCustomerKind = input.Int("customerType") ?? user.InvoiceCustomerKind;
+        if (input.Node("personal") is JsonObject personal) user.InvoicePersonal = (JsonObject)personal.DeepClone();
+        if (input.Node("business") is JsonObject business) user.InvoiceBusiness = (JsonObject)business.DeepClone();
+        return Ok(new { customerKind = user.InvoiceCustomerKind, personal = user.InvoicePersonal.DeepClone(), business = user.InvoiceBusiness.DeepClone() });
+    }
+});
+
 api.MapPost("/auth/change-password", async (HttpRequest req) =>
 {
     var input = await Input.Read(req);

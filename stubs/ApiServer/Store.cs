@@ -25,6 +25,16 @@ public sealed class User
     /// <summary>Starts at 0 (unpaid); only a test's call changes it.</summary>
     public decimal Balance { get; set; }
     public decimal ExtraBalance { get; set; }
+    /// <summary>The bell notification options under the names the client reads, at the client's defaults.</summary>
+    public Dictionary<string, bool> NotificationSettings { get; } = new()
+    {
+        ["email"] = true, ["push"] = true, ["bootSuccess"] = false, ["recharge"] = false,
+        ["balanceChange"] = false, ["promotion"] = false, ["advertisement"] = false,
+    };
+    /// <summary>The invoice details: 1 a person, 2 a business, each with name, address, phone and taxCode.</summary>
+    public int InvoiceCustomerKind { get; set; } = 1;
+    public System.Text.Json.Nodes.JsonObject InvoicePersonal { get; set; } = new();
+    public System.Text.Json.Nodes.JsonObject InvoiceBusiness { get; set; } = new();
 }
 
 public sealed class Notification

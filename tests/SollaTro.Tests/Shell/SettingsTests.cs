@@ -100,4 +100,55 @@ public sealed class SettingsTests(StandIn standIn)
             Assert.False(new SettingsService().Current.StartupWithWindows);
             return Task.CompletedTask;
         });
+
+    [Fact]
+    public Task The_notifications_tab_saves_the_bell_options_on_the_server() =>
+        HeadlessApp.OnUi(async () =>
+        {
+            var (services, _) = await standIn.SignInAsync();
+            var container = services.GetRequiredService<SettingsContainerViewModel>();
+            var tab = container.Notifications;
+            container.Open(SettingsTab.Notifications);
+            await HeadlessApp.WaitUntil(() => !tab.IsBusy);
+            Assert.True(tab.Settings.Push);
+            Assert.False(tab.Settings.Promotion);
+
+            tab.Settings.Push = false;
+            tab.Settings.Promotion = true;
+            await tab.SaveCommand.ExecuteAsync(null);
+
+            // Reopening the tab reads the options back from the server.
+            tab.Settings = new();
+            container.Open(SettingsTab.Notifications);
+            await HeadlessApp.WaitUntil(() => !tab.IsBusy);
+            Assert.False(tab.Settings.Push);
+            Assert.True(tab.Settings.Promotion);
+            Assert.True(tab.Settings.Email);
+            await StandIn.CloseAsync(services);
+        });
+
+    [Fact]
+    public Task The_invoice_tab_saves_business_details_on_the_server() =>
+        HeadlessApp.OnUi(async () =>
+        {
+            var (services, _) = await standIn.SignInAsync();
+            var container = services.GetRequiredService<SettingsContainerViewModel>();
+            var tab = container.InvoiceBilling;
+            container.Open(SettingsTab.InvoiceBilling);
+            await HeadlessApp.WaitUntil(() => !tab.IsBusy);
+            Assert.False(tab.IsBusiness);
+
+            tab.IsBusiness = true;
+            tab.Settings.BusinessName = "Acme Ltd";
+            tab.Settings.BusinessTaxCode = "0101";
+            await tab.SaveCommand.ExecuteAsync(null);
+
+            tab.Settings = new();
+            container.Open(SettingsTab.InvoiceBilling);
+            await HeadlessApp.WaitUntil(() => !tab.IsBusy);
+            Assert.True(tab.IsBusiness);
+            Assert.Equal("Acme Ltd", tab.Settings.BusinessName);
+            Assert.Equal("0101", tab.Settings.BusinessTaxCode);
+            await StandIn.CloseAsync(services);
+        });
 }

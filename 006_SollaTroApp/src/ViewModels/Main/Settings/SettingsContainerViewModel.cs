@@ -12,10 +12,11 @@ public sealed partial class SettingsContainerViewModel : DialogViewModelBase<boo
     /// </summary>
     [ObservableProperty] private SettingsTab _selectedTab;
 
-    // The Notifications and InvoiceBilling tabs have no view model or view in the program, so the
-    // container holds the other five.
+    // One view model per tab.
     public AccountSettingsViewModel       Account       { get; }
     public GeneralSettingsViewModel       General       { get; }
+    public NotificationsSettingsViewModel Notifications { get; }
+    public InvoiceBillingSettingsViewModel InvoiceBilling { get; }
     public SecuritySettingsViewModel      Security      { get; }
     public UpdateSettingsViewModel        Update        { get; }
     public AboutSettingsViewModel         About         { get; }
@@ -31,12 +32,16 @@ public sealed partial class SettingsContainerViewModel : DialogViewModelBase<boo
     public SettingsContainerViewModel(
         AccountSettingsViewModel  account,
         GeneralSettingsViewModel  general,
+        NotificationsSettingsViewModel notifications,
+        InvoiceBillingSettingsViewModel invoiceBilling,
         SecuritySettingsViewModel security,
         UpdateSettingsViewModel   update,
         AboutSettingsViewModel    about)
     {
         Account       = account;
         General       = general;
+        Notifications = notifications;
+        InvoiceBilling = invoiceBilling;
         Security      = security;
         Update        = update;
         About         = about;
@@ -88,6 +93,8 @@ public sealed partial class SettingsContainerViewModel : DialogViewModelBase<boo
         {
             case SettingsTab.Account:       Account.OnTabActivated();       break;
             case SettingsTab.General:       General.OnTabActivated();       break;
+            case SettingsTab.Notifications: Notifications.OnTabActivated(); break;
+            case SettingsTab.InvoiceBilling: InvoiceBilling.OnTabActivated(); break;
             case SettingsTab.Security:      Security.OnTabActivated();      break;
             case SettingsTab.Update:        Update.OnTabActivated();        break;
         }
