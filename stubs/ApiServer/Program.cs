@@ -51,6 +51,7 @@ api.MapPost("/auth/register", async (HttpRequest req) =>
         {
             Id = store.NextId(), UserName = name, Email = email, Password = password,
             Phone = input.Str("phone"), CountryCode = input.Str("countryCode"), AffiliateId = input.Str("affiliateId"),
+            International = input.Str("international") == "true",
         });
     }
     return Ok(new { result = 1 });
@@ -1139,6 +1140,20 @@ test.MapPost("/transfer-with-image/progress", async (HttpRequest req) =>
     }
 });
 
+// An account's region, as the server's staff would move it: {userName, countryCode, international}.
+test.MapPost("/region", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = TestUser(input);
+    if (user is null) return Fail("test.user_not_found", "No such user.", 404);
+    lock (store.Gate)
+    {
+        user.CountryCode = input.Str("countryCode");
+        user.International = input.Str("international") == "true";
+    }
+    return Ok(UserJson(user));
+});
+
 test.MapPost("/notifications", async (HttpRequest req) =>
 {
     var input = await Input.Read(req);
@@ -1385,7 +1400,7 @@ object StorageSession(User user) => new
 
 static object UserJson(User u) => new
 {
-    id = u.Id, userName = u.UserName, email = u.Email, phone = u.Phone, countryCode = u.CountryCode,
+    id = u.Id, userName = u.UserName, email = u.Email, phone = u.Phone, countryCode = u.CountryCode, international = u.International,
     fullName = u.FullName, gender = u.Gender, birthday = u.Birthday, profilePhoto = u.ProfilePhoto,
     affiliateId = u.AffiliateId, status = 1, isPrime = false, balance = u.Balance, extraBalance = u.ExtraBalance,
     createdAt = u.CreatedAt,

@@ -13,7 +13,9 @@ public sealed class User
     /// <summary>Unix milliseconds, as the client's profile form sends it.</summary>
     public long? Birthday { get; set; }
     public string? ProfilePhoto { get; set; }
-    public string? CountryCode { get; init; }
+    /// <summary>The region given at registration (a country code); a test's call may change it, with International.</summary>
+    public string? CountryCode { get; set; }
+    public bool International { get; set; }
     public string? AffiliateId { get; init; }
     public DateTime CreatedAt { get; init; } = DateTime.UtcNow;
     /// <summary>Set only by a test's call; null means two-factor is off.</summary>

@@ -34,8 +34,8 @@ public sealed class SyncEngineProviderTests(StandIn standIn)
         var (services, _) = await standIn.SignInAsync();
         var session = services.GetRequiredService<ISessionService>();
         var provider = services.GetRequiredService<ISyncEngineProvider>();
-        // SFTP mode: the stand-in's storage session then needs no S3 host.
-        services.GetRequiredService<ITransferTypeService>().Mode = EnumTransferTypeMode.Sftp;
+        // A domestic account (no region given at registration) transfers over SFTP: no S3 host needed.
+        Assert.Equal(EnumTranferServerType.Sftp, services.GetRequiredService<ITransferTypeService>().Effective);
 
         var engine = Assert.IsType<TalbemexSyncAppProvider>(await Task.Run(provider.GetOrCreate));
         Assert.Equal(session.AccessToken, engine.xStorageDbProvider.UserToken);

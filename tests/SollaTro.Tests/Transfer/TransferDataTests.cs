@@ -34,16 +34,19 @@ public sealed class TransferDataTests(StandIn standIn)
     private static readonly TimeSpan Long = TimeSpan.FromSeconds(60);
     private readonly string _name = "t-" + Guid.NewGuid().ToString("N")[..8];
 
-    /// <summary>Signs the sync hosts' account in (registered once in the stand-in) and opens the page on /data.</summary>
-    private async Task<(IServiceProvider Services, TransferDataViewModel Page)> OpenAsync(EnumTransferTypeMode mode = EnumTransferTypeMode.Sftp)
+    /// <summary>
+    /// Signs the sync hosts' account in with its e-mail (registered once in the stand-in, domestic unless
+    /// the test moves it abroad) and opens the page on /data.
+    /// </summary>
+    private async Task<(IServiceProvider Services, TransferDataViewModel Page)> OpenAsync(bool international = false)
     {
         await standIn.Http.PostAsJsonAsync($"{standIn.Url}/api/v1/app/auth/register",
             new { username = SyncHosts.User, email = SyncHosts.User + "@example.test", password = SyncHosts.Password });
+        await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/region", new { userName = SyncHosts.User, countryCode = "VN", international });
         var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
-        ((TransferTypeService)services.GetRequiredService<ITransferTypeService>()).Mode = mode;
         services.GetRequiredService<INavigationService>().NavigateToStarter();
         var login = services.GetRequiredService<LoginViewModel>();
-        login.Form.Username = SyncHosts.User;
+        login.Form.Username = SyncHosts.User + "@example.test";
         login.Form.Password = SyncHosts.Password;
         Assert.True(await login.LoginAsync(string.Empty));
 
@@ -180,7 +183,8 @@ public sealed class TransferDataTests(StandIn standIn)
     [Fact]
     public Task In_S3_mode_uploads_reach_the_bucket_and_OUTPUT_downloads_its_results() => OnUi(async () =>
     {
-        var (services, page) = await OpenAsync(EnumTransferTypeMode.S3);
+        var (services, page) = await OpenAsync(international: true);
+        Assert.Equal(EnumTranferServerType.S3, services.GetRequiredService<ITransferTypeService>().Effective);
         var local = SyncHosts.TempDir();
         var file = Path.Combine(local, _name + ".txt");
         File.WriteAllText(file, "to the bucket");
@@ -214,6 +218,7 @@ public sealed class TransferDataTests(StandIn standIn)
 
         input.Delete("/data/" + _name + ".txt", false, CancellationToken.None);
         output.Delete("/" + _name, true, CancellationToken.None);
+        await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/region", new { userName = SyncHosts.User, countryCode = "VN" });
         await StandIn.CloseAsync(services);
     });
 }

@@ -12,6 +12,7 @@ using SollaTro.Core.Dto.Starter;
 using SollaTro.Core.Entity.Response;
 using SollaTro.Core.Enums.Response;
 using SollaTro.Core.Helper;
+using SollaTro.Core.Sync;
 
 namespace SollaTro.App.ViewModels.Starter;
 
@@ -135,12 +136,13 @@ public sealed partial class LoginViewModel : ViewModelBase
 
     private void CompleteLogin(LoginData data)
     {
-        var username = Form.Username.Trim();
+        // The account's own user name (the SFTP drives are named after it), also when signed in with the e-mail.
+        var username = string.IsNullOrWhiteSpace(data.UserInfo?.Username) ? Form.Username.Trim() : data.UserInfo.Username;
         // A different user signing in must not be restored on the next start in place of this one.
         if (!string.Equals(_session.PeekSavedUsername(), username, StringComparison.OrdinalIgnoreCase))
             _session.ForgetSavedUsername();
 
-        _session.SetSession(data.UserId, username, Form.Password, data.AccessToken, _session.TransferType,
+        _session.SetSession(data.UserId, username, Form.Password, data.AccessToken, TransferRegionPolicy.ToServerType(data.UserInfo?.Region),
             data.RefreshToken, data.ExpiresAt ?? SollaTro.Core.Auth.JwtAccessToken.ReadExpiry(data.AccessToken));
         _settings.Current.RememberUser = RememberMe;
         _settings.Save();
