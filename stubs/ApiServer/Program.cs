@@ -576,10 +576,14 @@ foreach (var action in new[] { "restore", "remove" })
 
 var transfers = new TransferState();
 
-// 001 reads the job rows in PascalCase.
+// 001 reads the job rows in PascalCase; the progress also as the JSON text of MessageText, where the client computes the percentage.
 object JobJson(TransferJob j) => new Dictionary<string, object?>
 {
-    ["Id"] = j.Id, ["Type"] = j.Type, ["Status"] = j.Status, ["Data"] = j.Data, ["MessageText"] = null, ["TotalFile"] = j.TotalFile,
+    ["Id"] = j.Id, ["Type"] = j.Type, ["Status"] = j.Status, ["Data"] = j.Data, ["TotalFile"] = j.TotalFile,
+    ["MessageText"] = System.Text.Json.JsonSerializer.Serialize(new
+    {
+        j.TotalFile, j.FileTransferred, j.TotalByte, j.ByteTransferred, j.Status, j.Type, IsDone = j.Status == TransferJob.Done,
+    }),
     ["FileTransferred"] = j.FileTransferred, ["TotalByte"] = j.TotalByte, ["ByteTransferred"] = j.ByteTransferred, ["HangfireJobId"] = j.Id,
     ["CreatedAt"] = j.CreatedAt, ["LastModifiedAt"] = j.LastModifiedAt,
 };
@@ -631,6 +635,16 @@ api.MapPost("/transfer-with-image/delete-all-job-transfer-done", async (HttpRequ
 
 static string ParentOf(string path) => path.LastIndexOf('/') <= 0 ? "/" : path[..path.LastIndexOf('/')];
 static string Under(string folder, string name) => folder.TrimEnd('/') + "/" + name;
+
+// The machine's image size: the length of what its image holds.
+api.MapPost("/rental/get-image-size", async (HttpRequest req) =>
+{
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+        return Ok(new { vhdxLength = transfers.Image(machine.Id).Entries.Values.Sum(e => e.Size) });
+});
 
 api.MapPost("/image-mounts/{id}", async (HttpRequest req, string id) =>
 {

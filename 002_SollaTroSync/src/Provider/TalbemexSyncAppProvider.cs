@@ -718,6 +718,8 @@ namespace SollaTro.Sync.Provider
                 if (isInput)
                 {
                     sftpProvider.CreateFolder(newPath);
+                    if (!sftpProvider.CheckExist(newPath, true))
+                        return null;
                 }
                 else
                 {

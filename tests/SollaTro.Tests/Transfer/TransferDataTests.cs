@@ -70,6 +70,11 @@ public sealed class TransferDataTests(StandIn standIn)
 
         var create = page.Explorer.NewFolderCommand.ExecuteAsync(null);
         var newFolder = Dialog<NewFolderDialogViewModel>(services);
+        // A name the server refuses (its parent folder does not exist) keeps the dialog open with the error.
+        newFolder.FolderName = _name + "/sub";
+        await newFolder.CreateCommand.ExecuteAsync(null);
+        Assert.NotNull(newFolder.ErrorMessage);
+        Assert.Same(newFolder, services.GetRequiredService<DialogService>().CurrentDialog);
         newFolder.FolderName = _name;
         await newFolder.CreateCommand.ExecuteAsync(null);
         await create;
@@ -148,6 +153,8 @@ public sealed class TransferDataTests(StandIn standIn)
         await page.Explorer.HandleFilesDroppedAsync([big]);
         var task = Assert.Single(page.Tasks.Tasks);
         await WaitUntil(() => task.Status == StatusTaskEnum.RUNNING && task.Transferred > 0, Long);
+        // The status bar's total follows the running upload.
+        await WaitUntil(() => page.TransferProgress.Percent > 0, Long);
 
         page.Tasks.Pause(task);
         Assert.Equal(StatusTaskEnum.STOPED, task.Status);

@@ -2,7 +2,9 @@ using System.Net.Http.Json;
 using Avalonia.Controls;
 using Avalonia.VisualTree;
 using SollaTro.App;
+using SollaTro.App.Views.Main.TransferData;
 using SollaTro.App.Views.Main.TransferData.TransferWithImage;
+using LoadingIndicators.Avalonia;
 using Microsoft.Extensions.DependencyInjection;
 using SollaTro.App.Services.Navigation;
 using SollaTro.App.Services.WindowChrome;
@@ -62,6 +64,10 @@ public sealed class TransferWithImageTests(StandIn standIn)
         panel.MachinePicker.ConnectCommand.Execute(panel.MachinePicker.Machines.Single(m => m.Name == name));
         await WaitUntil(() => panel.IsImageConnected && panel.CanTransfer);
         Assert.True(panel.MachineExplorer.IsEmpty);
+        // No loading overlay is left over the panel; the right pane is the page's drive explorer.
+        Assert.DoesNotContain(panelView.GetVisualDescendants().OfType<LoadingIndicator>(), i => i.IsEffectivelyVisible);
+        Assert.Contains(panelView.GetVisualDescendants().OfType<ExplorerView>(), v => v.DataContext == page.Explorer && v.IsEffectivelyVisible);
+        Assert.Equal(panel.VhdxLengthText, panelView.GetVisualDescendants().OfType<TextBlock>().Single(t => t.Text == panel.VhdxLengthText).Text);
 
         var before = panel.TaskList.Jobs.Count;
         await panel.TransferCommand.ExecuteAsync(null);
@@ -76,12 +82,19 @@ public sealed class TransferWithImageTests(StandIn standIn)
         panel.MoveToImageCommand.Execute(null);
         await Task.Delay(500);
         Assert.Equal(JobTransferWithImageStatus.Waiting, job.Status);
+        // Half the files copied: the job shows 50 %.
         (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/transfer-with-image/progress",
-            new { jobId = job.Id, status = (int)JobTransferWithImageStatus.SUCCEED, totalFile = 1, fileTransferred = 1 })).EnsureSuccessStatusCode();
+            new { jobId = job.Id, status = (int)JobTransferWithImageStatus.PROCESSING, totalFile = 2, fileTransferred = 1 })).EnsureSuccessStatusCode();
+        panel.CloseCommand.Execute(null);
+        panel.MoveToImageCommand.Execute(null);
+        await WaitUntil(() => job.Percent == 50);
+        (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/transfer-with-image/progress",
+            new { jobId = job.Id, status = (int)JobTransferWithImageStatus.SUCCEED, totalFile = 2, fileTransferred = 2 })).EnsureSuccessStatusCode();
         panel.CloseCommand.Execute(null);
         panel.MoveToImageCommand.Execute(null);
         await WaitUntil(() => job.Status == JobTransferWithImageStatus.Done);
-        Assert.Equal(1, job.FileTransferred);
+        Assert.Equal(2, job.FileTransferred);
+        Assert.Equal(100, job.Percent);
         Assert.Equal(TasksStatusEnum.COMPLETED, panel.TaskList.SummaryStatus);
         // The copied folder is in the mounted image's root.
         await panel.MachineExplorer.RefreshCommand.ExecuteAsync(null);

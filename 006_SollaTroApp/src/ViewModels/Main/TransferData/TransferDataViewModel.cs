@@ -58,8 +58,8 @@ public sealed partial class TransferDataViewModel : ViewModelBase, ITabLifecycle
         Tasks = tasks;
         TransferWithImage = transferWithImage;
         Explorer = new ExplorerViewModel(this);
-        TransferWithImage.UseSource(Explorer);
         Breadcrumb = new BreadcrumbViewModel(this);
+        TransferWithImage.UseSource(Explorer, Breadcrumb);
         FolderTree = new TreeFolderViewModel(this);
         Tasks.Changed += UpdateProgress;
         // A finished upload into the open folder shows its rows.
@@ -122,6 +122,7 @@ public sealed partial class TransferDataViewModel : ViewModelBase, ITabLifecycle
         var running = Tasks.Tasks.Where(t => t.Status is Core.Enums.Tasks.StatusTaskEnum.RUNNING).ToList();
         TransferProgress.Size = running.Sum(t => t.Size);
         TransferProgress.Transferred = running.Sum(t => t.Transferred);
+        TransferProgress.Percent = TransferProgress.Size == 0 ? 0 : Math.Min(100, TransferProgress.Transferred * 100d / TransferProgress.Size);
         TransferProgress.SpeedUpload = running.Where(t => t.TypeTask == Core.Enums.Tasks.TypeTaskEnum.UPLOAD).Sum(t => t.Speed);
         TransferProgress.SpeedDownload = running.Where(t => t.TypeTask == Core.Enums.Tasks.TypeTaskEnum.DOWNLOAD).Sum(t => t.Speed);
     }

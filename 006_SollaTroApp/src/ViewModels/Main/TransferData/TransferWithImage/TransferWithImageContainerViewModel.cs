@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Newtonsoft.Json;
 using SollaTro.App.Messaging;
+using SollaTro.App.Services.Localization;
 using SollaTro.App.Services.Session;
 using SollaTro.App.Services.Sync;
 using SollaTro.Core.Business.Interface;
@@ -12,6 +13,7 @@ using SollaTro.Core.Entity.Requests;
 using SollaTro.Core.Entity.Response;
 using SollaTro.Core.Enums.Explorer;
 using SollaTro.Core.Enums.TransferWithImage;
+using SollaTro.Core.Helper.Unit;
 
 namespace SollaTro.App.ViewModels.Main.TransferData.TransferWithImage;
 
@@ -25,6 +27,8 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
     private readonly ITransferWithImageManager _manager;
     private readonly ISessionService _session;
     private readonly IImageMountProvider _mounts;
+    private readonly IRentalManager _rental;
+    private readonly ILocalizationService _loc;
     private ExplorerViewModel? _source;
 
     [ObservableProperty] private bool _isOpen;
@@ -32,6 +36,23 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
     [ObservableProperty] private string? _connectedImageName;
     [ObservableProperty] private bool _isTasksOpen;
     [ObservableProperty] private MachineDto? _connectedMachine;
+    [ObservableProperty] private string? _title;
+    /// <summary>The connected image's length in bytes (the server's image size, else the one remembered with the mount).</summary>
+    [ObservableProperty, NotifyPropertyChangedFor(nameof(VhdxLengthText))] private long _vhdxLength;
+    [ObservableProperty] private bool _isDisconnecting;
+
+    public string VhdxLengthText => ConvertByteToHumanReadable.Convert(VhdxLength);
+
+    /// <summary>The left column shows the image (the picker, then the mounted image); the local-files source and the
+    /// choice between sources are not offered: the copy's other side is the page's drive explorer, on the right.</summary>
+    public bool IsImageSourceVisible => true;
+    public bool ShowSourceSelection => false;
+    public bool IsLocalSourceVisible => false;
+
+    /// <summary>The page's explorer and breadcrumb (INPUT or OUTPUT), whose selection is copied into the image.</summary>
+    public ExplorerViewModel? DestinationExplorer => _source;
+    public BreadcrumbViewModel? DestinationBreadcrumb { get; private set; }
+    public string? DestinationTitle => _source?.Drive.ToString().ToUpperInvariant();
 
     public MachinePickerViewModel MachinePicker { get; }
     public TransferWithImageTaskListViewModel TaskList { get; }
@@ -43,8 +64,11 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
     public bool CanTransfer => IsImageConnected && !IsBusy && _source?.SelectedItems.Count > 0;
 
     public TransferWithImageContainerViewModel(MachinePickerViewModel machinePicker, TransferWithImageTaskListViewModel taskList,
-        ITransferWithImageManager manager, ISessionService session, IImageMountProvider mounts, MachineExplorerViewModel machineExplorer)
+        ITransferWithImageManager manager, ISessionService session, IImageMountProvider mounts, MachineExplorerViewModel machineExplorer,
+        IRentalManager rental, ILocalizationService loc)
     {
+        _rental = rental;
+        _loc = loc;
         MachinePicker = machinePicker;
         TaskList = taskList;
         MachineExplorer = machineExplorer;
@@ -68,6 +92,10 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
             ConnectedMachine = machine;
             ConnectedImageName = machine.Name;
             IsImageConnected = true;
+            var size = TryDeserialize<GetImageSizeResponse>(ExtractApiJson(await Task.Run(() => _rental.GetImageSize(
+                new GetImageSizeRequest { AccessToken = _session.AccessToken ?? string.Empty, MachineId = machine.Id }))));
+            ImageMountStateStore.Save((int)machine.Id, size?.Data?.VhdxLength ?? 0);
+            VhdxLength = ImageMountStateStore.TryReadVhdxLength();
             await MachineExplorer.LoadAsync("/");
         }
         catch (Exception ex)
@@ -82,20 +110,23 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
     }
 
     /// <summary>The page's explorer, whose selection (INPUT or OUTPUT) is the copy's source.</summary>
-    public void UseSource(ExplorerViewModel source)
+    public void UseSource(ExplorerViewModel source, BreadcrumbViewModel breadcrumb)
     {
         _source = source;
+        DestinationBreadcrumb = breadcrumb;
         source.SelectedItems.CollectionChanged += (_, _) => OnPropertyChanged(nameof(CanTransfer));
     }
 
     [RelayCommand]
-    private void MoveToImage() => Open();
+    private void MoveToImage() => Open("TransferData.MoveToImage");
 
     [RelayCommand]
-    private void ConnectImage() => Open();
+    private void ConnectImage() => Open("TransferData.ConnectImage");
 
-    private void Open()
+    private void Open(string titleKey)
     {
+        Title = _loc[titleKey];
+        OnPropertyChanged(nameof(DestinationTitle));
         IsOpen = true;
         _ = MachinePicker.LoadAsync();
         TaskList.StartPolling();
@@ -111,6 +142,7 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
     [RelayCommand]
     private async Task DisconnectImage()
     {
+        IsDisconnecting = true;
         try
         {
             await _mounts.UnmountAsync();
@@ -120,6 +152,12 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
             Notify(ex.Message, NotificationLevel.Error);
             return;
         }
+        finally
+        {
+            IsDisconnecting = false;
+        }
+        ImageMountStateStore.Clear();
+        VhdxLength = 0;
         IsImageConnected = false;
         ConnectedMachine = null;
         ConnectedImageName = null;

@@ -330,7 +330,7 @@ public partial class TransferWithImageContainerView : UserControl
             Background = new ImmutableSolidColorBrush(0x33000000),
             CornerRadius = new CornerRadius(10)
         };
-        overlay.Bind(Visual.IsVisibleProperty, new Binding("IsLoading"));
+        overlay.Bind(Visual.IsVisibleProperty, new Binding("IsBusy"));
 
         var box = new Border
         {
@@ -360,7 +360,7 @@ public partial class TransferWithImageContainerView : UserControl
         };
         // The indicator's animation follows IsLoading as well, not just the overlay's visibility.
         // It is therefore only active while the overlay is shown.
-        indicator.Bind(LoadingIndicator.IsActiveProperty, new Binding("IsLoading"));
+        indicator.Bind(LoadingIndicator.IsActiveProperty, new Binding("IsBusy"));
         BindResource(indicator, TemplatedControl.ForegroundProperty, "MainColorBrush");
         content.Children.Add(indicator);
 
