@@ -175,6 +175,7 @@ public partial class App : Application
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.RenameItemDialogViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.PropertiesDialogViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.DriveInformationDialogViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.TransferWithImage.Dialogs.RenameImageItemDialogViewModel>();
 
         // Money
         Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.IBillingManager, SollaTro.Core.Business.BillingManager>(services);

@@ -6,7 +6,9 @@ using SollaTro.App.Views.Main.TransferData;
 using SollaTro.App.Views.Main.TransferData.TransferWithImage;
 using LoadingIndicators.Avalonia;
 using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Services.Dialog;
 using SollaTro.App.Services.Navigation;
+using SollaTro.App.ViewModels.Main.TransferData.TransferWithImage.Dialogs;
 using SollaTro.App.Services.WindowChrome;
 using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Main.TransferData;
@@ -100,6 +102,34 @@ public sealed class TransferWithImageTests(StandIn standIn)
         await panel.MachineExplorer.RefreshCommand.ExecuteAsync(null);
         Assert.True(Assert.Single(panel.MachineExplorer.Items).IsDirectory);
         Assert.Equal("data", panel.MachineExplorer.Items[0].Name);
+
+        // The image explorer's buttons: open, back, forward, up; the account's quick access; rename from the row's menu.
+        var explorer = panel.MachineExplorer;
+        await explorer.OpenNodeCommand.ExecuteAsync(explorer.Items[0]);
+        Assert.Equal("/data", explorer.CurrentPath);
+        await explorer.GoBackCommand.ExecuteAsync(null);
+        Assert.Equal("/", explorer.CurrentPath);
+        Assert.True(explorer.CanGoForward);
+        await explorer.GoForwardCommand.ExecuteAsync(null);
+        await explorer.GoUpCommand.ExecuteAsync(null);
+        Assert.Equal("/", explorer.CurrentPath);
+        Assert.True(explorer.HasQuickAccess);
+        explorer.OpenQuickAccessCommand.Execute(null);
+        Assert.True(explorer.IsQuickAccessVisible);
+        await explorer.OpenQuickAccessCommand.ExecuteAsync("Desktop");
+        Assert.Equal($"/Users/{SyncHosts.User}/Desktop", explorer.CurrentPath);
+        await explorer.GoBackCommand.ExecuteAsync(null);
+        await WaitUntil(() => panelView.GetVisualDescendants().OfType<ListBoxItem>().Any(i => i.DataContext == explorer.Items[0]));
+        var menu = panelView.GetVisualDescendants().OfType<ListBoxItem>().Single(i => i.DataContext == explorer.Items[0])
+            .GetVisualDescendants().OfType<Grid>().First(g => g.ContextMenu is not null).ContextMenu!;
+        var renameItem = menu.Items.OfType<MenuItem>().Last();
+        Assert.Same(explorer.RenameCommand, renameItem.Command);
+        var renaming = explorer.RenameCommand.ExecuteAsync(explorer.Items[0]);
+        var rename = Assert.IsType<RenameImageItemDialogViewModel>(services.GetRequiredService<DialogService>().CurrentDialog);
+        rename.NewName = "results";
+        await rename.ConfirmCommand.ExecuteAsync(null);
+        await renaming;
+        Assert.Equal("results", Assert.Single(explorer.Items).Name);
         window.Close();
         await StandIn.CloseAsync(services);
     });

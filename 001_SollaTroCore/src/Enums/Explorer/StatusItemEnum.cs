@@ -17,6 +17,8 @@ public enum StatusItemEnum
     RENAMING,
     Z_DRIVE_ONLY = 11,
     CAN_NOT_DELETE_RENAME = 12,
+    // Alias: WindowsSystemFolderFilter's (006) name for a folder that can't be deleted or renamed.
+    Protected = CAN_NOT_DELETE_RENAME,
     // Sync
     SYNC_CHILD_SYNCING = 19,
     SYNC_S3_TO_Z_IN_QUEUE,

@@ -20,4 +20,9 @@ public enum TypeItemWindowsEnum
     THREE_D_OBJECT,
     USER,
     ONE_DRIVE,
+
+    // Aliases: the names WindowsSystemFolderFilter (006) uses, same values.
+    Contact = CONTACTS, Desktop = DESKTOP, Document = DOCUMENTS, Download = DOWNLOADS, Favorite = FAVORITES, Link = LINKS,
+    Music = MUSIC, Picture = PICTURES, SaveGame = SAVED_GAMES, Search = SEARCHES, Video = VIDEOS, ModelA3d = THREE_D_OBJECT,
+    CurrentUser = USER, OneDrive = ONE_DRIVE,
 }

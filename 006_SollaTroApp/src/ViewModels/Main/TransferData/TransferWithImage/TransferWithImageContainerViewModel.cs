@@ -96,7 +96,7 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
                 new GetImageSizeRequest { AccessToken = _session.AccessToken ?? string.Empty, MachineId = machine.Id }))));
             ImageMountStateStore.Save((int)machine.Id, size?.Data?.VhdxLength ?? 0);
             VhdxLength = ImageMountStateStore.TryReadVhdxLength();
-            await MachineExplorer.LoadAsync("/");
+            await MachineExplorer.OpenAsync(machine.RemoteUser);
         }
         catch (Exception ex)
         {

@@ -1,5 +1,6 @@
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
@@ -65,6 +66,11 @@ public partial class MachineExplorerView : UserControl
         // from a child such as the name or an icon. This way the whole row width, gaps included,
         // answers the gesture.
         row.Bind(OpacityProperty, new Binding("Opacity"));
+        // The image items' menu (BaseItemImageExplorerDto: Delete, Rename), off for a profile's known folders.
+        row.ContextMenu = new ContextMenu
+        {
+            Items = { RowMenuItem("TransferData.Menu.Delete", "IconDelete", "DeleteCommand"), RowMenuItem("TransferData.Menu.Rename", "IconRename", "RenameCommand") }
+        };
 
         var statusColumn = new ColumnDefinition();
         // The status and spacer columns collapse together when ShowSyncStatus is false, so the
@@ -200,5 +206,18 @@ public partial class MachineExplorerView : UserControl
         row.Children.Add(sizeText);
 
         return row;
+    }
+
+    /// <summary>A row menu entry: the view model's command, with the row's FileNodeViewModel as its parameter.</summary>
+    private MenuItem RowMenuItem(string textKey, string iconKey, string command)
+    {
+        var icon = new Image { Height = 15 };
+        BindResource(icon, Image.SourceProperty, iconKey);
+        var item = new MenuItem { Icon = icon };
+        item.Bind(HeaderedSelectingItemsControl.HeaderProperty, new Binding($"[{textKey}]") { Source = LocalizationService.Instance });
+        item.Bind(MenuItem.CommandProperty, ViewModelBinding(command));
+        item.Bind(MenuItem.CommandParameterProperty, new Binding());
+        item.Bind(IsEnabledProperty, new Binding("!IsProtected"));
+        return item;
     }
 }
