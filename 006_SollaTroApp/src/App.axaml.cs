@@ -176,6 +176,9 @@ public partial class App : Application
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.PropertiesDialogViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.DriveInformationDialogViewModel>();
         services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.TransferWithImage.Dialogs.RenameImageItemDialogViewModel>();
+        Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.ISyncManager, SollaTro.Core.Business.SyncManager>(services);
+        services.AddSingleton<SollaTro.App.ViewModels.SyncStatusViewModel>();
+        services.AddTransient<SollaTro.App.ViewModels.Main.TransferData.Dialogs.SyncManagementDialogViewModel>();
 
         // Money
         Microsoft.Extensions.DependencyInjection.Extensions.ServiceCollectionDescriptorExtensions.TryAddSingleton<SollaTro.Core.Business.Interface.IBillingManager, SollaTro.Core.Business.BillingManager>(services);

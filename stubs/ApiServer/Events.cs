@@ -39,6 +39,17 @@ public sealed class Events(string natsUrl, ILogger<Events> logger) : IAsyncDispo
         at = DateTimeOffset.UtcNow,
     });
 
+    // A disk-sync job's progress on the user's transfer subject (005 DiskSyncProgressMessage).
+    public Task DiskSyncProgress(User user, SyncJob job, int step) => Publish($"desktop.user.{user.Id}.transfer", new
+    {
+        jobId = job.Id,
+        userId = user.Id.ToString(),
+        userName = user.UserName,
+        step,
+        status = job.Status,
+        log = job.Progress,
+    });
+
     private async Task Publish(string subject, object payload)
     {
         try

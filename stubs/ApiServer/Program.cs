@@ -631,6 +631,30 @@ api.MapPost("/transfer-with-image/delete-all-job-transfer-done", async (HttpRequ
     return Ok(true);
 });
 
+// The sync history: a "sync INPUT to Z" entry (action 20) queues a sync job of its folder; other entries are only logged.
+api.MapPost("/sync/update-gpuhubsync-history", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    if (input.Int("action") == SyncJob.InputToZ)
+        lock (store.Gate) transfers.SyncJobs.Add(new SyncJob { Id = store.NextId(), UserId = user.Id, Path = input.Str("currentPath") ?? "/" });
+    return Ok(true);
+});
+
+// The account's sync jobs, newest first, in the rows 001 reads (PascalCase; the type as "kind", the progress as "log").
+api.MapMethods("/sync/", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(transfers.SyncJobs.Where(j => j.UserId == user.Id).OrderByDescending(j => j.Id).Select(j => new Dictionary<string, object?>
+        {
+            ["Id"] = j.Id, ["kind"] = SyncJob.InputToZ, ["Status"] = j.Status, ["InQueue"] = j.Status == 0, ["log"] = j.Progress,
+            ["Param1"] = j.Path, ["CreatedAt"] = j.CreatedAt,
+        }).ToList());
+});
+
 // ---- Image mounts: a machine's image, mounted for the caller, and its folders ----
 
 static string ParentOf(string path) => path.LastIndexOf('/') <= 0 ? "/" : path[..path.LastIndexOf('/')];
@@ -1166,6 +1190,27 @@ test.MapPost("/region", async (HttpRequest req) =>
         user.International = input.Str("international") == "true";
     }
     return Ok(UserJson(user));
+});
+
+// A sync job's progress, as the machine's sync agent would report it: {jobId, status, step, progress}; published to the user.
+test.MapPost("/sync-progress", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    SyncJob? job;
+    User? user;
+    lock (store.Gate)
+    {
+        job = transfers.SyncJobs.FirstOrDefault(j => j.Id == input.Int("jobId"));
+        user = store.Users.FirstOrDefault(u => u.Id == job?.UserId);
+        if (job is not null)
+        {
+            job.Status = input.Int("status") ?? job.Status;
+            job.Progress = input.Str("progress") ?? job.Progress;
+        }
+    }
+    if (job is null || user is null) return Fail("sync.job_not_found", "No such sync job.", 404);
+    await events.DiskSyncProgress(user, job, input.Int("step") ?? 0);
+    return Ok(true);
 });
 
 test.MapPost("/notifications", async (HttpRequest req) =>

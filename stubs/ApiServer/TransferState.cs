@@ -28,9 +28,25 @@ public sealed class MachineImage
     public SortedDictionary<string, (bool IsDirectory, long Size, DateTime ModifiedUtc)> Entries { get; } = new(StringComparer.Ordinal);
 }
 
+// A sync job the client asked for (a finished upload's "sync INPUT to Z" history entry); only a test's
+// /_test/sync-progress call moves it, as the machine's sync agent would report it.
+public sealed class SyncJob
+{
+    // 001 SyncJobType.SYNC_INPUT_TO_Z; 001 SyncJobStatus: NOT_INIT 0 (queued), PROCESSING 3, SUCCEEDED 4.
+    public const int InputToZ = 20;
+
+    public int Id { get; init; }
+    public int UserId { get; init; }
+    public string Path { get; init; } = "/";
+    public int Status { get; set; }
+    public string Progress { get; set; } = "";
+    public DateTime CreatedAt { get; init; } = DateTime.UtcNow;
+}
+
 public sealed class TransferState
 {
     public List<TransferJob> Jobs { get; } = [];
+    public List<SyncJob> SyncJobs { get; } = [];
     public Dictionary<int, MachineImage> Images { get; } = [];
 
     public MachineImage Image(int machineId) => Images.TryGetValue(machineId, out var image) ? image : Images[machineId] = new MachineImage();

@@ -6,6 +6,7 @@ using SollaTro.App.Services.Dialog;
 using SollaTro.App.Services.Navigation;
 using SollaTro.App.Services.Sync;
 using SollaTro.App.Services.WindowChrome;
+using SollaTro.App.ViewModels;
 using SollaTro.App.ViewModels.DialogsCommon;
 using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Main.TransferData;
@@ -179,6 +180,40 @@ public sealed class TransferDataTests(StandIn standIn)
             Dialog<ConfirmDialogViewModel>(services).ConfirmCommand.Execute(null);
             await delete;
         }
+        await StandIn.CloseAsync(services);
+    });
+
+    [Fact]
+    public Task A_finished_upload_queues_a_sync_job_that_the_sync_badge_and_dialog_follow() => OnUi(async () =>
+    {
+        var (services, page) = await OpenAsync();
+        var file = Path.Combine(SyncHosts.TempDir(), _name + ".txt");
+        File.WriteAllText(file, "sync me");
+        await page.Explorer.HandleFilesDroppedAsync([file]);
+        await WaitUntil(() => page.Tasks.Tasks.Single().Status == StatusTaskEnum.COMPLETED, Long);
+
+        var badge = services.GetRequiredService<SyncStatusViewModel>();
+        for (var i = 0; i < 100 && !badge.IsSyncing; i++)
+        {
+            await Task.Delay(200);
+            await badge.LoadAsync();
+        }
+        var job = badge.Jobs.First(j => j.IsRunning && j.Name == "(Z:)/data");
+        var open = badge.OpenSyncDetailsCommand.ExecuteAsync(null);
+        var dialog = Dialog<SyncManagementDialogViewModel>(services);
+        Assert.Contains(dialog.Jobs, j => j.Id == job.Id);
+
+        // The machine's sync agent reports the job done: the realtime event reloads the badge and the open dialog.
+        foreach (var running in badge.Jobs.Where(j => j.IsRunning))
+            (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/sync-progress", new { jobId = running.Id, status = 4, step = 2 })).EnsureSuccessStatusCode();
+        await WaitUntil(() => !badge.IsSyncing && dialog.Jobs.Single(j => j.Id == job.Id).IsCompleted, Long);
+        dialog.CloseDialogCommand.Execute(null);
+        await open;
+
+        await page.RefreshAsync();
+        var delete = page.Explorer.DeleteItemsAsync([Row(page, _name + ".txt")]);
+        Dialog<ConfirmDialogViewModel>(services).ConfirmCommand.Execute(null);
+        await delete;
         await StandIn.CloseAsync(services);
     });
 

@@ -16,7 +16,7 @@ namespace SollaTro.App.Views.Main.TransferData;
 /// <summary>
 /// Compiled bindings expect a SyncStatusViewModel as DataContext.
 /// </summary>
-public class SyncStatusView : UserControl
+public partial class SyncStatusView : UserControl
 {
     public SyncStatusView()
     {

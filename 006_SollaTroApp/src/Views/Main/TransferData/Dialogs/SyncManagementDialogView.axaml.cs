@@ -11,7 +11,7 @@ namespace SollaTro.App.Views.Main.TransferData.Dialogs;
 /// Code-behind only loads the XAML; data comes from a SyncManagementDialogViewModel set as
 /// DataContext.
 /// </summary>
-public class SyncManagementDialogView : UserControl
+public partial class SyncManagementDialogView : UserControl
 {
     public SyncManagementDialogView()
     {
