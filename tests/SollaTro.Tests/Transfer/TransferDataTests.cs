@@ -144,6 +144,32 @@ public sealed class TransferDataTests(StandIn standIn)
     });
 
     [Fact]
+    public Task A_result_on_OUTPUT_downloads_over_SFTP() => OnUi(async () =>
+    {
+        var (services, page) = await OpenAsync();
+        // A result as the machine leaves it on the OUTPUT account.
+        using var output = new Renci.SshNet.SftpClient(SyncHosts.Get("SFTP_HOST"), int.Parse(SyncHosts.Get("SFTP_PORT")), SyncHosts.User + "_", SyncHosts.Password);
+        output.Connect();
+        output.CreateDirectory("/data/" + _name);
+        output.WriteAllText($"/data/{_name}/result.txt", "rendered");
+
+        await page.FolderTree.SelectCommand.ExecuteAsync(page.FolderTree.Items[1]);
+        await page.Explorer.OpenCommand.ExecuteAsync(Row(page, "data"));
+        await page.Explorer.OpenCommand.ExecuteAsync(Row(page, _name));
+        var row = Row(page, "result.txt");
+        page.Explorer.SelectedItems.Add(row);
+        Assert.True(page.Explorer.CanDownload);
+        var target = SyncHosts.TempDir();
+        await page.Tasks.DownloadAsync([row], target);
+        await WaitUntil(() => page.Tasks.Tasks.Last().Status == StatusTaskEnum.COMPLETED, Long);
+        Assert.Equal("rendered", File.ReadAllText(Path.Combine(target, "result.txt")));
+
+        output.DeleteFile($"/data/{_name}/result.txt");
+        output.DeleteDirectory("/data/" + _name);
+        await StandIn.CloseAsync(services);
+    });
+
+    [Fact]
     public Task Pause_resume_and_stop_act_on_a_running_upload() => OnUi(async () =>
     {
         var (services, page) = await OpenAsync();
