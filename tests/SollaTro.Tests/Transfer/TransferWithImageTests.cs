@@ -98,8 +98,8 @@ public sealed class TransferWithImageTests(StandIn standIn)
         Assert.Equal(2, job.FileTransferred);
         Assert.Equal(100, job.Percent);
         Assert.Equal(TasksStatusEnum.COMPLETED, panel.TaskList.SummaryStatus);
-        // The copied folder is in the mounted image's root.
-        await panel.MachineExplorer.RefreshCommand.ExecuteAsync(null);
+        // The copied folder shows in the mounted image's root.
+        await WaitUntil(() => panel.MachineExplorer.Items.Count == 1);
         Assert.True(Assert.Single(panel.MachineExplorer.Items).IsDirectory);
         Assert.Equal("data", panel.MachineExplorer.Items[0].Name);
 

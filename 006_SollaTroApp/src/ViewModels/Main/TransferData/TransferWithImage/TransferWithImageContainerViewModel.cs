@@ -76,6 +76,11 @@ public sealed partial class TransferWithImageContainerViewModel : ViewModelBase
         _session = session;
         _mounts = mounts;
         MachinePicker.ConnectRequested += machine => _ = ConnectAsync(machine);
+        // A finished copy shows its names in the mounted image.
+        TaskList.JobFinished += job => Avalonia.Threading.Dispatcher.UIThread.Post(() =>
+        {
+            if (IsImageConnected) _ = MachineExplorer.RefreshCommand.ExecuteAsync(null);
+        });
     }
 
     /// <summary>Mounts the machine's image and lists its root.</summary>
