@@ -28,7 +28,8 @@ public sealed class ByteToColorVhdxLengthConverter : IValueConverter
             _ => "RedBrush"
         };
 
-        return Application.Current?.TryGetResource(resourceKey, out var brush) == true
+        // The brushes live in the theme dictionaries: look them up under the running theme.
+        return Application.Current?.TryGetResource(resourceKey, Application.Current.ActualThemeVariant, out var brush) == true
             ? brush
             : null;
     }

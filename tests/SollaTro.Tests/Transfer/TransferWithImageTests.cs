@@ -69,7 +69,8 @@ public sealed class TransferWithImageTests(StandIn standIn)
         // No loading overlay is left over the panel; the right pane is the page's drive explorer.
         Assert.DoesNotContain(panelView.GetVisualDescendants().OfType<LoadingIndicator>(), i => i.IsEffectivelyVisible);
         Assert.Contains(panelView.GetVisualDescendants().OfType<ExplorerView>(), v => v.DataContext == page.Explorer && v.IsEffectivelyVisible);
-        Assert.Equal(panel.VhdxLengthText, panelView.GetVisualDescendants().OfType<TextBlock>().Single(t => t.Text == panel.VhdxLengthText).Text);
+        // The image's size shows in its badge.
+        Assert.Contains(panelView.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == panel.VhdxLengthText && t.IsEffectivelyVisible);
 
         var before = panel.TaskList.Jobs.Count;
         await panel.TransferCommand.ExecuteAsync(null);
