@@ -957,6 +957,8 @@ namespace SollaTro.Sync.Provider
                                                         using var localStream = File.OpenRead(file.Path);
                                                         client.UploadFile(localStream, remoteFilePath, true, uploaded =>
                                                         {
+                                                            // SSH.NET runs these callbacks on the thread pool: one may land after the file is done.
+                                                            if (file.Status == StatusTaskEnum.COMPLETED) return;
                                                             long sent = (long)uploaded;
                                                             if (file.TotalBytes > 0 && sent > file.TotalBytes)
                                                             {
@@ -1212,6 +1214,8 @@ namespace SollaTro.Sync.Provider
                                                     {
                                                         var readProgress = new Progress<DownloadFileProgressReport>(report =>
                                                         {
+                                                            // Progress<T> reports on the thread pool: one may land after the file is done.
+                                                            if (file.Status == StatusTaskEnum.COMPLETED) return;
                                                             long copied = (long)report.TotalBytesDownloaded;
                                                             if (copied > file.TotalBytes && file.TotalBytes > 0) { copied = file.TotalBytes; }
                                                             file.TransferedBytes = copied;
