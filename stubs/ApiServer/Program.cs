@@ -51,6 +51,7 @@ api.MapPost("/auth/register", async (HttpRequest req) =>
         {
             Id = store.NextId(), UserName = name, Email = email, Password = password,
             Phone = input.Str("phone"), CountryCode = input.Str("countryCode"), AffiliateId = input.Str("affiliateId"),
+            International = input.Str("international") == "true",
         });
     }
     return Ok(new { result = 1 });
@@ -668,10 +669,14 @@ foreach (var action in new[] { "restore", "remove", "update" })
 
 var transfers = new TransferState();
 
-// 001 reads the job rows in PascalCase.
+// 001 reads the job rows in PascalCase; the progress also as the JSON text of MessageText, where the client computes the percentage.
 object JobJson(TransferJob j) => new Dictionary<string, object?>
 {
-    ["Id"] = j.Id, ["Type"] = j.Type, ["Status"] = j.Status, ["Data"] = j.Data, ["MessageText"] = null, ["TotalFile"] = j.TotalFile,
+    ["Id"] = j.Id, ["Type"] = j.Type, ["Status"] = j.Status, ["Data"] = j.Data, ["TotalFile"] = j.TotalFile,
+    ["MessageText"] = System.Text.Json.JsonSerializer.Serialize(new
+    {
+        j.TotalFile, j.FileTransferred, j.TotalByte, j.ByteTransferred, j.Status, j.Type, IsDone = j.Status == TransferJob.Done,
+    }),
     ["FileTransferred"] = j.FileTransferred, ["TotalByte"] = j.TotalByte, ["ByteTransferred"] = j.ByteTransferred, ["HangfireJobId"] = j.Id,
     ["CreatedAt"] = j.CreatedAt, ["LastModifiedAt"] = j.LastModifiedAt,
 };
@@ -719,10 +724,44 @@ api.MapPost("/transfer-with-image/delete-all-job-transfer-done", async (HttpRequ
     return Ok(true);
 });
 
+// The sync history: a "sync INPUT to Z" entry (action 20) queues a sync job of its folder; other entries are only logged.
+api.MapPost("/sync/update-gpuhubsync-history", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    if (input.Int("action") == SyncJob.InputToZ)
+        lock (store.Gate) transfers.SyncJobs.Add(new SyncJob { Id = store.NextId(), UserId = user.Id, Path = input.Str("currentPath") ?? "/" });
+    return Ok(true);
+});
+
+// The account's sync jobs, newest first, in the rows 001 reads (PascalCase; the type as "kind", the progress as "log").
+api.MapMethods("/sync/", getOrPost, async (HttpRequest req) =>
+{
+    var user = await Bearer(req);
+    if (user is null) return Unauthorized();
+    lock (store.Gate)
+        return Ok(transfers.SyncJobs.Where(j => j.UserId == user.Id).OrderByDescending(j => j.Id).Select(j => new Dictionary<string, object?>
+        {
+            ["Id"] = j.Id, ["kind"] = SyncJob.InputToZ, ["Status"] = j.Status, ["InQueue"] = j.Status == 0, ["log"] = j.Progress,
+            ["Param1"] = j.Path, ["CreatedAt"] = j.CreatedAt,
+        }).ToList());
+});
+
 // ---- Image mounts: a machine's image, mounted for the caller, and its folders ----
 
 static string ParentOf(string path) => path.LastIndexOf('/') <= 0 ? "/" : path[..path.LastIndexOf('/')];
 static string Under(string folder, string name) => folder.TrimEnd('/') + "/" + name;
+
+// The machine's image size: the length of what its image holds.
+api.MapPost("/rental/get-image-size", async (HttpRequest req) =>
+{
+    var (user, machine) = await OwnMachine(req);
+    if (user is null) return Unauthorized();
+    if (machine is null) return Fail("rental.machine_not_found", "No such machine.");
+    lock (store.Gate)
+        return Ok(new { vhdxLength = transfers.Image(machine.Id).Entries.Values.Sum(e => e.Size) });
+});
 
 api.MapPost("/image-mounts/{id}", async (HttpRequest req, string id) =>
 {
@@ -1303,6 +1342,41 @@ test.MapPost("/transfer-with-image/progress", async (HttpRequest req) =>
     }
 });
 
+// An account's region, as the server's staff would move it: {userName, countryCode, international}.
+test.MapPost("/region", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = TestUser(input);
+    if (user is null) return Fail("test.user_not_found", "No such user.", 404);
+    lock (store.Gate)
+    {
+        user.CountryCode = input.Str("countryCode");
+        user.International = input.Str("international") == "true";
+    }
+    return Ok(UserJson(user));
+});
+
+// A sync job's progress, as the machine's sync agent would report it: {jobId, status, step, progress}; published to the user.
+test.MapPost("/sync-progress", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    SyncJob? job;
+    User? user;
+    lock (store.Gate)
+    {
+        job = transfers.SyncJobs.FirstOrDefault(j => j.Id == input.Int("jobId"));
+        user = store.Users.FirstOrDefault(u => u.Id == job?.UserId);
+        if (job is not null)
+        {
+            job.Status = input.Int("status") ?? job.Status;
+            job.Progress = input.Str("progress") ?? job.Progress;
+        }
+    }
+    if (job is null || user is null) return Fail("sync.job_not_found", "No such sync job.", 404);
+    await events.DiskSyncProgress(user, job, input.Int("step") ?? 0);
+    return Ok(true);
+});
+
 test.MapPost("/notifications", async (HttpRequest req) =>
 {
     var input = await Input.Read(req);
@@ -1595,7 +1669,7 @@ object StorageSession(User user) => new
 // affiliateId is the user's own referral id (the user name here), which a new user enters on registering.
 static object UserJson(User u) => new
 {
-    id = u.Id, userName = u.UserName, email = u.Email, phone = u.Phone, countryCode = u.CountryCode,
+    id = u.Id, userName = u.UserName, email = u.Email, phone = u.Phone, countryCode = u.CountryCode, international = u.International,
     fullName = u.FullName, gender = u.Gender, birthday = u.Birthday, profilePhoto = u.ProfilePhoto,
     affiliateId = u.UserName, status = 1, isPrime = false, balance = u.Balance, extraBalance = u.ExtraBalance,
     // The client reads the registration time as milliseconds since the Unix epoch.

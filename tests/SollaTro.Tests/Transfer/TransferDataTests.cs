@@ -6,6 +6,7 @@ using SollaTro.App.Services.Dialog;
 using SollaTro.App.Services.Navigation;
 using SollaTro.App.Services.Sync;
 using SollaTro.App.Services.WindowChrome;
+using SollaTro.App.ViewModels;
 using SollaTro.App.ViewModels.DialogsCommon;
 using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Main.TransferData;
@@ -34,16 +35,19 @@ public sealed class TransferDataTests(StandIn standIn)
     private static readonly TimeSpan Long = TimeSpan.FromSeconds(60);
     private readonly string _name = "t-" + Guid.NewGuid().ToString("N")[..8];
 
-    /// <summary>Signs the sync hosts' account in (registered once in the stand-in) and opens the page on /data.</summary>
-    private async Task<(IServiceProvider Services, TransferDataViewModel Page)> OpenAsync(EnumTransferTypeMode mode = EnumTransferTypeMode.Sftp)
+    /// <summary>
+    /// Signs the sync hosts' account in with its e-mail (registered once in the stand-in, domestic unless
+    /// the test moves it abroad) and opens the page on /data.
+    /// </summary>
+    private async Task<(IServiceProvider Services, TransferDataViewModel Page)> OpenAsync(bool international = false)
     {
         await standIn.Http.PostAsJsonAsync($"{standIn.Url}/api/v1/app/auth/register",
             new { username = SyncHosts.User, email = SyncHosts.User + "@example.test", password = SyncHosts.Password });
+        await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/region", new { userName = SyncHosts.User, countryCode = "VN", international });
         var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
-        ((TransferTypeService)services.GetRequiredService<ITransferTypeService>()).Mode = mode;
         services.GetRequiredService<INavigationService>().NavigateToStarter();
         var login = services.GetRequiredService<LoginViewModel>();
-        login.Form.Username = SyncHosts.User;
+        login.Form.Username = SyncHosts.User + "@example.test";
         login.Form.Password = SyncHosts.Password;
         Assert.True(await login.LoginAsync(string.Empty));
 
@@ -67,6 +71,11 @@ public sealed class TransferDataTests(StandIn standIn)
 
         var create = page.Explorer.NewFolderCommand.ExecuteAsync(null);
         var newFolder = Dialog<NewFolderDialogViewModel>(services);
+        // A name the server refuses (its parent folder does not exist) keeps the dialog open with the error.
+        newFolder.FolderName = _name + "/sub";
+        await newFolder.CreateCommand.ExecuteAsync(null);
+        Assert.NotNull(newFolder.ErrorMessage);
+        Assert.Same(newFolder, services.GetRequiredService<DialogService>().CurrentDialog);
         newFolder.FolderName = _name;
         await newFolder.CreateCommand.ExecuteAsync(null);
         await create;
@@ -135,6 +144,32 @@ public sealed class TransferDataTests(StandIn standIn)
     });
 
     [Fact]
+    public Task A_result_on_OUTPUT_downloads_over_SFTP() => OnUi(async () =>
+    {
+        var (services, page) = await OpenAsync();
+        // A result as the machine leaves it on the OUTPUT account.
+        using var output = new Renci.SshNet.SftpClient(SyncHosts.Get("SFTP_HOST"), int.Parse(SyncHosts.Get("SFTP_PORT")), SyncHosts.User + "_", SyncHosts.Password);
+        output.Connect();
+        output.CreateDirectory("/data/" + _name);
+        output.WriteAllText($"/data/{_name}/result.txt", "rendered");
+
+        await page.FolderTree.SelectCommand.ExecuteAsync(page.FolderTree.Items[1]);
+        await page.Explorer.OpenCommand.ExecuteAsync(Row(page, "data"));
+        await page.Explorer.OpenCommand.ExecuteAsync(Row(page, _name));
+        var row = Row(page, "result.txt");
+        page.Explorer.SelectedItems.Add(row);
+        Assert.True(page.Explorer.CanDownload);
+        var target = SyncHosts.TempDir();
+        await page.Tasks.DownloadAsync([row], target);
+        await WaitUntil(() => page.Tasks.Tasks.Last().Status == StatusTaskEnum.COMPLETED, Long);
+        Assert.Equal("rendered", File.ReadAllText(Path.Combine(target, "result.txt")));
+
+        output.DeleteFile($"/data/{_name}/result.txt");
+        output.DeleteDirectory("/data/" + _name);
+        await StandIn.CloseAsync(services);
+    });
+
+    [Fact]
     public Task Pause_resume_and_stop_act_on_a_running_upload() => OnUi(async () =>
     {
         var (services, page) = await OpenAsync();
@@ -145,6 +180,8 @@ public sealed class TransferDataTests(StandIn standIn)
         await page.Explorer.HandleFilesDroppedAsync([big]);
         var task = Assert.Single(page.Tasks.Tasks);
         await WaitUntil(() => task.Status == StatusTaskEnum.RUNNING && task.Transferred > 0, Long);
+        // The status bar's total follows the running upload.
+        await WaitUntil(() => page.TransferProgress.Percent > 0, Long);
 
         page.Tasks.Pause(task);
         Assert.Equal(StatusTaskEnum.STOPED, task.Status);
@@ -172,6 +209,40 @@ public sealed class TransferDataTests(StandIn standIn)
         await StandIn.CloseAsync(services);
     });
 
+    [Fact]
+    public Task A_finished_upload_queues_a_sync_job_that_the_sync_badge_and_dialog_follow() => OnUi(async () =>
+    {
+        var (services, page) = await OpenAsync();
+        var file = Path.Combine(SyncHosts.TempDir(), _name + ".txt");
+        File.WriteAllText(file, "sync me");
+        await page.Explorer.HandleFilesDroppedAsync([file]);
+        await WaitUntil(() => page.Tasks.Tasks.Single().Status == StatusTaskEnum.COMPLETED, Long);
+
+        var badge = services.GetRequiredService<SyncStatusViewModel>();
+        for (var i = 0; i < 100 && !badge.IsSyncing; i++)
+        {
+            await Task.Delay(200);
+            await badge.LoadAsync();
+        }
+        var job = badge.Jobs.First(j => j.IsRunning && j.Name == "(Z:)/data");
+        var open = badge.OpenSyncDetailsCommand.ExecuteAsync(null);
+        var dialog = Dialog<SyncManagementDialogViewModel>(services);
+        Assert.Contains(dialog.Jobs, j => j.Id == job.Id);
+
+        // The machine's sync agent reports the job done: the realtime event reloads the badge and the open dialog.
+        foreach (var running in badge.Jobs.Where(j => j.IsRunning))
+            (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/sync-progress", new { jobId = running.Id, status = 4, step = 2 })).EnsureSuccessStatusCode();
+        await WaitUntil(() => !badge.IsSyncing && dialog.Jobs.Single(j => j.Id == job.Id).IsCompleted, Long);
+        dialog.CloseDialogCommand.Execute(null);
+        await open;
+
+        await page.RefreshAsync();
+        var delete = page.Explorer.DeleteItemsAsync([Row(page, _name + ".txt")]);
+        Dialog<ConfirmDialogViewModel>(services).ConfirmCommand.Execute(null);
+        await delete;
+        await StandIn.CloseAsync(services);
+    });
+
     /// <summary>The user's object storage: INPUT's uploads under the user's name, OUTPUT under name + "_output".</summary>
     private static AwsS3Provider Storage(string repository)
         => new("uid", SyncHosts.Get("S3_BUCKET"), SyncHosts.Get("S3_ACCESS_KEY"), SyncHosts.Get("S3_SECRET_KEY"), repository, false, 0, 0, false,
@@ -180,7 +251,8 @@ public sealed class TransferDataTests(StandIn standIn)
     [Fact]
     public Task In_S3_mode_uploads_reach_the_bucket_and_OUTPUT_downloads_its_results() => OnUi(async () =>
     {
-        var (services, page) = await OpenAsync(EnumTransferTypeMode.S3);
+        var (services, page) = await OpenAsync(international: true);
+        Assert.Equal(EnumTranferServerType.S3, services.GetRequiredService<ITransferTypeService>().Effective);
         var local = SyncHosts.TempDir();
         var file = Path.Combine(local, _name + ".txt");
         File.WriteAllText(file, "to the bucket");
@@ -214,6 +286,7 @@ public sealed class TransferDataTests(StandIn standIn)
 
         input.Delete("/data/" + _name + ".txt", false, CancellationToken.None);
         output.Delete("/" + _name, true, CancellationToken.None);
+        await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/region", new { userName = SyncHosts.User, countryCode = "VN" });
         await StandIn.CloseAsync(services);
     });
 }

@@ -2,9 +2,13 @@ using System.Net.Http.Json;
 using Avalonia.Controls;
 using Avalonia.VisualTree;
 using SollaTro.App;
+using SollaTro.App.Views.Main.TransferData;
 using SollaTro.App.Views.Main.TransferData.TransferWithImage;
+using LoadingIndicators.Avalonia;
 using Microsoft.Extensions.DependencyInjection;
+using SollaTro.App.Services.Dialog;
 using SollaTro.App.Services.Navigation;
+using SollaTro.App.ViewModels.Main.TransferData.TransferWithImage.Dialogs;
 using SollaTro.App.Services.WindowChrome;
 using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Main.TransferData;
@@ -62,6 +66,11 @@ public sealed class TransferWithImageTests(StandIn standIn)
         panel.MachinePicker.ConnectCommand.Execute(panel.MachinePicker.Machines.Single(m => m.Name == name));
         await WaitUntil(() => panel.IsImageConnected && panel.CanTransfer);
         Assert.True(panel.MachineExplorer.IsEmpty);
+        // No loading overlay is left over the panel; the right pane is the page's drive explorer.
+        Assert.DoesNotContain(panelView.GetVisualDescendants().OfType<LoadingIndicator>(), i => i.IsEffectivelyVisible);
+        Assert.Contains(panelView.GetVisualDescendants().OfType<ExplorerView>(), v => v.DataContext == page.Explorer && v.IsEffectivelyVisible);
+        // The image's size shows in its badge.
+        Assert.Contains(panelView.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == panel.VhdxLengthText && t.IsEffectivelyVisible);
 
         var before = panel.TaskList.Jobs.Count;
         await panel.TransferCommand.ExecuteAsync(null);
@@ -76,17 +85,52 @@ public sealed class TransferWithImageTests(StandIn standIn)
         panel.MoveToImageCommand.Execute(null);
         await Task.Delay(500);
         Assert.Equal(JobTransferWithImageStatus.Waiting, job.Status);
+        // Half the files copied: the job shows 50 %.
         (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/transfer-with-image/progress",
-            new { jobId = job.Id, status = (int)JobTransferWithImageStatus.SUCCEED, totalFile = 1, fileTransferred = 1 })).EnsureSuccessStatusCode();
+            new { jobId = job.Id, status = (int)JobTransferWithImageStatus.PROCESSING, totalFile = 2, fileTransferred = 1 })).EnsureSuccessStatusCode();
+        panel.CloseCommand.Execute(null);
+        panel.MoveToImageCommand.Execute(null);
+        await WaitUntil(() => job.Percent == 50);
+        (await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/transfer-with-image/progress",
+            new { jobId = job.Id, status = (int)JobTransferWithImageStatus.SUCCEED, totalFile = 2, fileTransferred = 2 })).EnsureSuccessStatusCode();
         panel.CloseCommand.Execute(null);
         panel.MoveToImageCommand.Execute(null);
         await WaitUntil(() => job.Status == JobTransferWithImageStatus.Done);
-        Assert.Equal(1, job.FileTransferred);
+        Assert.Equal(2, job.FileTransferred);
+        Assert.Equal(100, job.Percent);
         Assert.Equal(TasksStatusEnum.COMPLETED, panel.TaskList.SummaryStatus);
-        // The copied folder is in the mounted image's root.
-        await panel.MachineExplorer.RefreshCommand.ExecuteAsync(null);
+        // The copied folder shows in the mounted image's root.
+        await WaitUntil(() => panel.MachineExplorer.Items.Count == 1);
         Assert.True(Assert.Single(panel.MachineExplorer.Items).IsDirectory);
         Assert.Equal("data", panel.MachineExplorer.Items[0].Name);
+
+        // The image explorer's buttons: open, back, forward, up; the account's quick access; rename from the row's menu.
+        var explorer = panel.MachineExplorer;
+        await explorer.OpenNodeCommand.ExecuteAsync(explorer.Items[0]);
+        Assert.Equal("/data", explorer.CurrentPath);
+        await explorer.GoBackCommand.ExecuteAsync(null);
+        Assert.Equal("/", explorer.CurrentPath);
+        Assert.True(explorer.CanGoForward);
+        await explorer.GoForwardCommand.ExecuteAsync(null);
+        await explorer.GoUpCommand.ExecuteAsync(null);
+        Assert.Equal("/", explorer.CurrentPath);
+        Assert.True(explorer.HasQuickAccess);
+        explorer.OpenQuickAccessCommand.Execute(null);
+        Assert.True(explorer.IsQuickAccessVisible);
+        await explorer.OpenQuickAccessCommand.ExecuteAsync("Desktop");
+        Assert.Equal($"/Users/{SyncHosts.User}/Desktop", explorer.CurrentPath);
+        await explorer.GoBackCommand.ExecuteAsync(null);
+        await WaitUntil(() => panelView.GetVisualDescendants().OfType<ListBoxItem>().Any(i => i.DataContext == explorer.Items[0]));
+        var menu = panelView.GetVisualDescendants().OfType<ListBoxItem>().Single(i => i.DataContext == explorer.Items[0])
+            .GetVisualDescendants().OfType<Grid>().First(g => g.ContextMenu is not null).ContextMenu!;
+        var renameItem = menu.Items.OfType<MenuItem>().Last();
+        Assert.Same(explorer.RenameCommand, renameItem.Command);
+        var renaming = explorer.RenameCommand.ExecuteAsync(explorer.Items[0]);
+        var rename = Assert.IsType<RenameImageItemDialogViewModel>(services.GetRequiredService<DialogService>().CurrentDialog);
+        rename.NewName = "results";
+        await rename.ConfirmCommand.ExecuteAsync(null);
+        await renaming;
+        Assert.Equal("results", Assert.Single(explorer.Items).Name);
         window.Close();
         await StandIn.CloseAsync(services);
     });
