@@ -173,6 +173,7 @@ public partial class RemoteDesktopTabView : UserControl
             Spacing = 8,
             Margin = new Thickness(12, 4, 12, 4),
             VerticalAlignment = VerticalAlignment.Center,
+            ClipToBounds = true,
             Children = { machinePanel, dash, status }
         };
         Grid.SetColumn(info, 0);
