@@ -735,6 +735,10 @@ api.MapPost("/sync/update-gpuhubsync-history", async (HttpRequest req) =>
     return Ok(true);
 });
 
+// A history entry's status and a finished transfer's changed files (the machine's sync agent reads them, the client doesn't): taken, not kept.
+foreach (var route in new[] { "/sync/update-status-gpuhubsync-history", "/sync/add-detect-change-item" })
+    api.MapPost(route, async (HttpRequest req) => await Bearer(req) is null ? Unauthorized() : Ok(true));
+
 // The account's sync jobs, newest first, in the rows 001 reads (PascalCase; the type as "kind", the progress as "log").
 api.MapMethods("/sync/", getOrPost, async (HttpRequest req) =>
 {
