@@ -8,7 +8,8 @@
 // Settings (environment or --NAME=value): ASPNETCORE_URLS or --urls (default http://127.0.0.1:5080),
 // NATS_URL (default nats://127.0.0.1:4222), ACCESS_TOKEN_SECONDS (default 900; the client refreshes two minutes
 // before exp, so 130 makes it refresh after 10 seconds), S3_ENDPOINT, S3_BUCKET, S3_ACCESS_KEY, S3_SECRET_KEY (the
-// loopback s3rver that the storage session hands out; .ci/hosts-sftp-s3.sh starts it).
+// loopback s3rver that the storage session hands out; .ci/hosts-sftp-s3.sh starts it), SYNC_TEST_SFTP_KEYS (its sshd's
+// authorized-keys folder, where a device's SSH key is registered).
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 using ApiServer;
@@ -193,6 +194,20 @@ api.MapMethods("/auth/storage", getOrPost, async (HttpRequest req) =>
 {
     var user = await Bearer(req);
     return user is null ? Unauthorized() : Ok(StorageSession(user));
+});
+
+// The device's public SSH key, added to the user's INPUT and OUTPUT SFTP accounts: SYNC_TEST_SFTP_KEYS is the
+// folder of the loopback sshd's authorized-keys files, one an account (.ci/hosts-sftp-s3.sh).
+api.MapPost("/auth/sftp-key", async (HttpRequest req) =>
+{
+    var input = await Input.Read(req);
+    var user = await Bearer(req, input);
+    if (user is null) return Unauthorized();
+    if (input.Str("publicKey") is not { Length: > 0 } key) return Fail("auth.invalid_key", "A public key is needed.");
+    if (config["SYNC_TEST_SFTP_KEYS"] is { Length: > 0 } keys)
+        foreach (var file in new[] { user.UserName, user.UserName + "_" }.Select(n => Path.Combine(keys, n)).Where(File.Exists))
+            if (!File.ReadAllLines(file).Contains(key)) File.AppendAllText(file, key + "\n");
+    return Ok(true);
 });
 
 // ---- Issue 7: settings dialog (profile, password, two-factor) ----

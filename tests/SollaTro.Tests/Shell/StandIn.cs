@@ -43,7 +43,9 @@ public sealed class StandIn : IDisposable
             // Machines' connection info: SSH to the loopback sshd of the sync hosts, RDP to loopback.
             $"--MACHINE_SSH_PORT={Host("SFTP_PORT", "22")}", $"--MACHINE_USER={Host("SYNC_TEST_USER", "")}", $"--MACHINE_PASSWORD={Host("SYNC_TEST_PASSWORD", "")}",
             // The storage session: the loopback s3rver of the sync hosts.
-            $"--S3_ENDPOINT={Host("S3_ENDPOINT", "")}", $"--S3_BUCKET={Host("S3_BUCKET", "")}", $"--S3_ACCESS_KEY={Host("S3_ACCESS_KEY", "")}", $"--S3_SECRET_KEY={Host("S3_SECRET_KEY", "")}"];
+            $"--S3_ENDPOINT={Host("S3_ENDPOINT", "")}", $"--S3_BUCKET={Host("S3_BUCKET", "")}", $"--S3_ACCESS_KEY={Host("S3_ACCESS_KEY", "")}", $"--S3_SECRET_KEY={Host("S3_SECRET_KEY", "")}",
+            // The sshd's authorized-keys folder, where a registered device key goes.
+            $"--SYNC_TEST_SFTP_KEYS={Host("SYNC_TEST_SFTP_KEYS", "")}"];
         new Thread(() => typeof(ApiServer.Store).Assembly.EntryPoint!.Invoke(null, [args])) { IsBackground = true }.Start();
         WaitForPort(apiPort);
         Environment.SetEnvironmentVariable("APPDESKTOP_API", Url);

@@ -12,6 +12,7 @@ using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Main.TransferData;
 using SollaTro.App.ViewModels.Main.TransferData.Dialogs;
 using SollaTro.App.ViewModels.Starter;
+using SollaTro.Core.Auth;
 using SollaTro.Core.Dto.Content;
 using SollaTro.Core.Dto.Content.TreeFolder;
 using SollaTro.Core.Enums.Explorer;
@@ -39,7 +40,7 @@ public sealed class TransferDataTests(StandIn standIn)
     /// Signs the sync hosts' account in with its e-mail (registered once in the stand-in, domestic unless
     /// the test moves it abroad) and opens the page on /data.
     /// </summary>
-    private async Task<(IServiceProvider Services, TransferDataViewModel Page)> OpenAsync(bool international = false)
+    private async Task<(IServiceProvider Services, TransferDataViewModel Page)> OpenAsync(bool international = false, bool rememberMe = false)
     {
         await standIn.Http.PostAsJsonAsync($"{standIn.Url}/api/v1/app/auth/register",
             new { username = SyncHosts.User, email = SyncHosts.User + "@example.test", password = SyncHosts.Password });
@@ -49,6 +50,7 @@ public sealed class TransferDataTests(StandIn standIn)
         var login = services.GetRequiredService<LoginViewModel>();
         login.Form.Username = SyncHosts.User + "@example.test";
         login.Form.Password = SyncHosts.Password;
+        login.RememberMe = rememberMe;
         Assert.True(await login.LoginAsync(string.Empty));
 
         var shell = services.GetRequiredService<MainShellViewModel>();
@@ -288,5 +290,30 @@ public sealed class TransferDataTests(StandIn standIn)
         output.Delete("/" + _name, true, CancellationToken.None);
         await standIn.Http.PostAsJsonAsync($"{standIn.Url}/_test/region", new { userName = SyncHosts.User, countryCode = "VN" });
         await StandIn.CloseAsync(services);
+    });
+    [Fact]
+    public Task A_remembered_account_lists_INPUT_at_the_next_start_through_its_device_key() => OnUi(async () =>
+    {
+        var keys = new[] { SyncHosts.User, SyncHosts.User + "_" }.Select(n => Path.Combine(SyncHosts.Get("SYNC_TEST_SFTP_KEYS"), n)).ToList();
+        var before = keys.Select(File.ReadAllText).ToList();
+        try
+        {
+            var (first, _) = await OpenAsync(rememberMe: true);
+            await StandIn.CloseAsync(first);
+
+            // The next start restores the session without its password: SFTP takes the registered device key.
+            var services = global::SollaTro.App.App.BuildServices(new WindowChromeService());
+            Assert.Equal(SessionStartupAction.Main, global::SollaTro.App.App.RestoreSession(services));
+            var shell = services.GetRequiredService<MainShellViewModel>();
+            shell.ShowTab("transferData");
+            var page = Assert.IsType<TransferDataViewModel>(shell.CurrentView);
+            await WaitUntil(() => page.Explorer.Items.Any(i => i.Name == "data"), Long);
+            await StandIn.CloseAsync(services);
+        }
+        finally
+        {
+            for (var i = 0; i < keys.Count; i++)
+                File.WriteAllText(keys[i], before[i]);
+        }
     });
 }

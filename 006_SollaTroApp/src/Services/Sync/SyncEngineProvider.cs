@@ -69,10 +69,15 @@ public sealed class SyncEngineProvider : ISyncEngineProvider
 
     /// <summary>
     /// The cached task lets every caller await the same first initialization; Reset clears it so
-    /// the next call initializes the new engine.
+    /// the next call initializes the new engine. A restored session has no password: the SFTP
+    /// accounts then take the device key, registered first.
     /// </summary>
     public Task EnsureInitializedAsync()
-        => _initTask ??= Task.Run(async () => await GetOrCreate().WaitingFirstInit());
+        => _initTask ??= Task.Run(async () =>
+        {
+            if (string.IsNullOrEmpty(_session.Password)) await _deviceKey.EnsureRegisteredAsync();
+            await GetOrCreate().WaitingFirstInit();
+        });
 
     public void UpdateTokenIfLive(string token)
     {
