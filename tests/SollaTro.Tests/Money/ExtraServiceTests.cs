@@ -51,6 +51,10 @@ public sealed class ExtraServiceTests(StandIn standIn)
                 Assert.Equal((int)ExtraServiceTab.History, menu.SelectedTabIndex);
                 await HeadlessApp.WaitUntil(() => menu.History.Items.Count == 1 && !menu.History.IsRefreshing);
                 Assert.Equal("more room", menu.History.Items[0].Message);
+                // The history's column titles name what its rows show.
+                List<string?> Headers() => window.GetVisualDescendants().OfType<TextBlock>().Where(t => t.Classes.Contains("historyHeaderCell")).Select(t => t.Text).ToList();
+                await HeadlessApp.WaitUntil(() => Headers().Count == 6);
+                Assert.Equal(["No.", "Status", "Service", "Value", "Message", "Date"], Headers());
                 window.Close();
             }
             finally

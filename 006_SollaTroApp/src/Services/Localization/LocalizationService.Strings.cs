@@ -135,6 +135,7 @@ public sealed partial class LocalizationService
     public string CreateSupportDaysFormatted => this["Dashboard.CreateSupportDaysFormatted"];
     public string CreateTutorialFormatted => this["Dashboard.CreateTutorialFormatted"];
     public string Created => this["TransferData.Created"];
+    public string CreatedAtHeader => this["ExtraService.History.HeaderCreatedAt"];
     public string CreatedDate => this["Settings.CreatedDate"];
     public string CurrencyUnit => this["Recharge.CurrencyUnit"];
     public string CurrentPasswordLabel => this["Settings.CurrentPasswordLabel"];
@@ -234,6 +235,7 @@ public sealed partial class LocalizationService
     public string LiveChatButton => this["Support.LiveChatButton"];
     public string LiveChatLabel => this["Support.LiveChatLabel"];
     public string Loading => this["Machine.Loading"];
+    public string LoadingText => this["Machine.Loading"];
     public string LoadingInvoice => this["Billing.LoadingInvoice"];
     public string Location => this["TransferData.Location"];
     public string LockPeriod => this["StakingPoint.LockPeriod"];
@@ -286,6 +288,9 @@ public sealed partial class LocalizationService
     public string Ok => this["Common.Ok"];
     public string Open => this["Notification.Open"];
     public string OpenPortWarning => this["ExtraService.OpenPortWarning"];
+    public string OrderedAmountHeader => this["ExtraService.History.HeaderValue"];
+    public string OrderedStatusHeader => this["ExtraService.History.HeaderStatus"];
+    public string OrderedTypeHeader => this["ExtraService.History.HeaderService"];
     public string Other => this["Settings.Other"];
     public string PackageFormatted => this["Dashboard.PackageFormatted"];
     public string PagingGoTo => this["Common.Paging.GoTo"];
@@ -318,6 +323,7 @@ public sealed partial class LocalizationService
     public string QuickAccess => this["TransferData.QuickAccess"];
     public string Ram => this["Dashboard.Ram"];
     public string ReattachTab => this["Machine.ReattachTab"];
+    public string RefreshHint => this["Common.Refresh"];
     public string ReconnectTooltip => this["Machine.ReconnectTooltip"];
     public string Refresh => this["Common.Refresh"];
     public string RemainingLabel => this["Machine.RemainingLabel"];
@@ -328,6 +334,8 @@ public sealed partial class LocalizationService
     public string RenderSpent => this["Dashboard.RenderSpent"];
     public string RenewTooltip => this["Machine.RenewTooltip"];
     public string ReportHistory => this["Support.ReportHistory"];
+    public string RequestMessageHeader => this["ExtraService.History.HeaderMessage"];
+    public string RequestNoHeader => this["ExtraService.History.HeaderNo"];
     public string RestartMachine => this["Machine.RestartMachine"];
     public string RestartMachineTitle => this["Machine.RestartMachine.Title"];
     public string RestartMachineWarningMessage => this["Machine.RestartMachine.WarningMessage"];
@@ -409,7 +417,9 @@ public sealed partial class LocalizationService
     public string SupportCenterTitle => this["Support.CenterTitle"];
     public string SupportPriceFormatted => this["Dashboard.SupportPriceFormatted"];
     public string SwitchToDarkTheme => this["Starter.SwitchToDarkTheme"];
+    public string SwitchToGridViewHint => this["ExtraService.History.GridView"];
     public string SwitchToLightTheme => this["Starter.SwitchToLightTheme"];
+    public string SwitchToListViewHint => this["ExtraService.History.ListView"];
     public string SyncColumnJob => this["TransferData.SyncColumn.Job"];
     public string SyncColumnName => this["TransferData.SyncColumn.Name"];
     public string SyncColumnProgress => this["TransferData.SyncColumn.Progress"];

@@ -292,17 +292,14 @@ namespace SollaTro.App.Views.Main.ExtraService
                 return cell;
             }
 
+            // Each header names what the row template (ServiceHistoryView.3) puts in its column:
+            // id, status badge, service with its date, amount or target, message, date.
             AddHeaderCell(0, "RequestNoHeader");
-            AddHeaderCell(1, "RequestMessageHeader");
-            // Columns 2 and 3 each hold two alternative headers. They are toggled by
-            // ShowDateAndAmount and ShowTypeAndStatus, which are expected to be exclusive; if both
-            // are true, the texts overlap in the same cell.
-            AddHeaderCell(2, "OrderedDateHeader").Bind(Visual.IsVisibleProperty, new ReflectionBinding("ShowDateAndAmount"));
-            AddHeaderCell(2, "OrderedTypeHeader").Bind(Visual.IsVisibleProperty, new ReflectionBinding("ShowTypeAndStatus"));
-            AddHeaderCell(3, "OrderedAmountHeader").Bind(Visual.IsVisibleProperty, new ReflectionBinding("ShowDateAndAmount"));
-            AddHeaderCell(3, "OrderedStatusHeader").Bind(Visual.IsVisibleProperty, new ReflectionBinding("ShowTypeAndStatus"));
-            AddHeaderCell(4, "CreatedAtHeader");
-            AddHeaderCell(5, "ActionsHeader");
+            AddHeaderCell(1, "OrderedStatusHeader");
+            AddHeaderCell(2, "OrderedTypeHeader");
+            AddHeaderCell(3, "OrderedAmountHeader");
+            AddHeaderCell(4, "RequestMessageHeader");
+            AddHeaderCell(5, "CreatedAtHeader");
 
             var listPanel = new Panel();
             bodyDock.Children.Add(listPanel);
