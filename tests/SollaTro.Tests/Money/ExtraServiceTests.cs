@@ -54,7 +54,7 @@ public sealed class ExtraServiceTests(StandIn standIn)
                 // The history's column titles name what its rows show.
                 List<string?> Headers() => window.GetVisualDescendants().OfType<TextBlock>().Where(t => t.Classes.Contains("historyHeaderCell")).Select(t => t.Text).ToList();
                 await HeadlessApp.WaitUntil(() => Headers().Count == 6);
-                Assert.Equal(["No.", "Status", "Service", "Value", "Message", "Date"], Headers());
+                Assert.Equal(["No.", "Status", "Service", "Value", "Message", "Completed"], Headers());
                 window.Close();
             }
             finally

@@ -135,7 +135,7 @@ public sealed partial class LocalizationService
     public string CreateSupportDaysFormatted => this["Dashboard.CreateSupportDaysFormatted"];
     public string CreateTutorialFormatted => this["Dashboard.CreateTutorialFormatted"];
     public string Created => this["TransferData.Created"];
-    public string CreatedAtHeader => this["ExtraService.History.HeaderCreatedAt"];
+    public string CreatedAtHeader => this["ExtraService.History.HeaderCompleted"];
     public string CreatedDate => this["Settings.CreatedDate"];
     public string CurrencyUnit => this["Recharge.CurrencyUnit"];
     public string CurrentPasswordLabel => this["Settings.CurrentPasswordLabel"];

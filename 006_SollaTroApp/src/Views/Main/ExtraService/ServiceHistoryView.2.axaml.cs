@@ -293,7 +293,7 @@ namespace SollaTro.App.Views.Main.ExtraService
             }
 
             // Each header names what the row template (ServiceHistoryView.3) puts in its column:
-            // id, status badge, service with its date, amount or target, message, date.
+            // id, status badge, service with its date, amount or target, message, completion time.
             AddHeaderCell(0, "RequestNoHeader");
             AddHeaderCell(1, "OrderedStatusHeader");
             AddHeaderCell(2, "OrderedTypeHeader");
