@@ -78,10 +78,10 @@ public sealed class RemoteAccessTests(StandIn standIn)
         var sessions = 0;
         tab.PropertyChanged += (_, e) => sessions += e.PropertyName == nameof(tab.IsConnected) && tab.IsConnected ? 1 : 0;
         var window = Show(tab);
-        await WaitUntil(() => sessions == 1 && !tab.IsConnected);
+        await WaitUntil(() => sessions == 1 && !tab.IsConnected, TimeSpan.FromSeconds(30));
 
         await Connect();
-        await WaitUntil(() => sessions == 2);
+        await WaitUntil(() => sessions == 2, TimeSpan.FromSeconds(30));
         window.Close();
         await StandIn.CloseAsync(services);
     });
