@@ -103,17 +103,27 @@ public partial class SshTabView : UserControl
             // The session reads off the UI thread; its close callback posts back to the UI thread
             // because it touches the model and the view model.
             session.Output += data => OnOutput(generation, data);
+            // A server may end the session before the connected state below is shown; the end then
+            // waits for it, so the tab never stays "connected" to a closed session.
+            string? endedWith = null;
+            var shownConnected = false;
+            void ShowEnded()
+            {
+                viewModel.IsConnected = false;
+                // An empty message is a plain disconnect: only the status shows it. A
+                // non-empty message is also written into the terminal.
+                var text = string.IsNullOrEmpty(endedWith) ? loc["Machine.Ssh.Disconnected"] : endedWith;
+                ShowStatus(text);
+                if (!string.IsNullOrEmpty(endedWith))
+                    _model.Feed("\r\n" + text + "\r\n");
+            }
             session.Closed += message => Dispatcher.UIThread.Post(() =>
             {
                 if (generation != Volatile.Read(ref _generation) || Volatile.Read(ref _closed) is not 0)
                     return;
-                viewModel.IsConnected = false;
-                // An empty message is a plain disconnect: only the status shows it. A
-                // non-empty message is also written into the terminal.
-                var text = string.IsNullOrEmpty(message) ? loc["Machine.Ssh.Disconnected"] : message;
-                ShowStatus(text);
-                if (!string.IsNullOrEmpty(message))
-                    _model.Feed("\r\n" + text + "\r\n");
+                endedWith = message ?? string.Empty;
+                if (shownConnected)
+                    ShowEnded();
             });
             await session.ConnectAsync(viewModel.Connection, _columns, _rows, CancellationToken.None);
             // The await can outlast a reconnect or a detach; without this check a stale session
@@ -132,6 +142,9 @@ public partial class SshTabView : UserControl
                 ShowStatus(loc["Machine.Ssh.Connected"]);
                 if (viewModel.IsSelected)
                     TerminalHost.Focus();
+                shownConnected = true;
+                if (endedWith is not null)
+                    ShowEnded();
             });
         }
         catch (Exception ex)
