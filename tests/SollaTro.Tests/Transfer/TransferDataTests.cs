@@ -1,3 +1,5 @@
+using SollaTro.App.Services.Settings;
+using SollaTro.App.Services.Session;
 using System.Net.Http.Json;
 using Amazon.Runtime;
 using SollaTro.Sync.Provider;
@@ -314,6 +316,12 @@ public sealed class TransferDataTests(StandIn standIn)
         {
             for (var i = 0; i < keys.Count; i++)
                 File.WriteAllText(keys[i], before[i]);
+            // The next tests start signed out, with "remember me" off, as before this test.
+            var next = global::SollaTro.App.App.BuildServices(new WindowChromeService());
+            next.GetRequiredService<ISessionService>().ClearSession();
+            var settings = next.GetRequiredService<ISettingsService>();
+            settings.Current.RememberUser = false;
+            settings.Save();
         }
     });
 }
