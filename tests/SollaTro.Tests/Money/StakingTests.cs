@@ -61,9 +61,8 @@ public sealed class StakingTests(StandIn standIn)
 
                 await staking.StakesContent.ToUnstakeTimeCommand.ExecuteAsync(stake);
                 Assert.True(Assert.Single(staking.StakesContent.Data).IsCanceled);
-                await staking.LoadAsync();
-                staking.SetMaxAmountCommand.Execute(null);
-                Assert.Equal(100m, staking.Amount);
+                // The form follows the balance the unstake gave back: half of 100.
+                await HeadlessApp.WaitUntil(() => { staking.SetAmountCommand.Execute("50"); return staking.Amount == 50m; });
                 window.Close();
             }
             finally

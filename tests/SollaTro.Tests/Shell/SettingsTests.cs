@@ -63,7 +63,7 @@ public sealed class SettingsTests(StandIn standIn)
         });
 
     [Fact]
-    public Task The_account_tab_shows_the_registration_date_and_saves_a_new_nickname() =>
+    public Task The_account_tab_shows_the_registration_date_and_saves_the_full_name_a_nickname_leaves_alone() =>
         HeadlessApp.OnUi(async () =>
         {
             var (services, _) = await standIn.SignInAsync();
@@ -73,13 +73,14 @@ public sealed class SettingsTests(StandIn standIn)
 
             var window = HeadlessApp.Show(account);
             account.EditProfileCommand.Execute(null);
-            var nickname = window.GetVisualDescendants().OfType<TextBox>().Single(box =>
-                box.Parent is Grid row && row.Children.OfType<TextBlock>().Any(label => label.Text == LocalizationService.Instance!.Nickname));
-            nickname.Text = "Neo";
+            TextBox Box(string label) => window.GetVisualDescendants().OfType<TextBox>().Single(box =>
+                box.Parent is Grid row && row.Children.OfType<TextBlock>().Any(text => text.Text == label));
+            Box(LocalizationService.Instance!.FullName).Text = "Thomas Anderson";
+            Box(LocalizationService.Instance!.Nickname).Text = "Neo";
             await account.SaveSettingsCommand.ExecuteAsync(null);
 
             Assert.False(account.IsEditMode);
-            Assert.Equal("Neo", account.Profile!.FullName);
+            Assert.Equal("Thomas Anderson", account.Profile!.FullName);
             window.Close();
             await StandIn.CloseAsync(services);
         });

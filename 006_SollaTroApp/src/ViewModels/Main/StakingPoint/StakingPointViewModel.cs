@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Globalization;
+using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
@@ -25,7 +26,7 @@ namespace SollaTro.App.ViewModels.Main.StakingPoint;
 /// The staking section: points from the balance are staked for one of the offered periods (each
 /// with its yearly rate) in the open campaign, after a summary is confirmed; the stakes are listed below.
 /// </summary>
-public sealed partial class StakingPointViewModel : ViewModelBase, ITabLifecycle
+public sealed partial class StakingPointViewModel : ViewModelBase, ITabLifecycle, IRecipient<UserBalanceChangedMessage>
 {
     private readonly IStakingPointManager _staking;
     private readonly IUserManager _users;
@@ -50,7 +51,11 @@ public sealed partial class StakingPointViewModel : ViewModelBase, ITabLifecycle
         _session = session;
         _dialogs = dialogs;
         StakesContent = history;
+        WeakReferenceMessenger.Default.Register(this);
     }
+
+    /// <summary>The balance changed (an unstake, a payment): shares and the amount check follow it.</summary>
+    public void Receive(UserBalanceChangedMessage message) => Dispatcher.UIThread.Post(() => _ = LoadBalanceAsync());
 
     /// <summary>The offered periods: Name, yearly rate in NumberDouble, months in Number.</summary>
     public ObservableCollection<ComboboxEntity> WalletOptions { get; } = [];
