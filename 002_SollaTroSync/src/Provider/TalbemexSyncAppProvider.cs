@@ -148,6 +148,13 @@ namespace SollaTro.Sync.Provider
             this.LimitBandwidthS3 = isLimitBandwidthS3;
             this.UploadLimitS3 = uploadLimitS3;
             this.DownloadLimitS3 = downloadLimitS3;
+            // Transfers already running over SFTP take the new limits from their next file.
+            foreach (var sftp in sftpDictionary.Values)
+            {
+                sftp.LimitBandwidth = isLimitBandwidth;
+                sftp.UploadLimit = uploadLimit;
+                sftp.DownloadLimit = downloadLimit;
+            }
         }
 
         public async Task WaitingFirstInit()

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Avalonia.Controls;
 using Avalonia.Headless;
 using Avalonia.VisualTree;
@@ -8,9 +9,13 @@ using SollaTro.App.Services.Localization;
 using SollaTro.App.Services.Navigation;
 using SollaTro.App.Services.Settings;
 using SollaTro.App.Services.WindowChrome;
+using SollaTro.App.ViewModels.DialogsCommon;
 using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Main.Settings;
 using SollaTro.App.ViewModels.Starter;
+using SollaTro.Core.Enums.Tasks;
+using SollaTro.Tests.Sync;
+using SollaTro.Tests.Transfer;
 
 namespace SollaTro.Tests.Shell;
 
@@ -22,13 +27,16 @@ namespace SollaTro.Tests.Shell;
 public sealed class SettingsTests(StandIn standIn)
 {
     [Fact]
-    public Task The_header_opens_settings_on_the_account_profile_and_General_sets_and_saves_the_language() =>
+    public Task The_header_opens_settings_on_the_account_profile_and_General_sets_the_language_and_the_live_engine_s_limit() =>
         HeadlessApp.OnUi(async () =>
         {
-            var (services, user) = await standIn.SignInAsync();
+            // The sync hosts' account, whose Transfer data page has the engine live.
+            var (services, page) = await new TransferDataTests(standIn).OpenAsync();
+            var user = SyncHosts.User;
             var settings = services.GetRequiredService<ISettingsService>();
             var loc = services.GetRequiredService<LocalizationService>();
             var (language, chosen) = (settings.Current.Language, settings.Current.LanguageChosenByUser);
+            var (limit, upload) = (settings.Current.LimitBandwidth, settings.Current.UploadLimit);
             try
             {
                 services.GetRequiredService<MainHeaderViewModel>().OpenSettingsCommand.Execute(null);
@@ -49,14 +57,32 @@ public sealed class SettingsTests(StandIn standIn)
                 var saved = new SettingsService().Current;
                 Assert.Equal(target, saved.Language);
                 Assert.True(saved.LanguageChosenByUser);
+
+                // The limit reaches the live engine in the unit shown: 4 KB at 1 KB/s take 4 s,
+                // where the unlimited engine would upload them at once.
+                Assert.Equal("KB/s", loc.BandwidthUnitText);
+                container.General.LimitBandwidth = true;
+                container.General.UploadLimit = 1;
                 container.CancelCommand.Execute(null);
                 Assert.Null(dialogs.CurrentDialog);
+                var file = Path.Combine(SyncHosts.TempDir(), "t-" + Guid.NewGuid().ToString("N")[..8] + ".bin");
+                File.WriteAllBytes(file, new byte[4 * 1024]);
+                var watch = Stopwatch.StartNew();
+                await page.Explorer.HandleFilesDroppedAsync([file]);
+                var task = Assert.Single(page.Tasks.Tasks);
+                await HeadlessApp.WaitUntil(() => task.Status == StatusTaskEnum.COMPLETED, TimeSpan.FromSeconds(30));
+                Assert.True(watch.Elapsed > TimeSpan.FromSeconds(3), $"uploaded in {watch.Elapsed}");
+                await page.RefreshAsync();
+                var delete = page.Explorer.DeleteItemsAsync([page.Explorer.Items.Single(i => i.Name == Path.GetFileName(file))]);
+                Assert.IsType<ConfirmDialogViewModel>(dialogs.CurrentDialog).ConfirmCommand.Execute(null);
+                await delete;
             }
             finally
             {
                 loc.SetCulture(language);
                 settings.Current.Language = language;
                 settings.Current.LanguageChosenByUser = chosen;
+                (settings.Current.LimitBandwidth, settings.Current.UploadLimit) = (limit, upload);
                 settings.Save();
                 await StandIn.CloseAsync(services);
             }

@@ -84,6 +84,28 @@ public class SftpEngineTests
         }
     }
 
+    [Fact]
+    public async Task A_running_upload_follows_a_changed_limit_from_its_next_file()
+    {
+        using var http = Backend();
+        // One session at 1 KB/s: three 3 KB files take 9 s unless the raised limit reaches the job.
+        var engine = SyncHosts.Engine(EnumTranferServerType.Sftp, _dir, "r", limitBandwidth: true, uploadLimit: 1);
+        await engine.WaitingFirstInit();
+        var events = new SyncHosts.Events(engine);
+        var files = new[] { "a", "b", "c" }.Select(n => Path.Combine(_dir, n + ".bin")).ToArray();
+        foreach (var f in files) File.WriteAllBytes(f, new byte[3 * 1024]);
+        var job = Job(0, _dir, _remote, true, files.Select(f => (f, _remote)).ToArray());
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        await engine.UploadManuals_MultipleFiles([job], "/data");
+        Thread.Sleep(1000);
+        engine.UpdateLimitBandwidth(true, 100, 10, true, 1, 10);
+        events.Wait(job.Id, 30, COMPLETED);
+        Assert.True(watch.Elapsed < TimeSpan.FromSeconds(6), $"uploaded in {watch.Elapsed}");
+        await engine.GetListObjects("/data", EnumTypeObject.ALL, true, true);
+        await engine.Delete(_remote, true, CancellationToken.None, true);
+        await engine.Logout();
+    }
+
     internal sealed class Tokens : ISyncJobTokenSource
     {
         public string UserId => "uid-" + SyncHosts.User;

@@ -42,7 +42,7 @@ public sealed class TransferDataTests(StandIn standIn)
     /// Signs the sync hosts' account in with its e-mail (registered once in the stand-in, domestic unless
     /// the test moves it abroad) and opens the page on /data.
     /// </summary>
-    private async Task<(IServiceProvider Services, TransferDataViewModel Page)> OpenAsync(bool international = false, bool rememberMe = false)
+    internal async Task<(IServiceProvider Services, TransferDataViewModel Page)> OpenAsync(bool international = false, bool rememberMe = false)
     {
         await standIn.Http.PostAsJsonAsync($"{standIn.Url}/api/v1/app/auth/register",
             new { username = SyncHosts.User, email = SyncHosts.User + "@example.test", password = SyncHosts.Password });

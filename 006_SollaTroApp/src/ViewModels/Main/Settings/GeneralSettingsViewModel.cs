@@ -1,6 +1,7 @@
 using SollaTro.App.Services.Autostart;
 using SollaTro.App.Services.Localization;
 using SollaTro.App.Services.Settings;
+using SollaTro.App.Services.Sync;
 using SollaTro.App.Services.WindowChrome;
 using SollaTro.Core.Entity.Settings;
 
@@ -15,15 +16,17 @@ public sealed class GeneralSettingsViewModel : ViewModelBase, ITabLifecycle
     private readonly ISettingsService _settings;
     private readonly ILocalizationService _localization;
     private readonly IWindowChromeService _chrome;
+    private readonly ISyncEngineProvider _engine;
     private readonly IAutostartService? _autostart;
     private bool _minimizeToTray;
 
     /// <param name="autostart">None where the platform has no implementation; the setting is then only saved.</param>
-    public GeneralSettingsViewModel(ISettingsService settings, ILocalizationService localization, IWindowChromeService chrome, IAutostartService? autostart = null)
+    public GeneralSettingsViewModel(ISettingsService settings, ILocalizationService localization, IWindowChromeService chrome, ISyncEngineProvider engine, IAutostartService? autostart = null)
     {
         _settings = settings;
         _localization = localization;
         _chrome = chrome;
+        _engine = engine;
         _autostart = autostart;
     }
 
@@ -59,7 +62,7 @@ public sealed class GeneralSettingsViewModel : ViewModelBase, ITabLifecycle
     /// <summary>Nothing tells whether this device hosts machines, so the renter's limits show.</summary>
     public bool IsHost => false;
 
-    /// <summary>Upper end of the limit sliders, in MB/s.</summary>
+    /// <summary>Upper end of the limit sliders, in KB/s as the sync engine applies them.</summary>
     public int MaxBandwidth => 100;
 
     public bool LimitBandwidth
@@ -107,6 +110,8 @@ public sealed class GeneralSettingsViewModel : ViewModelBase, ITabLifecycle
     {
         apply();
         _settings.Save();
+        // A live engine takes the limits at once; one built later reads them from the settings.
+        _engine.Current?.UpdateLimitBandwidth(Current.LimitBandwidth, Current.UploadLimit, Current.DownloadLimit, Current.LimitBandwidthS3, Current.UploadLimitS3, Current.DownloadLimitS3);
         OnPropertyChanged(name);
         if (alsoChanged is not null)
             OnPropertyChanged(alsoChanged);
