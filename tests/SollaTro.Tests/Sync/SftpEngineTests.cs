@@ -88,19 +88,20 @@ public class SftpEngineTests
     public async Task A_running_upload_follows_a_changed_limit_from_its_next_file()
     {
         using var http = Backend();
-        // One session at 1 KB/s: three 3 KB files take 9 s unless the raised limit reaches the job.
+        // One session at 1 KB/s: a 2 KB file, then two of 8 KB, take 18 s unless the limit raised
+        // while the first is sent reaches the job (then about 3 s).
         var engine = SyncHosts.Engine(EnumTranferServerType.Sftp, _dir, "r", limitBandwidth: true, uploadLimit: 1);
         await engine.WaitingFirstInit();
         var events = new SyncHosts.Events(engine);
         var files = new[] { "a", "b", "c" }.Select(n => Path.Combine(_dir, n + ".bin")).ToArray();
-        foreach (var f in files) File.WriteAllBytes(f, new byte[3 * 1024]);
+        foreach (var f in files) File.WriteAllBytes(f, new byte[(f.EndsWith("a.bin") ? 2 : 8) * 1024]);
         var job = Job(0, _dir, _remote, true, files.Select(f => (f, _remote)).ToArray());
         var watch = System.Diagnostics.Stopwatch.StartNew();
         await engine.UploadManuals_MultipleFiles([job], "/data");
-        Thread.Sleep(1000);
+        Thread.Sleep(700);
         engine.UpdateLimitBandwidth(true, 100, 10, true, 1, 10);
         events.Wait(job.Id, 30, COMPLETED);
-        Assert.True(watch.Elapsed < TimeSpan.FromSeconds(6), $"uploaded in {watch.Elapsed}");
+        Assert.True(watch.Elapsed < TimeSpan.FromSeconds(10), $"uploaded in {watch.Elapsed}");
         await engine.GetListObjects("/data", EnumTypeObject.ALL, true, true);
         await engine.Delete(_remote, true, CancellationToken.None, true);
         await engine.Logout();
