@@ -8,11 +8,13 @@ using SollaTro.App.Services.Session;
 using SollaTro.App.ViewModels;
 using SollaTro.App.ViewModels.DialogsCommon;
 using SollaTro.App.ViewModels.Main;
+using SollaTro.App.ViewModels.Main.Machine;
 using SollaTro.App.ViewModels.Main.Notification;
 using SollaTro.App.ViewModels.Main.TransferData;
 using SollaTro.App.ViewModels.Starter;
 using SollaTro.Core.Auth;
 using SollaTro.Core.Dto.Content;
+using SollaTro.Core.Dto.Content.Machine;
 using SollaTro.Core.Realtime;
 
 using static SollaTro.Tests.HeadlessApp;
@@ -36,6 +38,8 @@ public sealed class ShellTests(StandIn standIn)
         Assert.IsType<MainShellViewModel>(navigation.CurrentViewModel);
         await WaitUntil(() => realtime.IsConnected);
         tasks.Tasks.Add(new TaskItemDto());
+        var machines = services.GetRequiredService<MachineViewModel>();
+        machines.Machines.Add(new MachineDto());
 
         WeakReferenceMessenger.Default.Send(new SignOutRequestedMessage(true));
 
@@ -43,6 +47,7 @@ public sealed class ShellTests(StandIn standIn)
         Assert.False(services.GetRequiredService<ISessionService>().IsLoggedIn);
         Assert.False(realtime.IsConnected);
         Assert.Empty(tasks.Tasks);
+        Assert.Empty(machines.Machines);
         await StandIn.CloseAsync(services);
     });
 

@@ -168,6 +168,22 @@ public sealed class TransferDataTests(StandIn standIn)
         await WaitUntil(() => page.Tasks.Tasks.Last().Status == StatusTaskEnum.COMPLETED, Long);
         Assert.Equal("rendered", File.ReadAllText(Path.Combine(target, "result.txt")));
 
+        // Leaving the page and coming back lists the open folder again.
+        var shell = services.GetRequiredService<MainShellViewModel>();
+        shell.ShowTab("dashboard");
+        shell.ShowTab("transferData");
+        await WaitUntil(() => page.Explorer.Items.Any(i => i.Name == "result.txt"), Long);
+        // Signed out, the page keeps nothing of the account; the next sign-in's first visit lists INPUT's root.
+        await shell.SignOutAsync(true);
+        Assert.Equal((DriveEnum.Input, "/", 0, "INPUT", "-", "-"), (page.Explorer.Drive, page.Explorer.CurrentPath, page.Explorer.Items.Count,
+            page.Breadcrumb.Breadcrumbs.Single().Name, page.FolderTree.StorageInfo.ZUsedText, page.FolderTree.StorageInfo.YUsedText));
+        Assert.False(page.Breadcrumb.CanGoBack || page.FolderTree.Items.Any(n => n.IsSelected || n.IsExpanded));
+        var login = services.GetRequiredService<LoginViewModel>();
+        (login.Form.Username, login.Form.Password) = (SyncHosts.User + "@example.test", SyncHosts.Password);
+        Assert.True(await login.LoginAsync(string.Empty));
+        shell.ShowTab("transferData");
+        await WaitUntil(() => page.Explorer.Items.Any(i => i.Name == "data"), Long);
+
         output.DeleteFile($"/data/{_name}/result.txt");
         output.DeleteDirectory("/data/" + _name);
         await StandIn.CloseAsync(services);

@@ -57,6 +57,8 @@ public sealed partial class MainShellViewModel : ViewModelBase, IMainNavigator, 
         "TransferData.TransferWithImage.MachinePickerViewModel",
         "TransferData.Dialogs.SyncManagementDialogViewModel",
         "TransferData.TasksViewModel",
+        "TransferData.TransferDataViewModel",
+        "Machine.MachineViewModel",
     ];
 
     private readonly IServiceProvider _services;

@@ -53,6 +53,14 @@ public sealed partial class BreadcrumbViewModel : ViewModelBase
         CanGoUp = path != "/";
     }
 
+    /// <summary>Back to INPUT's root, with no history.</summary>
+    internal void Clear()
+    {
+        _back.Clear();
+        _forward.Clear();
+        Show(DriveEnum.Input, "/", false);
+    }
+
     [RelayCommand]
     private Task GoBack() => Step(_back, _forward);
 

@@ -73,6 +73,14 @@ public sealed partial class TransferDataViewModel : ViewModelBase, ITabLifecycle
     /// <summary>Each visit lists the open folder (INPUT's root at first) of the signed-in account's engine.</summary>
     public void OnTabActivated() => _ = NavigateAsync(Explorer.Drive, Explorer.CurrentPath, record: false);
 
+    /// <summary>Drops the signed-out account's listing, path, breadcrumb, tree and usage: the next visit lists INPUT's root.</summary>
+    public void ClearForSignOut()
+    {
+        Explorer.Show(DriveEnum.Input, "/", new());
+        Breadcrumb.Clear();
+        FolderTree.Clear();
+    }
+
     internal EnumTranferServerType ServerType => _transferType.Effective;
 
     internal IDialogService Dialogs => Services.GetRequiredService<IDialogService>();

@@ -64,6 +64,16 @@ public sealed partial class TreeFolderViewModel : ViewModelBase
         }
     }
 
+    /// <summary>Back to the two unopened drives, nothing selected, the usage unknown.</summary>
+    internal void Clear()
+    {
+        _selected = null;
+        Items.Clear();
+        Items.Add(Drive(DriveEnum.Input, "INPUT"));
+        Items.Add(Drive(DriveEnum.Output, "OUTPUT"));
+        StorageInfo.ZUsedText = StorageInfo.YUsedText = "-";
+    }
+
     // A folder gets one empty child so its expander shows until it is opened.
     private static CloudItemDto Child(CloudItemDto folder)
     {
