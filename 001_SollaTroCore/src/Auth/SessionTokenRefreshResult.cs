@@ -101,7 +101,8 @@ namespace SollaTro.Core.Auth
             if (result.Result == ExecutionResultType.Success)
                 return result.Data?.ToString();
 
-            if (result.Data is FlurlHttpException flurl)
+            // A server-side error (5xx) body is not read, so From treats it as transient.
+            if (result.Data is FlurlHttpException flurl && flurl.StatusCode is not (>= 500 and <= 599))
             {
                 try
                 {
