@@ -69,9 +69,9 @@ namespace SollaTro.Core.Dto.Machine
                     isHaveAttachment = true;
                     isImageAttachment = false;
                     fileName = fileLiveChatMessageFile.name;
-                    // The file name and content type go into the URL unescaped; only the auth
-                    // token is escaped.
-                    filePath1 = $"{AccountDto.ApiUrl}/Chat/GetUploadedObject?fileId={fileLiveChatMessageFile.id}&fileName={fileLiveChatMessageFile.name}&contentType={fileLiveChatMessageFile.contentType}&enc_auth_token={encAuthToken}";
+                    // The content type goes into the URL unescaped; the file name and the auth
+                    // token are escaped.
+                    filePath1 = $"{AccountDto.ApiUrl}/Chat/GetUploadedObject?fileId={fileLiveChatMessageFile.id}&fileName={Uri.EscapeDataString(fileLiveChatMessageFile.name ?? string.Empty)}&contentType={fileLiveChatMessageFile.contentType}&enc_auth_token={encAuthToken}";
                     result.message = string.Empty;
                 }
             }
@@ -83,7 +83,7 @@ namespace SollaTro.Core.Dto.Machine
                     isHaveAttachment = true;
                     isImageAttachment = true;
                     fileName = fileLiveChatMessageImage.name;
-                    filePath1 = $"{AccountDto.ApiUrl}/Chat/GetUploadedObject?fileId={fileLiveChatMessageImage.id}&fileName={fileLiveChatMessageImage.name}&contentType={fileLiveChatMessageImage.contentType}&enc_auth_token={encAuthToken}";
+                    filePath1 = $"{AccountDto.ApiUrl}/Chat/GetUploadedObject?fileId={fileLiveChatMessageImage.id}&fileName={Uri.EscapeDataString(fileLiveChatMessageImage.name ?? string.Empty)}&contentType={fileLiveChatMessageImage.contentType}&enc_auth_token={encAuthToken}";
                     result.message = string.Empty;                        
                 }                                    
             }
