@@ -183,7 +183,7 @@ namespace SollaTro.Core.Dto.Promotion
                 nameof(ProjectName),
                 nameof(ProjectBrief),
                 nameof(WorkspaceScreenshot),
-                "VideoAnimationLink",
+                nameof(VideoAnimationFile),
                 nameof(VideoAnimationString)
             };
         }
