@@ -227,7 +227,7 @@ public static class V2DesktopPayloadMapper
     /// excludes promotions that share "title" and "body".
     /// </summary>
     private static bool IsNotification(JObject o) => (Has(o, "notificationId") || Has(o, "title")) && (Has(o, "read") || Has(o, "body") || Has(o, "seen") || Has(o, "notificationId") || Has(o, "category")) && !Has(o, "canBoot") && !Has(o, "banner");
-    private static bool IsPackageServerReport(JObject o) => (Has(o, "availableUbuntuSupport") || Has(o, "AvailableUbuntuSupport") || Has(o, "packageDescription") || Has(o, "PackageDescription") || Has(o, "packageName") || Has(o, "PackageName")) && (Has(o, "package") || Has(o, "Package") || Has(o, "packageName") || Has(o, "PackageName")) && !Has(o, "readyForBoot") && !Has(o, "ipAddress") && !Has(o, "canBoot");
+    private static bool IsPackageServerReport(JObject o) => (Has(o, "availableUbuntuSupport") || Has(o, "AvailableUbuntuSupport") || ((Has(o, "packageDescription") || Has(o, "PackageDescription") || Has(o, "packageName") || Has(o, "PackageName")) && (Has(o, "available") || Has(o, "Available") || Has(o, "total") || Has(o, "Total")))) && (Has(o, "package") || Has(o, "Package") || Has(o, "packageName") || Has(o, "PackageName")) && !Has(o, "readyForBoot") && !Has(o, "ipAddress") && !Has(o, "canBoot");
     private static bool IsSnapshot(JObject o) => Has(o, "machineId") && Has(o, "name") && !Has(o, "canBoot") && !Has(o, "gpuCount") && !Has(o, "amountCharged");
     /// <summary>
     /// "readyForBoot" alone marks a server report. Otherwise "available", "online" and an address
@@ -240,7 +240,7 @@ public static class V2DesktopPayloadMapper
     /// This only takes objects of at most two properties, so a demo flag with extra fields is not
     /// reduced to a bare boolean.
     /// </summary>
-    private static bool IsDemoImage(JObject o) => Has(o, "enabled") && o.Properties().Count() <= 2 && !Has(o, "machineId") && !Has(o, "token") && !Has(o, "secret");
+    private static bool IsDemoImage(JObject o) => Has(o, "enabled") && o.Properties().Count() <= 2 && !Has(o, "machineId") && !Has(o, "token") && !Has(o, "secret") && !Has(o, "qrUri") && !Has(o, "restrictions");
     private static bool IsInvoiceFile(JObject o) => Has(o, "payload") && (Has(o, "fileName") || Has(o, "transactionCode"));
     private static bool IsRechargeAmount(JObject o) => Has(o, "amountFrom") && !Has(o, "canBoot") && !Has(o, "transactionId");
     private static bool IsParameter(JObject o) => Has(o, "name") && Has(o, "value") && (Has(o, "code") || Has(o, "type")) && !Has(o, "amountFrom") && !Has(o, "canBoot");
