@@ -491,7 +491,9 @@ public static class V2FlurlAdapter
 		var token = obj[camel] ?? obj[pascal];
 		if (token == null || token.Type is JTokenType.Null or JTokenType.Undefined)
 			return;
-		var text = token.Type == JTokenType.String ? token.Value<string>() : token.ToString();
+		var text = token.Type == JTokenType.String ? token.Value<string>()
+			: token.Type == JTokenType.Float ? ((JValue)token).ToString(System.Globalization.CultureInfo.InvariantCulture)
+			: token.ToString();
 		if (string.IsNullOrWhiteSpace(text))
 			return;
 		call.Request.Url?.SetQueryParam(camel, text, false, Flurl.NullValueHandling.Remove);
