@@ -72,5 +72,9 @@ internal sealed class ContiguousAckWindow
     public bool Forget(long offset) => _pending.Remove(offset);
 
     /// <summary>Stops tracking every pending chunk (used when a resume resets to its base).</summary>
-    public void ForgetAll() => _pending.Clear();
+    public void ForgetAll()
+    {
+        _pending.Clear();
+        _acked.Clear();
+    }
 }
