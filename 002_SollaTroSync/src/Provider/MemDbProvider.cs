@@ -474,9 +474,9 @@ namespace SollaTro.Sync.Provider
                 {
                     foreach (var item in memDbObject)
                     {
-                        // Contains, not StartsWith: every item whose path holds path plus the
-                        // separator anywhere is overwritten, whatever its current status.
-                        if (item.Path == path || item.Path.Contains(Utils.formatPathEndWithSe(path)))
+                        // StartsWith: path itself and every item under it is overwritten,
+                        // whatever its current status.
+                        if (item.Path == path || item.Path.StartsWith(Utils.formatPathEndWithSe(path)))
                         {
                             item.Status = enumStatusFileObject;
                         }
@@ -699,7 +699,8 @@ namespace SollaTro.Sync.Provider
             {
                 if (fileObjects != null)
                 {
-                    // Walks the list without taking _syncRoot, unlike the other writers.
+                    // Walks the list under _syncRoot, like the other writers.
+                    lock (_syncRoot)
                     foreach (var item in memDbObject)
                     {
                         foreach (var update in fileObjects)
@@ -893,8 +894,9 @@ namespace SollaTro.Sync.Provider
                 {
                     // The name splits at the first dot: "a.b.txt" gives name "a" and extension
                     // ".b.txt", and candidates look like "a (2).b.txt". A file name with no dot
-                    // makes IndexOf return -1 and Substring throw, so the method returns 0.
+                    // has no extension.
                     int index = fileName.IndexOf(".");
+                    if (index < 0) index = fileName.Length;
                     name = fileName.Substring(0, index);
                     ext = fileName.Substring(index);
                 }
