@@ -136,9 +136,9 @@ namespace SollaTro.Sync.Provider
                     var stopped = isStopped();
                     var paused = isPaused();
                     var connected = IsAlive(client);
-                    // The deadline is set once, when a stop, pause or disconnect is first seen;
-                    // in-flight acks then get AckWaitTimeoutMs to arrive.
-                    if ((stopped || paused || !connected) && stuckSince == 0)
+                    // The deadline is set once, when a stop, pause, disconnect or write failure is
+                    // first seen; in-flight acks then get AckWaitTimeoutMs to arrive.
+                    if ((stopped || paused || !connected || fault != null) && stuckSince == 0)
                         stuckSince = Environment.TickCount64 + AckWaitTimeoutMs;
                     var drainTimedOut = stuckSince != 0 && Environment.TickCount64 >= stuckSince;
                     int inFlight;
