@@ -457,7 +457,7 @@ namespace SollaTro.Sync.Provider
         private void DownloadFile(TaskDetailDto file, string key, string localFilePath)
         {
             file.TotalBytes = s3.GetObjectMetadataAsync(bucket, key, cts.Token).GetAwaiter().GetResult().ContentLength;
-            long resumeOffset = File.Exists(localFilePath) ? new FileInfo(localFilePath).Length : 0;
+            long resumeOffset = file.TransferedBytes > 0 && File.Exists(localFilePath) ? new FileInfo(localFilePath).Length : 0;
             // A local copy as long as the object or longer is not trusted as a prefix.
             if (resumeOffset >= file.TotalBytes)
                 resumeOffset = 0;

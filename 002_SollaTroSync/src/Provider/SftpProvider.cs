@@ -826,7 +826,22 @@ namespace SollaTro.Sync.Provider
                             {
                                 break;
                             }
-                            CreateFolder(folderDto.TargetPath + (folderDto.TargetPath == "/" ? "" : "/") + Utils.GetNameFromLocalPath(folderDto.Path));
+                            string emptyFolderPath = folderDto.TargetPath + (folderDto.TargetPath == "/" ? "" : "/") + Utils.GetNameFromLocalPath(folderDto.Path);
+                            lock (_sessionGate)
+                            {
+                                try
+                                {
+                                    if (ConnectCore() && sftp != null)
+                                    {
+                                        EnsureRemoteDirectory(sftp, emptyFolderPath);
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    DropClientCore();
+                                    AppLog.Error(typeof(SftpProvider), $"Creating SFTP folder '{emptyFolderPath}' failed.", ex);
+                                }
+                            }
                         }
                     });
                 }
@@ -931,11 +946,11 @@ namespace SollaTro.Sync.Provider
                                                     // Resume instead of restart: whatever is already on the server
                                                     // stays there; only the missing tail is sent.
                                                     long resumeOffset = 0;
-                                                    // Resume offset comes from the remote size. If a
-                                                    // partial remote file exists, only the tail past its
+                                                    // Resume offset comes from the remote size. If an
+                                                    // earlier attempt left a partial remote file, only the tail past its
                                                     // length is sent, e.g. 40 MiB already on the server
                                                     // of a 100 MiB file leaves 60 MiB to send.
-                                                    if (client.Exists(remoteFilePath))
+                                                    if (file.TransferedBytes > 0 && client.Exists(remoteFilePath))
                                                     {
                                                         resumeOffset = client.GetAttributes(remoteFilePath).Size;
                                                     }
@@ -1182,7 +1197,7 @@ namespace SollaTro.Sync.Provider
                                             // percent use the server's current length.
                                             file.TotalBytes = client.GetAttributes(file.Path).Size;
                                             long resumeOffset = 0;
-                                            if (File.Exists(localFilePath))
+                                            if (file.TransferedBytes > 0 && File.Exists(localFilePath))
                                             {
                                                 resumeOffset = new FileInfo(localFilePath).Length;
                                             }
