@@ -370,7 +370,13 @@ public sealed class WebRtcSessionHost : UserControl
 
     private void OnPointerReleased(object? sender, PointerReleasedEventArgs e)
     {
-        SendPointer("up", e.GetPosition(this), ButtonOf(e.GetCurrentPoint(this).Properties));
+        var button = e.InitialPressMouseButton switch
+        {
+            MouseButton.Right => 1,
+            MouseButton.Middle => 2,
+            _ => 0,
+        };
+        SendPointer("up", e.GetPosition(this), button);
     }
 
     private void OnPointerWheel(object? sender, PointerWheelEventArgs e)
