@@ -134,7 +134,7 @@ internal sealed class MacRdpFramePump
 
         try
         {
-            _publish(pending, width, height, stride);
+            _publish((byte[])pending.Clone(), width, height, stride);
         }
         finally
         {
