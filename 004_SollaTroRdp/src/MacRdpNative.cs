@@ -80,7 +80,11 @@ internal static class MacRdpNative
         }
 
         // Loads once to surface a bad file here, before any P/Invoke binds through the resolver.
-        NativeLibrary.Load(path);
+        if (!NativeLibrary.TryLoad(path, out _))
+        {
+            error = $"{path} could not be loaded; it may be damaged or built for another architecture.";
+            return false;
+        }
         NativeLibrary.SetDllImportResolver(
             typeof(MacRdpNative).Assembly,
             (name, _, _) => name == Lib ? NativeLibrary.Load(path) : nint.Zero);
