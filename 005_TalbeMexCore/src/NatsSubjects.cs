@@ -208,7 +208,12 @@ public static class NatsSubjects
     /// <summary>Subjects the email worker subscribes to.</summary>
     public static readonly string[] EmailWorkerSubscribeSubjects =
     [
-        "gpu.user.>"
+        "gpu.user.>",
+        MachineBootCompleted,
+        MachineRentalPlanCreated,
+        MachineRentalPlanRenewal,
+        MachineShutdownStarted,
+        MachineAvailable
     ];
 
     private static string DesktopUser(string userId, string suffix)
