@@ -114,7 +114,8 @@ public static class SyncJobCoalesce
     public static IEnumerable<FileSyncJob> Extras(IReadOnlyList<FileSyncJob> active, FileSyncJob keep)
     {
         return active.Where(job =>
-            job.Id != keep.Id && job.Status != SyncJobStatus.Processing);
+            job.Id != keep.Id && job.Status != SyncJobStatus.Processing
+            && Covers(keep.Param1, job.Param1));
     }
 
     private static SyncCoalesceDecision DecideInput(
