@@ -68,10 +68,10 @@ public sealed class CountryToFlagImageConverter : IValueConverter
         if (CountryAliases.TryGetValue(country, out var alias))
             country = alias;
 
-        // Contains is case-insensitive, so "japan" returns the input spelling and the cache key
-        // follows that casing.
-        return KnownCountries.Contains(country)
-            ? country
+        // The lookup is case-insensitive and returns the stored spelling, so "japan" maps to the
+        // "Japan" asset name.
+        return KnownCountries.TryGetValue(country, out var known)
+            ? known
             : "Default";
     }
 
