@@ -33,7 +33,7 @@ namespace SollaTro.App.Converters.Machine
                     var backendTime = machine.DisconnectedTime.Value;
                     // The backend time is treated as UTC whatever its Kind, by round-tripping it
                     // through invariant text before converting to local time.
-                    var utcTime = DateTime.SpecifyKind(DateTime.Parse(backendTime.ToString(CultureInfo.InvariantCulture)), DateTimeKind.Utc);
+                    var utcTime = DateTime.SpecifyKind(DateTime.Parse(backendTime.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture), DateTimeKind.Utc);
                     var localDisconnectTime = utcTime.ToLocalTime();
 
                     return string.Format(loc["Machine.Dto.DisconnectedAtFormat"], localDisconnectTime.ToString("MMM dd yyyy hh:mm tt", CultureInfo.CurrentCulture));
