@@ -51,6 +51,22 @@ public sealed partial class DialogService : ObservableObject, IDialogService
             {
                 _stack.Pop();
             }
+            else
+            {
+                var above = new Stack<StackedDialog>();
+                while(_stack.Count > 0 && !ReferenceEquals(_stack.Peek().ViewModel, viewModel))
+                {
+                    above.Push(_stack.Pop());
+                }
+                if(_stack.Count > 0)
+                {
+                    _stack.Pop();
+                }
+                while(above.Count > 0)
+                {
+                    _stack.Push(above.Pop());
+                }
+            }
 
             // CurrentDialog now mirrors the new top of the stack (or null).
             CurrentDialog = _stack.Count > 0 ? _stack.Peek().ViewModel : null;
