@@ -10,20 +10,23 @@ public sealed class SftpConnectivityChecker : ISftpConnectivityChecker
 {
     private static readonly string Host = SollaTro.Core.Constants.Requests.talbeMexHost.Sftp;
     private static readonly int Port = SollaTro.Core.Constants.Requests.talbeMexHost.Sftp_port;
+    // A host on this machine needs no network interface; the connect below decides for it.
+    private static readonly bool HostIsLoopback = string.Equals(Host, "localhost", StringComparison.OrdinalIgnoreCase)
+        || (System.Net.IPAddress.TryParse(Host, out var address) && System.Net.IPAddress.IsLoopback(address));
     private static readonly TimeSpan ConnectTimeout = TimeSpan.FromSeconds(3);
 
     public async Task<bool> IsReachableAsync(CancellationToken ct)
     {
-        // No usable network interface at all -> nothing can possibly reach SFTP.
+        // No usable network interface at all -> nothing can possibly reach an SFTP host elsewhere.
         bool hasNetwork = NetworkInterface.GetAllNetworkInterfaces()
             .Any(nic =>
                 nic.OperationalStatus == OperationalStatus.Up &&
                 (nic.NetworkInterfaceType.ToString().Contains("ethernet", StringComparison.OrdinalIgnoreCase) ||
                  nic.NetworkInterfaceType.ToString().Contains("wireless", StringComparison.OrdinalIgnoreCase)));
 
-        if (!hasNetwork)
+        if (!hasNetwork && !HostIsLoopback)
         {
-            return true;
+            return false;
         }
 
         // A short TCP connect is enough to confirm SFTP egress works,
