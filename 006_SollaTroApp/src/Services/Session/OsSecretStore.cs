@@ -27,7 +27,14 @@ public sealed class OsSecretStore : ISecretStore
                 return true;
             }
             if (OperatingSystem.IsMacOS())
+            {
+                // `security -i` reads one command a line into a 4096-byte buffer, so a secret that
+                // would not fit on one line (the PEM of the SFTP device key) stays an argument.
+                var command = $"add-generic-password -U -s talbeMexGPU -a {Quote(name)} -w {Quote(value)}";
+                if (!command.Contains('\n') && Encoding.UTF8.GetByteCount(command) < 4095)
+                    return Run("security", new[] { "-i" }, stdin: command + "\n");
                 return Run("security", new[] { "add-generic-password", "-U", "-s", "talbeMexGPU", "-a", name, "-w", value });
+            }
             // Linux: Secret Service via libsecret
             return Run("secret-tool", new[] { "store", "--label=talbeMex GPU", "service", "talbemexgpu", "account", name }, stdin: value);
         }
@@ -76,6 +83,9 @@ public sealed class OsSecretStore : ISecretStore
         var safe = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(name))).ToLowerInvariant();
         return Path.Combine(Core.Common.AppPaths.GetConfigDirectory(), "secrets", safe + ".bin");
     }
+
+    private static string Quote(string text) =>
+        "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 
     private static bool Run(string file, IEnumerable<string> arguments, string? stdin = null)
     {
