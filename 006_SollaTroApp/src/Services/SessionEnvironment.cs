@@ -37,12 +37,13 @@ namespace SollaTro.App.Services;
                 return;
             // After a re-exec the recorded values take priority over the current ones, which the
             // re-exec may have changed.
-            var recorded = ParseOriginalEnvVariable(Environment.GetEnvironmentVariable(OriginalEnvVariable));
+            var serialized = Environment.GetEnvironmentVariable(OriginalEnvVariable);
+            var recorded = ParseOriginalEnvVariable(serialized);
             foreach (var name in TrackedVariables)
             {
                 var value = recorded.TryGetValue(name, out var originalValue)
                     ? originalValue
-                    : Environment.GetEnvironmentVariable(name);
+                    : serialized is null ? Environment.GetEnvironmentVariable(name) : null;
                 // A fake Wayland display path is not the session's own.
                 if (name == "WAYLAND_DISPLAY" && value?.StartsWith(FakeWaylandDisplayPrefix, StringComparison.Ordinal) == true)
                     value = null;
@@ -74,8 +75,8 @@ namespace SollaTro.App.Services;
             var lines = new List<string>(TrackedVariables.Length);
             foreach (var name in TrackedVariables)
             {
-                // Null values are left out; a missing name later parses as absent and falls back
-                // to the live value.
+                // Null values are left out; after a re-exec a missing name is read back as absent
+                // rather than from the live value.
                 if (Original.TryGetValue(name, out var value) && value is not null)
                     lines.Add(name + "=" + value);
             }
