@@ -10,6 +10,7 @@ public sealed class SftpDeviceKeyService
     private readonly ISessionService _session;
     private readonly ISecretStore _secrets;
     private string? _pem;
+    private string? _pemUserId;
 
     public SftpDeviceKeyService(ISessionService session, ISecretStore secrets)
     {
@@ -30,12 +31,12 @@ public sealed class SftpDeviceKeyService
     {
         var userId = _session.UserId;
         if (string.IsNullOrWhiteSpace(userId)) return;
-        // A key already loaded is kept for the life of this instance even if the signed-in user
-        // changes.
-        if (!string.IsNullOrWhiteSpace(_pem)) return;
+        // A key already loaded is kept while the same user stays signed in.
+        if (!string.IsNullOrWhiteSpace(_pem) && _pemUserId == userId) return;
 
         // Stored per user id, so each account gets its own key.
         var key = "sftp-private-key:" + userId;
+        _pemUserId = userId;
         var stored = _secrets.Get(key);
         if (!string.IsNullOrWhiteSpace(stored))
         {
