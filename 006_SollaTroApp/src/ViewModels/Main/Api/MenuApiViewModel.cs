@@ -198,6 +198,7 @@ public sealed partial class MenuApiViewModel : ViewModelBase, ITabLifecycle
     /// </summary>
     private async Task RefreshTokenApiAsync(bool enable, bool revertToggleOnFailure)
     {
+        long generation = _session.Generation;
         try
         {
             EnableApiTokenRequest request = new()
@@ -206,6 +207,10 @@ public sealed partial class MenuApiViewModel : ViewModelBase, ITabLifecycle
                 IsEnable = enable,
             };
             string? response = ViewModelBase.ExtractApiJson(await Task.Run(() => _developerManager.EnableDeveloperApi(request)));
+            if (!_session.IsCurrent(generation))
+            {
+                return; // 会话已切走，丢弃
+            }
             UserApiTokenEntity? data = response is null
                 ? null
                 : ViewModelBase.TryDeserialize<DeveloperObject>(SanitizeApiJson(response))?.Data;
@@ -227,6 +232,10 @@ public sealed partial class MenuApiViewModel : ViewModelBase, ITabLifecycle
         }
         catch (Exception)
         {
+            if (!_session.IsCurrent(generation))
+            {
+                return; // 会话已切走，丢弃
+            }
             if (revertToggleOnFailure)
             {
                 SetEnableApiSilently(!enable);
