@@ -162,10 +162,14 @@ public sealed partial class SecuritySettingsViewModel : ViewModelBase, ITabLifec
 
     private async Task RefreshSetupCodeAsync(string accessToken)
     {
+        var generation = _session.Generation;
         var getSetupCodeResult = await Task.Run(() => _userManager.GetEnableTwoFactorAuthentication(new GetEnableTwoFactorAuthenticationRequest
         {
             AccessToken = accessToken
         }));
+
+        // A result that arrives after the session changed belongs to the old account and is dropped.
+        if (!_session.IsCurrent(generation)) return;
 
         var getSetupCodeResponse = TryDeserialize<GetEnableTwoFactorAuthenticationResponse>(ExtractApiJson(getSetupCodeResult));
         var data = getSetupCodeResponse?.Data;
