@@ -79,7 +79,9 @@ public sealed partial class RenameItemDialogViewModel : DialogViewModelBase<Rena
             // The check uses the item's own type, so files and folders are probed separately.
             if (provider.CheckExist(Join(parent, name), isFolder, isInput))
             {
-                var suffixed = FirstFreeName(name, i => !provider.CheckExist(Join(parent, i), isFolder, isInput));
+                var ext = isFolder || Path.GetFileNameWithoutExtension(name).Length == 0 ? "" : Path.GetExtension(name);
+                var stem = name[..(name.Length - ext.Length)];
+                var suffixed = FirstFreeName(stem, i => !provider.CheckExist(Join(parent, i + ext), isFolder, isInput)) + ext;
                 var confirm = _services.GetRequiredService<ConfirmDialogViewModel>();
                 confirm.Initialize(
                     string.Format(_loc["TransferData.Common.NameExistTitleFormat"], _item.Name, suffixed),

@@ -88,8 +88,9 @@ public sealed partial class RenameImageItemDialogViewModel
                 .ToHashSet(StringComparer.OrdinalIgnoreCase);
             if (existingNames.Contains(name))
             {
-                string suffixed = FirstFreeName(name,
-                    cand => !existingNames.Contains(cand));
+                string ext = isFolder || Path.GetFileNameWithoutExtension(name).Length == 0 ? "" : Path.GetExtension(name);
+                string suffixed = FirstFreeName(name[..(name.Length - ext.Length)],
+                    cand => !existingNames.Contains(cand + ext)) + ext;
 
                 var confirm = _services.GetRequiredService<ConfirmDialogViewModel>();
                 // The title shows the item's current name and the suggested numbered name.
@@ -136,8 +137,8 @@ public sealed partial class RenameImageItemDialogViewModel
 
     private static string FirstFreeName(string baseName, Func<string, bool> isFree)
     {
-        // For example, with "a.txt" and "a.txt (1)" taken, this returns "a.txt (2)". The suffix is
-        // placed after any extension.
+        // For example, with "a (1)" taken, this returns "a (2)". A file's extension is left out of
+        // baseName, so the suffix goes before it.
         for (int i = 1; i < int.MaxValue; i++)
         {
             string candidate = $"{baseName} ({i})";
