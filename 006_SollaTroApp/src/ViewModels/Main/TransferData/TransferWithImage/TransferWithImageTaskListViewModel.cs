@@ -474,9 +474,10 @@ public sealed partial class TransferWithImageTaskListViewModel : ViewModelBase, 
                 totalBytes += source.Bytes;
             }
 
-            // The status is changed on this same object by polls and Retry. The loop ends only
-            // when one of them moves the job out of Waiting or Running.
-            while (job.Status is JobTransferWithImageStatus.Waiting or JobTransferWithImageStatus.Running)
+            // The status is changed on this same object by polls and Retry. The loop ends when the
+            // job leaves Waiting or Running, is removed from the list, or polling stops.
+            while (job.Status is JobTransferWithImageStatus.Waiting or JobTransferWithImageStatus.Running
+                   && Jobs.Contains(job) && _pollCts is { IsCancellationRequested: false })
             {
                 long copiedFiles = 0, copiedBytes = 0;
                 foreach (var folder in folders)
@@ -490,13 +491,18 @@ public sealed partial class TransferWithImageTaskListViewModel : ViewModelBase, 
 
                 PublishFolderProgress(job, totalFiles, copiedFiles, totalBytes, copiedBytes);
 
-                // Not cancellable; a watch stops only through the status check.
+                // Not cancellable; a watch stops only through the loop condition.
                 await Task.Delay(TimeSpan.FromSeconds(2));
             }
         }
         catch (Exception)
         {
             // Folder monitoring is best-effort; the final summary Poll covers the outcome.
+        }
+        finally
+        {
+            // Lets a later poll start the watch again.
+            _folderWatches.Remove(job.Id);
         }
     }
 
