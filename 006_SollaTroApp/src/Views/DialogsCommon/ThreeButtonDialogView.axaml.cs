@@ -36,9 +36,10 @@ public partial class ThreeButtonDialogView : UserControl
             if (viewModel != null)
             {
                 e.Handled = true;
-                // Enter runs the secondary action whichever button has focus; marking it handled
+                // Enter runs the primary action; marking it handled
                 // keeps parent controls from reacting too.
-                viewModel.SecondaryCommand.Execute(null);
+                var primaryButton = this.FindControl<Button>("PrimaryButton");
+                primaryButton?.Command?.Execute(primaryButton.CommandParameter);
             }
         }
     }
