@@ -230,9 +230,12 @@ public partial class RemoteDesktopTabView : UserControl
                 }
             }
 
-            // A rejected answer and a superseded generation both take the fallback path;
-            // FallbackWebRtc returns early once the tab is no longer in WebRTC mode.
-            if (!await host.AcceptAnswerAsync(answer.Sdp) || generation != _connectGeneration)
+            // A superseded generation stops quietly; a rejected answer takes the fallback path,
+            // and FallbackWebRtc returns early once the tab is no longer in WebRTC mode.
+            var accepted = await host.AcceptAnswerAsync(answer.Sdp);
+            if (generation != _connectGeneration)
+                return;
+            if (!accepted)
             {
                 WebRtcDiagnostics.Fallback(connection.MachineId, "answer-rejected");
                 FallbackWebRtc("Machine.Connect.WebRtcFailed");
