@@ -57,6 +57,15 @@ public class StorageAndSyncTests
     }
 
     [Fact]
+    public void OnlyJobsTheKeptJobCoversAreSuperseded()
+    {
+        var keep = Job(3, SyncJobStatus.Awaiting, @"\out\a");
+        var active = new[] { keep, Job(4, SyncJobStatus.Awaiting, @"\out\a\x"), Job(5, SyncJobStatus.Awaiting, @"\other") };
+
+        Assert.Equal([4], SyncJobCoalesce.Extras(active, keep).Select(job => job.Id));
+    }
+
+    [Fact]
     public void SyncRequestsRideAlongWaitOrCreate()
     {
         var running = new[] { Job(1, SyncJobStatus.Processing, @"\out") };
