@@ -1,7 +1,9 @@
 using System.Text;
 using SollaTro.Core.Auth;
 using SollaTro.Core.Common;
+using SollaTro.Core.Entity.Requests;
 using SollaTro.Core.Helper.Request;
+using SollaTro.Core.Services;
 
 namespace SollaTro.Tests.Core;
 
@@ -87,5 +89,14 @@ public class SessionRulesTests
 
         var offline = SessionTokenRefreshResult.From(new ExecutionResult { Data = new HttpRequestException("down") });
         Assert.True(offline.IsTransient);
+    }
+
+    [Fact]
+    public void Refresh_that_meets_a_server_error_keeps_the_session()
+    {
+        using var http = new Flurl.Http.Testing.HttpTest();
+        http.RespondWith("""{"success":false,"data":null,"error":{"code":"server.unavailable","message":"down"},"apiVersion":"2"}""", 503);
+        var reply = new UserService().HandleRefreshToken(new RefreshTokenRequest { RefreshToken = "r" });
+        Assert.True(SessionTokenRefreshResult.From(reply).IsTransient);
     }
 }
