@@ -14,6 +14,7 @@ using SollaTro.App.ViewModels.Main;
 using SollaTro.App.ViewModels.Main.Settings;
 using SollaTro.App.ViewModels.Starter;
 using SollaTro.Core.Enums.Tasks;
+using SollaTro.Core.Realtime;
 using SollaTro.Tests.Sync;
 using SollaTro.Tests.Transfer;
 
@@ -151,6 +152,23 @@ public sealed class SettingsTests(StandIn standIn)
             Assert.False(tab.Settings.Push);
             Assert.True(tab.Settings.Promotion);
             Assert.True(tab.Settings.Email);
+            await StandIn.CloseAsync(services);
+        });
+
+    [Fact]
+    public Task A_setup_code_that_arrives_after_sign_out_is_not_kept_for_the_next_session() =>
+        HeadlessApp.OnUi(async () =>
+        {
+            var (services, _) = await standIn.SignInAsync();
+            var tab = services.GetRequiredService<SecuritySettingsViewModel>();
+            // Already disconnected, so the sign-out below runs to its end before the reply is read.
+            await services.GetRequiredService<IRealtimeService>().DisconnectAsync();
+            tab.Enable2Fa = true;
+            var fetch = tab.SwitchTwoFactorCommand.ExecuteAsync(null);
+            await services.GetRequiredService<MainShellViewModel>().SignOutAsync(skipConfirm: true);
+            await fetch;
+            Assert.Equal(string.Empty, tab.SetupCode);
+            Assert.Null(tab.BarcodeImageBytes);
             await StandIn.CloseAsync(services);
         });
 
