@@ -68,6 +68,26 @@ public sealed class ShellTests(StandIn standIn)
     });
 
     [Fact]
+    public Task A_lower_dialog_closed_before_the_one_above_it_leaves_no_dialog_shown() => OnUi(async () =>
+    {
+        var (services, _) = await standIn.SignInAsync();
+        var dialogs = services.GetRequiredService<DialogService>();
+        var lower = services.GetRequiredService<ConfirmDialogViewModel>();
+        var top = services.GetRequiredService<ConfirmDialogViewModel>();
+        var lowerResult = dialogs.ShowAsync(lower);
+        var topResult = dialogs.ShowAsync(top);
+
+        lower.CancelCommand.Execute(null);
+        top.CancelCommand.Execute(null);
+
+        Assert.False(await lowerResult);
+        Assert.False(await topResult);
+        // A closed layer left on the stack would stay shown, and CloseCurrent would spin on it.
+        Assert.Null(dialogs.CurrentDialog);
+        await StandIn.CloseAsync(services);
+    });
+
+    [Fact]
     public Task Refresh_loop_renews_an_access_token_near_its_expiry() => OnUi(async () =>
     {
         var (services, _) = await standIn.SignInAsync();
