@@ -107,6 +107,31 @@ public class SftpEngineTests
         await engine.Logout();
     }
 
+    [Fact]
+    public async Task A_file_sent_over_an_older_shorter_copy_arrives_whole_both_ways()
+    {
+        using var http = Backend();
+        var engine = SyncHosts.Engine(EnumTranferServerType.Sftp, _dir, "r");
+        await engine.WaitingFirstInit();
+        var events = new SyncHosts.Events(engine);
+        var (old, file, down) = (Path.Combine(SyncHosts.TempDir(), "f.txt"), Path.Combine(_dir, "f.txt"), SyncHosts.TempDir());
+        File.WriteAllText(old, "old");
+        File.WriteAllText(file, "0123456789");
+        File.WriteAllText(Path.Combine(down, "f.txt"), "abc");
+        foreach (var job in new[] { Job(0, old, _remote, true, (old, _remote)), Job(1, file, _remote, true, (file, _remote)) })
+        {
+            await engine.UploadManuals_MultipleFiles([job], "/data");
+            events.Wait(job.Id, 30, COMPLETED);
+        }
+        var get = Job(2, _remote + "/f.txt", down, false, (_remote + "/f.txt", down));
+        get.DriveType = DriveEnum.Input;
+        await engine.DownloadManuals_MultipleFiles([get], down);
+        events.Wait(get.Id, 30, COMPLETED);
+        Assert.Equal("0123456789", File.ReadAllText(Path.Combine(down, "f.txt")));
+        await engine.Delete(_remote, true, CancellationToken.None, true);
+        await engine.Logout();
+    }
+
     internal sealed class Tokens : ISyncJobTokenSource
     {
         public string UserId => "uid-" + SyncHosts.User;
