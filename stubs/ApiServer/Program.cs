@@ -32,7 +32,7 @@ var events = app.Services.GetRequiredService<Events>();
 var api = app.MapGroup("/api/v1/app");
 string[] getOrPost = ["GET", "POST"];
 
-// ---- Issue 6: start, sign-in with two-factor, register, forgot password ----
+// ---- Start, sign-in with two-factor, register, forgot password ----
 
 api.MapPost("/auth/register", async (HttpRequest req) =>
 {
@@ -129,7 +129,7 @@ api.MapMethods("/promotion/active-login-banners/{platformId}", getOrPost, (strin
         }).ToList());
 });
 
-// ---- Issue 7: main shell (notifications, NATS session) ----
+// ---- Main shell (notifications, NATS session) ----
 
 api.MapMethods("/auth/nats", getOrPost, async (HttpRequest req) =>
 {
@@ -188,7 +188,7 @@ api.MapPost("/notifications/read-all", async (HttpRequest req) =>
     return Ok(null);
 });
 
-// ---- Issue 5: the sync engine's object-storage session ----
+// ---- The sync engine's object-storage session ----
 
 api.MapMethods("/auth/storage", getOrPost, async (HttpRequest req) =>
 {
@@ -210,7 +210,7 @@ api.MapPost("/auth/sftp-key", async (HttpRequest req) =>
     return Ok(true);
 });
 
-// ---- Issue 7: settings dialog (profile, password, two-factor) ----
+// ---- Settings dialog (profile, password, two-factor) ----
 
 // A GET reads the profile; a POST carrying profile fields (the adapter keeps those as POST) changes it.
 api.MapMethods("/auth/profile-settings", getOrPost, async (HttpRequest req) =>
@@ -306,7 +306,7 @@ api.MapPost("/auth/two-factor/disable", async (HttpRequest req) =>
     return Ok(new { TwoFactorEnabled = false, ValidateTwoFactorPIN = true });
 });
 
-// ---- Issue 13: the release feed and its installer (UPDATE_FEED_URL=http://127.0.0.1:5080/updates/release_notes.json) ----
+// ---- The release feed and its installer (UPDATE_FEED_URL=http://127.0.0.1:5080/updates/release_notes.json) ----
 
 // The versions a test added (/_test/releases), as AppUpdateHelper reads them: a plain JSON list, no envelope.
 var releases = new List<object>();

@@ -100,7 +100,7 @@ public partial class StarterViewModel : ViewModelBase, IStarterNavigator
 
     public void Deactivate() => HideSplash();
 
-    /// <summary>The update popup joins with UpdatePopupViewModel (main shell, issue 7).</summary>
+    /// <summary>The update popup joins with UpdatePopupViewModel (main shell).</summary>
     public void CheckForUpdateOnOpened() => CheckForUpdateCore();
 
     partial void CheckForUpdateCore();
