@@ -70,8 +70,8 @@ public partial class BannerView : UserControl {
         if (double.IsNaN(width) || double.IsInfinity(width) || width <= 0) return new Avalonia.Size(0, 0);
         // With no picture loaded, use a fixed height of 150.
         if (_viewModel?.GifImage is null && _viewModel?.StaticImage is null)
-            return new Avalonia.Size(width, 150);
-        return DashboardBannerLayout.FitWidth(width, _viewModel?.BannerAspectRatio ?? 3.2, 4);
+            return new Avalonia.Size(width, DashboardBannerLayout.EmptyHeight);
+        return DashboardBannerLayout.FitWidth(width, _viewModel?.BannerAspectRatio ?? DashboardBannerLayout.DefaultAspectWidthOverHeight, 4);
     }
 
 }

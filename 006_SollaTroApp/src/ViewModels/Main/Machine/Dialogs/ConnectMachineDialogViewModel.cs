@@ -530,7 +530,7 @@ public sealed partial class ConnectMachineDialogViewModel : DialogViewModelBase<
 
             var connection = RemoteConnectionFactory.FromWebRtc(
                 string.IsNullOrWhiteSpace(session.Address) ? fallback.Host : session.Address,
-                session.UdpPort > 0 ? session.UdpPort : 47998,
+                session.UdpPort > 0 ? session.UdpPort : WebRtcMediaPorts.DefaultUdpPort,
                 fallback.Username,
                 session.SessionId.ToString(),
                 session.Token,
@@ -681,7 +681,7 @@ public sealed partial class ConnectMachineDialogViewModel : DialogViewModelBase<
             return null;
 
         // 3389 is used when the address carries no port.
-        var (host, port) = SplitHostPort(fullAddress.Trim(), 3389);
+        var (host, port) = SplitHostPort(fullAddress.Trim(), Global2Remote.DefaultRdpPort);
         if (string.IsNullOrWhiteSpace(host))
             return null;
 
@@ -775,7 +775,7 @@ public sealed partial class ConnectMachineDialogViewModel : DialogViewModelBase<
     {
         // Caller must ensure Machine is set. A port of zero or less becomes 3389, and with no
         // address at all the host becomes 127.0.0.1.
-        var port = Machine!.RemotePort > 0 ? Machine.RemotePort : 3389;
+        var port = Machine!.RemotePort > 0 ? Machine.RemotePort : Global2Remote.DefaultRdpPort;
         var host = FirstNonEmpty(Machine.RemoteAddress, Machine.BackupRemoteAddress, Machine.IpAddress) ?? "127.0.0.1";
         return RemoteConnectionFactory.FromRdp(
             host,
