@@ -238,8 +238,7 @@ public class Utils
 
     public static string GenEventId(string src, string des, string currentTime)
     {
-        var event_id = MD5(src + des + currentTime);
-        return event_id;
+        return MD5(src + des + currentTime);
     }
 
     public static List<FileInfo> GetAllFileFromFolder(string folderPath)
@@ -249,9 +248,7 @@ public class Utils
             return null;
 
         var directory = new DirectoryInfo(folderPath);
-        var allFiles =
-            directory.EnumerateFiles("*.*", SearchOption.AllDirectories).ToList();
-        return allFiles;
+        return directory.EnumerateFiles("*.*", SearchOption.AllDirectories).ToList();
     }
     
     public static List<DirectoryInfo> GetAllFolderFromFolder(string folderPath)
@@ -260,8 +257,7 @@ public class Utils
             return null;
 
         var directory = new DirectoryInfo(folderPath);
-        var lsFolders = directory.EnumerateDirectories("*", SearchOption.AllDirectories).ToList();
-        return lsFolders;
+        return directory.EnumerateDirectories("*", SearchOption.AllDirectories).ToList();
     }
     
     public static List<DirectoryInfo> GetAllEmptyFolderFromFolder(string folderPath)
@@ -272,8 +268,7 @@ public class Utils
         var directory = new DirectoryInfo(folderPath);
         // A folder counts as empty when no file exists anywhere beneath it, so a folder holding
         // only empty subfolders is included.
-        var lsFolders = directory.EnumerateDirectories("*", SearchOption.AllDirectories).Where(x => x.EnumerateFiles("*.*", SearchOption.AllDirectories).ToList().Count == 0).ToList();
-        return lsFolders;
+        return directory.EnumerateDirectories("*", SearchOption.AllDirectories).Where(x => x.EnumerateFiles("*.*", SearchOption.AllDirectories).ToList().Count == 0).ToList();
     }
 
     /// <summary>
