@@ -14,7 +14,7 @@ namespace SollaTro.App.Views.Main.Machine.Dialogs;
 public partial class SelectPackageDialogView : UserControl
 {
     /// <summary>Size of the small icons in the package cards and the empty state.</summary>
-    public static double WheelStep => 20;
+    public static double IconSize => 20;
 
     public SelectPackageDialogView()
     {
