@@ -20,7 +20,7 @@ public partial class ServiceHistoryView : UserControl
     /// <summary>Bordered template that centres its content inside the templated control.</summary>
     private static readonly FuncControlTemplate<ContentControl> CenteredContentTemplate = new(BuildCenteredContent);
 
-    /// <summary>The "LocKey" resource ServiceHistoryView.2 adds deferred.</summary>
+    /// <summary>The "LocKey" resource ServiceHistoryView.Layout adds deferred.</summary>
     private static object? BuildLocKeyResource(IServiceProvider? _) => KeyConverter;
 
     /// <summary>The sort toggles' template: the centred, bordered content above.</summary>

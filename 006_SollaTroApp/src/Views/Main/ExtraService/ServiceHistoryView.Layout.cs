@@ -292,7 +292,7 @@ namespace SollaTro.App.Views.Main.ExtraService
                 return cell;
             }
 
-            // Each header names what the row template (ServiceHistoryView.3) puts in its column:
+            // Each header names what the row template (ServiceHistoryView.HistoryRow) puts in its column:
             // id, status badge, service with its date, amount or target, message, completion time.
             AddHeaderCell(0, "RequestNoHeader");
             AddHeaderCell(1, "OrderedStatusHeader");
