@@ -9,7 +9,7 @@ using SollaTro.App.Converters.Payment;
 
 namespace SollaTro.App.Views.Main.Recharge;
 
-/// <summary>The converters and templates HistoryRechargeView.2's layout asks for, over the pieces .4 and the converters hold.</summary>
+/// <summary>The converters and templates HistoryRechargeView.Layout asks for, over the pieces HistoryRechargeView.HistoryRow and the converters hold.</summary>
 public partial class HistoryRechargeView
 {
     private static IMultiValueConverter CreateTransactionStatusToBrushConverter() => new TransactionStatusToBrushConverter();
