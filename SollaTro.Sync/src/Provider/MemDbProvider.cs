@@ -543,7 +543,7 @@ namespace SollaTro.Sync.Provider
                     {
                         // Upload-side statuses clear only for items with no pending detected
                         // change whose rebuilt full path equals the item path.
-                        if (!(checkObjHaveJobInListDetectChangeSync2(detectChangeItemEntities, item.Path)))
+                        if (!(checkObjHaveJobInListDetectChangeSyncByFullPath(detectChangeItemEntities, item.Path)))
                         {
                             if (item.Status == EnumStatusFileObject.Uploading
                                 || item.Status == EnumStatusFileObject.DataSyncWaitting)
@@ -643,7 +643,7 @@ namespace SollaTro.Sync.Provider
             return false;
         }
 
-        public bool checkObjHaveJobInListDetectChangeSync2(List<DetectChangeItemEntity> detectChangeItemEntities, string path)
+        public bool checkObjHaveJobInListDetectChangeSyncByFullPath(List<DetectChangeItemEntity> detectChangeItemEntities, string path)
         {
             foreach (var item in detectChangeItemEntities)
             {

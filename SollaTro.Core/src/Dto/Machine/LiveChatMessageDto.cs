@@ -45,7 +45,7 @@ namespace SollaTro.Core.Dto.Machine
 
             string linkUrl = string.Empty;
             string fileName = string.Empty;
-            string filePath1 = string.Empty;
+            string fileUrl = string.Empty;
             bool isHaveAttachment = false;
             bool isImageAttachment = false;
 
@@ -71,7 +71,7 @@ namespace SollaTro.Core.Dto.Machine
                     fileName = fileLiveChatMessageFile.name;
                     // The content type goes into the URL unescaped; the file name and the auth
                     // token are escaped.
-                    filePath1 = $"{AccountDto.ApiUrl}/Chat/GetUploadedObject?fileId={fileLiveChatMessageFile.id}&fileName={Uri.EscapeDataString(fileLiveChatMessageFile.name ?? string.Empty)}&contentType={fileLiveChatMessageFile.contentType}&enc_auth_token={encAuthToken}";
+                    fileUrl = $"{AccountDto.ApiUrl}/Chat/GetUploadedObject?fileId={fileLiveChatMessageFile.id}&fileName={Uri.EscapeDataString(fileLiveChatMessageFile.name ?? string.Empty)}&contentType={fileLiveChatMessageFile.contentType}&enc_auth_token={encAuthToken}";
                     result.message = string.Empty;
                 }
             }
@@ -83,7 +83,7 @@ namespace SollaTro.Core.Dto.Machine
                     isHaveAttachment = true;
                     isImageAttachment = true;
                     fileName = fileLiveChatMessageImage.name;
-                    filePath1 = $"{AccountDto.ApiUrl}/Chat/GetUploadedObject?fileId={fileLiveChatMessageImage.id}&fileName={Uri.EscapeDataString(fileLiveChatMessageImage.name ?? string.Empty)}&contentType={fileLiveChatMessageImage.contentType}&enc_auth_token={encAuthToken}";
+                    fileUrl = $"{AccountDto.ApiUrl}/Chat/GetUploadedObject?fileId={fileLiveChatMessageImage.id}&fileName={Uri.EscapeDataString(fileLiveChatMessageImage.name ?? string.Empty)}&contentType={fileLiveChatMessageImage.contentType}&enc_auth_token={encAuthToken}";
                     result.message = string.Empty;                        
                 }                                    
             }
@@ -101,7 +101,7 @@ namespace SollaTro.Core.Dto.Machine
                 IsUser = isUser,
                 CreatedAt = result.creationTime,
                 LinkUrl = linkUrl,
-                FileUrl = filePath1,
+                FileUrl = fileUrl,
                 IsHaveAttachment = isHaveAttachment,
                 IsImageAttachment = isImageAttachment,
                 FileName = fileName

@@ -183,9 +183,9 @@ public sealed partial class BannerViewModel : ViewModelBase, IRecipient<Dashboar
         // binds to a disposed GIF source.
         GifImage = null;
         StaticImage = null;
-        foreach (BannerSlide slide2 in _slides)
+        foreach (BannerSlide slide in _slides)
         {
-            (slide2.Gif as IDisposable)?.Dispose();
+            (slide.Gif as IDisposable)?.Dispose();
         }
         _slides = slides;
         // Resetting _started makes the following Next() show slide 0 instead of advancing past it.
