@@ -306,7 +306,7 @@ public sealed partial class CreateMachineDetailsDialogViewModel
     private void Back() => Close(new CreateMachineDetailsDialogResult(false, Back: true));
 
     /// <summary>
-    /// A null result means cancelled. Back returns a result with WentBack set instead.
+    /// A null result means cancelled. Back returns a result with Back set instead.
     /// </summary>
     [RelayCommand]
     private void Cancel() => Close(null);
