@@ -159,8 +159,8 @@ public sealed class MediaFoundationH264Decoder : IWindowsH264Decoder, IDisposabl
             if (!_inputConfigured && !ConfigureInput())
                 return null;
 
-            var sample = MediaFactory.MFCreateSample();
-            var buffer = MediaFactory.MFCreateMemoryBuffer(annexB.Length);
+            using var sample = MediaFactory.MFCreateSample();
+            using var buffer = MediaFactory.MFCreateMemoryBuffer(annexB.Length);
             buffer.Lock(out var ptr, out _, out _);
             Marshal.Copy(annexB, 0, ptr, annexB.Length);
             buffer.Unlock();
@@ -223,7 +223,9 @@ public sealed class MediaFoundationH264Decoder : IWindowsH264Decoder, IDisposabl
             // never under 4,147,200 bytes.
             var sz = Math.Max(_outBufferSize, Math.Max(_width * _height * 2, 1920 * 1080 * 2));
             allocated = MediaFactory.MFCreateSample();
-            allocated.AddBuffer(MediaFactory.MFCreateMemoryBuffer(sz));
+            // The sample holds its own reference to the buffer, so ours ends with this block.
+            using var outBuffer = MediaFactory.MFCreateMemoryBuffer(sz);
+            allocated.AddBuffer(outBuffer);
             buffer = new OutputDataBuffer { StreamID = 0, Sample = allocated };
         }
 
@@ -232,6 +234,9 @@ public sealed class MediaFoundationH264Decoder : IWindowsH264Decoder, IDisposabl
             1,
             ref buffer,
             out _);
+        // The allocated sample, or else the one the transform provided, is released on every way
+        // out; buffer.Sample only wraps the allocated one again.
+        using var ownedSample = allocated ?? buffer.Sample;
 
         if (result == StreamChange)
         {
@@ -248,7 +253,7 @@ public sealed class MediaFoundationH264Decoder : IWindowsH264Decoder, IDisposabl
         if (outSample is null || _width <= 0 || _height <= 0)
             return null;
 
-        var contiguous = outSample.ConvertToContiguousBuffer();
+        using var contiguous = outSample.ConvertToContiguousBuffer();
         contiguous.Lock(out var src, out _, out var curLen);
         if (curLen <= 0)
         {
@@ -293,7 +298,8 @@ public sealed class MediaFoundationH264Decoder : IWindowsH264Decoder, IDisposabl
             return;
         try
         {
-            var packed = ((IMFAttributes)_transform.GetOutputCurrentType(0)).GetUInt64(
+            using var currentType = _transform.GetOutputCurrentType(0);
+            var packed = ((IMFAttributes)currentType).GetUInt64(
                 MediaTypeAttributeKeys.FrameSize);
             var w = (int)(packed >> 32);
             var h = (int)(packed & 0xffffffff);
