@@ -467,7 +467,9 @@ public sealed class MediaFoundationH264Decoder : IWindowsH264Decoder, IDisposabl
         fixed (byte* dst = bgra)
         {
             var y = src;
-            var uv = src + yBytes;
+            // The Y plane fills two thirds of the buffer and UV the rest, so a height the decoder
+            // aligned (1088 rows for 1080p) moves UV past width*height.
+            var uv = src + nv12.Length * 2 / 3;
             for (var row = 0; row < height; row++)
             {
                 for (var col = 0; col < width; col++)
