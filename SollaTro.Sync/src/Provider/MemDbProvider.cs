@@ -1098,29 +1098,24 @@ namespace SollaTro.Sync.Provider
         {
             try
             {
-                // Enumerates without the lock. The copy is added only if some entry already shares
-                // its parent folder, and at most once; the match can be fileObject itself.
+                // Enumerates without the lock. Nothing is added when an entry already holds
+                // fileObject's parent folder path; only that one level is created, not the
+                // folders above it.
                 foreach (var item in memDbObject)
                 {
-                    // Compares parent folder paths, so any sibling of fileObject, not a parent,
-                    // satisfies this test.
-                    if (Utils.GetPathParentFolder(item.Path) == Utils.GetPathParentFolder(fileObject.Path))
+                    if (item.Path == Utils.GetPathParentFolder(fileObject.Path))
                     {
-                        FileObject childObj = new FileObject();
-                        childObj.ParentId = fileObject.ParentId;
-                        childObj.UserId = fileObject.UserId;
-                        childObj.Name = fileObject.Name;
-                        childObj.ExtensionName = fileObject.ExtensionName;
-                        childObj.Description = fileObject.Description;
-                        childObj.Path = fileObject.Path;
-                        childObj.Size = fileObject.Size;
-                        childObj.IsFolder = fileObject.IsFolder;
-                        childObj.CreatedAt = fileObject.CreatedAt;
-                        childObj.LastModified = fileObject.LastModified;
-                        await AddObj(childObj);
                         return; 
                     }
                 }
+                FileObject parentObj = new FileObject();
+                parentObj.Path = Utils.GetPathParentFolder(fileObject.Path);
+                parentObj.ParentId = Utils.GenLocalIdObject(userId, Utils.GetPathParentFolder(parentObj.Path));
+                parentObj.LocalId = Utils.GenLocalIdObject(userId, parentObj.Path);
+                parentObj.UserId = userId;
+                parentObj.Name = UtilsAwsS3.GetFileNameFromS3Path(parentObj.Path);
+                parentObj.IsFolder = true;
+                await AddObj(parentObj);
                 return; 
             }
             catch(Exception ex)

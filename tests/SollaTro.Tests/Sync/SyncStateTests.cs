@@ -1,14 +1,16 @@
 using System.Net.Sockets;
 using Microsoft.Data.Sqlite;
 using SollaTro.Core.Sync.Enum;
+using SollaTro.Core.Sync.Model;
 using SollaTro.Sync;
 using SollaTro.Sync.Provider;
+using SollaTro.Sync.Util;
 
 namespace SollaTro.Tests.Sync;
 
 /// <summary>
 /// The engine's local state: saved sign-in info, the pending sync-job store with its coordinator
-/// and poster, and the network gate's link-drop rule.
+/// and poster, the network gate's link-drop rule, and the in-memory file list.
 /// </summary>
 [Collection(SyncHostsCollection.Name)]
 public class SyncStateTests
@@ -141,5 +143,20 @@ public class SyncStateTests
 
         Assert.True(TransferNetworkGate.LooksLikeNetworkFailure(new InvalidOperationException("x", new SocketException())));
         Assert.False(TransferNetworkGate.LooksLikeNetworkFailure(new UnauthorizedAccessException("denied")));
+    }
+
+    [Fact]
+    public async Task Creating_the_parent_folder_of_an_item_adds_that_folder_under_its_own_parent()
+    {
+        var db = new MemDbProvider("u1", "tok", true);
+        await db.InitRootObject("u1");
+        await db.CreateParentFolder(new FileObject { Path = "/a/b.txt", Name = "b.txt", UserId = "u1" });
+
+        var folder = db.GetObjByPath("/a");
+        Assert.NotNull(folder);
+        Assert.Equal(("a", true), (folder.Name, folder.IsFolder));
+        Assert.Equal(db.GetObjByPath("/")!.LocalId, folder.ParentId);
+        Assert.Equal(Utils.GenLocalIdObject("u1", "/a"), folder.LocalId);
+        Assert.Single(db.GetAllObjs(), x => x.Path == "/a/b.txt" || x.Path == "/a");
     }
 }
