@@ -97,15 +97,16 @@ public class Utils
 
     public static string GenLocalIdObject(string userId, string path)
     {
-        // Uppercase hex MD5 of the two strings joined with no separator. Changing the order or the
-        // encoding changes every id produced.
+        // Uppercase hex MD5 of the UTF-8 bytes of the two strings joined with no separator.
+        // Changing the order changes every id produced; changing the encoding changes the ids of
+        // non-ASCII input.
         return MD5(userId + path);
     }
 
     public static string MD5(string input)
     {
         MD5 md5 = System.Security.Cryptography.MD5.Create();
-        byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(input);
+        byte[] inputBytes = System.Text.Encoding.UTF8.GetBytes(input);
         byte[] hash = md5.ComputeHash(inputBytes);
 
         StringBuilder sb = new StringBuilder();

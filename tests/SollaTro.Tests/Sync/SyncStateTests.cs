@@ -146,6 +146,17 @@ public class SyncStateTests
     }
 
     [Fact]
+    public async Task Uploading_two_files_whose_names_differ_only_in_an_accent_keeps_both()
+    {
+        var db = new MemDbProvider("u1", "tok", true);
+        await db.InitRootObject("u1");
+        await db.UploadObj(Path.Combine(_dir, "caf\u00e9.txt"), false, "/");
+        await db.UploadObj(Path.Combine(_dir, "caf\u00e8.txt"), false, "/");
+
+        Assert.Equal(new[] { "caf\u00e8.txt", "caf\u00e9.txt" }, db.GetObjsByParentPath("/", true).Select(x => x.Name).Order(StringComparer.Ordinal));
+    }
+
+    [Fact]
     public async Task Creating_the_parent_folder_of_an_item_adds_that_folder_under_its_own_parent()
     {
         var db = new MemDbProvider("u1", "tok", true);
