@@ -149,9 +149,33 @@ namespace SollaTro.Sync.Provider
             var client = new SftpClient(new ConnectionInfo(host, port, username,
                                                           new AuthenticationMethod[] { method })
             { Timeout = ConnectTimeout });
+            // The first key a host shows is remembered; a later session that meets another key is
+            // refused before the password or any data is sent.
+            client.HostKeyReceived += (_, e) => e.CanTrust = TrustHostKey(host, port, e.FingerPrintSHA256);
             // 64 KiB instead of the 32 KiB default.
             client.BufferSize = 65536;
             return client;
+        }
+
+        private static readonly object _knownHostsGate = new();
+
+        // Trust on first use: "host:port fingerprint" lines in the data folder's known_hosts.
+        private static bool TrustHostKey(string host, int port, string fingerprint)
+        {
+            var file = Path.Combine(AppPaths.GetDataDirectory(), "known_hosts");
+            var name = $"{host}:{port} ";
+            lock (_knownHostsGate)
+            {
+                var known = File.Exists(file) ? File.ReadAllLines(file) : Array.Empty<string>();
+                var entry = known.FirstOrDefault(line => line.StartsWith(name, StringComparison.Ordinal));
+                if (entry != null)
+                {
+                    return entry == name + fingerprint;
+                }
+                Directory.CreateDirectory(Path.GetDirectoryName(file)!);
+                File.AppendAllLines(file, new[] { name + fingerprint });
+                return true;
+            }
         }
 
         // Open-session registry used by the Stop()/Pause() teardown.
