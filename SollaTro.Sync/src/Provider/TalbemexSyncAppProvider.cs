@@ -1388,13 +1388,13 @@ namespace SollaTro.Sync.Provider
                 {
                     if (((BaseContentDto)task).TypeItem == TypeItemEnum.Folder)//Its single or multiple Dtask
                     {
-                        await localDbProviderOutput.UpdateStatusDownloadByPathRecursive(((BaseContentDto)task).Path, EnumStatusFileObject.NotSync);
+                        await (isInput ? localDbProvider : localDbProviderOutput).UpdateStatusDownloadByPathRecursive(((BaseContentDto)task).Path, EnumStatusFileObject.NotSync);
                     }
                     else
                     {
                         foreach (var item in task.Detail)
                         {
-                            await localDbProviderOutput.UpdateStatusByPath(item.Path, EnumStatusFileObject.NotSync);
+                            await (isInput ? localDbProvider : localDbProviderOutput).UpdateStatusByPath(item.Path, EnumStatusFileObject.NotSync);
                         }
                     }
                 }

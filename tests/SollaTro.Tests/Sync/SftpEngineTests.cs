@@ -1,4 +1,5 @@
 using Flurl.Http.Testing;
+using SollaTro.Core.Dto.Content;
 using SollaTro.Core.Dto.Content.Tasks;
 using SollaTro.Core.Enums.Explorer;
 using SollaTro.Core.Enums.Tasks;
@@ -128,6 +129,36 @@ public class SftpEngineTests
         await engine.DownloadManuals_MultipleFiles([get], down);
         events.Wait(get.Id, 30, COMPLETED);
         Assert.Equal("0123456789", File.ReadAllText(Path.Combine(down, "f.txt")));
+        await engine.Delete(_remote, true, CancellationToken.None, true);
+        await engine.Logout();
+    }
+
+    [Fact]
+    public async Task Cancelling_a_queued_input_download_clears_its_download_badge()
+    {
+        using var http = Backend();
+        var engine = SyncHosts.Engine(EnumTranferServerType.Sftp, _dir, "r", limitBandwidth: true, uploadLimit: 1);
+        await engine.WaitingFirstInit();
+        var events = new SyncHosts.Events(engine);
+        var (file, big, path) = (Path.Combine(_dir, "f.txt"), Path.Combine(_dir, "big.bin"), _remote + "/f.txt");
+        File.WriteAllText(file, "0123456789");
+        File.WriteAllBytes(big, new byte[16 * 1024]);
+        var put = Job(0, file, _remote, true, (file, _remote));
+        await engine.UploadManuals_MultipleFiles([put], "/data");
+        events.Wait(put.Id, 30, COMPLETED);
+        await engine.GetListObjects("/data", EnumTypeObject.ALL, true, true);
+        await engine.GetListObjects(_remote, EnumTypeObject.ALL, true, true);
+        // A slow upload holds the queue, so the download below is cancelled before it starts.
+        var slow = Job(1, big, _remote, true, (big, _remote));
+        await engine.UploadManuals_MultipleFiles([slow], "/data");
+        var get = Job(2, path, SyncHosts.TempDir(), false, (path, _dir));
+        get.DriveType = DriveEnum.Input;
+        await engine.DownloadManuals_MultipleFiles([get], get.TargetPath);
+        Assert.True(SpinWait.SpinUntil(() => engine.localDbProvider.GetObjByPath(path)?.Status == EnumStatusFileObject.DownloadFromStorage, 5000));
+        engine.Stop(get.Id);
+        await engine.ProcessCancel(new TaskItemDto { Id = get.Id, TypeTask = TypeTaskEnum.DOWNLOAD, TypeItem = TypeItemEnum.FILE, Path = path, Detail = get.Detail }, true);
+        Assert.Equal(EnumStatusFileObject.NotSync, engine.localDbProvider.GetObjByPath(path)?.Status);
+        engine.Stop(slow.Id);
         await engine.Delete(_remote, true, CancellationToken.None, true);
         await engine.Logout();
     }
