@@ -1173,8 +1173,8 @@ namespace SollaTro.Sync.Provider
             }
             _ = Task.Run(() => UpdateLog_Download(transferObject));
 
-            // S3 downloads always target the "_output" repository regardless of DriveType.
-            var newAwsS3Provider = new AwsS3Provider(userId, bucket, accessKeyId, secretKey, repository + "_output", LimitBandwidthS3, UploadLimitS3, DownloadLimitS3, _cloudflare, _storageCredentials, _serviceUrl);
+            // INPUT downloads read the repository itself, all others the "_output" repository.
+            var newAwsS3Provider = new AwsS3Provider(userId, bucket, accessKeyId, secretKey, transferObject.DriveType == DriveEnum.Input ? repository : repository + "_output", LimitBandwidthS3, UploadLimitS3, DownloadLimitS3, _cloudflare, _storageCredentials, _serviceUrl);
             newAwsS3Provider.tranferEvent += TranferEvent;
 
             awsDictionary[transferObject.Id] = newAwsS3Provider;

@@ -8,8 +8,8 @@ using static SollaTro.Core.Sync.Enum.EnumStatusTranfer;
 namespace SollaTro.Tests.Sync;
 
 /// <summary>
-/// The engine in S3 mode against s3rver on loopback: uploads go to the repository, downloads and
-/// the OUTPUT merge read "repository_output".
+/// The engine in S3 mode against s3rver on loopback: uploads and INPUT downloads use the repository,
+/// OUTPUT downloads and the OUTPUT merge read "repository_output".
 /// </summary>
 [Collection(SyncHostsCollection.Name)]
 public class S3EngineTests
@@ -37,5 +37,25 @@ public class S3EngineTests
         Assert.Equal(ERROR, seen.Last().Status);
         Assert.Equal(EnumFailedCode.FileMoved, job.Detail![0].FailedCode);
         Assert.Empty(storage.GetListObjects("/up")!);
+    }
+
+    [Fact]
+    public async Task An_input_file_uploaded_over_s3_downloads_back_from_the_input_repository()
+    {
+        using var http = SftpEngineTests.Backend();
+        var engine = SyncHosts.Engine(EnumTranferServerType.S3, _dir, _repo);
+        await engine.WaitingFirstInit();
+        var events = new SyncHosts.Events(engine);
+        var (file, down) = (Path.Combine(_dir, "f.txt"), SyncHosts.TempDir());
+        File.WriteAllText(file, "input");
+        var put = SftpEngineTests.Job(0, file, "/in", true, (file, "/in"));
+        await engine.UploadManuals_MultipleFiles([put], "/in");
+        events.Wait(put.Id, 30, COMPLETED);
+        var get = SftpEngineTests.Job(1, "/in/f.txt", down, false, ("/in/f.txt", down));
+        get.DriveType = DriveEnum.Input;
+        await engine.DownloadManuals_MultipleFiles([get], down);
+        Assert.Equal(COMPLETED, events.Wait(get.Id, 30, COMPLETED, ERROR).Status);
+        Assert.Equal("input", File.ReadAllText(Path.Combine(down, "f.txt")));
+        await engine.Logout();
     }
 }
