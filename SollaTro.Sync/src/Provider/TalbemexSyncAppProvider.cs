@@ -1445,7 +1445,7 @@ namespace SollaTro.Sync.Provider
                     if (args.IsFolder)
                     {
                         var path = enumTypeTranfer == EnumTranferServerType.S3
-                            ? args.DestinationPathRaw + (args.DestinationPathRaw == "/" ? "" : "/") + Utils.GetNameFromLocalPath(args.SourcePath) + (args.NumberVersionExist > 1 ? $" ({args.NumberVersionExist})" : string.Empty)
+                            ? args.DestinationPathRaw + (args.DestinationPathRaw == "/" ? "" : "/") + Utils.GetNameFromLocalPath(args.SourcePath) + (args.NumberVersionExist > 0 ? $" ({args.NumberVersionExist})" : string.Empty)
                             : args.DestinationPathRaw + (args.DestinationPathRaw == "/" ? "" : "/") + Utils.GetNameFromLocalPath(args.SourcePath);
                         var updateStatus = enumTypeTranfer == EnumTranferServerType.S3 ? EnumStatusFileObject.PendingSyncing : EnumStatusFileObject.NotSync;
                         await localDbProvider.UpdateStatusDownloadByPathRecursive(path, updateStatus);

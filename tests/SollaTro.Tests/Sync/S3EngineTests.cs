@@ -58,4 +58,22 @@ public class S3EngineTests
         Assert.Equal("input", File.ReadAllText(Path.Combine(down, "f.txt")));
         await engine.Logout();
     }
+
+    [Fact]
+    public async Task A_folder_uploaded_as_its_first_copy_keeps_its_pending_row()
+    {
+        using var http = SftpEngineTests.Backend();
+        var engine = SyncHosts.Engine(EnumTranferServerType.S3, _dir, _repo);
+        await engine.WaitingFirstInit();
+        var events = new SyncHosts.Events(engine);
+        var folder = Path.Combine(_dir, "pics");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
+        var job = SftpEngineTests.Job(0, folder, "/data", true, (Path.Combine(folder, "a.txt"), "/data/pics (1)"));
+        (job.IsFolder, job.NumberVersionExist) = (true, 1);
+        await engine.UploadManuals_MultipleFiles([job], "/data");
+        events.Wait(job.Id, 30, COMPLETED);
+        Assert.Equal(EnumStatusFileObject.PendingSyncing, engine.localDbProvider.GetObjByPath("/data/pics (1)")?.Status);
+        await engine.Logout();
+    }
 }
