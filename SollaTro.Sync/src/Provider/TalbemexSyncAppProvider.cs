@@ -1173,8 +1173,8 @@ namespace SollaTro.Sync.Provider
             }
             _ = Task.Run(() => UpdateLog_Download(transferObject));
 
-            // S3 downloads always target the "_output" repository regardless of DriveType.
-            var newAwsS3Provider = new AwsS3Provider(userId, bucket, accessKeyId, secretKey, repository + "_output", LimitBandwidthS3, UploadLimitS3, DownloadLimitS3, _cloudflare, _storageCredentials, _serviceUrl);
+            // INPUT downloads read the repository itself, all others the "_output" repository.
+            var newAwsS3Provider = new AwsS3Provider(userId, bucket, accessKeyId, secretKey, transferObject.DriveType == DriveEnum.Input ? repository : repository + "_output", LimitBandwidthS3, UploadLimitS3, DownloadLimitS3, _cloudflare, _storageCredentials, _serviceUrl);
             newAwsS3Provider.tranferEvent += TranferEvent;
 
             awsDictionary[transferObject.Id] = newAwsS3Provider;
@@ -1388,13 +1388,13 @@ namespace SollaTro.Sync.Provider
                 {
                     if (((BaseContentDto)task).TypeItem == TypeItemEnum.Folder)//Its single or multiple Dtask
                     {
-                        await localDbProviderOutput.UpdateStatusDownloadByPathRecursive(((BaseContentDto)task).Path, EnumStatusFileObject.NotSync);
+                        await (isInput ? localDbProvider : localDbProviderOutput).UpdateStatusDownloadByPathRecursive(((BaseContentDto)task).Path, EnumStatusFileObject.NotSync);
                     }
                     else
                     {
                         foreach (var item in task.Detail)
                         {
-                            await localDbProviderOutput.UpdateStatusByPath(item.Path, EnumStatusFileObject.NotSync);
+                            await (isInput ? localDbProvider : localDbProviderOutput).UpdateStatusByPath(item.Path, EnumStatusFileObject.NotSync);
                         }
                     }
                 }
@@ -1445,7 +1445,7 @@ namespace SollaTro.Sync.Provider
                     if (args.IsFolder)
                     {
                         var path = enumTypeTranfer == EnumTranferServerType.S3
-                            ? args.DestinationPathRaw + (args.DestinationPathRaw == "/" ? "" : "/") + Utils.GetNameFromLocalPath(args.SourcePath) + (args.NumberVersionExist > 1 ? $" ({args.NumberVersionExist})" : string.Empty)
+                            ? args.DestinationPathRaw + (args.DestinationPathRaw == "/" ? "" : "/") + Utils.GetNameFromLocalPath(args.SourcePath) + (args.NumberVersionExist > 0 ? $" ({args.NumberVersionExist})" : string.Empty)
                             : args.DestinationPathRaw + (args.DestinationPathRaw == "/" ? "" : "/") + Utils.GetNameFromLocalPath(args.SourcePath);
                         var updateStatus = enumTypeTranfer == EnumTranferServerType.S3 ? EnumStatusFileObject.PendingSyncing : EnumStatusFileObject.NotSync;
                         await localDbProvider.UpdateStatusDownloadByPathRecursive(path, updateStatus);
