@@ -79,6 +79,8 @@ public sealed class RemoteAccessTests(StandIn standIn)
         tab.PropertyChanged += (_, e) => sessions += e.PropertyName == nameof(tab.IsConnected) && tab.IsConnected ? 1 : 0;
         var window = Show(tab);
         await WaitUntil(() => sessions == 1 && !tab.IsConnected, TimeSpan.FromSeconds(30));
+        // A key typed into the ended session's terminal is dropped.
+        Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(window).OfType<SvcSystems.UI.Terminal.TerminalControl>().Single().Model!.SendInput("x");
 
         await Connect();
         await WaitUntil(() => sessions == 2, TimeSpan.FromSeconds(30));

@@ -34,8 +34,13 @@ public sealed class SshShellSession : IDisposable
         {
             var stream = _stream;
             if (stream == null) return;
-            stream.Write(buffer, 0, buffer.Length);
-            stream.Flush();
+            // The stream disposes itself when the server ends the shell; input after that is dropped.
+            try
+            {
+                stream.Write(buffer, 0, buffer.Length);
+                stream.Flush();
+            }
+            catch (Exception ex) when (ex is ObjectDisposedException or Renci.SshNet.Common.SshException) { }
         }
     }
 
