@@ -1098,18 +1098,15 @@ namespace SollaTro.Sync.Provider
         {
             try
             {
-                // Enumerates without the lock. Nothing is added when an entry already holds
-                // fileObject's parent folder path; only that one level is created, not the
-                // folders above it.
-                foreach (var item in memDbObject)
+                // Nothing is added when an entry already holds fileObject's parent folder path;
+                // only that one level is created, not the folders above it.
+                var parentPath = Utils.GetPathParentFolder(fileObject.Path);
+                if (GetObjByPath(parentPath) != null)
                 {
-                    if (item.Path == Utils.GetPathParentFolder(fileObject.Path))
-                    {
-                        return; 
-                    }
+                    return; 
                 }
                 FileObject parentObj = new FileObject();
-                parentObj.Path = Utils.GetPathParentFolder(fileObject.Path);
+                parentObj.Path = parentPath;
                 parentObj.ParentId = Utils.GenLocalIdObject(userId, Utils.GetPathParentFolder(parentObj.Path));
                 parentObj.LocalId = Utils.GenLocalIdObject(userId, parentObj.Path);
                 parentObj.UserId = userId;
